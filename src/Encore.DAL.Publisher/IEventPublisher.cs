@@ -1,0 +1,7 @@
+namespace Encore.DAL.Publisher
+{
+    public interface IEventPublisher
+    {
+        void Publish(object frameworkEvent);
+    }
+}

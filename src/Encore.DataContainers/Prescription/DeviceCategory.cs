@@ -1,0 +1,9 @@
+namespace Encore.DataContainers.Prescription
+{
+    /// <summary>
+    /// A device's category, stored by its name.
+    /// </summary>
+    public enum DeviceCategory
+    {
+    }
+}

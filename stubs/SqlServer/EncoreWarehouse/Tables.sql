@@ -1,0 +1,11 @@
+-- Tables of the EncoreWarehouse catalog for the SQL Server stand-in (used only for tests and the example).
+-- SQLite DDL with SQL Server type names; text columns get COLLATE NOCASE, INT IDENTITY primary keys
+-- become INTEGER PRIMARY KEY AUTOINCREMENT. CREATE TYPE ... AS TABLE declares table-valued parameter types.
+
+CREATE TYPE dbo.GenIDs AS TABLE (ID INT);
+CREATE TYPE dbo.GenSmallIDs AS TABLE (ID SMALLINT);
+CREATE TYPE dbo.GenGUIDs AS TABLE (ID UNIQUEIDENTIFIER);
+
+-- Audit log
+CREATE TABLE BasicAuditUsageLog (BasicAuditUsageLogID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(256) NULL, FunctionID SMALLINT NOT NULL,
+    CompanyID INT NULL, OfficeID INT NULL, UserID INT NULL, PatientID INT NULL, Notes NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL);

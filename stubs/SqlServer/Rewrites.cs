@@ -1,0 +1,436 @@
+// Part of the stand-in for SQL Server (used only for tests and the example).
+// T-SQL -> SQLite: statement splitting and a list of general rewrite rules, plus the SQL functions
+// the rewritten text relies on. To add a rule: add one method (string -> string) to Rules below.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    internal static class Rewrites
+    {
+        const RegexOptions RX = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
+        const char M = '\u0001';
+
+        /// <summary>The rules, applied in order to each T-SQL statement (after comments are stripped).</summary>
+        static readonly Func<string, string>[] Rules =
+        {
+            ThreePartNames,
+            s => Rx(s, @"(?:\[dbo\]|(?<![\w\]\.])dbo)\s*\.\s*(?=[\[\w""])", ""),                   // dbo. schema
+            s => Rx(s, @"\s+WITH\s*\(\s*(?:NOLOCK|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK|READPAST|NOWAIT|TABLOCKX?|PAGLOCK|XLOCK|INDEX\s*\(\s*[\w\[\]]+\s*\))(?:\s*,\s*(?:NOLOCK|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK|READPAST|NOWAIT|TABLOCKX?|PAGLOCK|XLOCK|INDEX\s*\(\s*[\w\[\]]+\s*\)))*\s*\)", ""),
+            s => Rx(s, @"\s*\(\s*NOLOCK\s*\)", ""),
+            s => Rx(s, @"(?<![\w@#$])N(?=')", ""),                                                  // N'..' -> '..'
+            s => Rx(s, @"\bISNULL\s*\(", "IFNULL("),
+            s => Rx(s, @"\bLEN\s*\(", "LENGTH("),
+            s => Rx(s, @"\b(?:GETDATE|SYSDATETIME|CURRENT_TIMESTAMP)\s*\(\s*\)|\bCURRENT_TIMESTAMP\b", "strftime('%Y-%m-%d %H:%M:%f','now','localtime')"),
+            s => Rx(s, @"\b(?:GETUTCDATE|SYSUTCDATETIME)\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f','now')"),
+            s => Rx(s, @"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", "last_insert_rowid()"),
+            s => Rx(s, @"@@ROWCOUNT\b", "changes()"),
+            s => Rx(s, @"@@ERROR\b", "0"),
+            s => Rx(s, @"@@(VERSION|SPID|TRANCOUNT|SERVERNAME|LANGUAGE)\b", "@__$1"),              // bound by the engine
+            s => Rx(s, @"\bDB_NAME\s*\(\s*\)", "@__DBNAME"),
+            s => Rx(s, @"\b(DATEADD|DATEDIFF|DATEPART|DATENAME)\s*\(\s*(\w+)\s*,", "$1('$2',"),      // datepart keyword -> text
+            s => Rx(s, @"(?<=')(\s*)\+(?!=)", "$1||"),                                             // 'lit' + x
+            s => Rx(s, @"\+(?=\s*')", "||"),                                                       // x + 'lit'
+            Convert_,
+            Cast_,
+            CharIndex,
+            Top,
+        };
+
+        public static string Apply(string stmt)
+        {
+            foreach (var r in Rules) stmt = r(stmt);
+            return stmt;
+        }
+
+        // ---- rules --------------------------------------------------------------------------------
+
+        static string ThreePartNames(string s)
+        {
+            s = Rx(s, @"\[?EncoreWarehouse\]?\s*\.\s*(?:\[?dbo\]?)?\s*\.\s*", "EncoreWarehouse.");
+            return Rx(s, @"\[?Encore(?:DB|Cache)\]?\s*\.\s*(?:\[?dbo\]?)?\s*\.\s*", "main.");
+        }
+
+        /// <summary>CONVERT(type, expr [, style]) -> CAST(expr AS affinity) (or expr for date/guid types).</summary>
+        static string Convert_(string s) => EachCall(s, "CONVERT", (args, orig) =>
+            args.Count < 2 ? orig : CastTo(args[1], args[0]));
+
+        /// <summary>CAST(expr AS sqlservertype) -> CAST(expr AS affinity).</summary>
+        static string Cast_(string s) => EachCall(s, "CAST", (args, orig) =>
+        {
+            if (args.Count != 1) return orig;
+            var inner = args[0]; var mask = Mask(inner, true);
+            var ms = Regex.Matches(mask, @"\bAS\b", RX);
+            if (ms.Count == 0) return orig;
+            var last = ms[ms.Count - 1];
+            return CastTo(inner.Substring(0, last.Index), inner.Substring(last.Index + 2));
+        });
+
+        static string CastTo(string expr, string type)
+        {
+            var m = Regex.Match(type.Trim(), @"^\[?(\w+)", RX);
+            switch (m.Groups[1].Value.ToUpperInvariant())
+            {
+                case "INT": case "BIGINT": case "SMALLINT": case "TINYINT": case "BIT": case "INTEGER": return "CAST(" + expr.Trim() + " AS INTEGER)";
+                case "DECIMAL": case "NUMERIC": case "MONEY": case "SMALLMONEY": return "CAST(" + expr.Trim() + " AS NUMERIC)";
+                case "FLOAT": case "REAL": return "CAST(" + expr.Trim() + " AS REAL)";
+                case "CHAR": case "VARCHAR": case "NCHAR": case "NVARCHAR": case "TEXT": case "NTEXT": case "SYSNAME": case "XML": return "CAST(" + expr.Trim() + " AS TEXT)";
+                case "VARBINARY": case "BINARY": case "IMAGE": case "BLOB": return "CAST(" + expr.Trim() + " AS BLOB)";
+                case "DATE": return "date(" + expr.Trim() + ")";
+                default: return "(" + expr.Trim() + ")"; // datetime, uniqueidentifier, ...: value kept as it is
+            }
+        }
+
+        /// <summary>CHARINDEX(find, text) -> INSTR(text, find).</summary>
+        static string CharIndex(string s) => EachCall(s, "CHARINDEX", (a, orig) => a.Count == 2 ? "INSTR(" + a[1] + "," + a[0] + ")" : orig);
+
+        /// <summary>SELECT [DISTINCT] TOP (n) ... -> SELECT [DISTINCT] ... LIMIT n, LIMIT placed at the end of that SELECT.</summary>
+        static string Top(string s)
+        {
+            var re = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*([^()]+?)\s*\)|(\d+|@\w+))(\s+PERCENT)?(\s+WITH\s+TIES)?", RX);
+            for (int guard = 0; guard < 100; guard++)
+            {
+                var mask = Mask(s, true);
+                var m = re.Match(mask);
+                if (!m.Success) return s;
+                string n = m.Groups[2].Success ? s.Substring(m.Groups[2].Index, m.Groups[2].Length) : m.Groups[3].Value;
+                int depth = 0;
+                for (int i = 0; i < m.Index; i++) { if (mask[i] == '(') depth++; else if (mask[i] == ')') depth--; }
+                int end = s.Length, d = depth;
+                for (int i = m.Index + m.Length; i < mask.Length; i++)
+                {
+                    if (mask[i] == '(') d++;
+                    else if (mask[i] == ')') { if (--d < depth) { end = i; break; } }
+                }
+                string body = s.Substring(m.Index + m.Length, end - (m.Index + m.Length)).TrimEnd();
+                s = s.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + body + " LIMIT " + n + (end < s.Length ? s.Substring(end) : "");
+            }
+            return s;
+        }
+
+        // ---- helpers for rules ----------------------------------------------------------------------
+
+        /// <summary>Regex replace, matching only outside string literals.</summary>
+        public static string Rx(string s, string pattern, string replacement)
+        {
+            var mask = Mask(s, false);
+            var ms = Regex.Matches(mask, pattern, RX);
+            if (ms.Count == 0) return s;
+            var sb = new StringBuilder(); int last = 0;
+            foreach (Match m in ms)
+            {
+                sb.Append(s, last, m.Index - last);
+                // groups are taken from the original text
+                sb.Append(Regex.Replace(replacement, @"\$(\d)", g => { var grp = m.Groups[int.Parse(g.Groups[1].Value)]; return grp.Success ? s.Substring(grp.Index, grp.Length) : ""; }));
+                last = m.Index + m.Length;
+            }
+            sb.Append(s, last, s.Length - last);
+            return sb.ToString();
+        }
+
+        /// <summary>Rewrites every call NAME(args...) (innermost last-first), giving the rewriter the top-level arguments.</summary>
+        static string EachCall(string s, string name, Func<List<string>, string, string> rewrite)
+        {
+            var starts = Regex.Matches(Mask(s, true), @"(?<![\w.])" + name + @"\s*\(", RX).Cast<Match>().Select(m => (m.Index, m.Length)).Reverse().ToList();
+            foreach (var (start, len) in starts)
+            {
+                var mask = Mask(s, true);
+                int open = start + len - 1, close = MatchParen(mask, open);
+                if (close < 0) continue;
+                var args = SplitTopLevel(s.Substring(open + 1, close - open - 1), ',');
+                string orig = s.Substring(start, close + 1 - start);
+                s = s.Substring(0, start) + rewrite(args, orig) + s.Substring(close + 1);
+            }
+            return s;
+        }
+
+        static int MatchParen(string mask, int open)
+        {
+            int d = 0;
+            for (int i = open; i < mask.Length; i++)
+            {
+                if (mask[i] == '(') d++;
+                else if (mask[i] == ')' && --d == 0) return i;
+            }
+            return -1;
+        }
+
+        public static List<string> SplitTopLevel(string s, char sep)
+        {
+            var mask = Mask(s, true); var r = new List<string>(); int d = 0, start = 0;
+            for (int i = 0; i < mask.Length; i++)
+            {
+                if (mask[i] == '(') d++; else if (mask[i] == ')') d--;
+                else if (mask[i] == sep && d == 0) { r.Add(s.Substring(start, i - start)); start = i + 1; }
+            }
+            r.Add(s.Substring(start));
+            return r;
+        }
+
+        /// <summary>Same length as s, with the contents of '..' literals (and, if idents, of ".." and [..]) replaced by \u0001.</summary>
+        public static string Mask(string s, bool idents)
+        {
+            var c = s.ToCharArray();
+            for (int i = 0; i < c.Length; i++)
+            {
+                char q = c[i], close;
+                if (q == '\'') close = '\'';
+                else if (idents && q == '"') close = '"';
+                else if (idents && q == '[') close = ']';
+                else continue;
+                int j = i + 1;
+                while (j < c.Length)
+                {
+                    if (c[j] == close) { if (close != ']' && j + 1 < c.Length && c[j + 1] == close) { c[j] = c[j + 1] = M; j += 2; continue; } break; }
+                    c[j++] = M;
+                }
+                i = j;
+            }
+            return new string(c);
+        }
+
+        public static string StripComments(string s)
+        {
+            var sb = new StringBuilder(s.Length);
+            for (int i = 0; i < s.Length; i++)
+            {
+                char ch = s[i];
+                if (ch == '\'' || ch == '"' || ch == '[')
+                {
+                    char close = ch == '[' ? ']' : ch; int j = i + 1;
+                    while (j < s.Length && !(s[j] == close && !(close != ']' && j + 1 < s.Length && s[j + 1] == close))) j += (close != ']' && s[j] == close) ? 2 : 1;
+                    j = Math.Min(j, s.Length - 1);
+                    sb.Append(s, i, j - i + 1); i = j;
+                }
+                else if (ch == '-' && i + 1 < s.Length && s[i + 1] == '-') { while (i < s.Length && s[i] != '\n') i++; sb.Append('\n'); }
+                else if (ch == '/' && i + 1 < s.Length && s[i + 1] == '*')
+                {
+                    int end = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = end < 0 ? s.Length : end + 1; sb.Append(' ');
+                }
+                else sb.Append(ch);
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>Splits SQLite SQL (comments stripped) at ';', keeping CREATE TRIGGER ... BEGIN ... END; together.</summary>
+        public static List<string> SplitStatements(string s)
+        {
+            var mask = Mask(s, true); var r = new List<string>(); int start = 0;
+            for (int i = 0; i <= s.Length; i++)
+            {
+                if (i < s.Length && mask[i] != ';') continue;
+                string stmt = s.Substring(start, i - start);
+                if (i < s.Length && Regex.IsMatch(stmt, @"^\s*CREATE\s+(?:TEMP\w*\s+)?TRIGGER\b", RX) && !Regex.IsMatch(Mask(stmt, true), @"\bEND\s*$", RX)) continue;
+                if (stmt.Trim().Length > 0) r.Add(stmt.Trim());
+                start = i + 1;
+            }
+            return r;
+        }
+
+        static readonly HashSet<string> StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
+            "INSERT", "DELETE", "UPDATE", "SELECT", "SET", "DECLARE", "EXEC", "EXECUTE", "PRINT", "IF", "WHILE", "RETURN", "TRUNCATE",
+            "USE", "CREATE", "DROP", "ALTER", "BEGIN", "COMMIT", "ROLLBACK", "WITH", "MERGE" };
+
+        /// <summary>Splits T-SQL (comments stripped) into statements: at ';', GO lines, and where a new statement keyword begins.</summary>
+        public static List<string> SplitTsql(string s)
+        {
+            var r = new List<string>();
+            foreach (var part in SplitStatements(Regex.Replace(s, @"^\s*GO\s*$", ";", RX | RegexOptions.Multiline)))
+            {
+                var mask = Mask(part, true);
+                var toks = Regex.Matches(mask, @"[A-Za-z_@#][\w@#$]*|\S").Cast<Match>().ToList();
+                int depth = 0, start = 0; string first = null, prev = null; bool sawBody = false;
+                for (int k = 0; k < toks.Count; k++)
+                {
+                    string t = toks[k].Value.ToUpperInvariant();
+                    if (t == "(") { depth++; prev = t; continue; }
+                    if (t == ")") { depth--; prev = t; continue; }
+                    if (depth == 0 && first != null && StatementStarts.Contains(t))
+                    {
+                        bool brk;
+                        switch (t)
+                        {
+                            case "SELECT":
+                                brk = prev != "UNION" && prev != "ALL" && prev != "EXCEPT" && prev != "INTERSECT" && prev != "AS"
+                                      && !((first == "INSERT" || first == "WITH") && !sawBody) && first != "CREATE";
+                                break;
+                            case "UPDATE": case "DELETE": case "INSERT":
+                                brk = prev != "ON" && prev != "FOR" && prev != "OF" && prev != "THEN" && prev != "AFTER" && prev != "," && first != "MERGE"; break;
+                            case "SET": brk = first != "UPDATE" && first != "MERGE"; break;
+                            case "WITH": brk = k + 2 < toks.Count && Regex.IsMatch(toks[k + 1].Value, @"^\w") && (toks[k + 2].Value.ToUpperInvariant() == "AS" || toks[k + 2].Value == "("); break;
+                            case "BEGIN": brk = first != "CREATE"; break;
+                            default: brk = first != "CREATE"; break;
+                        }
+                        if (brk)
+                        {
+                            var stmt = part.Substring(start, toks[k].Index - start).Trim();
+                            if (stmt.Length > 0) r.Add(stmt);
+                            start = toks[k].Index; first = t; sawBody = false; prev = t; continue;
+                        }
+                    }
+                    if (first == null) first = t;
+                    else if (depth == 0 && (t == "VALUES" || t == "SELECT" || t == "DEFAULT" || t == "EXEC")) sawBody = true;
+                    prev = t;
+                }
+                var last = part.Substring(start).Trim();
+                if (last.Length > 0) r.Add(last);
+            }
+            return r;
+        }
+
+        /// <summary>The distinct @names a statement uses as parameters (outside literals and quoted identifiers).</summary>
+        public static List<string> ParamNames(string sql)
+        {
+            var r = new List<string>();
+            foreach (Match m in Regex.Matches(Mask(sql, true), @"(?<![@\w$#])@[A-Za-z_#][\w#$]*"))
+                if (!r.Contains(m.Value)) r.Add(m.Value);
+            return r;
+        }
+
+        /// <summary>SELECT @a = e1, @b = e2 [FROM ...] -> SELECT e1 AS "@a", e2 AS "@b" [FROM ...] (an @-row).</summary>
+        public static string AssignmentSelect(string stmt)
+        {
+            var mask = Mask(stmt, true);
+            var sel = Regex.Match(mask, @"^\s*SELECT\s+", RX);
+            int d = 0, end = stmt.Length;
+            for (int i = sel.Length; i < mask.Length; i++)
+            {
+                if (mask[i] == '(') d++; else if (mask[i] == ')') d--;
+                else if (d == 0 && Regex.IsMatch(mask.Substring(i), @"^\b(FROM|WHERE|GROUP|ORDER|HAVING|UNION)\b", RX) && (i == 0 || !char.IsLetterOrDigit(mask[i - 1]))) { end = i; break; }
+            }
+            var items = SplitTopLevel(stmt.Substring(sel.Length, end - sel.Length), ',').Select(it =>
+            {
+                var m = Regex.Match(it, @"^\s*(@\w+)\s*=\s*(.*?)\s*$", RX | RegexOptions.Singleline);
+                return m.Success ? m.Groups[2].Value + " AS \"" + m.Groups[1].Value + "\"" : it;
+            });
+            return "SELECT " + string.Join(", ", items) + " " + stmt.Substring(end);
+        }
+
+        // ---- SQL functions the rewrites rely on (registered once for every connection) ---------------
+
+        static bool registered;
+        public static void RegisterFunctions()
+        {
+            if (registered) return;
+            registered = true;
+            foreach (var t in new[] { typeof(NewIdFunction), typeof(ServerPropertyFunction), typeof(DateAddFunction), typeof(DateDiffFunction), typeof(DatePartFunction) })
+                SqliteFunction.RegisterFunction(t);
+        }
+
+        internal static string DateText(DateTime d) => d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+
+        internal static string Part(object p)
+        {
+            switch (Convert.ToString(p, CultureInfo.InvariantCulture).ToLowerInvariant())
+            {
+                case "year": case "yy": case "yyyy": return "y";
+                case "quarter": case "qq": case "q": return "q";
+                case "month": case "mm": case "m": return "M";
+                case "dayofyear": case "dy": case "y": return "dy";
+                case "day": case "dd": case "d": return "d";
+                case "week": case "wk": case "ww": return "w";
+                case "weekday": case "dw": return "dw";
+                case "hour": case "hh": return "h";
+                case "minute": case "mi": case "n": return "mi";
+                case "second": case "ss": case "s": return "s";
+                case "millisecond": case "ms": return "ms";
+                default: throw new ArgumentException("unknown datepart " + p);
+            }
+        }
+    }
+
+    [SqliteFunction(Name = "NEWID", Arguments = 0, FuncType = FunctionType.Scalar)]
+    internal sealed class NewIdFunction : SqliteFunction { public override object Invoke(object[] a) => Guid.NewGuid().ToString(); }
+
+    [SqliteFunction(Name = "SERVERPROPERTY", Arguments = 1, FuncType = FunctionType.Scalar)]
+    internal sealed class ServerPropertyFunction : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            switch (Convert.ToString(a[0]).ToLowerInvariant())
+            {
+                case "productversion": return "13.0.4001.0";
+                case "productlevel": return "SP1";
+                case "edition": return "Developer Edition (64-bit)";
+                case "engineedition": return 3L;
+                case "servername": case "machinename": return "STANDIN";
+                case "collation": return "SQL_Latin1_General_CP1_CI_AS";
+                default: return null;
+            }
+        }
+    }
+
+    [SqliteFunction(Name = "DATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
+    internal sealed class DateAddFunction : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            if (a[1] is DBNull || a[2] is DBNull || a[1] == null || a[2] == null) return null;
+            var d = TdsWriter.ToDateTime(a[2]); var n = Convert.ToDouble(a[1], CultureInfo.InvariantCulture); int i = (int)n;
+            switch (Rewrites.Part(a[0]))
+            {
+                case "y": d = d.AddYears(i); break;
+                case "q": d = d.AddMonths(3 * i); break;
+                case "M": d = d.AddMonths(i); break;
+                case "w": d = d.AddDays(7 * i); break;
+                case "h": d = d.AddHours(i); break;
+                case "mi": d = d.AddMinutes(i); break;
+                case "s": d = d.AddSeconds(i); break;
+                case "ms": d = d.AddMilliseconds(i); break;
+                default: d = d.AddDays(i); break;
+            }
+            return Rewrites.DateText(d);
+        }
+    }
+
+    [SqliteFunction(Name = "DATEDIFF", Arguments = 3, FuncType = FunctionType.Scalar)]
+    internal sealed class DateDiffFunction : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            if (a[1] is DBNull || a[2] is DBNull || a[1] == null || a[2] == null) return null;
+            var x = TdsWriter.ToDateTime(a[1]); var y = TdsWriter.ToDateTime(a[2]);
+            switch (Rewrites.Part(a[0]))
+            {
+                case "y": return (long)(y.Year - x.Year);
+                case "q": return (long)((y.Year - x.Year) * 4 + (y.Month - 1) / 3 - (x.Month - 1) / 3);
+                case "M": return (long)((y.Year - x.Year) * 12 + y.Month - x.Month);
+                case "w": return (long)Math.Floor(((y.Date.AddDays(-(int)y.DayOfWeek)) - x.Date.AddDays(-(int)x.DayOfWeek)).TotalDays / 7);
+                case "h": return (long)(new DateTime(y.Year, y.Month, y.Day, y.Hour, 0, 0) - new DateTime(x.Year, x.Month, x.Day, x.Hour, 0, 0)).TotalHours;
+                case "mi": return (long)Math.Round((y.AddSeconds(-y.Second).AddMilliseconds(-y.Millisecond) - x.AddSeconds(-x.Second).AddMilliseconds(-x.Millisecond)).TotalMinutes);
+                case "s": return (long)Math.Round((y.AddMilliseconds(-y.Millisecond) - x.AddMilliseconds(-x.Millisecond)).TotalSeconds);
+                case "ms": return (long)(y - x).TotalMilliseconds;
+                default: return (long)(y.Date - x.Date).TotalDays;
+            }
+        }
+    }
+
+    [SqliteFunction(Name = "DATEPART", Arguments = 2, FuncType = FunctionType.Scalar)]
+    internal sealed class DatePartFunction : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            if (a[1] is DBNull || a[1] == null) return null;
+            var d = TdsWriter.ToDateTime(a[1]);
+            switch (Rewrites.Part(a[0]))
+            {
+                case "y": return (long)d.Year;
+                case "q": return (long)((d.Month - 1) / 3 + 1);
+                case "M": return (long)d.Month;
+                case "dy": return (long)d.DayOfYear;
+                case "w": return (long)(CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday));
+                case "dw": return (long)d.DayOfWeek + 1;
+                case "h": return (long)d.Hour;
+                case "mi": return (long)d.Minute;
+                case "s": return (long)d.Second;
+                case "ms": return (long)d.Millisecond;
+                default: return (long)d.Day;
+            }
+        }
+    }
+}
