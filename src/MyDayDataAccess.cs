@@ -13,6 +13,8 @@ using Encore.Utilities;
 
 namespace Encore.DAL.SQLServer
 {
+    using Exception = System.Exception;
+
     /// <summary>
     /// Contains all methods needed to implement MyDay PlugIn
     /// </summary>

@@ -5,19 +5,14 @@ using System.Data;
 using System.Linq;
 using Encore.DataContainers;
 using Encore.DataContainers.Communications;
-using Encore.DataContainers.CompanyInfo;
-using Encore.DataContainers.Instructions;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Security;
-using Encore.DataContainers.TherapyData;
-using Encore.DataContainers.WaveForms;
 using Encore.DAL.Interface;
 using Encore.Exception;
 using Encore.Logger;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
 using Encore.Validation;
-using ErrorContainer = Encore.DataContainers.ErrorContainer;
 
 namespace Encore.DAL.SQLServer
 {
@@ -641,7 +636,7 @@ namespace Encore.DAL.SQLServer
                             // Notification. A Patient-category item that is not a
                             // PatientNotification throws InvalidCastException, which is wrapped
                             // below and aborts the whole batch.
-                            data.Rows.Add(companyID, ((PatientNotification)(object)notification).Patient.PatientID
+                            data.Rows.Add(companyID, ((PatientNotification)(object)notification).Patient.AssociatedPerson.Id
                                 , notification.Category, notification.Type, notification.Data, notification.EffectiveDateRangeStart, notification.EffectiveDateRangeEnd);
                             audit++;
                             break;

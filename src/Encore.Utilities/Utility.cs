@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlTypes;
 using System.Globalization;
 
 namespace Encore.Utilities
@@ -87,6 +90,69 @@ namespace Encore.Utilities
         private static bool IsNull(object value)
         {
             return value == null || value is DBNull;
+        }
+
+        public static Guid GetSafeGuid(this object value)
+        {
+            if (IsNull(value))
+            {
+                return Guid.Empty;
+            }
+
+            if (value is Guid)
+            {
+                return (Guid)value;
+            }
+
+            Guid parsed;
+            return Guid.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out parsed) ? parsed : Guid.Empty;
+        }
+
+        public static double GetSafeDouble(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                double parsed;
+                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
+        public static DateTime? GetSafeNullableDateTime(this object value)
+        {
+            return IsNull(value) ? (DateTime?)null : GetSafeDateTime(value);
+        }
+
+        /// <summary>
+        /// Whether SQL Server's datetime can hold the value (1753-01-01 to 9999-12-31).
+        /// </summary>
+        public static bool IsSqlDateTime(DateTime value)
+        {
+            return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
+        }
+
+        /// <summary>
+        /// A one-column table of the ids, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(int));
+            foreach (int id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
         }
     }
 }

@@ -1,0 +1,12 @@
+namespace Encore.DataContainers.Communications
+{
+    /// <summary>
+    /// The unit of a reminder's recurrence.
+    /// </summary>
+    public enum DurationTypes
+    {
+        Days = 1,
+        Weeks = 2,
+        Months = 3
+    }
+}

@@ -1,0 +1,8 @@
+namespace Encore.DataContainers.Communications
+{
+    public enum ModemNotificationsSortColumn
+    {
+        DateCreated,
+        EncoreID
+    }
+}

@@ -1,0 +1,57 @@
+namespace Encore.DataContainers
+{
+    /// <summary>
+    /// A MyDay navigation entry.
+    /// </summary>
+    public enum MyDayNavItemType
+    {
+        None,
+        Informational,
+        Reminders,
+        RemindersOverdue,
+        RemindersDueToday,
+        RemindersUpcoming,
+        ContactPatientReminder,
+        CPAPHourlyKeep,
+        CPAPHourlyRiskLevel,
+        ResyncRequest,
+        UnacceptableSetting,
+        UnacceptableSettingCompliant,
+        CPAPAvailable,
+        RemindPatient,
+        ConfirmMobilePhoneNumber,
+        ConfirmHomePhoneNumber,
+        ConfirmWorkPhoneNumber,
+        ConfirmEmailAddress,
+        NoMyDayAlert,
+        ChangeMode,
+        ChangeRampTime,
+        AvaliableUpgrade,
+        TherapyDailySummary,
+        TherapyWeeklySummary,
+        MonthlyCompliance,
+        MonthlyUsage,
+        DeviceUsage,
+        DeviceUsageCompliant,
+        LackOfUse,
+        LackOfUseCompliant,
+        ApneaAlert,
+        EquipmentAlert,
+        FirstUse,
+        PatientHistory,
+        PatientAlert,
+        NoCommunications,
+        ClinicalOverride,
+        PTChangePasswordRequest,
+        PTQuestionnaireAlert,
+        PTMissingDataAlert,
+        PTMobilePhoneNotRegisteredAlert,
+        PTMobilePhoneOnDNCAlert,
+        PTNoValidEmailsLeftAlert,
+        PTNonResponsiveAlert,
+        PTDelinquentAlert,
+        PTScheduledCall,
+        RedAlertNotResolved,
+        RedAlertNotResolvedCompliant
+    }
+}

@@ -1,0 +1,7 @@
+namespace Encore.DataContainers.People
+{
+    public enum ContactMethodTypes
+    {
+        HomePhone
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Encore.DataContainers.People
+{
+    /// <summary>
+    /// A person's contact methods.
+    /// </summary>
+    public class ContactMethods : Collection<ContactMethodData>
+    {
+    }
+}

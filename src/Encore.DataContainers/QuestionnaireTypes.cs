@@ -1,0 +1,10 @@
+namespace Encore.DataContainers
+{
+    public enum QuestionnaireTypes
+    {
+        ESS,
+        FOSQ,
+        ShortFOSQ,
+        FollowUp
+    }
+}
