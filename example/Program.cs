@@ -17,13 +17,13 @@ namespace Example
             string userName, keyValue;
             DateTime created, expires;
             keys.TryGetKeyValue(keyId, out userName, out keyValue, out created, out expires);
-            Console.WriteLine("Access key {0}: {1} for {2}, expires {3:u}", keyId, keyValue, userName, expires);
+            Console.WriteLine("Access key {0}: {1} for {2}, expires {3:yyyy-MM-dd HH:mm}", keyId, keyValue, userName, expires);
 
             AuditLogDataAccess auditLog = new AuditLogDataAccess { Username = "example" };
             AuditLogRecord record = new AuditLogRecord { FunctionId = (UserAction)1, CompanyId = 1, Note = "example run" };
             auditLog.AddAuditLogRecord(record);
             AuditLogRecord read = auditLog.GetAuditLogRecord(record.BusinessObjectAuditLogID);
-            Console.WriteLine("Audit record {0}: {1} by {2} at {3:u}", record.BusinessObjectAuditLogID, read.Note, read.UserName, read.CreationDate);
+            Console.WriteLine("Audit record {0}: {1} by {2} at {3:yyyy-MM-dd HH:mm}", record.BusinessObjectAuditLogID, read.Note, read.UserName, read.CreationDate);
         }
     }
 }

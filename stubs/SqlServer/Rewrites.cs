@@ -36,6 +36,7 @@ namespace SqlServerStandIn
             s => Rx(s, @"\b(DATEADD|DATEDIFF|DATEPART|DATENAME)\s*\(\s*(\w+)\s*,", "$1('$2',"),      // datepart keyword -> text
             s => Rx(s, @"(?<=')(\s*)\+(?!=)", "$1||"),                                             // 'lit' + x
             s => Rx(s, @"\+(?=\s*')", "||"),                                                       // x + 'lit'
+            TypedAlias,
             Convert_,
             Cast_,
             CharIndex,
@@ -54,6 +55,36 @@ namespace SqlServerStandIn
         {
             s = Rx(s, @"\[?EncoreWarehouse\]?\s*\.\s*(?:\[?dbo\]?)?\s*\.\s*", "EncoreWarehouse.");
             return Rx(s, @"\[?Encore(?:DB|Cache)\]?\s*\.\s*(?:\[?dbo\]?)?\s*\.\s*", "main.");
+        }
+
+        /// <summary>A top-level CONVERT(type, ..) AS [x] / CAST(.. AS type) AS [x] keeps its SQL Server type: alias [x::type].</summary>
+        static string TypedAlias(string s)
+        {
+            var mask = Mask(s, true);
+            var starts = Regex.Matches(mask, @"(?<![\w.])(CONVERT|CAST)\s*\(", RX).Cast<Match>().Reverse().ToList();
+            foreach (var m in starts)
+            {
+                mask = Mask(s, true);
+                int depth = 0;
+                for (int i = 0; i < m.Index; i++) { if (mask[i] == '(') depth++; else if (mask[i] == ')') depth--; }
+                int open = m.Index + m.Length - 1, close = MatchParen(mask, open);
+                if (depth != 0 || close < 0) continue;
+                var alias = Regex.Match(s.Substring(close + 1), @"^\s+AS\s+(\[[^\]]*\]|""[^""]*""|\w+)", RX);
+                if (!alias.Success || alias.Groups[1].Value.Contains("::")) continue;
+                var args = SplitTopLevel(s.Substring(open + 1, close - open - 1), ',');
+                string type;
+                if (m.Groups[1].Value.ToUpperInvariant() == "CONVERT") type = args[0].Trim();
+                else
+                {
+                    var am = Regex.Matches(Mask(args[0], true), @"\bAS\b", RX);
+                    if (am.Count == 0) continue;
+                    type = args[0].Substring(am[am.Count - 1].Index + 2).Trim();
+                }
+                string name = alias.Groups[1].Value.Trim('[', ']', '"');
+                int at = close + 1 + alias.Groups[1].Index;
+                s = s.Substring(0, at) + "[" + name + "::" + type + "]" + s.Substring(at + alias.Groups[1].Length);
+            }
+            return s;
         }
 
         /// <summary>CONVERT(type, expr [, style]) -> CAST(expr AS affinity) (or expr for date/guid types).</summary>

@@ -74,6 +74,7 @@ namespace SqlServerStandIn
         readonly StandInServer server; readonly Engine engine; readonly TcpClient client; Stream stream;
         public readonly int Spid;
         public string Catalog = "EncoreDB";
+        string loginCatalog = "EncoreDB";
         public long TxDescriptor;     // non-zero while this session has a transaction open
         int packetSize = 4096;
         byte packetId;
@@ -153,6 +154,7 @@ namespace SqlServerStandIn
         void Handle(byte type, byte status, byte[] msg)
         {
             var w = new TdsWriter();
+            if ((status & 0x08) != 0) { engine.SessionEnded(this); Catalog = loginCatalog; } // RESETCONNECTION (pooled reuse)
             switch (type)
             {
                 case 18: PreLogin(w); break;
@@ -193,6 +195,7 @@ namespace SqlServerStandIn
             string Field(int at) { int o = BitConverter.ToUInt16(msg, at), n = BitConverter.ToUInt16(msg, at + 2); return Encoding.Unicode.GetString(msg, o, n * 2); }
             string db = Field(68);
             if (db.Length > 0) Catalog = db;
+            loginCatalog = Catalog;
             int newSize = requested >= 512 && requested <= 32767 ? requested : 4096;
             w.EnvChange(1, Catalog, "master");
             w.EnvChangeBytes(7, Tds7.Collation, new byte[0]);

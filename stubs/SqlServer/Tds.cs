@@ -36,10 +36,10 @@ namespace SqlServerStandIn
         public static TypeInfo FromSqlName(string decl)
         {
             if (string.IsNullOrWhiteSpace(decl)) return null;
-            var m = System.Text.RegularExpressions.Regex.Match(decl.Trim(), @"^\[?(\w+)\]?\s*(?:\(\s*(\w+)\s*(?:,\s*(\d+)\s*)?\))?", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var m = System.Text.RegularExpressions.Regex.Match(decl.Trim(), @"^\[?(\w+)\]?\s*(?:\(\s*(-?\w+)\s*(?:,\s*(\d+)\s*)?\))?", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             if (!m.Success) return null;
             string n = m.Groups[1].Value.ToUpperInvariant();
-            string a = m.Groups[2].Value; int size = a.Equals("MAX", StringComparison.OrdinalIgnoreCase) ? -1 : (int.TryParse(a, out var v) ? v : 0);
+            string a = m.Groups[2].Value; int size = a.Equals("MAX", StringComparison.OrdinalIgnoreCase) || a == "-1" ? -1 : (int.TryParse(a, out var v) ? v : 0);
             int scale = int.TryParse(m.Groups[3].Value, out var sc) ? sc : 0;
             switch (n)
             {
@@ -232,7 +232,11 @@ namespace SqlServerStandIn
                     {
                         var bits = new int[4];
                         for (int i = 0; i < (d.Length - 1) / 4; i++) bits[i] = BitConverter.ToInt32(d, 1 + i * 4);
-                        if (bits[3] != 0 || t.Scale > 28) return double.Parse("0"); // out of range for System.Decimal
+                        if (bits[3] != 0 || t.Scale > 28) // beyond System.Decimal: approximate as double
+                        {
+                            double dv = 0; for (int i = 3; i >= 0; i--) dv = dv * 4294967296.0 + (uint)bits[i];
+                            return (d[0] == 0 ? -dv : dv) / Math.Pow(10, t.Scale);
+                        }
                         return new decimal(bits[0], bits[1], bits[2], d[0] == 0, t.Scale);
                     }
                 case 0x28: return DateFrom3(d, 0);
