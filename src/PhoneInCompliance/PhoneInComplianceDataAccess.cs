@@ -164,7 +164,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
                 command.AddInParameter("@InteractionTypeID", SqlDbType.Int, 
                     dataContainer.InteractionType);
                 command.AddInParameter("@InteractionTime", SqlDbType.DateTime, 
-                    dataContainer.InteractionTime);
+                    Utility.IsSqlDateTime(dataContainer.InteractionTime) ? (object)dataContainer.InteractionTime : DBNull.Value);
                 command.AddInParameter("@TotalTherapyHours", SqlDbType.Float, 
                     dataContainer.TotalTherapyHours);
                 command.AddInParameter("@TotalSessions4Hours", SqlDbType.Int, 
@@ -176,7 +176,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
                 command.AddInParameter("@TotalBlowerHours", SqlDbType.Float, 
                     dataContainer.TotalBlowerHours);
                 command.AddInParameter("@TherapyStartDate", SqlDbType.DateTime, 
-                    dataContainer.TherapyStartDate);
+                    Utility.IsSqlDateTime(dataContainer.TherapyStartDate) ? (object)dataContainer.TherapyStartDate : DBNull.Value);
                 command.AddInParameter("@TherapyHours7DayAvg", SqlDbType.Float, 
                     dataContainer.TherapyHours7DayAverage);
                 command.AddInParameter("@TherapyHours30DayAvg", SqlDbType.Float, 

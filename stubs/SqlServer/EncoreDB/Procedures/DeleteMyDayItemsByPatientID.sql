@@ -1,0 +1,6 @@
+-- Stand-in for the stored procedure DeleteMyDayItemsByPatientID (SQLite SQL; conventions in ../../README.md).
+UPDATE Notifications SET Deleted = 1
+WHERE PatientID = @PatientID AND PatientID IN (SELECT PatientID FROM Patient WHERE CompanyID = @CompanyID OR SleepDrID IN (SELECT PersonID FROM Person WHERE CompanyID = @CompanyID)) AND Deleted = 0 AND (@Status = 'All' OR Acknowledged = 0)
+    AND EXISTS (SELECT 1 FROM "@TypeAndSubType" s WHERE s.TypeID = 1 AND s.SubTypeID IN (0, Notifications.NotificationTypeID));
+UPDATE Reminder SET Deleted = 1
+WHERE PatientID = @PatientID AND PatientID IN (SELECT PatientID FROM Patient WHERE CompanyID = @CompanyID OR SleepDrID IN (SELECT PersonID FROM Person WHERE CompanyID = @CompanyID)) AND Deleted = 0 AND (@Status = 'All' OR Completed = 0) AND EXISTS (SELECT 1 FROM "@TypeAndSubType" s WHERE s.TypeID = 2);
