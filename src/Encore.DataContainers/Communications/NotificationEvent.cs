@@ -8,6 +8,10 @@ namespace Encore.DataContainers.Communications
     [Flags]
     public enum NotificationEvent
     {
-        None = 0
+        None = 0,
+        TherapyDataReceived = 1,
+        MessageReceived = 2,
+        DeviceSettingsChanged = 4,
+        PatientChanged = 8
     }
 }
