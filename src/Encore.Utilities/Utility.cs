@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Data.SqlTypes;
 using System.Globalization;
+using System.Reflection;
 
 namespace Encore.Utilities
 {
@@ -87,11 +89,9 @@ namespace Encore.Utilities
             return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
         }
 
-        private static bool IsNull(object value)
-        {
-            return value == null || value is DBNull;
-        }
-
+        /// <summary>
+        /// Guid.Empty for null, DBNull or text that is not a guid.
+        /// </summary>
         public static Guid GetSafeGuid(this object value)
         {
             if (IsNull(value))
@@ -104,8 +104,58 @@ namespace Encore.Utilities
                 return (Guid)value;
             }
 
+            if (value is byte[] && ((byte[])value).Length == 16)
+            {
+                return new Guid((byte[])value);
+            }
+
             Guid parsed;
             return Guid.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out parsed) ? parsed : Guid.Empty;
+        }
+
+        /// <summary>
+        /// The enum value's [Description] text, else its name.
+        /// </summary>
+        public static string ConvertEnumToString(Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            DescriptionAttribute description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description == null ? value.ToString() : description.Description;
+        }
+
+        /// <summary>
+        /// A one-column table of the ids, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(int));
+            foreach (int id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        /// <summary>
+        /// A one-column table of the strings, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromStringsIDS(IList<string> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(string));
+            foreach (string id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        private static bool IsNull(object value)
+        {
+            return value == null || value is DBNull;
         }
 
         public static double GetSafeDouble(this object value)
@@ -138,21 +188,6 @@ namespace Encore.Utilities
         public static bool IsSqlDateTime(DateTime value)
         {
             return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
-        }
-
-        /// <summary>
-        /// A one-column table of the ids, for a table-valued parameter.
-        /// </summary>
-        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
-        {
-            DataTable table = new DataTable(tableName);
-            table.Columns.Add(columnName, typeof(int));
-            foreach (int id in ids)
-            {
-                table.Rows.Add(id);
-            }
-
-            return table;
         }
     }
 }

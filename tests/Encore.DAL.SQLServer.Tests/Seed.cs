@@ -16,12 +16,14 @@ namespace Encore.DAL.SQLServer.Tests
 
         public static void People()
         {
-            StandIn.Sql("INSERT INTO Company (CompanyID, CompanyName) VALUES (1, 'Acme DME'), (2, 'Sleep Lab')");
-            StandIn.Sql("INSERT INTO Person (PersonID, CompanyID, FirstName, LastName) VALUES (10, 1, 'Nina', 'Nurse'), (30, 2, 'Dan', 'Doctor')");
-            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, FirstName, MiddleName, LastName) VALUES (20, @p0, 1, 'Pat', 'Q', 'Brown'), (21, @p1, 1, 'Al', NULL, 'Adams')",
+            StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME'), (2, @p1, 'Sleep Lab')", Guid.NewGuid(), Guid.NewGuid());
+            StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, HomePhone) VALUES (1, 1, '555-0120'), (2, 1, '555-0121')");
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, FirstName, LastName) VALUES (10, @p0, 1, 'Nina', 'Nurse'), (30, @p1, 2, 'Dan', 'Doctor')",
+                Guid.NewGuid(), Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, ContactInformationID, FirstName, MiddleName, LastName) VALUES (20, @p0, 1, 1, 'Pat', 'Q', 'Brown'), (21, @p1, 1, 2, 'Al', NULL, 'Adams')",
                 PatientGuid, Guid.NewGuid());
-            StandIn.Sql("INSERT INTO Users (UserName, PersonID, CompanyID) VALUES ('nurse', 10, 1), ('doc', 30, 2)");
-            StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, ClinicianID, SleepDrID, PatientUUID, HomePhone, DateCreated) VALUES (20, 1, 10, 30, 'P-20', '555-0120', @p0), (21, 1, NULL, 30, 'P-21', '555-0121', @p0)",
+            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID) VALUES (10, 'nurse', 1), (30, 'doc', 2)");
+            StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, ClinicianID, SleepDrID, PatientUUID, DateCreated) VALUES (20, 1, 10, 30, 'P-20', @p0), (21, 1, NULL, 30, 'P-21', @p0)",
                 new DateTime(2025, 12, 1));
         }
     }

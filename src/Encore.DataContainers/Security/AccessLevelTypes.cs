@@ -1,10 +1,9 @@
 namespace Encore.DataContainers.Security
 {
-    /// <summary>
-    /// What a user may see of a patient's data (column AccessLevelID).
-    /// </summary>
     public enum AccessLevelTypes
     {
-        None = 0
+        None = 0,
+        Business = 1,
+        Clinical = 2
     }
 }

@@ -48,14 +48,58 @@ CREATE TABLE CompanyFeature (CompanyID INT NOT NULL, FeatureID INT NOT NULL, PRI
 CREATE TABLE FeatureSet (FeatureSetID SMALLINT PRIMARY KEY, FeatureSetName NVARCHAR(50) NOT NULL, IsLPPR BIT NOT NULL DEFAULT 0);
 CREATE TABLE CompanyFeatureSet (CompanyID INT PRIMARY KEY, FeatureSetID SMALLINT NOT NULL);
 
--- People, offices and companies: the columns the questionnaire, notification and MyDay procedures read
-CREATE TABLE Company (CompanyID INT IDENTITY(1,1) PRIMARY KEY, CompanyName NVARCHAR(100) NOT NULL);
-CREATE TABLE Office (OfficeID INT IDENTITY(1,1) PRIMARY KEY, OfficeGUID UNIQUEIDENTIFIER NULL, CompanyID INT NOT NULL, OfficeName NVARCHAR(100) NULL);
-CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NULL, CompanyID INT NULL, OfficeID INT NULL,
-    FirstName NVARCHAR(50) NULL, MiddleName NVARCHAR(50) NULL, LastName NVARCHAR(50) NULL, Deleted BIT NOT NULL DEFAULT 0);
-CREATE TABLE Users (UserID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(256) NOT NULL UNIQUE, PersonID INT NULL, CompanyID INT NULL);
-CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID INT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
-    HomePhone NVARCHAR(50) NULL, Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1);
+-- Users, security, people and company provisioning
+CREATE TYPE dbo.udtList AS TABLE (ListItem NVARCHAR(100));
+CREATE TYPE dbo.udtKeyValuePair AS TABLE ([Key] NVARCHAR(100), Value NVARCHAR(4000));
+CREATE TABLE Company (CompanyID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyGUID UNIQUEIDENTIFIER NOT NULL, CompanyName NVARCHAR(100) NOT NULL,
+    CompanyTypeID TINYINT NOT NULL DEFAULT 0, SoldToCompanyID NVARCHAR(10) NULL, ShipToCompanyID NVARCHAR(10) NULL, CsrID NVARCHAR(50) NULL,
+    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL);
+CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Address1 NVARCHAR(100) NULL,
+    Address2 NVARCHAR(100) NULL, City NVARCHAR(50) NULL, State NVARCHAR(50) NULL, PostalCode NVARCHAR(20) NULL, Country NVARCHAR(50) NULL,
+    HomePhone NVARCHAR(25) NULL, WorkPhone NVARCHAR(25) NULL, AlternatePhone NVARCHAR(25) NULL, Fax NVARCHAR(25) NULL, Email NVARCHAR(100) NULL,
+    URL NVARCHAR(200) NULL);
+CREATE TABLE Office (OfficeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ContactInformationID INT NOT NULL, OfficeTypeID TINYINT NOT NULL,
+    TimeZoneID SMALLINT NOT NULL DEFAULT 0, OfficeGUID UNIQUEIDENTIFIER NOT NULL, OfficeName NVARCHAR(50) NOT NULL, ContactName NVARCHAR(100) NULL,
+    Logo VARBINARY(MAX) NULL, LastUpdateTime SMALLDATETIME NOT NULL, Registered BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0,
+    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL);
+CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NOT NULL, CompanyID SMALLINT NOT NULL, OfficeID INT NULL,
+    ContactInformationID INT NULL, GenderID TINYINT NOT NULL DEFAULT 0, MaritalStatusID TINYINT NOT NULL DEFAULT 0, FirstName NVARCHAR(25) NULL,
+    MiddleName NVARCHAR(25) NULL, LastName NVARCHAR(25) NULL, Suffix NVARCHAR(10) NULL, Title NVARCHAR(50) NULL, BirthDate DATETIME NULL,
+    DateCreated DATETIME NULL, DateUpdated DATETIME NULL, Registered BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE Users (UserID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, UserName NVARCHAR(50) NOT NULL UNIQUE, Password VARBINARY(64) NULL,
+    Locked BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, PatientAccessFilter INT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL,
+    PasswordExpirationDays INT NOT NULL DEFAULT 0, LastPasswordChange DATETIME NULL);
+CREATE TABLE Role (RoleID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE PersonRole (PersonID INT NOT NULL, RoleID TINYINT NOT NULL, PRIMARY KEY (PersonID, RoleID));
+CREATE TABLE Physician (PhysicianID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, SpecialtyID INT NOT NULL DEFAULT 0, UPIN NVARCHAR(25) NULL,
+    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL);
+CREATE TABLE AuthorizedPhysician (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, AuthorizedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
+CREATE TABLE PhysicianInvitation (InvitationGUID UNIQUEIDENTIFIER PRIMARY KEY, InviterUserID INT NOT NULL, CompanyID SMALLINT NOT NULL,
+    PhysicianEmail NVARCHAR(100) NOT NULL, EmailText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL, Confirmed BIT NOT NULL DEFAULT 0,
+    Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PasswordHistory (UserID INT NOT NULL, Password VARBINARY(64) NOT NULL, DateChanged DATETIME NOT NULL);
+CREATE TABLE UserPreference (UserID INT NOT NULL, PreferenceID SMALLINT NOT NULL, Value NVARCHAR(4000) NULL, PRIMARY KEY (UserID, PreferenceID));
+CREATE TABLE UserDefinedFieldValue (UserID INT NOT NULL, [Key] NVARCHAR(100) NOT NULL, Value NVARCHAR(4000) NULL, PRIMARY KEY (UserID, [Key]));
+CREATE TABLE PatientGroup (GroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, GroupName NVARCHAR(100) NOT NULL, IsActive BIT NOT NULL DEFAULT 1);
+CREATE TABLE UserPatientGroup (UserID INT NOT NULL, GroupID INT NOT NULL, SortOrder INT NOT NULL, PRIMARY KEY (UserID, GroupID));
+CREATE TABLE UserPatients (UserID INT NOT NULL, PatientID INT NOT NULL, PRIMARY KEY (UserID, PatientID));
+CREATE TABLE AuthenticationToken (Token NVARCHAR(100) NOT NULL, WebServiceID INT NOT NULL, Username NVARCHAR(50) NOT NULL, MachineID VARBINARY(64) NULL,
+    CreateDate DATETIME NOT NULL, ExpireDate DATETIME NOT NULL, DeltaExpire INT NOT NULL, Locked BIT NOT NULL DEFAULT 0, PRIMARY KEY (Token, WebServiceID));
+CREATE TABLE LoginHistory (LoginHistoryID INT IDENTITY(1,1) PRIMARY KEY, UserID INT NOT NULL, Username NVARCHAR(50) NOT NULL, LoginDate DATETIME NOT NULL);
+CREATE TABLE FailedLogin (FailedLoginID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(50) NOT NULL, AttemptDate DATETIME NOT NULL);
+CREATE TABLE AuthorizationRule (AuthorizationRuleID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(100) NOT NULL UNIQUE,
+    Expression NVARCHAR(MAX) NOT NULL, AccessLevelID INT NOT NULL DEFAULT 1, CreatedBy NVARCHAR(50) NULL);
+CREATE TABLE SystemAuthentication (AuthenticationTypeID INT NOT NULL);
+CREATE TABLE ExternalAuthorization (OfficeID INT NOT NULL, AuthorizedCompanyID SMALLINT NOT NULL, AccessLevelID INT NOT NULL, PRIMARY KEY (OfficeID, AuthorizedCompanyID));
+CREATE TABLE Agreement (AgreementID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(50) NOT NULL, DateAccepted DATETIME NOT NULL,
+    DigitalSignature NVARCHAR(100) NULL, AgreementTypeID SMALLINT NOT NULL, AgreementText NVARCHAR(MAX) NULL, AuthorizerName NVARCHAR(100) NULL,
+    AuthorizerTitle NVARCHAR(100) NULL, PrimaryContact NVARCHAR(100) NULL, AuthorizerPhone NVARCHAR(25) NULL, AuthorizerEmail NVARCHAR(100) NULL);
+CREATE TABLE ReferralAccountCreationResult (CreationID INT IDENTITY(1,1) PRIMARY KEY, PassPhrase NVARCHAR(100) NOT NULL, InitialUsername NVARCHAR(50) NULL,
+    ReferralAccountCreationResult NVARCHAR(4000) NULL);
+
+-- Patients (the columns the questionnaire, notification and MyDay procedures read) and a user's access level to a patient
+CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
+    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1);
 CREATE TABLE PatientAccessLevel (UserID INT NOT NULL, PatientID INT NOT NULL, AccessLevelID TINYINT NOT NULL, PRIMARY KEY (UserID, PatientID));
 
 -- Questionnaires and interactions: custom templates, ESS/FOSQ/short FOSQ/follow-up answers, phone-in compliance
@@ -93,7 +137,8 @@ CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UN
 CREATE VIEW vPatientNotification AS
 SELECT n.NotificationID, n.NotificationTypeID, n.NotificationCategoryID, n.DateCreated AS NotificationDateCreated, n.EffectiveDateRangeStart,
     n.EffectiveDateRangeEnd, n.NotificationText, n.Acknowledged, n.AcknowledgementDate, n.Deleted, n.UserName, p.PatientID, p.CompanyID AS PatientCompanyID,
-    p.ClinicianID, p.SleepDrID, pe.PersonGUID, pe.FirstName, pe.LastName, pe.MiddleName, p.DateCreated, p.HomePhone, c.CompanyName, sd.CompanyID AS SleepDrCompanyID,
+    p.ClinicianID, p.SleepDrID, pe.PersonGUID, pe.FirstName, pe.LastName, pe.MiddleName, p.DateCreated, ci.HomePhone, c.CompanyName, sd.CompanyID AS SleepDrCompanyID,
     cu.CompanyID AS UserCompanyID
 FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe ON pe.PersonID = p.PatientID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID LEFT JOIN Users cu ON cu.UserName = n.UserName;

@@ -25,6 +25,6 @@ FROM Patient p JOIN Users u ON u.UserName = @Username
 JOIN Person pe ON pe.PersonID = p.PatientID
     JOIN Notifications n ON n.PatientID = p.PatientID AND n.Deleted = 0 AND n.Acknowledged = 0
     JOIN NotificationTypes t ON t.NotificationTypeID = n.NotificationTypeID
-WHERE (p.CompanyID = u.CompanyID OR p.SleepDrID = u.PersonID) AND (@SearchType IS NULL OR @SearchType <> 'Mine' OR p.ClinicianID = u.PersonID)
+WHERE (p.CompanyID = u.CompanyID OR p.SleepDrID = u.UserID) AND (@SearchType IS NULL OR @SearchType <> 'Mine' OR p.ClinicianID = u.UserID)
     AND (@NotificationCategoryID IS NULL OR n.NotificationCategoryID = @NotificationCategoryID)
 GROUP BY p.PatientID;

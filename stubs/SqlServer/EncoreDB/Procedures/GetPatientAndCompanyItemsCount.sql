@@ -3,9 +3,9 @@ SELECT 1 AS "Type::int", n.NotificationTypeID AS "SubType::int", COUNT(*) AS "It
 FROM Notifications n JOIN Users u ON u.UserName = @Username
 WHERE n.Deleted = 0 AND n.Acknowledged = 0 AND (n.PatientID IS NULL AND n.CompanyID = u.CompanyID
     OR n.PatientID IN (SELECT p.PatientID FROM Patient p JOIN Users u ON u.UserName = @Username
-WHERE (p.CompanyID = u.CompanyID OR p.SleepDrID = u.PersonID) AND (@SearchType IS NULL OR @SearchType <> 'Mine' OR p.ClinicianID = u.PersonID)))
+WHERE (p.CompanyID = u.CompanyID OR p.SleepDrID = u.UserID) AND (@SearchType IS NULL OR @SearchType <> 'Mine' OR p.ClinicianID = u.UserID)))
 GROUP BY n.NotificationTypeID
 UNION ALL
 SELECT 2, 0, c FROM (SELECT COUNT(*) AS c FROM Reminder r WHERE r.Deleted = 0 AND r.Completed = 0
     AND r.PatientID IN (SELECT p.PatientID FROM Patient p JOIN Users u ON u.UserName = @Username
-WHERE (p.CompanyID = u.CompanyID OR p.SleepDrID = u.PersonID) AND (@SearchType IS NULL OR @SearchType <> 'Mine' OR p.ClinicianID = u.PersonID))) WHERE c > 0;
+WHERE (p.CompanyID = u.CompanyID OR p.SleepDrID = u.UserID) AND (@SearchType IS NULL OR @SearchType <> 'Mine' OR p.ClinicianID = u.UserID))) WHERE c > 0;

@@ -1,7 +1,0 @@
-namespace Encore.DataContainers.People
-{
-    public enum ContactMethodTypes
-    {
-        HomePhone
-    }
-}
