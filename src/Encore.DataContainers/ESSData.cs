@@ -2,11 +2,11 @@ namespace Encore.DataContainers
 {
     public class ESSData : QuestionnaireData
     {
-        public int Score { get; set; }
-
-        public override InteractionTypes InteractionType
+        public ESSData()
         {
-            get { return InteractionTypes.ESS; }
+            InteractionType = InteractionTypes.ESS;
         }
+
+        public int Score { get; set; }
     }
 }

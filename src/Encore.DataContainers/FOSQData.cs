@@ -2,11 +2,11 @@ namespace Encore.DataContainers
 {
     public class FOSQData : QuestionnaireData
     {
-        public double Score { get; set; }
-
-        public override InteractionTypes InteractionType
+        public FOSQData()
         {
-            get { return InteractionTypes.FOSQ; }
+            InteractionType = InteractionTypes.FOSQ;
         }
+
+        public double Score { get; set; }
     }
 }

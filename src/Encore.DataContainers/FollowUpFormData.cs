@@ -2,11 +2,11 @@ namespace Encore.DataContainers
 {
     public class FollowUpFormData : QuestionnaireData
     {
-        public int Score { get; set; }
-
-        public override InteractionTypes InteractionType
+        public FollowUpFormData()
         {
-            get { return InteractionTypes.FUF; }
+            InteractionType = InteractionTypes.FUF;
         }
+
+        public int Score { get; set; }
     }
 }

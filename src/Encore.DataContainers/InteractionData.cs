@@ -3,20 +3,17 @@ using System;
 namespace Encore.DataContainers
 {
     /// <summary>
-    /// One patient interaction (a row of the Interaction table); new until MarkOld says it was loaded.
+    /// A patient interaction; new and dirty until it is loaded from or saved to the database.
     /// </summary>
-    public abstract class InteractionData
+    public class InteractionData
     {
-        protected InteractionData()
-        {
-            IsNew = true;
-        }
-
         public int InteractionID { get; set; }
 
         public Guid InteractionGUID { get; set; }
 
         public int PatientID { get; set; }
+
+        public InteractionTypes InteractionType { get; set; }
 
         public DateTime InteractionTime { get; set; }
 
@@ -24,13 +21,21 @@ namespace Encore.DataContainers
 
         public int CreatedByPersonID { get; set; }
 
-        public abstract InteractionTypes InteractionType { get; }
+        public bool IsNew { get; set; }
 
-        public bool IsNew { get; private set; }
+        public bool IsDirty { get; set; }
 
-        /// <summary>
-        /// Marks the object as loaded from the database.
-        /// </summary>
+        public InteractionData()
+        {
+            IsNew = true;
+            IsDirty = true;
+        }
+
+        public void MarkClean()
+        {
+            IsDirty = false;
+        }
+
         public void MarkOld()
         {
             IsNew = false;

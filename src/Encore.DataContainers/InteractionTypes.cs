@@ -5,6 +5,7 @@ namespace Encore.DataContainers
     /// </summary>
     public enum InteractionTypes
     {
+        PTD = 1,
         FOSQ = 3,
         PhoneInCompliance = 12,
         ESS = 40,

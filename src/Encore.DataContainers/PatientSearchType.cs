@@ -1,11 +1,17 @@
 namespace Encore.DataContainers
 {
-    /// <summary>
-    /// Which of the user's patients a search covers.
-    /// </summary>
     public enum PatientSearchType
     {
         AllPatients,
-        Mine
+        Mine,
+        OpenPatients,
+        SearchAll,
+        Archived,
+        CrossAssociatedPatients,
+        DispensingData,
+        LowHoursOfUse,
+        BadSignal,
+        NotEnoughDaysOfUse,
+        TherapyDiscontinued
     }
 }

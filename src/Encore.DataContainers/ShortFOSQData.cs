@@ -2,11 +2,11 @@ namespace Encore.DataContainers
 {
     public class ShortFOSQData : QuestionnaireData
     {
-        public double Score { get; set; }
-
-        public override InteractionTypes InteractionType
+        public ShortFOSQData()
         {
-            get { return InteractionTypes.ShortFOSQ; }
+            InteractionType = InteractionTypes.ShortFOSQ;
         }
+
+        public double Score { get; set; }
     }
 }
