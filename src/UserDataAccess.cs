@@ -20,7 +20,6 @@ using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Security;
-using Encore.PatientDeviceMessage.Contract;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
 using System.Security.Cryptography;

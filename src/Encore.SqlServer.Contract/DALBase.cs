@@ -21,6 +21,8 @@ namespace Encore.SqlServer.Contract
 
         public int CompanyID { get; set; }
 
+        public int OfficeID { get; set; }
+
         public string CultureCode { get; set; }
 
         /// <summary>
