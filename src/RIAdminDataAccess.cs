@@ -511,7 +511,7 @@ namespace Encore.DAL.SQLServer
             {
                 DBEncore.RollbackTransaction();
 
-                throw new EncoreSystemException("Could not create referral account" + ex.Message.ToString(), ex.InnerException);
+                throw new EncoreSystemException("Could not create referral account" + ex.Message.ToString(), ex);
             }
 
             return companyID;

@@ -766,7 +766,7 @@ namespace Encore.DAL.SQLServer
 
             try
             {
-                if (_rulesMapping == null)
+                if (_rulesMapping == null || !_rulesMapping.ContainsKey(context))
                 {
                     using (ISqlCommandWrapper cmd = DBEncore.CreateCommand("GetRule"))
                     {

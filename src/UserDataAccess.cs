@@ -100,7 +100,7 @@ namespace Encore.DAL.SQLServer
                             personRec.Address.PostalCode = dr["OfficePostalCode"].GetSafeString();
                             personRec.Address.Country = dr["OfficeCountry"].GetSafeString();
 
-                            personRec.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.Home, dr["OfficeWorkPhone"].GetSafeString() ) );
+                            personRec.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.Work, dr["OfficeWorkPhone"].GetSafeString() ) );
                             personRec.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.FAX, dr["OfficeFax"].GetSafeString() ) );
                             Physician phy = new Physician( personRec );
                             phy.UniquePhysicianId = dr["UPIN"].GetSafeString();
@@ -149,7 +149,7 @@ namespace Encore.DAL.SQLServer
                             personRec.Address.City = dr[ "City" ].GetSafeString();
                             personRec.Address.State = dr[ "State" ].GetSafeString();
                             personRec.Address.PostalCode = dr[ "PostalCode" ].GetSafeString();
-                            personRec.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.Home, dr[ "WorkPhone" ].GetSafeString() ) );
+                            personRec.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.Work, dr[ "WorkPhone" ].GetSafeString() ) );
                             personRec.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.FAX, dr[ "Fax" ].GetSafeString() ) );
                             Physician phy = new Physician( personRec );
                             phy.UniquePhysicianId = dr[ "UPIN" ].GetSafeString();
@@ -935,7 +935,7 @@ namespace Encore.DAL.SQLServer
 
         private void PopulatePerson( DataRow dr, Person person )
         {
-            person.Id = dr[ "ID" ].GetSafeInt();
+            person.Id = dr[ "UserID" ].GetSafeInt();
             person.FirstName = dr[ "FirstName" ].GetSafeString();
             person.LastName = dr[ "LastName" ].GetSafeString();
             person.Title = dr[ "Title" ].GetSafeString();
@@ -1121,7 +1121,7 @@ namespace Encore.DAL.SQLServer
                     sqlCommand.AddInParameter( "@Email", SqlDbType.NVarChar, phy.WhoAmI.ContactMethods.GetValue( ContactMethodTypes.Email ) );
                     sqlCommand.AddInParameter( "@Fax", SqlDbType.NVarChar, phy.WhoAmI.ContactMethods.GetValue( ContactMethodTypes.FAX ) );
                     sqlCommand.AddInParameter( "@URL", SqlDbType.NVarChar, phy.WhoAmI.ContactMethods.GetValue( ContactMethodTypes.Website ) );
-                    sqlCommand.AddInParameter( "@WorkPhone", SqlDbType.NVarChar, phy.WhoAmI.ContactMethods.GetValue( ContactMethodTypes.Home ) );
+                    sqlCommand.AddInParameter( "@WorkPhone", SqlDbType.NVarChar, phy.WhoAmI.ContactMethods.GetValue( ContactMethodTypes.Work ) );
                     sqlCommand.AddInParameter( "@Title", SqlDbType.NVarChar, phy.WhoAmI.Title );
                     sqlCommand.AddInParameter( "@FirstName", SqlDbType.NVarChar, phy.WhoAmI.FirstName );
                     sqlCommand.AddInParameter( "@LastName", SqlDbType.NVarChar, phy.WhoAmI.LastName );
@@ -1388,6 +1388,7 @@ namespace Encore.DAL.SQLServer
                 encorePersonRole = EncorePersonRole.Factory( encoreRoleType, profile.WhoAmI );
                 if ( encorePersonRole != null )
                 {
+                    profile.WhoAmI.Add( encorePersonRole );
                     if ( encorePersonRole.RoleType == EncoreRoleType.Physician )
                     {
                         PopulatePhysicianPersonRole( profile, encorePersonRole as Physician );
@@ -1535,7 +1536,7 @@ namespace Encore.DAL.SQLServer
                             personPrf.Address.State = dr[ "State" ].GetSafeString();
                             personPrf.Address.PostalCode = dr[ "PostalCode" ].GetSafeString();
 
-                            personPrf.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.Home, dr[ "WorkPhone" ].GetSafeString() ) );
+                            personPrf.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.Work, dr[ "WorkPhone" ].GetSafeString() ) );
                             personPrf.ContactMethods.Add( new ContactMethodData( ContactMethodTypes.FAX, dr[ "Fax" ].GetSafeString() ) );
                             Physician physicaian = new Physician( personPrf );
                             physicaian.UniquePhysicianId = dr[ "UPIN" ].GetSafeString();
@@ -2037,7 +2038,7 @@ namespace Encore.DAL.SQLServer
         public bool UpdateUsersOffice( int newOfficeID, List<int> userIDs )
         {
             var retVal = true;
-            if ( this.OfficeID > 0 && userIDs != null && userIDs.Count > 0 )
+            if ( newOfficeID > 0 && userIDs != null && userIDs.Count > 0 )
             {
                 //Convert the user ids to a data table
                 try

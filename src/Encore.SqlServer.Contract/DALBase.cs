@@ -21,8 +21,6 @@ namespace Encore.SqlServer.Contract
 
         public int CompanyID { get; set; }
 
-        public int OfficeID { get; set; }
-
         public string CultureCode { get; set; }
 
         /// <summary>
