@@ -1,0 +1,2 @@
+-- Stand-in for the stored procedure GetSystemAuthentication (SQLite SQL; conventions in ../../README.md).
+SELECT AuthenticationTypeID FROM SystemAuthentication;
