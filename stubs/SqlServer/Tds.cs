@@ -249,9 +249,27 @@ namespace SqlServerStandIn
                     }
                 case 0xE7: case 0xEF: case 0x63: case 0xF1: return Encoding.Unicode.GetString(d);
                 case 0xA7: case 0xAF: case 0x23: return Tds7.Ansi.GetString(d);
-                case 0x62: return d; // sql_variant: not interpreted
+                case 0x62: return DecodeVariant(d);
                 default: return d;
             }
+        }
+
+        /// <summary>A sql_variant value: base type, property bytes, then the value in that base type's form.</summary>
+        static object DecodeVariant(byte[] d)
+        {
+            if (d.Length < 2) return null;
+            var data = new byte[d.Length - 2 - d[1]];
+            Array.Copy(d, 2 + d[1], data, 0, data.Length);
+            TypeInfo t;
+            switch (d[0])
+            {
+                case 0x30: case 0x34: case 0x38: case 0x7F: t = TypeInfo.Int(data.Length); break;
+                case 0x32: t = TypeInfo.Bit(); break;
+                case 0x3B: case 0x3E: t = TypeInfo.Float(data.Length); break;
+                case 0x3D: t = TypeInfo.DateTime(); break;
+                default: t = new TypeInfo { Tds = d[0] }; break;
+            }
+            return Decode(t, data);
         }
 
         static DateTime DateFrom3(byte[] d, int o) => new DateTime(1, 1, 1).AddDays(d[o] | d[o + 1] << 8 | d[o + 2] << 16);
