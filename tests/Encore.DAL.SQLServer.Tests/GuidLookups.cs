@@ -1,22 +1,24 @@
 using System;
 using Encore.DAL.Interface;
+using Encore.Utilities;
 
 namespace Encore.DAL.SQLServer.Tests
 {
     /// <summary>
     /// Stands in for AppConfigDataAccess and OfficeDataAccess (not in the build yet) under the DI names
     /// RIAdminDataAccess looks up: the company's and the office's guid from the stand-in's tables.
+    /// (Guid.Empty when there is none).
     /// </summary>
     public class GuidLookups : IAppConfigDataAccess, IOfficeDataAccess
     {
         public Guid GetCompanyGuidById(int companyId)
         {
-            return new Guid((string)StandIn.Sql("SELECT CAST(CompanyGUID AS NVARCHAR(36)) FROM Company WHERE CompanyID = @p0", companyId));
+            return Utility.GetSafeGuid(StandIn.Sql("SELECT CAST(CompanyGUID AS NVARCHAR(36)) FROM Company WHERE CompanyID = @p0", companyId));
         }
 
         public Guid GetOfficeGuidById(int officeId)
         {
-            return new Guid((string)StandIn.Sql("SELECT CAST(OfficeGUID AS NVARCHAR(36)) FROM Office WHERE OfficeID = @p0", officeId));
+            return Utility.GetSafeGuid(StandIn.Sql("SELECT CAST(OfficeGUID AS NVARCHAR(36)) FROM Office WHERE OfficeID = @p0", officeId));
         }
     }
 }
