@@ -7,7 +7,6 @@ using Encore.Utilities;
 using System.Data.SqlClient;
 using Encore.DataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
-using Encore.Validation;
 using Encore.Exception;
 using Encore.DI;
 using Encore.DAL.Interface;
@@ -17,7 +16,6 @@ using Encore.Logger;
 using Zentevik.Obtedex.TherapyDataContainers;
 using Encore.DAL.Publisher;
 using Encore.DAL.Publisher.Events;
-using Zentevik.Obtedex.TherapyDataContainers.Exception;
 
 namespace Encore.DAL.SQLServer
 {

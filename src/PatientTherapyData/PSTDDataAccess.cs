@@ -15,12 +15,13 @@ using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD.V4;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
 using Zentevik.Obtedex.TherapyDataContainers.Serialization;
 using Zentevik.Obtedex.TherapySummarization.Main;
 
 namespace Encore.DAL.SQLServer.PatientTherapyData
 {
+    using Exception = System.Exception;
+
     /// <summary>
     /// Data access for the <see cref="PatientSummarizedTherapyData"/> object
     /// </summary>

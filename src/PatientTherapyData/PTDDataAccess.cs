@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using Compression;
-using Encore.Contract;
 using Encore.DAL.Interface.PatientTherapyData;
 using Encore.DAL.Publisher;
 using Encore.DAL.Serialization;

@@ -1,0 +1,11 @@
+using System;
+
+namespace Encore.DataContainers.People
+{
+    public class Person
+    {
+        public int Id { get; set; }
+
+        public Guid GUID { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zentevik.Obtedex.TherapyDataContainers.PTD
+{
+    /// <summary>
+    /// One recorded signal of a session; PeriodicChannel and CompressedChannel are its kinds.
+    /// </summary>
+    public abstract class Channel
+    {
+    }
+}
