@@ -760,7 +760,7 @@ namespace Encore.DAL.SQLServer
                             phoneInData.InteractionTime = Utility.GetSafeDateTime(row["InteractionTime"]);
                             phoneInData.TotalTherapyHours = Utility.GetSafeDouble(row["TotalTherapyHours"]);
                             phoneInData.TotalSessions4Hours = Utility.GetSafeInt(row["TotalSessions4Hours"]);
-                            if (row["Checksum"] != null)
+                            if (row["Checksum"] != DBNull.Value)
                             {
                                 phoneInData.Checksum = Utility.GetSafeInt(row["Checksum"]);
                             }
@@ -816,7 +816,7 @@ namespace Encore.DAL.SQLServer
                             phoneInData.InteractionTime = Utility.GetSafeDateTime(row["InteractionTime"]);
                             phoneInData.TotalTherapyHours = Utility.GetSafeDouble(row["TotalTherapyHours"]);
                             phoneInData.TotalSessions4Hours = Utility.GetSafeInt(row["TotalSessions4Hours"]);
-                            if (row["Checksum"] != null)
+                            if (row["Checksum"] != DBNull.Value)
                             {
                                 phoneInData.Checksum = Utility.GetSafeInt(row["Checksum"]);
                             }

@@ -1306,7 +1306,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
             }
             catch (System.Exception ex)
             {
-                Log.LogError("Could not retrieve last waveform date for patient: " + patientId, ex.InnerException, MethodBase.GetCurrentMethod().DeclaringType);
+                Log.LogError("Could not retrieve last waveform date for patient: " + patientId, ex, MethodBase.GetCurrentMethod().DeclaringType);
                 isSuccess = false;
             }
 

@@ -63,7 +63,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                             recalculationItem = new RecalculationItem();
 
                             recalculationItem.Precedence = Utility.GetSafeInt(reader["Precedence"]);
-                            recalculationItem.QueueID = Utility.GetSafeInt(reader["QueueID"]);
+                            recalculationItem.QueueID = Utility.GetSafeInt64(reader["QueueID"]);
                             recalculationItem.RecalculationAttempt = Utility.GetSafeInt(reader["RecalculationAttempt"]);
                             recalculationItem.RecalculationTypeID = Utility.GetSafeInt(reader["RecalculationTypeID"]);
                             recalculationItem.StartTime = Utility.GetSafeDateTime(reader["StartTime"]);
@@ -286,7 +286,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                             recalculationItem = new RecalculationItem();
 
                             recalculationItem.Precedence = Utility.GetSafeInt(reader["Precedence"]);
-                            recalculationItem.QueueID = Utility.GetSafeInt(reader["QueueID"]);
+                            recalculationItem.QueueID = Utility.GetSafeInt64(reader["QueueID"]);
                             recalculationItem.RecalculationAttempt = Utility.GetSafeInt(reader["RecalculationAttempt"]);
                             recalculationItem.RecalculationTypeID = Utility.GetSafeInt(reader["RecalculationTypeID"]);
                             recalculationItem.StartTime = Utility.GetSafeDateTime(reader["StartTime"]);
@@ -358,6 +358,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
             }
             catch (System.Exception dataException)
             {
+                isSuccess = false;
                 Log.LogError("Could not get office recalculation status for office: " + officeId, dataException, MethodBase.GetCurrentMethod().DeclaringType);
             }
 
@@ -647,7 +648,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
             catch (System.Exception dataException)
             {
                 isSuccess = false;
-                Log.LogError("Could not unlock recalculation items", dataException.InnerException, MethodBase.GetCurrentMethod().DeclaringType);
+                Log.LogError("Could not unlock recalculation items", dataException, MethodBase.GetCurrentMethod().DeclaringType);
             }
 
             return isSuccess;
@@ -699,8 +700,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                                 deviceSessionsRow["PatientID"] = Utility.GetSafeInt(reader["PatientID"]);
                                 deviceSessionsRow["StartTime"] = Utility.GetSafeDateTime(reader["StartTime"]);
                                 deviceSessionsRow["EndTime"] = Utility.GetSafeDateTime(reader["EndTime"]);
-                                // The value is read as an int and stored in an Int64 column.
-                                deviceSessionsRow["AppSessionID"] = Utility.GetSafeInt(reader["AppSessionID"]);
+                                deviceSessionsRow["AppSessionID"] = Utility.GetSafeInt64(reader["AppSessionID"]);
                                 deviceSessionsRow["TherapySessionSummaryData"] = (byte[])reader["TherapySessionSummaryData"];
                                 deviceSessionsRow["CompressionTypeID"] = Utility.GetSafeInt(reader["CompressionTypeID"]);
                                 // Suspect is read as an integer, so any nonzero value becomes
@@ -771,7 +771,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                                 DataRow waveFormsRow = waveForms.NewRow();
                                 waveFormsRow["CompanyID"] = Utility.GetSafeInt(reader["CompanyID"]);
                                 waveFormsRow["InteractionID"] = Utility.GetSafeInt(reader["InteractionID"]);
-                                waveFormsRow["AppSessionID"] = Utility.GetSafeInt(reader["AppSessionID"]);
+                                waveFormsRow["AppSessionID"] = Utility.GetSafeInt64(reader["AppSessionID"]);
                                 waveFormsRow["WaveFormData"] = (byte[])reader["WaveFormData"];
                                 waveFormsRow["Version"] = Utility.GetSafeInt(reader["Version"]);
                                 waveFormsRow["SerializedType"] = Utility.GetSafeInt(reader["SerializedType"]);
@@ -874,8 +874,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
         {
 
             bool isSuccess = true;
-            // This shares the table name used by the plain day storage, but the wider column set
-            // must match what UpdateTherapySplitDayStorage sends as dbo.udtTherapyDayStorage.
+            // The wider column set must match what UpdateTherapySplitDayStorage sends as dbo.udtTherapySplitDayStorage.
             therapySplitDayStorage = new DataTable("udtTherapyDayStorage");
 
             therapySplitDayStorage.Columns.Add("PatientID", typeof(Int32));
@@ -1059,7 +1058,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                 using (ISqlCommandWrapper command = DBEncore.CreateCommand("UpdateTherapySplitDayStorage"))
                 {
                     // Add stored proc parameters
-                    command.AddInParameter("@TherapyDayStorage", "dbo.udtTherapyDayStorage", therapySplitDayStorage);
+                    command.AddInParameter("@TherapyDayStorage", "dbo.udtTherapySplitDayStorage", therapySplitDayStorage);
                     DBEncore.ExecuteNonQuery(command);
                 }
             }
@@ -1204,6 +1203,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                     command.AddInParameter("@NewInteractionID", SqlDbType.NVarChar, newInteractionID);
                     command.AddInParameter("@CompanyID", SqlDbType.Int, companyID);
                     DBEncore.ExecuteNonQuery(command);
+                    isSuccess = true;
                     
                 }
             }
