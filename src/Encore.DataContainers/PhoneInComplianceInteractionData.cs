@@ -7,6 +7,11 @@ namespace Encore.DataContainers
     /// </summary>
     public class PhoneInComplianceInteractionData : InteractionData
     {
+        public PhoneInComplianceInteractionData()
+        {
+            InteractionType = InteractionTypes.PhoneInCompliance;
+        }
+
         public double TotalTherapyHours { get; set; }
 
         public int TotalSessions4Hours { get; set; }

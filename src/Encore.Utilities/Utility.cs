@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Data.SqlTypes;
 using System.Globalization;
+using System.Reflection;
 
 namespace Encore.Utilities
 {
@@ -84,30 +89,8 @@ namespace Encore.Utilities
             return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
         }
 
-        private static bool IsNull(object value)
-        {
-            return value == null || value is DBNull;
-        }
-
         /// <summary>
-        /// 0 for null, DBNull or text that is not a number.
-        /// </summary>
-        public static double GetSafeDouble(this object value)
-        {
-            if (IsNull(value))
-            {
-                return 0;
-            }
-            if (value is string)
-            {
-                double parsed;
-                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
-            }
-            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
-        /// Guid.Empty for null, DBNull or text that is not a GUID.
+        /// Guid.Empty for null, DBNull or text that is not a guid.
         /// </summary>
         public static Guid GetSafeGuid(this object value)
         {
@@ -115,16 +98,96 @@ namespace Encore.Utilities
             {
                 return Guid.Empty;
             }
+
             if (value is Guid)
             {
                 return (Guid)value;
             }
-            if (value is byte[])
+
+            if (value is byte[] && ((byte[])value).Length == 16)
             {
                 return new Guid((byte[])value);
             }
+
             Guid parsed;
             return Guid.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out parsed) ? parsed : Guid.Empty;
+        }
+
+        /// <summary>
+        /// The enum value's [Description] text, else its name.
+        /// </summary>
+        public static string ConvertEnumToString(Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            DescriptionAttribute description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description == null ? value.ToString() : description.Description;
+        }
+
+        /// <summary>
+        /// A one-column table of the ids, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(int));
+            foreach (int id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        /// <summary>
+        /// A one-column table of the strings, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromStringsIDS(IList<string> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(string));
+            foreach (string id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        private static bool IsNull(object value)
+        {
+            return value == null || value is DBNull;
+        }
+
+        public static double GetSafeDouble(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                double parsed;
+                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
+        public static DateTime? GetSafeNullableDateTime(this object value)
+        {
+            return IsNull(value) ? (DateTime?)null : GetSafeDateTime(value);
+        }
+
+        /// <summary>
+        /// Whether SQL Server's datetime can hold the value (1753-01-01 to 9999-12-31).
+        /// </summary>
+        public static bool IsSqlDateTime(this DateTime value)
+        {
+            return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
         }
 
         public static byte? GetSafeNullableByte(this object value)
@@ -132,59 +195,21 @@ namespace Encore.Utilities
             return IsNull(value) ? (byte?)null : (byte)GetSafeInt64(value);
         }
 
-        public static DateTime? GetSafeNullableDateTime(this object value)
+        /// <summary>
+        /// Whether the value is set and SQL Server's datetime can hold it.
+        /// </summary>
+        public static bool IsSqlDateTime(DateTime? value)
         {
-            return IsNull(value) ? (DateTime?)null : GetSafeDateTime(value);
+            return value.HasValue && IsSqlDateTime(value.Value);
         }
 
         /// <summary>
-        /// Whether the value (a DateTime or text) is a date within SQL Server's datetime range, 1753-01-01 to 9999-12-31.
+        /// Whether the text is a date that SQL Server's datetime can hold.
         /// </summary>
-        public static bool IsSqlDateTime(this object value)
+        public static bool IsSqlDateTime(string value)
         {
-            if (IsNull(value))
-            {
-                return false;
-            }
-            DateTime date;
-            if (value is DateTime)
-            {
-                date = (DateTime)value;
-            }
-            else if (!DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
-                && !DateTime.TryParse(Convert.ToString(value, CultureInfo.CurrentCulture), out date))
-            {
-                return false;
-            }
-            return date >= (DateTime)System.Data.SqlTypes.SqlDateTime.MinValue && date <= (DateTime)System.Data.SqlTypes.SqlDateTime.MaxValue;
-        }
-
-        /// <summary>
-        /// The display text of an enum value: its Description attribute, else its name.
-        /// </summary>
-        public static string ConvertEnumToString(Enum value)
-        {
-            System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());
-            System.ComponentModel.DescriptionAttribute description = field == null ? null
-                : (System.ComponentModel.DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(System.ComponentModel.DescriptionAttribute));
-            return description != null ? description.Description : value.ToString();
-        }
-
-        /// <summary>
-        /// A one-column table of the ids, for a table-valued parameter.
-        /// </summary>
-        public static System.Data.DataTable GetTableFromIDS(System.Collections.Generic.IList<int> ids, string tableName, string columnName)
-        {
-            System.Data.DataTable table = new System.Data.DataTable(tableName);
-            table.Columns.Add(columnName, typeof(int));
-            if (ids != null)
-            {
-                foreach (int id in ids)
-                {
-                    table.Rows.Add(id);
-                }
-            }
-            return table;
+            DateTime parsed;
+            return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
         }
     }
 }

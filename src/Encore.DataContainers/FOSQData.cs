@@ -1,0 +1,12 @@
+namespace Encore.DataContainers
+{
+    public class FOSQData : QuestionnaireData
+    {
+        public FOSQData()
+        {
+            InteractionType = InteractionTypes.FOSQ;
+        }
+
+        public double Score { get; set; }
+    }
+}
