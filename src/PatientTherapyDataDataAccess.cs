@@ -7,7 +7,6 @@ using Encore.Utilities;
 using System.Data.SqlClient;
 using Encore.DataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
-using Encore.Validation;
 using Encore.Exception;
 using Encore.DI;
 using Encore.DAL.Interface;
@@ -17,7 +16,6 @@ using Encore.Logger;
 using Zentevik.Obtedex.TherapyDataContainers;
 using Encore.DAL.Publisher;
 using Encore.DAL.Publisher.Events;
-using Zentevik.Obtedex.TherapyDataContainers.Exception;
 
 namespace Encore.DAL.SQLServer
 {
@@ -762,7 +760,7 @@ namespace Encore.DAL.SQLServer
                             phoneInData.InteractionTime = Utility.GetSafeDateTime(row["InteractionTime"]);
                             phoneInData.TotalTherapyHours = Utility.GetSafeDouble(row["TotalTherapyHours"]);
                             phoneInData.TotalSessions4Hours = Utility.GetSafeInt(row["TotalSessions4Hours"]);
-                            if (row["Checksum"] != null)
+                            if (row["Checksum"] != DBNull.Value)
                             {
                                 phoneInData.Checksum = Utility.GetSafeInt(row["Checksum"]);
                             }
@@ -818,7 +816,7 @@ namespace Encore.DAL.SQLServer
                             phoneInData.InteractionTime = Utility.GetSafeDateTime(row["InteractionTime"]);
                             phoneInData.TotalTherapyHours = Utility.GetSafeDouble(row["TotalTherapyHours"]);
                             phoneInData.TotalSessions4Hours = Utility.GetSafeInt(row["TotalSessions4Hours"]);
-                            if (row["Checksum"] != null)
+                            if (row["Checksum"] != DBNull.Value)
                             {
                                 phoneInData.Checksum = Utility.GetSafeInt(row["Checksum"]);
                             }

@@ -185,9 +185,31 @@ namespace Encore.Utilities
         /// <summary>
         /// Whether SQL Server's datetime can hold the value (1753-01-01 to 9999-12-31).
         /// </summary>
-        public static bool IsSqlDateTime(DateTime value)
+        public static bool IsSqlDateTime(this DateTime value)
         {
             return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
+        }
+
+        public static byte? GetSafeNullableByte(this object value)
+        {
+            return IsNull(value) ? (byte?)null : (byte)GetSafeInt64(value);
+        }
+
+        /// <summary>
+        /// Whether the value is set and SQL Server's datetime can hold it.
+        /// </summary>
+        public static bool IsSqlDateTime(DateTime? value)
+        {
+            return value.HasValue && IsSqlDateTime(value.Value);
+        }
+
+        /// <summary>
+        /// Whether the text is a date that SQL Server's datetime can hold.
+        /// </summary>
+        public static bool IsSqlDateTime(string value)
+        {
+            DateTime parsed;
+            return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
         }
     }
 }

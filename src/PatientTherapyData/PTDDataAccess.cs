@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using Compression;
-using Encore.Contract;
 using Encore.DAL.Interface.PatientTherapyData;
 using Encore.DAL.Publisher;
 using Encore.DAL.Serialization;
@@ -1307,7 +1306,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
             }
             catch (System.Exception ex)
             {
-                Log.LogError("Could not retrieve last waveform date for patient: " + patientId, ex.InnerException, MethodBase.GetCurrentMethod().DeclaringType);
+                Log.LogError("Could not retrieve last waveform date for patient: " + patientId, ex, MethodBase.GetCurrentMethod().DeclaringType);
                 isSuccess = false;
             }
 
