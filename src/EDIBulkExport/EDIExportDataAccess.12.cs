@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using Encore.EDI.DataContainers.Types.PatientDemographics;
 using Encore.DAL.Interface.EPBulkExport;
 using Encore.Exception;
 using Encore.SqlServer.Contract;
@@ -12,9 +11,6 @@ using Encore.Utilities;
 using System.Data.SqlTypes;
 using Encore.DataContainers;
 using Phil = Zentevik.Obtedex.TherapyDataContainers.Base;
-using Encore.DataContainers.Interaction;
-using Encore.EDI.DataContainers.Types.Common;
-using Encore.EDI.DataContainers.Types.Address;
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {
     public partial class EDIExportDataAccess : DALBase, IEDIExportDataAccess

@@ -10,19 +10,13 @@ using Encore.DAL.SQLServer;
 using Encore.DataContainers;
 using Encore.EDI.DataContainers;
 using Encore.EDI.DataContainers.EDIClient;
-using Encore.EDI.DataContainers.Import;
-using Encore.EDI.DataContainers.Types;
 using Encore.EDI.DataContainers.Types.DeviceData;
-using Encore.EDI.DataContainers.Types.Session;
 using Encore.Exception;
-using Encore.PatientDeviceMessage.Contract;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
-using CompressionWrapper;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic;
 using Zentevik.Obtedex.TherapySummarization.Main;
-using Encore.EDI.DataContainers.Types.Therapy;
 
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {

@@ -7,10 +7,8 @@ using Encore.SqlServer.Contract;
 using Encore.Utilities;
 using Encore.EDI.DataContainers;
 using Encore.DAL.Serialization;
-using Encore.EDI.DataContainers.Types.Order;
 using Encore.DataContainers;
 using Encore.EDI.DataContainers.EDIClient;
-using Encore.EDI.DataContainers.Constants;
 using Encore.EDI.DataContainers.Types.BusinessUnits;
 using Encore.EDI.DataContainers.Types.Interaction;
 using Encore.EDI.DataContainers.Types.Reminder;
@@ -19,11 +17,7 @@ using Encore.Logger;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic;
 using Zentevik.Obtedex.TherapyDataContainers.Serialization;
 using Compression;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.Statistics;
-using Zentevik.Obtedex.TherapyDataContainers.PTD.Prescription;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
-using Zentevik.Obtedex.TherapyDataContainers.PTD.Diagnostic;
-using Zentevik.Obtedex.TherapyDataContainers.PTD.Accessory;
 
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {

@@ -3,22 +3,19 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
     using System;
     using System.Data;
     using System.Data.Common;
-    using EDI.DataContainers.Types.Lookup;
     using System.Collections;
     using System.Collections.Generic;
-    using EDI.DataContainers.Types.Lookup.God;
     using EDI.DataContainers;
+    using EncoreRoleType = Encore.DataContainers.Security.EncoreRoleType;
     using Utilities;
     using DataContainers;
     using EDI.DataContainers.EDIClient;
     using DAL.Interface.EPBulkExport;
     using Encore.DataContainers;
-    using Microsoft.Practices.EnterpriseLibrary.Validation;
     using Encore.DAL.Serialization;
     using Encore.SqlServer.Contract;
     using Encore.Exception;
     using EDI.DataContainers.Types.People;
-    using HL7Encore.DataContainers;
 
     /// <summary>
     /// Class to handle all external API related data access

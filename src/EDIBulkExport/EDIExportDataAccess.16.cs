@@ -6,17 +6,15 @@ using Encore.DataContainers;
 using Encore.DAL.Interface.EPBulkExport;
 using Encore.DataContainers;
 using Encore.EDI.DataContainers;
+using EncoreRoleType = Encore.DataContainers.Security.EncoreRoleType;
 using Encore.EDI.DataContainers.Types.People ;
 using Encore.EDI.DataContainers.EDIClient;
 using Encore.EDI.DataContainers.Types.Insurance;
 using Encore.EDI.DataContainers.Types.Prescription;
-using Encore.EDI.DataContainers.Types.Compliance ;
 using Encore.EDI.DataContainers.Types.Interaction ;
 using Encore.Exception ;
 using Encore.SqlServer.Contract ;
 using Encore.Utilities;
-using Encore.EDI.DataContainers.Types.Outcome;
-using Zentevik.Obtedex.TherapyDataContainers;
 
 
 namespace Encore.DAL.SQLServer.EDIBulkExport

@@ -7,20 +7,13 @@ using Encore.DAL.Interface.EPBulkExport;
 using Encore.DAL.Serialization;
 using Encore.DataContainers;
 using Encore.DataContainers.Prescription;
-using Encore.DataContainers.ProductCatalog;
-using Encore.DataContainers.Reminder;
 using Encore.DI;
 using Encore.EDI.DataContainers;
-using Encore.EDI.DataContainers.Extensions;
 using Encore.EDI.DataContainers.Types.Interaction;
-using Encore.EDI.DataContainers.Types.MessageGroup;
-using Encore.EDI.DataContainers.Types.Participant;
 using Encore.Exception;
-using Encore.EDI.DataContainers.Types.PTDData;
 using Encore.EDI.DataContainers.Types.Reminder;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
-using Encore.DataContainers.Diagnostic;
 
 #endregion Namespace Reference
 

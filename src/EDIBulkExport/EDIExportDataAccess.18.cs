@@ -9,13 +9,10 @@ using Encore.EDI.DataContainers.Types.Interaction;
 using Encore.EDI.DataContainers.Types.People;
 using Encore.EDI.DataContainers.EDIClient;
 using Encore.EDI.DataContainers.Types.DeviceData;
-using Encore.EDI.Tuples;
-using Encore.Filters;
 using Encore.Exception;
 using Encore.Utilities;
 using Encore.DataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
-using DynamicQuery;
 
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {

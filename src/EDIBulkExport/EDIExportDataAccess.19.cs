@@ -4,7 +4,6 @@ using Encore.Exception;
 using Encore.Logger;
 using Encore.SqlServer.Contract;
 using System.Data.SqlClient;
-using NetLegacySupport.Tuple;
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {
     public partial class EDIExportDataAccess : DALBase, IEDIExportDataAccess

@@ -4,7 +4,6 @@ using System.Data;
 using Encore.SqlServer.Contract;
 using Encore.EDI.DataContainers.Types.Interaction;
 using Encore.DataContainers;
-using Encore.EDI.DataContainers.Types;
 using Encore.Utilities;
 using Encore.Exception;
 using Encore.DAL.Interface.EPBulkExport;

@@ -1,15 +1,10 @@
 using System.Data.SqlClient;
 using System.Web;
 using Encore.DAL.Interface.EPBulkExport;
-using Encore.DAL.SQLServer.Reporting;
 using Encore.DataContainers;
-using Encore.DataContainers.EDI;
-using Encore.DataContainers.Exception;
 using Encore.Exception;
-using Encore.ServiceAppMgmt.DataContainers;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
-using NetLegacySupport.Tuple;
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {
     public partial class EDIExportDataAccess : DALBase, IEDIExportDataAccess

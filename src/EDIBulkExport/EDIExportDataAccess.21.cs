@@ -2,9 +2,7 @@ using System;
 using System.Data.SqlClient;
 
 using Encore.DataContainers;
-using Encore.DAL.Interface.Common;
 using Encore.DAL.Interface.EPBulkExport;
-using Encore.DataContainers.Interface;
 using Encore.DataContainers.Prescription;
 using Encore.EDI.DataContainers.EDIClient;
 using Encore.Exception;

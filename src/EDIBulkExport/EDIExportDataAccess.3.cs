@@ -18,7 +18,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
         /// <param name="patientIDS">The specified List of PatientIDs</param>
         public IDictionary<int, IList<ShortFOSQDT>> GetShortFosqInteractions(IList<int> patientIDS)
         {
-            var interactionsDictionary = new Dictionary<int, IList<ShortFOSQDT>>();
+            IDictionary<int, IList<ShortFOSQDT>> interactionsDictionary = new Dictionary<int, IList<ShortFOSQDT>>();
             try
             {
                 // The inner SELECT DISTINCT yields one row per interaction and question number.
@@ -133,7 +133,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
             const int _v22 = 2;
             const int _v23 = 2;
 
-            var patientsDictionary = new Dictionary<int, IList<PatientContactDT>>();
+            IDictionary<int, IList<PatientContactDT>> patientsDictionary = new Dictionary<int, IList<PatientContactDT>>();
             try
             {
                 // Versions 2.1 and 2.2 use the query without external IDs and GUIDs. _v22 and _v23
@@ -290,7 +290,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
             const int _v22 = 2;
             const int _v23 = 2;
 
-            var patientsDictionary = new Dictionary<int, IList<PatientContactDT>>();
+            IDictionary<int, IList<PatientContactDT>> patientsDictionary = new Dictionary<int, IList<PatientContactDT>>();
             try
             {
                 // This uses the same version split as the company-wide overload: 2.1 and 2.2 get
@@ -444,7 +444,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
 
         public IDictionary<int, IList<PhoneInComplianceDT>> GetPhoneInComplianceInteractions(int companyID)
         {
-            var phoneInComplianceDictionary = new Dictionary<int, IList<PhoneInComplianceDT>>();
+            IDictionary<int, IList<PhoneInComplianceDT>> phoneInComplianceDictionary = new Dictionary<int, IList<PhoneInComplianceDT>>();
             try
             {
                 // The query text is picked below, after a check of which optional columns the

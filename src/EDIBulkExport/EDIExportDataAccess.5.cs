@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using Encore.EDI.DataContainers.Types.BaseTypes;
 using Encore.EDI.DataContainers.Types.Interaction;
 using Encore.EDI.DataContainers.Types.Prescription;
 using Encore.EDI.DataContainers.Types.Reminder;

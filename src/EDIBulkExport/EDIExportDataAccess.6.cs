@@ -1,12 +1,9 @@
 using System.Threading;
-using Zentevik.Obtedex.TherapyDataContainers.DeviceMessaging.MSGPTD;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Encore.SqlServer.Contract;
 using Encore.EDI.DataContainers.Types.Interaction;
-using EDIEncorePrescription = Encore.EDI.DataContainers.Types.Interaction.EncorePrescription;
-using TherapyDataPTDUnitInfo = Zentevik.Obtedex.TherapyDataContainers.UnitInfo;
 using Encore.DataContainers.Security;
 using System.Linq;
 using Encore.Exception;

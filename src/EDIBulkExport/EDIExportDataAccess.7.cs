@@ -8,7 +8,6 @@ using Encore.Utilities;
 using Encore.EDI.DataContainers.Types.Interaction;
 using Encore.DataContainers.Security;
 using Encore.EDI.DataContainers.EDIClient;
-using Encore.EDI.DataContainers.Import;
 
 namespace Encore.DAL.SQLServer.EDIBulkExport
 {

@@ -15,6 +15,11 @@ namespace Zentevik.Obtedex.TherapyDataContainers.Base
         Ethernet,
         Serial,
         SmartCard,
-        RoHIAPI
+        RoHIAPI,
+        Cable,
+        Internet,
+        SD,
+        Satellite,
+        CF
     }
 }

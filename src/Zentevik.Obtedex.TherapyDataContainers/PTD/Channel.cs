@@ -1,4 +1,4 @@
-namespace Zentevik.Obtedex.TherapyDataContainers.PTD
+namespace Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic
 {
     /// <summary>
     /// One recorded signal of a session; PeriodicChannel and CompressedChannel are its kinds.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
+using Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic;
 
 namespace Zentevik.Obtedex.TherapyDataContainers.PTD
 {

@@ -1,0 +1,6 @@
+namespace Encore.DataContainers.Entity
+{
+    public enum EntityHierarchyLevel
+    {
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace Encore.EDI.DataContainers.Types.BusinessUnits
+{
+    public class SleepLab
+    {
+        public bool Active { get; set; }
+
+        public string Address1 { get; set; }
+
+        public string Address2 { get; set; }
+
+        public string AlternatePhone { get; set; }
+
+        public string City { get; set; }
+
+        public string ContactName { get; set; }
+
+        public string Country { get; set; }
+
+        public string Email { get; set; }
+
+        public string EntityId { get; set; }
+
+        public string Fax { get; set; }
+
+        public DateTime LastUpdate { get; set; }
+
+        public string SleepLabName { get; set; }
+
+        public string PostalCode { get; set; }
+
+        public string State { get; set; }
+
+        public Encore.EDI.DataContainers.TimeZones TimeZone { get; set; }
+
+        public string Url { get; set; }
+
+        public string WorkPhone { get; set; }
+
+        public string CompanySleepLabExternalID { get; set; }
+    }
+}

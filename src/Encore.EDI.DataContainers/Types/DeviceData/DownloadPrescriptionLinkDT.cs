@@ -1,0 +1,11 @@
+using System;
+
+namespace Encore.EDI.DataContainers.Types.DeviceData
+{
+    public class DownloadPrescriptionLinkDT
+    {
+        public Guid DownloadGUID { get; set; }
+
+        public Guid PrescriptionGUID { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.EDI.DataContainers.Types.Interaction
+{
+    public enum ValueFormatTypes
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Encore.EDI.DataContainers.Types.Prescription
+{
+    public enum PrescriptionTypes
+    {
+    }
+}
