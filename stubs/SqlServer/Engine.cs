@@ -318,10 +318,22 @@ namespace SqlServerStandIn
 
         void ExecAll(Ctx ctx, List<string> stmts, bool tsql)
         {
-            foreach (var raw in stmts)
+            for (int i = 0; i < stmts.Count; i++)
             {
-                var st = raw.Trim();
+                var st = stmts[i].Trim();
                 Match m;
+                if (tsql && (m = Regex.Match(st, @"^IF\s+(.+)$", RX)).Success)
+                {
+                    int thenEnd = BlockEnd(stmts, i + 1), elseEnd = thenEnd;
+                    bool hasElse = thenEnd < stmts.Count && stmts[thenEnd].Trim().Equals("ELSE", StringComparison.OrdinalIgnoreCase);
+                    if (hasElse) elseEnd = BlockEnd(stmts, thenEnd + 1);
+                    bool cond = Convert.ToInt64(Scalar(ctx, "SELECT CASE WHEN " + Rewrites.Apply(m.Groups[1].Value) + " THEN 1 ELSE 0 END") ?? 0L) == 1;
+                    if (cond) ExecAll(ctx, stmts.GetRange(i + 1, thenEnd - i - 1), tsql);
+                    else if (hasElse) ExecAll(ctx, stmts.GetRange(thenEnd + 1, elseEnd - thenEnd - 1), tsql);
+                    i = elseEnd - 1;
+                    continue;
+                }
+                if (tsql && Regex.IsMatch(st, @"^(BEGIN|END)$", RX)) continue;
                 if ((m = Regex.Match(st, @"^SET\s+NOCOUNT\s+(ON|OFF)\b", RX)).Success) { ctx.NoCount = m.Groups[1].Value.ToUpperInvariant() == "ON"; continue; }
                 if (tsql)
                 {
@@ -337,6 +349,15 @@ namespace SqlServerStandIn
                     }
                     if (Regex.IsMatch(st, @"^(SET|PRINT|GO)\b", RX) || Regex.IsMatch(st, @"^(BEGIN\s+TRAN(SACTION)?|COMMIT)\b", RX)) continue;
                     if (Regex.IsMatch(st, @"^ROLLBACK\b", RX)) { Exec("ROLLBACK TO " + Savepoint); continue; }
+                    if ((m = Regex.Match(st, @"^DECLARE\s+(@\w+)\s+(?:AS\s+)?TABLE\s*\((.*)\)\s*$", RX)).Success)
+                    {
+                        // a table variable: a temporary table named after it, dropped after the request
+                        string table = "\"" + m.Groups[1].Value + "\"";
+                        Exec("DROP TABLE IF EXISTS temp." + table);
+                        Exec("CREATE TEMP TABLE " + table + " (" + MaxToMinus1(m.Groups[2].Value) + ")");
+                        ctx.Tvps.Add(m.Groups[1].Value);
+                        continue;
+                    }
                     if ((m = Regex.Match(st, @"^DECLARE\s+(.*)$", RX)).Success)
                     {
                         foreach (var d in Rewrites.SplitTopLevel(m.Groups[1].Value, ','))
@@ -347,6 +368,8 @@ namespace SqlServerStandIn
                         }
                         continue;
                     }
+                    st = NamePositionalArguments(ctx, st);
+                    if (ExecProcedure(ctx, st)) continue;
                     if (Regex.IsMatch(st, @"^SELECT\s+@\w+\s*=", RX)) st = Rewrites.AssignmentSelect(st);
                     st = Rewrites.Apply(st);
                 }
@@ -354,6 +377,83 @@ namespace SqlServerStandIn
                     st = Rewrites.Rx(st, @"(?<![""\w@])" + Regex.Escape(t) + @"\b", "\"" + t + "\"");
                 ExecOne(ctx, st);
             }
+        }
+
+        /// <summary>
+        /// The statements of one block starting at index i: BEGIN ... END (nested blocks counted), an IF with its
+        /// branches, or a single statement. Returns the index after it.
+        /// </summary>
+        static int BlockEnd(List<string> stmts, int i)
+        {
+            if (i >= stmts.Count) return i;
+            var st = stmts[i].Trim();
+            if (st.Equals("BEGIN", StringComparison.OrdinalIgnoreCase))
+            {
+                int depth = 0;
+                for (int k = i; k < stmts.Count; k++)
+                {
+                    var t = stmts[k].Trim();
+                    if (t.Equals("BEGIN", StringComparison.OrdinalIgnoreCase)) depth++;
+                    else if (t.Equals("END", StringComparison.OrdinalIgnoreCase) && --depth == 0) return k + 1;
+                }
+                return stmts.Count;
+            }
+            if (Regex.IsMatch(st, @"^IF\s", RX))
+            {
+                int end = BlockEnd(stmts, i + 1);
+                if (end < stmts.Count && stmts[end].Trim().Equals("ELSE", StringComparison.OrdinalIgnoreCase)) end = BlockEnd(stmts, end + 1);
+                return end;
+            }
+            return i + 1;
+        }
+
+        /// <summary>
+        /// EXEC Proc value, @var OUTPUT, ... (positional arguments): names them from the procedure file's
+        /// "-- Parameters: @A, @B" line, so ExecProcedure can run it.
+        /// </summary>
+        string NamePositionalArguments(Ctx ctx, string st)
+        {
+            var m = Regex.Match(st, @"^(EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?((?:\[?\w+\]?\.)*\[?\w+\]?))\s+(.*)$", RX);
+            if (!m.Success) return st;
+            var args = Rewrites.SplitTopLevel(m.Groups[3].Value, ',').Select(a => a.Trim()).ToList();
+            if (args.All(a => Regex.IsMatch(a, @"^@\w+\s*=", RX))) return st;
+            var dir = Path.Combine(root, CatalogFolder(ctx.S), "Procedures");
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(LastPart(m.Groups[2].Value), StringComparison.OrdinalIgnoreCase)) : null;
+            var decl = file == null ? null : Regex.Match(File.ReadAllText(file), @"^--\s*Parameters:\s*(.*)$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+            if (decl == null || !decl.Success) return st;
+            var names = Regex.Matches(decl.Groups[1].Value, @"@\w+").Cast<Match>().Select(x => x.Value).ToList();
+            for (int k = 0; k < args.Count && k < names.Count; k++)
+                if (!Regex.IsMatch(args[k], @"^@\w+\s*=", RX)) args[k] = names[k] + " = " + args[k];
+            return m.Groups[1].Value + " " + string.Join(", ", args);
+        }
+
+        /// <summary>
+        /// EXEC [@ret =] [dbo].[Proc] @Param = value|@var [OUTPUT], ... inside T-SQL text (as LINQ to SQL sends a
+        /// procedure call): runs the procedure file with those parameters, then copies OUTPUT parameters and the
+        /// return status back to the caller's variables.
+        /// </summary>
+        bool ExecProcedure(Ctx ctx, string st)
+        {
+            var m = Regex.Match(st, @"^EXEC(?:UTE)?\s+(?:(@\w+)\s*=\s*)?((?:\[?\w+\]?\.)*\[?\w+\]?)\s*(.*)$", RX | RegexOptions.Singleline);
+            if (!m.Success || m.Groups[2].Value.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) return false;
+            string bare = LastPart(m.Groups[2].Value);
+            var dir = Path.Combine(root, CatalogFolder(ctx.S), "Procedures");
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(bare, StringComparison.OrdinalIgnoreCase)) : null;
+            if (file == null) throw new SqlServerError(2812, "Could not find stored procedure '" + bare + "'.");
+            var inner = new Ctx { S = ctx.S, W = ctx.W, InProc = true, NoCount = ctx.NoCount };
+            var outputs = new List<KeyValuePair<string, string>>();
+            foreach (var arg in Rewrites.SplitTopLevel(m.Groups[3].Value, ',').Select(a => a.Trim()).Where(a => a.Length > 0))
+            {
+                var am = Regex.Match(arg, @"^(@\w+)\s*=\s*(.+?)(\s+OUT(?:PUT)?)?$", RX | RegexOptions.Singleline);
+                if (!am.Success) throw new SqlServerError(102, "Incorrect syntax near '" + arg + "' (stand-in: EXEC takes named parameters only).");
+                string value = am.Groups[2].Value.Trim();
+                inner.Vars[am.Groups[1].Value] = Regex.IsMatch(value, @"^@\w+$") ? (ctx.Vars.TryGetValue(value, out var v) ? v : null) : Scalar(ctx, "SELECT " + Rewrites.Apply(value));
+                if (am.Groups[3].Success && Regex.IsMatch(value, @"^@\w+$")) outputs.Add(new KeyValuePair<string, string>(am.Groups[1].Value, value));
+            }
+            ExecAll(inner, Rewrites.SplitStatements(Rewrites.StripComments(File.ReadAllText(file))), false);
+            foreach (var o in outputs) ctx.Vars[o.Value] = inner.Vars.TryGetValue(o.Key, out var v) ? v : null;
+            if (m.Groups[1].Success) ctx.Vars[m.Groups[1].Value] = inner.Return;
+            return true;
         }
 
         SqliteCommand Command(Ctx ctx, string sql)

@@ -41,6 +41,12 @@ namespace SqlServerStandIn
             Cast_,
             CharIndex,
             Top,
+            TempTables,
+            SysColumns,
+            SelectAliasAssignment,
+            Pivot,
+            UsDateLiterals,
+            ZeroDates,
         };
 
         public static string Apply(string stmt)
@@ -142,6 +148,114 @@ namespace SqlServerStandIn
                 s = s.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + body + " LIMIT " + n + (end < s.Length ? s.Substring(end) : "");
             }
             return s;
+        }
+
+        // ---- rules for T-SQL batches (temp tables, catalog probes, PIVOT, ...) ---------------------
+
+        /// <summary>#temp tables: #name -> "#name"; CREATE TABLE #x -> CREATE TEMP TABLE; DROP TABLE #x -> DROP TABLE IF EXISTS.</summary>
+        static string TempTables(string s)
+        {
+            s = Rx(s, @"(?<![\w""@#$])(##?[A-Za-z_]\w*)", "\"$1\"");
+            s = Rx(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ");
+            return Rx(s, @"\bDROP\s+TABLE\s+(?=""#)", "DROP TABLE IF EXISTS temp.");
+        }
+
+        /// <summary>sys.columns -> the columns of the tables (object_id is the table's name; OBJECT_NAME gives it back).</summary>
+        static string SysColumns(string s) =>
+            Rx(s, @"\bsys\s*\.\s*columns\b", "(SELECT m.name AS object_id, c.name AS name, c.cid + 1 AS column_id FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type IN ('table', 'view'))");
+
+        /// <summary>SELECT name = expr, ... -> SELECT expr AS name, ... (the T-SQL alias form, not @variables).</summary>
+        static string SelectAliasAssignment(string s)
+        {
+            var mask = Mask(s, true);
+            var starts = Regex.Matches(mask, @"\bSELECT\s+(?:DISTINCT\s+)?", RX).Cast<Match>().Reverse().ToList();
+            foreach (var m in starts)
+            {
+                mask = Mask(s, true);
+                int from = m.Index + m.Length, end = mask.Length, d = 0;
+                for (int i = from; i < mask.Length; i++)
+                {
+                    if (mask[i] == '(') d++;
+                    else if (mask[i] == ')') { if (--d < 0) { end = i; break; } }
+                    else if (d == 0 && (i == 0 || !char.IsLetterOrDigit(mask[i - 1])) && Regex.IsMatch(mask.Substring(i, Math.Min(8, mask.Length - i)), @"^(FROM|INTO|WHERE|UNION|ORDER|GROUP)\b", RX)) { end = i; break; }
+                }
+                var items = SplitTopLevel(s.Substring(from, end - from), ',');
+                bool changed = false;
+                for (int k = 0; k < items.Count; k++)
+                {
+                    var im = Regex.Match(items[k], @"^(\s*)(\[[^\]]+\]|[A-Za-z_]\w*)\s*=(?!=)\s*(.+?)(\s*)$", RX | RegexOptions.Singleline);
+                    if (!im.Success) continue;
+                    items[k] = im.Groups[1].Value + im.Groups[3].Value + " AS " + im.Groups[2].Value + im.Groups[4].Value;
+                    changed = true;
+                }
+                if (changed) s = s.Substring(0, from) + string.Join(",", items) + s.Substring(end);
+            }
+            return s;
+        }
+
+        /// <summary>
+        /// FROM (subquery) a PIVOT (AGG(v) FOR k IN ([x], [y])) AS b -> FROM (SELECT other columns, AGG(CASE WHEN k = x THEN v END) AS [x], ...
+        /// FROM (subquery) a GROUP BY other columns) AS b; the other columns are the subquery's output columns but v and k.
+        /// </summary>
+        static string Pivot(string s)
+        {
+            for (int guard = 0; guard < 10; guard++)
+            {
+                var mask = Mask(s, true);
+                var pm = Regex.Match(mask, @"\)\s*(?:AS\s+)?(\w+)\s+PIVOT\s*\(", RX);
+                if (!pm.Success) return s;
+                int subClose = pm.Index, subOpen = -1, d = 0;
+                for (int i = subClose; i >= 0; i--) { if (mask[i] == ')') d++; else if (mask[i] == '(' && --d == 0) { subOpen = i; break; } }
+                int pivOpen = pm.Index + pm.Length - 1, pivClose = MatchParen(mask, pivOpen);
+                if (subOpen < 0 || pivClose < 0) return s;
+                string sub = s.Substring(subOpen, subClose - subOpen + 1), subAlias = pm.Groups[1].Value;
+                var spec = Regex.Match(s.Substring(pivOpen + 1, pivClose - pivOpen - 1), @"^\s*(\w+)\s*\(\s*(.+?)\s*\)\s*FOR\s+(\[?\w+\]?)\s+IN\s*\((.*)\)\s*$", RX | RegexOptions.Singleline);
+                if (!spec.Success) return s;
+                string agg = spec.Groups[1].Value, valueCol = spec.Groups[2].Value.Trim('[', ']'), keyCol = spec.Groups[3].Value.Trim('[', ']');
+                var outer = Regex.Match(Mask(sub, true), @"^\(\s*SELECT\s+(?:DISTINCT\s+)?", RX);
+                int listEnd = sub.Length - 1; d = 0;
+                var subMask = Mask(sub, true);
+                for (int i = outer.Length; i < subMask.Length - 1; i++)
+                {
+                    if (subMask[i] == '(') d++; else if (subMask[i] == ')') d--;
+                    else if (d == 0 && !char.IsLetterOrDigit(subMask[i - 1]) && Regex.IsMatch(subMask.Substring(i, Math.Min(5, subMask.Length - i)), @"^FROM\b", RX)) { listEnd = i; break; }
+                }
+                var names = SplitTopLevel(sub.Substring(outer.Length, listEnd - outer.Length), ',').Select(it =>
+                {
+                    var t = it.Trim();
+                    var a = Regex.Match(t, @"\bAS\s+(\[[^\]]+\]|\w+)\s*$", RX);
+                    if (a.Success) return a.Groups[1].Value.Trim('[', ']');
+                    var e = Regex.Match(t, @"^(\[[^\]]+\]|\w+)\s*=", RX);
+                    if (e.Success) return e.Groups[1].Value.Trim('[', ']');
+                    return Regex.Match(t, @"(\[[^\]]+\]|\w+)\s*$").Groups[1].Value.Trim('[', ']');
+                }).Where(n => !n.Equals(valueCol, StringComparison.OrdinalIgnoreCase) && !n.Equals(keyCol, StringComparison.OrdinalIgnoreCase)).ToList();
+                var cols = SplitTopLevel(spec.Groups[4].Value, ',').Select(v => v.Trim()).Select(v =>
+                {
+                    string raw = v.Trim('[', ']');
+                    string lit = Regex.IsMatch(raw, @"^-?\d+(\.\d+)?$") ? raw : "'" + raw.Replace("'", "''") + "'";
+                    return agg + "(CASE WHEN " + subAlias + ".[" + keyCol + "] = " + lit + " THEN " + subAlias + ".[" + valueCol + "] END) AS [" + raw + "]";
+                });
+                var tail = Regex.Match(s.Substring(pivClose + 1), @"^\s*(?:AS\s+)?(\w+)", RX);
+                string outAlias = tail.Success && !Regex.IsMatch(tail.Groups[1].Value, @"^(WHERE|ORDER|GROUP|UNION|INNER|LEFT|JOIN|ON)$", RX) ? tail.Groups[1].Value : "pvt";
+                int after = pivClose + 1 + (tail.Success && outAlias == tail.Groups[1].Value ? tail.Length : 0);
+                string grouped = string.Join(", ", names.Select(n => subAlias + ".[" + n + "]"));
+                string repl = "(SELECT " + (grouped.Length > 0 ? grouped + ", " : "") + string.Join(", ", cols) + " FROM " + sub + " " + subAlias
+                              + (grouped.Length > 0 ? " GROUP BY " + grouped : "") + ") AS " + outAlias;
+                s = s.Substring(0, subOpen) + repl + s.Substring(after);
+            }
+            return s;
+        }
+
+        /// <summary>'MM/DD/YYYY' date literals -> 'YYYY-MM-DD' (the text form dates are stored and compared in).</summary>
+        static string UsDateLiterals(string s) =>
+            Regex.Replace(s, @"'(\d{1,2})/(\d{1,2})/(\d{4})'", m => "'" + m.Groups[3].Value + "-" + m.Groups[1].Value.PadLeft(2, '0') + "-" + m.Groups[2].Value.PadLeft(2, '0') + "'");
+
+        /// <summary>The number 0 as a date in DATEADD/DATEDIFF means 1900-01-01.</summary>
+        static string ZeroDates(string s)
+        {
+            const string Zero = "'1900-01-01 00:00:00.000'";
+            s = EachCall(s, "DATEDIFF", (a, orig) => a.Count == 3 ? "DATEDIFF(" + a[0] + "," + (a[1].Trim() == "0" ? Zero : a[1]) + "," + (a[2].Trim() == "0" ? Zero : a[2]) + ")" : orig);
+            return EachCall(s, "DATEADD", (a, orig) => a.Count == 3 && a[2].Trim() == "0" ? "DATEADD(" + a[0] + "," + a[1] + "," + Zero + ")" : orig);
         }
 
         // ---- helpers for rules ----------------------------------------------------------------------
@@ -275,12 +389,22 @@ namespace SqlServerStandIn
             {
                 var mask = Mask(part, true);
                 var toks = Regex.Matches(mask, @"[A-Za-z_@#][\w@#$]*|\S").Cast<Match>().ToList();
-                int depth = 0, start = 0; string first = null, prev = null; bool sawBody = false;
+                int depth = 0, start = 0, cases = 0; string first = null, prev = null; bool sawBody = false;
                 for (int k = 0; k < toks.Count; k++)
                 {
                     string t = toks[k].Value.ToUpperInvariant();
                     if (t == "(") { depth++; prev = t; continue; }
                     if (t == ")") { depth--; prev = t; continue; }
+                    if (depth == 0 && t == "CASE") cases++;
+                    else if (depth == 0 && t == "END" && cases > 0) cases--;
+                    else if (depth == 0 && (t == "END" || t == "ELSE") && first != "CREATE")
+                    {
+                        // control-of-flow: END and ELSE stand alone, so IF ... BEGIN ... END ELSE ... can be run block by block
+                        var before = part.Substring(start, toks[k].Index - start).Trim();
+                        if (before.Length > 0) r.Add(before);
+                        r.Add(t);
+                        start = toks[k].Index + toks[k].Length; first = null; sawBody = false; prev = t; continue;
+                    }
                     if (depth == 0 && first != null && StatementStarts.Contains(t))
                     {
                         bool brk;
@@ -349,7 +473,7 @@ namespace SqlServerStandIn
         {
             if (registered) return;
             registered = true;
-            foreach (var t in new[] { typeof(NewIdFunction), typeof(ServerPropertyFunction), typeof(DateAddFunction), typeof(DateDiffFunction), typeof(DatePartFunction) })
+            foreach (var t in new[] { typeof(NewIdFunction), typeof(ServerPropertyFunction), typeof(DateAddFunction), typeof(DateDiffFunction), typeof(DatePartFunction), typeof(ObjectNameFunction) })
                 SqliteFunction.RegisterFunction(t);
         }
 
@@ -464,4 +588,7 @@ namespace SqlServerStandIn
             }
         }
     }
+
+    [SqliteFunction(Name = "OBJECT_NAME", Arguments = 1, FuncType = FunctionType.Scalar)]
+    internal sealed class ObjectNameFunction : SqliteFunction { public override object Invoke(object[] a) => a[0] is string ? a[0] : null; }
 }
