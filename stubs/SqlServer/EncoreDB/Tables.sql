@@ -142,3 +142,91 @@ SELECT n.NotificationID, n.NotificationTypeID, n.NotificationCategoryID, n.DateC
 FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe ON pe.PersonID = p.PatientID
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID LEFT JOIN Users cu ON cu.UserName = n.UserName;
+
+-- EDI export: the columns its T-SQL reads from tables defined above, and the tables it reads that no area above defines
+ALTER TABLE Patient ADD COLUMN Comments NVARCHAR(1000) NULL;
+ALTER TABLE Patient ADD COLUMN GovernmentID NVARCHAR(50) NULL;
+ALTER TABLE Patient ADD COLUMN FullName NVARCHAR(100) NULL;
+ALTER TABLE Patient ADD COLUMN BestTimeToContact NVARCHAR(50) NULL;
+ALTER TABLE Patient ADD COLUMN LastUpdateTime DATETIME NULL;
+ALTER TABLE Patient ADD COLUMN StartOfDayHour TINYINT NULL;
+ALTER TABLE Patient ADD COLUMN FirstNamePronunciation NVARCHAR(100) NULL;
+ALTER TABLE Patient ADD COLUMN LastNamePronunciation NVARCHAR(100) NULL;
+ALTER TABLE Patient ADD COLUMN PatientPreferredContactMethodID TINYINT NULL;
+ALTER TABLE Patient ADD COLUMN SleepLabID INT NULL;
+ALTER TABLE Patient ADD COLUMN PCPID INT NULL;
+ALTER TABLE Patient ADD COLUMN InsuranceProviderID1 INT NULL;
+ALTER TABLE Patient ADD COLUMN InsuranceProviderID2 INT NULL;
+ALTER TABLE Patient ADD COLUMN LowSaturationThreshold TINYINT NULL;
+CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE InteractionTypes (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL,
+    ContactInformationID INT NULL, ContactName NVARCHAR(100) NULL, LastUpdateTime DATETIME NULL);
+CREATE TABLE InsurancePolicy (PatientID INT NOT NULL, InsurancePolicyTypeID TINYINT NOT NULL, InsuranceNum NVARCHAR(50) NULL, GroupNum NVARCHAR(50) NULL,
+    PolicyHolderName NVARCHAR(100) NULL, PolicyRelationship NVARCHAR(50) NULL, PRIMARY KEY (PatientID, InsurancePolicyTypeID));
+CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, EntityID INT NOT NULL, EntitySettingDefinitionID INT NOT NULL,
+    Value NVARCHAR(4000) NULL, PRIMARY KEY (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID));
+CREATE TABLE CompanyPhysicians (CompanyID SMALLINT NOT NULL, PersonID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PersonID));
+CREATE TABLE CompanySleepLabs (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
+CREATE TABLE PhysicianSpecialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
+    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL);
+CREATE TABLE Notes (NoteID INT IDENTITY(1,1) PRIMARY KEY, NoteGUID UNIQUEIDENTIFIER NOT NULL, PatientID INT NOT NULL, NoteTypeID TINYINT NOT NULL,
+    NoteText NVARCHAR(MAX) NULL, toUserID INT NULL, fromUserID INT NULL, DateCreated DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE InteractionReminders (InteractionID INT NOT NULL, ReminderID INT NOT NULL, PRIMARY KEY (InteractionID, ReminderID));
+CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL,
+    ContactTypeGUID UNIQUEIDENTIFIER NULL, ExternalID NVARCHAR(50) NULL);
+CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL,
+    ContactReasonGUID UNIQUEIDENTIFIER NULL, ExternalID NVARCHAR(50) NULL);
+CREATE TABLE PatientContact (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientContactTypeID INT NULL, ContactReasonID INT NULL,
+    ContactDate DATETIME NULL, Notes NVARCHAR(MAX) NULL);
+CREATE TABLE ComplianceVIC (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DaysMoreThan4Hours INT NULL, Checkcode NVARCHAR(50) NULL,
+    ProvidedBy NVARCHAR(100) NULL, RecordedBy NVARCHAR(100) NULL, StartDateFromDevice DATETIME NULL);
+CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, CompanyID INT NULL, VIC90Code NVARCHAR(50) NULL, ProvidedBy NVARCHAR(100) NULL,
+    RecordedBy NVARCHAR(100) NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, StartDate DATE NULL, EndDate DATE NULL,
+    Best30StartDate DATE NULL, Best30EndDate DATE NULL, Best30CompliantDays TINYINT NULL, AverageTherapyHoursPerDay DECIMAL(5,2) NULL,
+    AverageCode BIT NOT NULL DEFAULT 0, RangeAchieved BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientComplianceInactiveDays (PatientID INT NOT NULL, CompanyID INT NULL, InactiveDayDate DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (PatientID, InactiveDayDate));
+CREATE TABLE DownloadSources (DownloadSourceID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
+    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
+    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
+CREATE TABLE DownloadPrescription (DownloadInteractionID INT NOT NULL, PrescriptionInteractionID INT NOT NULL, CompanyID INT NOT NULL,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DownloadInteractionID, PrescriptionInteractionID));
+CREATE TABLE Devices (DeviceID SMALLINT PRIMARY KEY, DeviceCode NVARCHAR(50) NOT NULL, Description NVARCHAR(100) NULL);
+CREATE TABLE CircuitTypes (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE UnitMode (UnitModeID SMALLINT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL);
+CREATE TABLE Prescriptions (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL, DeviceID SMALLINT NULL,
+    EquipmentID INT NULL, PrescribedBy INT NULL, Comments NVARCHAR(1000) NULL, SerialNumber NVARCHAR(50) NULL, UnitModelNumber NVARCHAR(50) NULL,
+    Deleted BIT NOT NULL DEFAULT 0, CheckSum INT NULL, UnitModeID SMALLINT NULL, CircuitTypeID TINYINT NULL, PrescriptionStateID TINYINT NULL);
+CREATE TABLE Prescriptions_Old (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL, DeviceID SMALLINT NULL,
+    EquipmentID INT NULL, PrescribedBy INT NULL, Comments NVARCHAR(1000) NULL, SerialNumber NVARCHAR(50) NULL, UnitModelNumber NVARCHAR(50) NULL,
+    Deleted BIT NOT NULL DEFAULT 0, CheckSum INT NULL, UnitModeID SMALLINT NULL);
+CREATE TABLE PrescriptionSettings (PrescriptionSettingsID INT IDENTITY(1,1) PRIMARY KEY, PrescriptionID INT NOT NULL, UnitModeID SMALLINT NULL, Rank INT NULL);
+CREATE TABLE PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID INT PRIMARY KEY, SettingCode NVARCHAR(50) NOT NULL, DataType NVARCHAR(20) NOT NULL);
+CREATE TABLE PrescriptionSettingsDecimal (PrescriptionSettingsID INT NULL, PrescriptionID INT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value DECIMAL(18,4) NULL);
+CREATE TABLE PrescriptionSettingsInt (PrescriptionSettingsID INT NULL, PrescriptionID INT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value INT NULL);
+CREATE TABLE PrescriptionSettingsString (PrescriptionSettingsID INT NULL, PrescriptionID INT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value NVARCHAR(100) NULL);
+CREATE TABLE PrescriptionSettingsDecimal_Old (PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value DECIMAL(18,4) NULL);
+CREATE TABLE PrescriptionSettingsInt_Old (PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value INT NULL);
+CREATE TABLE PrescriptionSettingsString_Old (PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value NVARCHAR(100) NULL);
+CREATE TABLE PrescriptionHistory (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL);
+CREATE TABLE PrescriptionHistory_Old (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL);
+CREATE TABLE DeviceTrialStatus (SerialNumber NVARCHAR(50) NOT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
+    TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
+    ContinuousTherapyHoursAchieved BIT NULL, IsInAutoCheckMode BIT NULL, IsInAutoTrialMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
+    BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, AutoCheckCapable BIT NULL);
+CREATE TABLE DeviceStatus (SerialNumber NVARCHAR(50) NOT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
+    TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
+    ContinuousTherapyHoursAchieved BIT NULL, IsInCPAPCheckMode BIT NULL, IsInAutoTrialMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
+    BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, CPAPCheckCapable BIT NULL, GPAPCapable BIT NULL, AutoModeCapable BIT NULL,
+    SuperComplianceCapable BIT NULL);
+-- Clinicians: people of a company holding the clinician role (2)
+CREATE VIEW vClinicianProfiles AS
+SELECT p.PersonID, p.PersonID AS ClinicianID, p.PersonGUID, p.CompanyID, p.FirstName, p.LastName, p.MiddleName, p.Title, p.DateUpdated, p.Deleted,
+    o.OfficeGUID, u.ExternalID
+FROM Person p JOIN PersonRole pr ON pr.PersonID = p.PersonID AND pr.RoleID = 2 LEFT JOIN Office o ON o.OfficeID = p.OfficeID
+    LEFT JOIN Users u ON u.UserID = p.PersonID;

@@ -1,0 +1,3 @@
+-- Stand-in for the stored procedure GetCompanyIDByPatient (SQLite SQL; conventions in ../../README.md).
+-- Parameters: @PatientID, @CompanyID OUTPUT
+SELECT (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID) AS "@CompanyID";

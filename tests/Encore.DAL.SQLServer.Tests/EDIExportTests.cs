@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Principal;
+using System.Threading;
+using Encore.DAL.SQLServer.EDIBulkExport;
+using Encore.DataContainers.Security;
+using Encore.EDI.DataContainers.EDIClient;
+using Encore.EDI.DataContainers.Types.Interaction;
+using Encore.EDI.DataContainers.Types.People;
+using Encore.Exception;
+using Xunit;
+
+namespace Encore.DAL.SQLServer.Tests
+{
+    /// <summary>
+    /// The EDI export against the stand-in: company 1 with a home-care office (1) and a sleep lab (2), clinician 10
+    /// ("nurse"), active patient 20 and inactive patient 21, their interactions, prescriptions and reference data.
+    /// </summary>
+    public class EDIExportTests : DatabaseTest
+    {
+        internal static readonly Guid PatientGuid = new Guid("0b6f4a52-1f0e-4c3a-9d1e-5f3a2b1c0d20");
+        internal static readonly Guid ClinicianGuid = new Guid("0b6f4a52-1f0e-4c3a-9d1e-5f3a2b1c0d10");
+
+        public EDIExportTests()
+        {
+            StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME')", Guid.NewGuid());
+            StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, Address1, City, HomePhone, Email) VALUES (1, 1, '1 Main St', 'Ottawa', '555-0120', 'pat@acme.test'), (2, 1, NULL, 'Hull', '555-0121', NULL), (3, 1, '9 Lab Rd', 'Ottawa', NULL, NULL)");
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, TimeZoneID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 1, 3, 2, 4, @p0, 'Main Office', '2025-01-01', 'OFF-1'), (2, 1, 3, 3, 4, @p1, 'Sleep Lab', '2025-01-01', 'LAB-2')", Guid.NewGuid(), Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Administrator'), (2, 'Clinician'), (3, 'Physician'), (4, 'ClinicalAssistant'), (5, 'OfficeAdministrator')");
+            StandIn.Sql("INSERT INTO Gender (GenderID, Description) VALUES (0, 'None'), (1, 'Male'), (2, 'Female')");
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, Title) VALUES (10, @p0, 1, 1, 'Nina', 'Nurse', 'RN')", ClinicianGuid);
+            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID, ExternalID) VALUES (10, 'nurse', 1, 'U-10')");
+            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (10, 2), (10, 5)");
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, ContactInformationID, GenderID, MaritalStatusID, FirstName, MiddleName, LastName, BirthDate) VALUES (20, @p0, 1, 1, 1, 2, 2, 'Pat', 'Q', 'Brown', '1960-05-04'), (21, @p1, 1, 1, 2, 1, 0, 'Al', NULL, 'Adams', NULL)",
+                PatientGuid, Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, ClinicianID, SleepDrID, SleepLabID, PatientUUID, DateCreated, Active, StartOfDayHour, PatientPreferredContactMethodID, LowSaturationThreshold) VALUES (20, 1, 10, -1, 2, 'P-20', '2025-12-01', 1, 8, 2, 88), (21, 1, 10, -1, -1, 'P-21', '2025-12-01', 0, 0, 0, NULL)");
+            Thread.CurrentPrincipal = new GenericPrincipal(new EncoreIdentity("nurse") { CompanyId = 1 }, new string[0]);
+        }
+
+        internal static EDIExportDataAccess Export()
+        {
+            return new EDIExportDataAccess { Username = "nurse", CompanyID = 1 };
+        }
+
+        /// <summary>An interaction of a patient; returns its id.</summary>
+        internal static int Interaction(int patientID, int type, string time, int createdBy = 10)
+        {
+            return Convert.ToInt32(StandIn.Sql("INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy) VALUES (NEWID(), 1, @p0, @p1, @p2, @p2, @p3); SELECT CAST(SCOPE_IDENTITY() AS INT)",
+                patientID, type, time, createdBy));
+        }
+
+        [Fact]
+        public void PatientSelectionKeepsActivePatientsAndInactiveOnesWithRecentInteractions()
+        {
+            Interaction(21, 1, "2026-03-05 15:30:00");
+
+            IList<PatientSelection> recent = Export().GetPatientSelection(1, new DateTime(2026, 3, 5, 18, 0, 0));
+            IList<PatientSelection> later = Export().GetPatientSelection(1, new DateTime(2026, 3, 6));
+
+            Assert.Equal(new[] { "Adams", "Brown" }, recent.Select(p => p.PatientLastName));
+            PatientSelection pat = later.Single();
+            Assert.Equal(PatientGuid, pat.PatientGUID);
+            Assert.Equal("Main Office", pat.OfficeName);
+            Assert.Equal("Nurse", pat.ClinicianLastName);
+        }
+
+        [Fact]
+        public void PatientDeltaHasPatientsWithInteractionsUpdatedAfterTheExport()
+        {
+            Interaction(20, 1, "2026-03-01");
+            Interaction(21, 1, "2026-03-10");
+
+            IList<PatientSelection> delta = Export().GetPatientDelta(new DateTime(2026, 3, 5), new DateTime(2026, 1, 1));
+
+            Assert.Equal("P-21", delta.Single().FacilityPatientID);
+        }
+
+        [Fact]
+        public void PatientDemographicsComeWithMappedGenderAndSettingsFrom24On()
+        {
+            StandIn.Sql("INSERT INTO EntitySettingValue (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID, Value) VALUES (5, 20, 7, 'on')");
+
+            IDictionary<int, PatientDT> v23 = Export().GetPatients(new List<int> { 20 }, 2, 3);
+            IDictionary<int, PatientDT> v24 = Export().GetPatients(1, 2, 4);
+
+            PatientDT pat = v23[20];
+            Assert.Equal("Brown", pat.LastName);
+            Assert.Equal(Encore.EDI.DataContainers.Gender.Female, pat.PatientGender);
+            Assert.Equal(Encore.EDI.DataContainers.MaritalStatus.Married, pat.PatientMaritalStatus);
+            Assert.Equal(88, pat.LowSaturationThreshold);
+            Assert.Null(pat.PatientSettings);
+            Assert.Equal(new[] { 20, 21 }, v24.Keys.OrderBy(k => k));
+            Assert.Equal("on", v24[20].PatientSettings.Single().SettingValue);
+            Assert.Equal(7, v24[20].PatientSettings.Single().SettingDefinitionId);
+        }
+    }
+}
