@@ -419,7 +419,7 @@ namespace SqlServerStandIn
                             case "SET": brk = first != "UPDATE" && first != "MERGE"; break;
                             case "WITH": brk = k + 2 < toks.Count && Regex.IsMatch(toks[k + 1].Value, @"^\w") && (toks[k + 2].Value.ToUpperInvariant() == "AS" || toks[k + 2].Value == "("); break;
                             case "BEGIN": brk = first != "CREATE"; break;
-                            default: brk = first != "CREATE"; break;
+                            default: brk = first != "CREATE" && !(first == "ALTER" && (t == "DROP" || t == "ALTER")); break;
                         }
                         if (brk)
                         {
