@@ -522,8 +522,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                     PhoneInCompliance.TotalBlowerHours,
                                     PhoneInCompliance.Checksum,
                                     PhoneInCompliance.HumidifierSettings,
-                                    PhoneInCompliance.TherapyStartDate
-		                            
+                                    PhoneInCompliance.TherapyStartDate,
+                                    NULL AS TherapyHours7DayAvg, NULL AS TherapyHours30DayAvg, NULL AS Sessions4HoursIn7Days, NULL AS Sessions4HoursIn30Days
                                 FROM    Interaction WITH (NOLOCK)
                                         INNER JOIN PhoneInCompliance WITH (NOLOCK) ON Interaction.CompanyID = PhoneInCompliance.CompanyID
                                                                                 AND Interaction.InteractionID = PhoneInCompliance.InteractionID

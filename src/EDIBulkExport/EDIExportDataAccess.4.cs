@@ -61,7 +61,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                     }
                 }
                  // A flag of 0 selects the query that also reads the four average columns. Any
-                 // other value selects the base query, which does not name those columns.
+                 // other value selects the base query, which returns them as NULL.
                  if (exists == 0)
                  {
                    // DISTINCT collapses duplicate rows from the joins. The Person subquery yields
@@ -93,7 +93,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                  else 
                  {
                       // This query has the same joins, filter and order as the one above but
-                      // leaves out the four average columns.
+                      // returns the four average columns as NULL.
                       sql = @"SELECT  DISTINCT PatientID,
                                     InteractionGUID,
                                     InteractionTypeID,
@@ -105,8 +105,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                     PhoneInCompliance.TotalBlowerHours,
                                     PhoneInCompliance.Checksum,
                                     PhoneInCompliance.HumidifierSettings,
-                                    PhoneInCompliance.TherapyStartDate
-
+                                    PhoneInCompliance.TherapyStartDate,
+                                    NULL AS TherapyHours7DayAvg, NULL AS TherapyHours30DayAvg, NULL AS Sessions4HoursIn7Days, NULL AS Sessions4HoursIn30Days
                                 FROM    Interaction WITH (NOLOCK)
                                         INNER JOIN @PatientIDs patientIDtable
 						                        ON patientIDtable.ID = Interaction.PatientID

@@ -94,5 +94,115 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal("on", v24[20].PatientSettings.Single().SettingValue);
             Assert.Equal(7, v24[20].PatientSettings.Single().SettingDefinitionId);
         }
+
+        /// <summary>Answers of a questionnaire interaction (QuestionNum 1..n).</summary>
+        internal static int Questionnaire(int patientID, int type, string time, params int[] answers)
+        {
+            int id = Interaction(patientID, type, time);
+            for (int i = 0; i < answers.Length; i++)
+            {
+                StandIn.Sql("INSERT INTO QuestionnaireTest (InteractionID, PatientID, QuestionNum, Answer) VALUES (@p0, @p1, @p2, @p3)", id, patientID, i + 1, answers[i]);
+            }
+
+            return id;
+        }
+
+        [Fact]
+        public void FosqInteractionsComeWithTheirThirtyAnswers()
+        {
+            Questionnaire(20, 3, "2026-02-01", 4, 3, 2, 1);
+            Questionnaire(21, 40, "2026-02-02", 1, 1);
+
+            IDictionary<int, IList<FOSQDT>> company = Export().GetExpressFosqInteractions(1);
+            IDictionary<int, IList<FOSQDT>> listed = Export().GetFosqInteractions(new List<int> { 21 });
+
+            FOSQDT fosq = company[20].Single();
+            Assert.Equal(Encore.DataContainers.InteractionTypes.FOSQ, fosq.InteractionType2);
+            Assert.Equal(ClinicianGuid, fosq.CreatedBy);
+            Assert.Equal(30, fosq.Questions.Count);
+            Assert.Equal(new[] { 4, 3, 2, 1, 0 }, fosq.Questions.Take(5).Select(q => q.Answer));
+            Assert.Single(company);
+            Assert.Empty(listed);
+        }
+
+        [Fact]
+        public void EssInteractionsOfListedPatients()
+        {
+            Questionnaire(20, 40, "2026-02-01", 3, 2, 1, 0, 1, 2, 3, 3);
+            Questionnaire(21, 40, "2026-02-02", 1);
+
+            IDictionary<int, IList<ESSDT>> listed = Export().GetESSInteractions(new List<int> { 20 });
+            IDictionary<int, IList<ESSDT>> company = Export().GetESSInteractions(1);
+
+            Assert.Equal(new[] { 3, 2, 1, 0, 1, 2, 3, 3 }, listed[20].Single().Questions.Select(q => q.Answer));
+            Assert.Equal(new[] { 20, 21 }, company.Keys.OrderBy(k => k));
+        }
+
+        [Fact]
+        public void ShortFosqInteractionsOfListedPatients()
+        {
+            Questionnaire(20, 42, "2026-02-01", 1, 2, 3, 4, 1, 2, 3, 4, 1, 2);
+            Questionnaire(20, 42, "2026-02-03", 4, 4);
+
+            IDictionary<int, IList<ShortFOSQDT>> listed = Export().GetShortFosqInteractions(new List<int> { 20, 21 });
+            IDictionary<int, IList<ShortFOSQDT>> company = Export().GetShortFosqInteractions(1);
+
+            Assert.Equal(2, listed[20].Count);
+            Assert.Contains(listed[20], i => i.Questions.Select(q => q.Answer).SequenceEqual(new[] { 1, 2, 3, 4, 1, 2, 3, 4, 1, 2 }));
+            Assert.Equal(2, company[20].Count);
+        }
+
+        [Fact]
+        public void PatientContactsCarryReasonAndTypeExternalIDsFrom23On()
+        {
+            int id = Interaction(20, 5, "2026-02-01");
+            Guid reason = Guid.NewGuid();
+            StandIn.Sql("INSERT INTO PatientContactType (PatientContactTypeID, CompanyID, Description, ContactTypeGUID, ExternalID) VALUES (1, 1, 'Phone', NEWID(), 'CT-1')");
+            StandIn.Sql("INSERT INTO ContactReason (ContactReasonID, CompanyID, Description, ContactReasonGUID, ExternalID) VALUES (1, 1, 'Mask leak', @p0, 'CR-1')", reason);
+            StandIn.Sql("INSERT INTO PatientContact (InteractionID, CompanyID, PatientContactTypeID, ContactReasonID, ContactDate, Notes) VALUES (@p0, 1, 1, 1, '2026-02-01', 'called')", id);
+
+            PatientContactDT v22 = Export().GetPatientContacts(1, 2, 2)[20].Single();
+            PatientContactDT v23 = Export().GetPatientContacts(new List<int> { 20 }, 2, 3)[20].Single();
+
+            Assert.Equal("Mask leak", v22.ContactReason);
+            Assert.Equal("Phone", v22.ContactType);
+            Assert.Equal("", v22.ContactReasonExternalID);
+            Assert.Equal("called", v23.Notes);
+            Assert.Equal("CR-1", v23.ContactReasonExternalID);
+            Assert.Equal(reason, v23.ContactReasonGUID);
+            Assert.Equal("CT-1", v23.ContactTypeExternalID);
+            Assert.Throws<DataAccessException>(() => Export().GetPatientContacts(1, 1, 9));
+        }
+
+        [Fact]
+        public void PhoneInComplianceWithTheAveragesTheTableHas()
+        {
+            int id = Interaction(20, 4, "2026-02-01");
+            StandIn.Sql("INSERT INTO PhoneInCompliance (InteractionID, CompanyID, TherapyStartDate, TotalBlowerHours, TotalSessions4Hours, TotalTherapyHours, Checksum, HumidifierSettings, TherapyHours7DayAvg, TherapyHours30DayAvg, Sessions4HoursIn7Days, Sessions4HoursIn30Days) VALUES (@p0, 1, '2026-01-01', 120.5, 20, 110.25, 77, 3, 6.5, 5.5, 6, 25)", id);
+
+            PhoneInComplianceDT company = Export().GetPhoneInComplianceInteractions(1)[20].Single();
+            PhoneInComplianceDT listed = Export().GetPhoneInComplianceInteractions(new List<int> { 20 })[20].Single();
+
+            Assert.Equal(110.25, company.TotalTherapyHours);
+            Assert.Equal(77, company.Checksum);
+            Assert.Equal(6.5, company.TherapyHours7DayAverage);
+            Assert.Equal(25, listed.SessionsMoreThan4HoursIn30Days);
+        }
+
+        [Fact]
+        public void PhoneInComplianceWithoutTheAverageColumnsLeavesThemZero()
+        {
+            StandIn.Sql("ALTER TABLE PhoneInCompliance DROP COLUMN TherapyHours7DayAvg; ALTER TABLE PhoneInCompliance DROP COLUMN TherapyHours30DayAvg; ALTER TABLE PhoneInCompliance DROP COLUMN Sessions4HoursIn7Days; ALTER TABLE PhoneInCompliance DROP COLUMN Sessions4HoursIn30Days");
+            int id = Interaction(20, 4, "2026-02-01");
+            StandIn.Sql("INSERT INTO PhoneInCompliance (InteractionID, CompanyID, TotalTherapyHours, Checksum) VALUES (@p0, 1, 42.5, 9)", id);
+
+            PhoneInComplianceDT company = Export().GetPhoneInComplianceInteractions(1)[20].Single();
+            PhoneInComplianceDT listed = Export().GetPhoneInComplianceInteractions(new List<int> { 20 })[20].Single();
+
+            Assert.Equal(42.5, company.TotalTherapyHours);
+            Assert.Equal(0, company.TherapyHours7DayAverage);
+            Assert.Equal(9, listed.Checksum);
+            Assert.Equal(0, listed.SessionsMoreThan4HoursIn7Days);
+        }
     }
 }
