@@ -21,7 +21,7 @@ namespace SqlServerStandIn
         {
             ThreePartNames,
             s => Rx(s, @"(?:\[dbo\]|(?<![\w\]\.])dbo)\s*\.\s*(?=[\[\w""])", ""),                   // dbo. schema
-            s => Rx(s, @"\s+WITH\s*\(\s*(?:NOLOCK|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK|READPAST|NOWAIT|TABLOCKX?|PAGLOCK|XLOCK|INDEX\s*\(\s*[\w\[\]]+\s*\))(?:\s*,\s*(?:NOLOCK|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK|READPAST|NOWAIT|TABLOCKX?|PAGLOCK|XLOCK|INDEX\s*\(\s*[\w\[\]]+\s*\)))*\s*\)", ""),
+            s => Rx(s, @"\s+WITH\s*\(\s*(?:NOLOCK|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK|READPAST|NOWAIT|TABLOCKX?|PAGLOCK|XLOCK|INDEX\s*\(\s*[\w\[\]]+\s*\))(?:\s*,\s*(?:NOLOCK|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK|READPAST|NOWAIT|TABLOCKX?|PAGLOCK|XLOCK|INDEX\s*\(\s*[\w\[\]]+\s*\)))*\s*\)", " "),
             s => Rx(s, @"\s*\(\s*NOLOCK\s*\)", ""),
             s => Rx(s, @"(?<![\w@#$])N(?=')", ""),                                                  // N'..' -> '..'
             s => Rx(s, @"\bISNULL\s*\(", "IFNULL("),
