@@ -7,7 +7,9 @@ using Encore.DAL.SQLServer.EDIBulkExport;
 using Encore.DataContainers.Security;
 using Encore.EDI.DataContainers.EDIClient;
 using Encore.EDI.DataContainers.Types.Interaction;
+using Encore.EDI.DataContainers.Types.DeviceData;
 using Encore.EDI.DataContainers.Types.People;
+using Encore.EDI.DataContainers.Types.Reminder;
 using Encore.Exception;
 using Xunit;
 
@@ -203,6 +205,115 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(0, company.TherapyHours7DayAverage);
             Assert.Equal(9, listed.Checksum);
             Assert.Equal(0, listed.SessionsMoreThan4HoursIn7Days);
+        }
+
+        [Fact]
+        public void ComplianceVicInteractions()
+        {
+            int id = Interaction(20, 8, "2026-02-01");
+            StandIn.Sql("INSERT INTO ComplianceVIC (InteractionID, CompanyID, DaysMoreThan4Hours, Checkcode, ProvidedBy, RecordedBy, StartDateFromDevice) VALUES (@p0, 1, 21, 'AB12', 'device', 'nurse', '2026-01-01')", id);
+
+            ComplianceVICDT company = Export().GetComplianceVICInteractions(1)[20].Single();
+            ComplianceVICDT listed = Export().GetComplianceVICInteractions(new List<int> { 20 })[20].Single();
+
+            Assert.Equal(21, company.DaysMoreThan4Hours);
+            Assert.Equal("AB12", listed.Checkcode);
+            Assert.Equal(new DateTime(2026, 1, 1), listed.StartDateFromDevice);
+        }
+
+        [Fact]
+        public void ComplianceVic90InteractionsOrNoneWithoutTheTable()
+        {
+            int id = Interaction(20, 9, "2026-02-01");
+            StandIn.Sql("INSERT INTO ComplianceVIC90 (InteractionID, CompanyID, VIC90Code, CompliantDays, DaysWithUsage, StartDate, EndDate, Best30StartDate, AverageTherapyHoursPerDay, RangeAchieved) VALUES (@p0, 1, 'V90', 70, 80, '2025-11-01', '2026-01-30', '2025-12-01', 6.25, 1)", id);
+
+            ComplianceVIC90DT company = Export().GetComplianceVIC90Interactions(1)[20].Single();
+            ComplianceVIC90DT listed = Export().GetComplianceVIC90Interactions(new List<int> { 20 })[20].Single();
+            StandIn.Sql("DROP TABLE ComplianceVIC90");
+
+            Assert.Equal((byte?)70, company.CompliantDays);
+            Assert.Equal(6.25, company.AverageTherapyHoursPerDay);
+            Assert.True(listed.RangeAchieved);
+            Assert.Null(listed.Best30EndDate);
+            Assert.Empty(Export().GetComplianceVIC90Interactions(1));
+        }
+
+        [Fact]
+        public void ComplianceInactiveDaysPerPatient()
+        {
+            StandIn.Sql("INSERT INTO PatientComplianceInactiveDays (PatientID, CompanyID, InactiveDayDate) VALUES (20, 1, '2026-01-03'), (20, 1, '2026-01-04'), (21, 1, '2026-01-05')");
+
+            IDictionary<int, IList<DateTime>> company = Export().GetComplianceInactiveDays(1);
+            IDictionary<int, IList<DateTime>> listed = Export().GetComplianceInactiveDays(new List<int> { 21 });
+
+            Assert.Equal(new[] { new DateTime(2026, 1, 3), new DateTime(2026, 1, 4) }, company[20].OrderBy(d => d));
+            Assert.Equal(new DateTime(2026, 1, 5), listed[21].Single());
+            Assert.False(listed.ContainsKey(20));
+        }
+
+        [Fact]
+        public void InteractionStubsOfDownloads()
+        {
+            int download = Interaction(20, 1, "2026-02-01");
+            Interaction(20, 1, "2026-02-02");
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, UnitSerial) VALUES (@p0, 1, 'SN1')", download);
+
+            InteractionBaseDT company = Export().GetInteractionStubs(1)[20].Single();
+            InteractionBaseDT listed = Export().GetInteractionStubs(new List<int> { 20 })[20].Single();
+
+            Assert.Equal(new DateTime(2026, 2, 1), company.InteractionTime);
+            Assert.Equal(company.EntityId, listed.EntityId);
+            Assert.Equal(ClinicianGuid, listed.CreatedBy);
+        }
+
+        [Fact]
+        public void DownloadPrescriptionLinks()
+        {
+            int download = Interaction(20, 1, "2026-02-01");
+            int rx = Interaction(20, 6, "2026-01-01");
+            StandIn.Sql("INSERT INTO DownloadPrescription (DownloadInteractionID, PrescriptionInteractionID, CompanyID) VALUES (@p0, @p1, 1)", download, rx);
+            Guid downloadGuid = Guid.Parse((string)StandIn.Sql("SELECT CAST(InteractionGUID AS NVARCHAR(50)) FROM Interaction WHERE InteractionID = @p0", download));
+
+            DownloadPrescriptionLinkDT company = Export().GetPatientDownloadPrescriptionLinks(1)[20].Single();
+            DownloadPrescriptionLinkDT listed = Export().GetPatientDownloadPrescriptionLinks(new List<int> { 20 }, 1)[20].Single();
+
+            Assert.Equal(downloadGuid, company.DownloadGUID);
+            Assert.Equal(company.PrescriptionGUID, listed.PrescriptionGUID);
+        }
+
+        [Fact]
+        public void RemindersAndTheInteractionsThatResolvedThem()
+        {
+            Guid reminder = Guid.NewGuid();
+            StandIn.Sql("INSERT INTO Reminder (ReminderID, ReminderGUID, PatientID, CompanyID, CreationDate, DueDate, ReminderText, Duration, Increment, CreateById) VALUES (1, @p0, 20, 1, '2026-01-01', '2026-02-01', 'Call back', 2, 1, 10)", reminder);
+            int id = Interaction(20, 5, "2026-02-01");
+            StandIn.Sql("INSERT INTO InteractionTypes (InteractionTypeID, Description) VALUES (5, 'Patient contact')");
+            StandIn.Sql("INSERT INTO InteractionReminders (InteractionID, ReminderID) VALUES (@p0, 1)", id);
+
+            ReminderDT company = Export().GetReminders(1)[20].Single();
+            ReminderDT listed = Export().GetReminders(new List<int> { 20 })[20].Single();
+            ReminderInteractionDT resolved = Export().GetReminderInteractions(1)[20].Single();
+            ReminderInteractionDT listedResolved = Export().GetReminderInteractions(new List<int> { 20 })[20].Single();
+
+            Assert.Equal("Call back", company.ReminderText);
+            Assert.Equal(2, listed.Duration);
+            Assert.Equal(ClinicianGuid, listed.CreatedByGuid);
+            Assert.Equal(reminder, resolved.ReminderGuid);
+            Assert.Equal(resolved.InteractionGuid, listedResolved.InteractionGuid);
+        }
+
+        [Fact]
+        public void NotesWithTheirSenderAndRecipient()
+        {
+            StandIn.Sql("INSERT INTO Notes (NoteGUID, PatientID, NoteTypeID, NoteText, toUserID, fromUserID, DateCreated) VALUES (NEWID(), 20, 1, 'mask refit', -1, 10, '2026-02-01')");
+
+            NoteDT company = Export().GetNotes(1)[20].Single();
+            NoteDT listed = Export().GetNotes(new List<int> { 20 })[20].Single();
+
+            Assert.Equal("mask refit", company.NoteText);
+            Assert.Equal(ClinicianGuid, company.FromUserGuid);
+            Assert.Equal(Guid.Empty, listed.ToUserGuid);
+            Assert.Equal(1, listed.NoteType);
         }
     }
 }
