@@ -560,7 +560,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
 
         /// <summary>
         /// Reads only the row the reader is already on; it never calls Read, so the caller must
-        /// advance the reader first. This is the 2.1 form, where DataType is numeric.
+        /// advance the reader first. This is the 2.1 form; DataType is a type name or its number.
         /// </summary>
         private DeviceSettingsData2DT PopulateDeviceSetting21(IDataReader dr)
         {
@@ -595,7 +595,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                 ret.SettingValue = dr["Value"];
                 // Here DataType holds a number that is cast to ValueFormatTypes. The newer form in
                 // PopulateDeviceSetting holds a type name and goes through MapValueType instead.
-                ret.SettingType = (ValueFormatTypes)Utility.GetSafeInt(dr["DataType"]);
+                ValueFormatTypes settingType;
+                ret.SettingType = Enum.TryParse(Utility.GetSafeString(dr["DataType"]), true, out settingType) ? settingType : (ValueFormatTypes)Utility.GetSafeInt(dr["DataType"]);
             }
             catch (System.Exception ex)
             {

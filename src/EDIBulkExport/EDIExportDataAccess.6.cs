@@ -492,6 +492,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                         INNER JOIN Prescriptions WITH (NOLOCK) ON Prescriptions.PrescriptionID = PrescriptionSettings.PrescriptionID
 			                            INNER JOIN Interaction WITH (NOLOCK) ON Prescriptions.CompanyID = Interaction.CompanyID
 								                                          AND Prescriptions.InteractionID = Interaction.InteractionID
+                                        INNER JOIN @PatientIDs patientIDtable ON patientIDtable.ID = Interaction.PatientID
                                         INNER JOIN UnitMode WITH (NOLOCK) ON UnitMode.UnitModeID = PrescriptionSettings.UnitModeID
 	                            WHERE   Interaction.CompanyID = @CompanyID
 	                            ORDER BY PrescriptionSettings.PrescriptionID, PrescriptionSettings.Rank";

@@ -315,5 +315,78 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(Guid.Empty, listed.ToUserGuid);
             Assert.Equal(1, listed.NoteType);
         }
+
+        /// <summary>
+        /// A device prescription of patient 20: the interaction, the prescription (id 1), a history row, and settings
+        /// definitions 1 (Epap low, 2nd generation), 7 (ramp, Integer) and 8 (mode text, String).
+        /// </summary>
+        internal static int DevicePrescription(string table = "Prescriptions")
+        {
+            int id = Interaction(20, 6, "2026-01-10");
+            StandIn.Sql("INSERT INTO Devices (DeviceID, DeviceCode) VALUES (3, 'DEV-3')");
+            StandIn.Sql("INSERT INTO CircuitTypes (CircuitTypeID, Description) VALUES (1, 'Single limb')");
+            StandIn.Sql("INSERT INTO UnitMode (UnitModeID, Mode, Attribute) VALUES (2, 'CPAP', 'Fixed')");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID, SettingCode, DataType) VALUES (4, 'EPAP_LO', 'Float'), (7, 'RAMP', 'Integer'), (8, 'MODE', 'String')");
+            StandIn.Sql("INSERT INTO " + table + " (PrescriptionID, InteractionID, CompanyID, DeviceID, PrescribedBy, Comments, SerialNumber, UnitModelNumber, CheckSum, UnitModeID"
+                + (table == "Prescriptions" ? ", CircuitTypeID, PrescriptionStateID" : "") + ") VALUES (1, @p0, 1, 3, 10, 'nightly', 'SN-1', 'M-1', 99, 2" + (table == "Prescriptions" ? ", 1, 2" : "") + ")", id);
+            StandIn.Sql("INSERT INTO " + (table == "Prescriptions" ? "PrescriptionHistory" : "PrescriptionHistory_Old") + " (PrescriptionID, PrescriptionTypeID, ActionDate) VALUES (1, 1, '2026-01-10')");
+            return id;
+        }
+
+        [Fact]
+        public void ThirdGenerationDevicePrescriptionsWithSettingsAndHistories()
+        {
+            DevicePrescription();
+            StandIn.Sql("INSERT INTO PrescriptionSettings (PrescriptionSettingsID, PrescriptionID, UnitModeID, Rank) VALUES (5, 1, 2, 1)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionSettingsID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 4, 6.5)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionSettingsID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 7, 15)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsString (PrescriptionSettingsID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 8, 'auto')");
+
+            var company = (DevicePrescription3DT)Export().GetDevicePrescriptions(1, 2, 4)[20].Single();
+            var listed = (DevicePrescription3DT)Export().GetDevicePrescriptions(new List<int> { 20 }, 3, 0)[20].Single();
+
+            Assert.Equal("DEV-3", company.DeviceCode);
+            Assert.Equal("Single limb", company.CircuitType);
+            Assert.Equal(ClinicianGuid, company.PrescribedBy);
+            Assert.Equal(1, (int)company.PrescriptionHistories.Single().PrescriptionType);
+            PrescriptionSettingsDataDT settings = company.Settings.Single();
+            Assert.Equal("CPAP", settings.UnitMode);
+            Assert.Equal(new[] { "EPAP_LO", "MODE", "RAMP" }, settings.DeviceSettings.Select(d => d.SettingCode).OrderBy(c => c));
+            Assert.Equal(typeof(int), settings.DeviceSettings.Single(d => d.SettingCode == "RAMP").ValueType);
+            Assert.Equal(3, listed.Settings.Single().DeviceSettings.Count);
+            Assert.Equal("SN-1", listed.SerialNumber_LotNumber);
+        }
+
+        [Fact]
+        public void SecondGenerationDevicePrescriptionsMapEpapAndValueTypes()
+        {
+            DevicePrescription();
+            StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (1, 4, 6.5)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (1, 7, 15)");
+
+            var company = (DevicePrescription2DT)Export().GetDevicePrescriptions(1, 2, 2)[20].Single();
+            var listed = (DevicePrescription2DT)Export().GetDevicePrescriptions(new List<int> { 20 }, 2, 3)[20].Single();
+
+            Assert.Equal(3, company.DeviceID);
+            Assert.Equal(99, company.CheckSum);
+            DeviceSettingsData2DT epap = company.Settings.Single(d => d.PrescriptionSettingsDefinitionId == Encore.EDI.DataContainers.Types.Interaction.DeviceSettingType.Epap);
+            Assert.Equal(ValueFormatTypes.Float, epap.SettingType);
+            Assert.Equal(ValueFormatTypes.Integer, listed.Settings.Single(d => (int)d.PrescriptionSettingsDefinitionId == 7).SettingType);
+            Assert.Single(listed.PrescriptionHistories);
+            Assert.Throws<DataAccessException>(() => Export().GetDevicePrescriptions(1, 1, 0));
+        }
+
+        [Fact]
+        public void DataDrivenConversionReadsTheOldPrescriptionTables()
+        {
+            DevicePrescription("Prescriptions_Old");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsInt_Old (PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (1, 7, 12)");
+
+            var rx = (DevicePrescription2DT)Export().GetDevicePrescriptions_DataDrivenConversion(20)[20].Single();
+
+            Assert.Equal("nightly", rx.Comments);
+            Assert.Equal(12L, Convert.ToInt64(rx.Settings.Single().SettingValue));
+            Assert.Equal(new DateTime(2026, 1, 10), rx.PrescriptionHistories.Single().ActionDate);
+        }
     }
 }
