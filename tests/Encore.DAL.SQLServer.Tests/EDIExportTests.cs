@@ -388,5 +388,86 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(12L, Convert.ToInt64(rx.Settings.Single().SettingValue));
             Assert.Equal(new DateTime(2026, 1, 10), rx.PrescriptionHistories.Single().ActionDate);
         }
+
+        [Fact]
+        public void EquipmentPrescriptionsOfEachSchemaAndTheDataDrivenConversion()
+        {
+            Guid mask = Guid.NewGuid();
+            StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description) VALUES (1, @p0, 1, 1, 'Full face mask')", mask);
+            int id = Interaction(20, 7, "2026-01-12");
+            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, CompanyID, EquipmentID, PrescribedBy, Comments, SerialNumber) VALUES (@p0, 1, 1, 10, 'size M', 'LOT-7')", id);
+            int old = Interaction(20, 7, "2025-01-12");
+            StandIn.Sql("INSERT INTO Prescriptions_Old (InteractionID, CompanyID, EquipmentID, PrescribedBy, Comments, SerialNumber) VALUES (@p0, 1, 1, 10, 'size S', 'LOT-1')", old);
+
+            AccessoryPrescriptionDT v22 = Export().GetEquipmentPrescriptions(1, 2, 2)[20].Single();
+            AccessoryPrescriptionDT v23 = Export().GetEquipmentPrescriptions(new List<int> { 20 }, 2, 3)[20].Single();
+            AccessoryPrescriptionDT converted = Export().GetEquipmentPrescriptions_DataDrivenConversion(20).Single();
+
+            Assert.Equal("Full face mask", v22.Description);
+            Assert.Equal(Encore.DataContainers.EquipmentType.Mask, v22.EquipmentType2);
+            Assert.Equal(ClinicianGuid, v22.PrescribedBy);
+            Assert.Equal(mask, v23.EquipmentGUID);
+            Assert.Equal("LOT-7", v23.SerialNumber_LotNumber);
+            Assert.Equal("size S", converted.Comments);
+        }
+
+        /// <summary>A download interaction of patient 20 with its therapy data in the warehouse.</summary>
+        internal static int TherapyDownload(byte[] data, Compression.CompressionTypes compression, bool compressed)
+        {
+            int id = Interaction(20, 1, "2026-02-01");
+            StandIn.Sql("INSERT INTO DownloadSources (DownloadSourceID, Description) VALUES (2, 'Internet')");
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
+            StandIn.Sql("EncoreWarehouse", "INSERT INTO TherapyDataRepository (CompanyID, InteractionID, Version, SerializedType, TherapyData, CompressionTypeID, Compressed) VALUES (1, @p0, 3, 20, @p1, @p2, @p3)",
+                id, compressed || compression != Compression.CompressionTypes.Raw ? Compression.Compression.Compress(data, Compression.CompressionTypes.GZip) : data, (int)compression, compressed);
+            return id;
+        }
+
+        [Fact]
+        public void TherapyDownloadsAreDecompressedForEachSchema()
+        {
+            byte[] data = { 1, 2, 3, 4, 5 };
+            int id = TherapyDownload(data, Compression.CompressionTypes.GZip, true);
+
+            TherapyDownloadsDT v21 = Export().GetPatientTherapyData(20, 2, 1);
+            TherapyDownloadsDT v22 = Export().GetPatientTherapyData(20, 2, 2);
+
+            DownloadDT download = v22.Downloads.Single();
+            Assert.Equal(PatientGuid, v22.PatientGuid);
+            Assert.Equal(data, download.TherapyData);
+            Assert.Equal("SN-9", download.DeviceSerial);
+            Assert.Equal(Zentevik.Obtedex.TherapyDataContainers.Base.TransportTypes.Internet, download.TransportSource);
+            Assert.Equal(id, download.DownloadInteractionID);
+            Assert.Equal(data, v21.Downloads.Single().TherapyData);
+        }
+
+        [Fact]
+        public void RawTherapyDataIsRejectedFrom22On()
+        {
+            TherapyDownload(new byte[] { 9 }, Compression.CompressionTypes.Raw, false);
+
+            Assert.Equal(new byte[] { 9 }, Export().GetPatientTherapyData(20, 2, 1).Downloads.Single().TherapyData);
+            Assert.Throws<DataAccessException>(() => Export().GetPatientTherapyData(20, 2, 3));
+        }
+
+        [Fact]
+        public void WaveFormsPerDownloadAndSession()
+        {
+            int id = Interaction(20, 1, "2026-02-01");
+            var channel = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel
+            {
+                ChannelInfo = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannelInfo { StartTime = new DateTime(2026, 2, 1, 22, 0, 0), SamplesPerSecond = 5 },
+                Samples = new[] { 1.5f, 2.5f }
+            };
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.ImEncoreVersioned blob = null;
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.EncoreTypeSerializer.Serialize(7, channel, ref blob);
+            StandIn.Sql("EncoreWarehouse", "INSERT INTO WaveForms (CompanyID, InteractionID, AppSessionID, PeriodicChannelTypeID, WaveFormData, Version, SerializedType, CompressionTypeID) VALUES (1, @p0, 7, 1, @p1, @p2, @p3, 3)",
+                id, Compression.Compression.Compress(blob.SerializedData, Compression.CompressionTypes.GZip), blob.Version, (int)blob.VersionedType);
+
+            IDictionary<int, IDictionary<uint, List<Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.Channel>>> waveForms = Export().GetWaveFormData(20, 2, 4);
+
+            var read = (Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)waveForms[id][7].Single();
+            Assert.Equal(new[] { 1.5f, 2.5f }, read.Samples);
+            Assert.Equal(5, read.ChannelInfo.SamplesPerSecond);
+        }
     }
 }

@@ -15,4 +15,4 @@ CREATE TABLE TherapyDataRepository (CompanyID INT NOT NULL, InteractionID INT NO
     TherapyData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, Compressed BIT NOT NULL DEFAULT 0, PRIMARY KEY (CompanyID, InteractionID));
 CREATE TABLE WaveForms (CompanyID INT NOT NULL, InteractionID INT NOT NULL, AppSessionID BIGINT NOT NULL, PeriodicChannelTypeID TINYINT NOT NULL,
     WaveFormData VARBINARY(MAX) NULL, Version INT NOT NULL, SerializedType TINYINT NOT NULL, CompressionTypeID TINYINT NOT NULL,
-    PRIMARY KEY (CompanyID, InteractionID, AppSessionID, PeriodicChannelTypeID));
+    Compressed BIT NOT NULL DEFAULT 0, PRIMARY KEY (CompanyID, InteractionID, AppSessionID, PeriodicChannelTypeID));
