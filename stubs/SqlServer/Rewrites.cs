@@ -429,6 +429,7 @@ namespace SqlServerStandIn
                         }
                     }
                     if (first == null) first = t;
+                    else if (first == "CREATE" && prev == "CREATE" && t == "TABLE") first = "CREATE TABLE"; // a table ends at its ")": the batch goes on
                     else if (depth == 0 && (t == "VALUES" || t == "SELECT" || t == "DEFAULT" || t == "EXEC")) sawBody = true;
                     prev = t;
                 }
