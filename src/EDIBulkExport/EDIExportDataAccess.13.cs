@@ -624,7 +624,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
 
                 using (ISqlCommandWrapper command = DBEncore.CreateCommand(CommandType.Text, sql))
                 {
-                    command.AddInParameter("@companyID", SqlDbType.Int, companyID);
+                    command.AddInParameter("@CompanyID", SqlDbType.Int, companyID);
 
                     using (IDataReader reader = DBEncore.GetDataReader(command))
                     {

@@ -47,7 +47,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                     WHERE	[Role].RoleID = 1 AND Person.CompanyID = @CompanyID";
                 using (ISqlCommandWrapper wrapper = this.DBEncore.CreateCommand(CommandType.Text, sql))
                 {
-                    wrapper.AddInParameter("@companyID", SqlDbType.Int, companyID);
+                    wrapper.AddInParameter("@CompanyID", SqlDbType.Int, companyID);
                     // The query can match more than one user for the company. Only the first row
                     // returned is used, and with no ORDER BY, which of several users comes first
                     // is up to the server. If no row matches, null is returned, not an exception.

@@ -6,6 +6,8 @@ using System.Threading;
 using Encore.DAL.SQLServer.EDIBulkExport;
 using Encore.DataContainers.Security;
 using Encore.EDI.DataContainers.EDIClient;
+using Encore.EDI.DataContainers.Types.BusinessUnits;
+using Encore.EDI.DataContainers.Types.Insurance;
 using Encore.EDI.DataContainers.Types.Interaction;
 using Encore.EDI.DataContainers.Types.DeviceData;
 using Encore.EDI.DataContainers.Types.People;
@@ -28,12 +30,12 @@ namespace Encore.DAL.SQLServer.Tests
         {
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME')", Guid.NewGuid());
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, Address1, City, HomePhone, Email) VALUES (1, 1, '1 Main St', 'Ottawa', '555-0120', 'pat@acme.test'), (2, 1, NULL, 'Hull', '555-0121', NULL), (3, 1, '9 Lab Rd', 'Ottawa', NULL, NULL)");
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, TimeZoneID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 1, 3, 2, 4, @p0, 'Main Office', '2025-01-01', 'OFF-1'), (2, 1, 3, 3, 4, @p1, 'Sleep Lab', '2025-01-01', 'LAB-2')", Guid.NewGuid(), Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, TimeZoneID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 1, 3, 1, 4, @p0, 'Main Office', '2025-01-01', 'OFF-1'), (2, 1, 3, 2, 4, @p1, 'Sleep Lab', '2025-01-01', 'LAB-2')", Guid.NewGuid(), Guid.NewGuid());
             StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Administrator'), (2, 'Clinician'), (3, 'Physician'), (4, 'ClinicalAssistant'), (5, 'OfficeAdministrator')");
             StandIn.Sql("INSERT INTO Gender (GenderID, Description) VALUES (0, 'None'), (1, 'Male'), (2, 'Female')");
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, Title) VALUES (10, @p0, 1, 1, 'Nina', 'Nurse', 'RN')", ClinicianGuid);
             StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID, ExternalID) VALUES (10, 'nurse', 1, 'U-10')");
-            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (10, 2), (10, 5)");
+            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (10, 1), (10, 5)");
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, ContactInformationID, GenderID, MaritalStatusID, FirstName, MiddleName, LastName, BirthDate) VALUES (20, @p0, 1, 1, 1, 2, 2, 'Pat', 'Q', 'Brown', '1960-05-04'), (21, @p1, 1, 1, 2, 1, 0, 'Al', NULL, 'Adams', NULL)",
                 PatientGuid, Guid.NewGuid());
             StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, ClinicianID, SleepDrID, SleepLabID, PatientUUID, DateCreated, Active, StartOfDayHour, PatientPreferredContactMethodID, LowSaturationThreshold) VALUES (20, 1, 10, -1, 2, 'P-20', '2025-12-01', 1, 8, 2, 88), (21, 1, 10, -1, -1, 'P-21', '2025-12-01', 0, 0, 0, NULL)");
@@ -468,6 +470,194 @@ namespace Encore.DAL.SQLServer.Tests
             var read = (Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)waveForms[id][7].Single();
             Assert.Equal(new[] { 1.5f, 2.5f }, read.Samples);
             Assert.Equal(5, read.ChannelInfo.SamplesPerSecond);
+        }
+
+        [Fact]
+        public void EquipmentContainersAndAccessoryMappings()
+        {
+            StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description, ExternalID) VALUES (1, NEWID(), 1, 3, 'Filter', 'EQ-1')");
+            int id = Interaction(20, 7, "2026-01-12");
+            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, CompanyID, EquipmentID) VALUES (@p0, 1, 1)", id);
+
+            Encore.EDI.DataContainers.Types.Prescription.Equipment v22 = Export().GetAllEquipmentDataContainers(1, 2, 2).Single();
+            Encore.EDI.DataContainers.Types.Prescription.Equipment v23 = Export().GetAllEquipmentDataContainers(1, 2, 3).Single();
+            AccessoryMapping mapping = Export().GetAccessoryMappingList(new List<int> { 20 }, 1, 2, 4).Single();
+
+            Assert.Equal("Filter", v22.Description);
+            Assert.Equal("", v22.ExternalID);
+            Assert.Equal("EQ-1", v23.ExternalID);
+            Assert.Equal(Encore.DataContainers.EquipmentType.Accessory, mapping.EquipmentType);
+            Assert.Equal("EQ-1", mapping.ExternalID);
+        }
+
+        [Fact]
+        public void OfficeMappingsAndContainers()
+        {
+            IList<FacilityMapping> v23 = Export().GetOfficeMappingList(new List<int> { 20 }, 1, 2, 3);
+            IList<FacilityMapping> v24 = Export().GetOfficeMappingList(new List<int> { 20 }, 1, 2, 4);
+            var all = Export().GetAllOfficeDataContainers(1, 2, 4);
+            var listed = Export().GetOfficeDataContainers(new List<int> { 1 }, 1, 2, 2);
+
+            Assert.Equal("Main Office", v23.Single().Name);
+            Assert.Equal("", v23.Single().ExternalID);
+            Assert.Equal("OFF-1", v24.Single().ExternalID);
+            Assert.Contains(all, o => o.OfficeName == "Main Office" && o.ExternalID == "OFF-1" && o.City == "Ottawa");
+            Assert.Equal("Main Office", listed.Single().OfficeName);
+            Assert.Equal("", listed.Single().ExternalID);
+        }
+
+        [Fact]
+        public void ClinicianMappingsAndContainersWithTheirRoles()
+        {
+            ClinicianMapping mapping = Export().GetClinicianMappingList(new List<int> { 20 }, 1, 2, 4).Single();
+            Encore.EDI.DataContainers.Types.People.Clinician all = Export().GetAllClinicianDataContainers(1, 2, 4).Single();
+            Encore.EDI.DataContainers.Types.People.Clinician listed = Export().GetClinicianDataContainers(new List<int> { 10 }, 1, 2, 3).Single();
+
+            Assert.Equal(ClinicianGuid, mapping.ClinicianGUID);
+            Assert.Equal("U-10", mapping.ExternalID);
+            Assert.Equal("nurse", all.UserName);
+            Assert.Equal(new[] { 1, 5 }, all.UserRoles.Select(r => (int)r));
+            Assert.Equal("U-10", all.ExternalID);
+            Assert.Equal("", listed.ExternalID);
+            Assert.Equal(2, listed.UserRoles.Count);
+        }
+
+        [Fact]
+        public void ClinicalAssistantMappingsAndContainers()
+        {
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName) VALUES (11, NEWID(), 1, 1, 'Cal', 'Assist')");
+            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID, ExternalID) VALUES (11, 'assist', 1, 'U-11')");
+            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (11, 8)");
+            Interaction(20, 5, "2026-02-01", 11);
+
+            ClinicalAssistantMapping mapping = Export().GetClinicalAssistantMappingList(new List<int> { 20 }, 1, 2, 4).Single();
+            ClinicalAssistant all = Export().GetAllClinicalAssistantDataContainers(1, 2, 4).Single();
+            ClinicalAssistant listed = Export().GetClinicalAssistantDataContainers(new List<int> { 11 }, 1, 2, 2).Single();
+
+            Assert.Equal("Assist", mapping.LastName);
+            Assert.Equal("assist", all.UserName);
+            Assert.Single(all.UserRoles);
+            Assert.Equal("Cal", listed.FirstName);
+        }
+
+        [Fact]
+        public void UserMappingsAndContainersAreTheOtherUsersButTheSystemAdministrator()
+        {
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName) VALUES (12, NEWID(), 1, 1, 'Root', 'Admin'), (14, NEWID(), 1, 1, 'Cleo', 'Clerk')");
+            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID, ExternalID) VALUES (12, 'ENCOREADMIN', 1, NULL), (14, 'clerk', 1, 'U-14')");
+            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (12, 6), (14, 6)");
+
+            IList<UserMapping> mappings = Export().GetUserMappingList(new List<int> { 20 }, 1, 2, 4);
+            IList<Encore.EDI.DataContainers.Types.People.User> all = Export().GetAllUserDataContainers(1, 2, 3);
+            IList<Encore.EDI.DataContainers.Types.People.User> listed = Export().GetUserDataContainers(new List<int> { 10 }, 1, 2, 4);
+
+            Assert.Equal("Clerk", mappings.Single().LastName);
+            Assert.Equal("U-14", mappings.Single().ExternalID);
+            Assert.Equal("clerk", all.Single().UserName);
+            Assert.Equal("nurse", listed.Single().UserName);
+            Assert.Equal(new[] { 1, 5 }, listed.Single().UserRoles.Select(r => (int)r));
+        }
+
+        [Fact]
+        public void PhysicianMappingsAndContainers()
+        {
+            StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, City, WorkPhone) VALUES (4, 1, 'Kanata', '555-0199')");
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, ContactInformationID, FirstName, LastName, Title) VALUES (30, NEWID(), 1, 4, 'Dan', 'Doctor', 'MD')");
+            StandIn.Sql("INSERT INTO Physician (PhysicianID, CompanyID, SpecialtyID, UPIN, HospitalAffiliation) VALUES (30, 1, 1, 'UP-30', 'General')");
+            StandIn.Sql("INSERT INTO PhysicianSpecialty (SpecialtyID, Description) VALUES (1, 'Sleep medicine')");
+            StandIn.Sql("INSERT INTO CompanyPhysicians (CompanyID, PersonID, ExternalID) VALUES (1, 30, 'PH-30')");
+            StandIn.Sql("UPDATE Patient SET SleepDrID = 30 WHERE PatientID = 20");
+
+            PhysicianMapping v22 = Export().GetPhysicianMappingList(new List<int> { 20 }, 1, 2, 2).Single();
+            PhysicianMapping v23 = Export().GetPhysicianMappingList(new List<int> { 20 }, 1, 2, 3).Single();
+            Encore.EDI.DataContainers.Types.People.Physician all = Export().GetAllPhysicianDataContainers(1, 2, 4).Single();
+            Encore.EDI.DataContainers.Types.People.Physician listed = Export().GetPhysicianDataContainers(new List<int> { 30 }, 1, 2, 2).Single();
+
+            Assert.Equal("UP-30", v22.Upin);
+            Assert.Equal("PH-30", v23.ExternalID);
+            Assert.Equal("Sleep medicine", all.Specialty);
+            Assert.Equal("Kanata", all.City);
+            Assert.Equal("PH-30", all.CompanyPhysicianExternalID);
+            Assert.Equal("Doctor", listed.LastName);
+        }
+
+        [Fact]
+        public void SleepLabMappingsAndContainers()
+        {
+            StandIn.Sql("INSERT INTO CompanySleepLabs (CompanyID, SleepLabID, ExternalID) VALUES (1, 2, 'SL-2')");
+
+            FacilityMapping v22 = Export().GetSleepLabMappingList(new List<int> { 20 }, 1, 2, 2).Single();
+            FacilityMapping v23 = Export().GetSleepLabMappingList(new List<int> { 20 }, 1, 2, 3).Single();
+            var all = Export().GetAllSleepLabDataContainers(1, 2, 4).Single();
+            var listed = Export().GetSleepLabDataContainers(new List<int> { 2 }, 1, 2, 1).Single();
+
+            Assert.Equal("Sleep Lab", v22.Name);
+            Assert.Equal("SL-2", v23.ExternalID);
+            Assert.Equal("LAB-2", all.CompanySleepLabExternalID);
+            Assert.Equal("Sleep Lab", listed.SleepLabName);
+        }
+
+        [Fact]
+        public void InsuranceProviderMappingsAndContainers()
+        {
+            Guid provider = Guid.NewGuid();
+            StandIn.Sql("INSERT INTO InsuranceProvider (InsuranceProviderID, InsuranceProviderGUID, CompanyID, Name, PlanName, ExternalID, ContactInformationID, ContactName) VALUES (1, @p0, 1, 'Blue Shield', 'Gold', 'INS-1', 3, 'Ivy')", provider);
+            StandIn.Sql("UPDATE Patient SET InsuranceProviderID1 = 1 WHERE PatientID = 20");
+
+            FacilityMapping v22 = Export().GetInsuranceProviderMappingList(new List<int> { 20 }, 1, 2, 2).Single();
+            FacilityMapping v23 = Export().GetInsuranceProviderMappingList(new List<int> { 20 }, 1, 2, 3).Single();
+            var all = Export().GetAllInsuranceProviderDataContainers(1, 2, 4).Single();
+            var listed = Export().GetInsuranceProviderDataContainers(new List<int> { 1 }, 1, 2, 2).Single();
+
+            Assert.Equal(provider, v22.FacilityGUID);
+            Assert.Equal("INS-1", v23.ExternalID);
+            Assert.Equal("Gold", all.PlanName);
+            Assert.Equal("INS-1", all.ExternalID);
+            Assert.Equal("Blue Shield", listed.Name);
+        }
+
+        [Fact]
+        public void PatientMappingsAndTheirCount()
+        {
+            IList<PatientMapping> mappings = Export().GetPatientMappingList(new List<int> { 20, 21 }, 1);
+            int count = Export().GetExpressMappingPatientCount(1);
+
+            Assert.Equal(2, mappings.Count);
+            PatientMapping pat = mappings.Single(m => m.PatientID == 20);
+            Assert.Equal(PatientGuid, pat.PatientGUID);
+            Assert.Equal(ClinicianGuid, pat.ClinicianGUID);
+            Assert.Equal("P-20", pat.FacilityPatientID);
+            Assert.Equal(2, count);
+        }
+
+        [Fact]
+        public void DeviceTrialAndDeviceStatus()
+        {
+            StandIn.Sql("INSERT INTO DeviceTrialStatus (SerialNumber, UnitModel, TotalAutoTrialDays, AutoTrialRxDaysIssued, AutoTrialRxDaysUsed, IsInAutoTrialMode) VALUES ('SN-1', 'M-1', 30, 14, 3, 1)");
+            StandIn.Sql("INSERT INTO DeviceStatus (SerialNumber, UnitModel, TotalAutoTrialDays, AutoTrialRxDaysUsed, GPAPCapable) VALUES ('SN-2', 'M-2', 10, 2, 1)");
+
+            AutoIQTrialStatusDT trial = Export().GetAutoIQTrialStatusData().Single();
+            DeviceStatusDT status = Export().GetDeviceStatusData().Single();
+            StandIn.Sql("DROP TABLE DeviceStatus");
+
+            Assert.Equal((ushort)30, trial.TotalAutoTrialDays);
+            Assert.Equal((byte)3, trial.AutoTrialRxdaysUsed);
+            Assert.True(trial.IsInAutoTrialMode);
+            Assert.Equal("SN-2", status.SerialNumber);
+            Assert.True(status.GPAPCapable);
+            Assert.Empty(Export().GetDeviceStatusData());
+        }
+
+        [Fact]
+        public void OfficeAdministratorAndClinicianOfACompany()
+        {
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName) VALUES (13, NEWID(), 1, 1, 'Cy', 'Chief')");
+            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID) VALUES (13, 'chief', 1); INSERT INTO PersonRole (PersonID, RoleID) VALUES (13, 5)");
+            StandIn.Sql("DELETE FROM PersonRole WHERE PersonID = 10 AND RoleID = 5");
+
+            Assert.Equal("chief", Export().GetOfficeAdminUserForCompany(1));
+            Assert.Equal("nurse", Export().GetClinicianForCompany(1));
+            Assert.Null(Export().GetOfficeAdminUserForCompany(2));
         }
     }
 }

@@ -225,9 +225,9 @@ CREATE TABLE DeviceStatus (SerialNumber NVARCHAR(50) NOT NULL, UnitModel NVARCHA
     ContinuousTherapyHoursAchieved BIT NULL, IsInCPAPCheckMode BIT NULL, IsInAutoTrialMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
     BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, CPAPCheckCapable BIT NULL, GPAPCapable BIT NULL, AutoModeCapable BIT NULL,
     SuperComplianceCapable BIT NULL);
--- Clinicians: people of a company holding the clinician role (2)
+-- Clinicians: people of a company holding the clinician role (RoleID 1, as the export's T-SQL numbers it)
 CREATE VIEW vClinicianProfiles AS
 SELECT p.PersonID, p.PersonID AS ClinicianID, p.PersonGUID, p.CompanyID, p.FirstName, p.LastName, p.MiddleName, p.Title, p.DateUpdated, p.Deleted,
     o.OfficeGUID, u.ExternalID
-FROM Person p JOIN PersonRole pr ON pr.PersonID = p.PersonID AND pr.RoleID = 2 LEFT JOIN Office o ON o.OfficeID = p.OfficeID
+FROM Person p JOIN PersonRole pr ON pr.PersonID = p.PersonID AND pr.RoleID = 1 LEFT JOIN Office o ON o.OfficeID = p.OfficeID
     LEFT JOIN Users u ON u.UserID = p.PersonID;
