@@ -397,7 +397,7 @@ namespace SqlServerStandIn
                     if (t == ")") { depth--; prev = t; continue; }
                     if (depth == 0 && t == "CASE") cases++;
                     else if (depth == 0 && t == "END" && cases > 0) cases--;
-                    else if (depth == 0 && (t == "END" || t == "ELSE") && first != "CREATE")
+                    else if (depth == 0 && cases == 0 && (t == "END" || t == "ELSE") && first != "CREATE")
                     {
                         // control-of-flow: END and ELSE stand alone, so IF ... BEGIN ... END ELSE ... can be run block by block
                         var before = part.Substring(start, toks[k].Index - start).Trim();
