@@ -466,10 +466,17 @@ namespace Encore.DAL.SQLServer.Tests
                 id, Compression.Compression.Compress(blob.SerializedData, Compression.CompressionTypes.GZip), blob.Version, (int)blob.VersionedType);
 
             IDictionary<int, IDictionary<uint, List<Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.Channel>>> waveForms = Export().GetWaveFormData(20, 2, 4);
+            StandIn.Sql("EncoreWarehouse", "DELETE FROM WaveForms");
+            int old = Interaction(20, 1, "2025-02-01");
+            byte[] channelList = blob.SerializedData.Take(4).Concat(BitConverter.GetBytes(1)).Concat(blob.SerializedData.Skip(4)).ToArray();
+            StandIn.Sql("EncoreWarehouse", "INSERT INTO WaveForms (CompanyID, InteractionID, AppSessionID, PeriodicChannelTypeID, WaveFormData, Version, SerializedType, CompressionTypeID, Compressed) VALUES (1, @p0, 3, 1, @p1, 1, 20, 0, 0)",
+                old, channelList);
+            IDictionary<int, IDictionary<uint, List<Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.Channel>>> v21 = Export().GetWaveFormData(20, 2, 1);
 
             var read = (Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)waveForms[id][7].Single();
             Assert.Equal(new[] { 1.5f, 2.5f }, read.Samples);
             Assert.Equal(5, read.ChannelInfo.SamplesPerSecond);
+            Assert.Equal(new[] { 1.5f, 2.5f }, ((Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)v21[old][3].Single()).Samples);
         }
 
         [Fact]
