@@ -17,5 +17,20 @@ namespace Encore.DataContainers
                     return TherapyModes.Unknown;
             }
         }
+
+        public static UnitModes MapTherapyModes(TherapyModes therapyMode)
+        {
+            switch (therapyMode)
+            {
+                case TherapyModes.CPAP:
+                    return UnitModes.CPAP;
+                case TherapyModes.AutoCPAP:
+                    return UnitModes.AutoCPAP;
+                case TherapyModes.BiLevel:
+                    return UnitModes.BiLevel;
+                default:
+                    return UnitModes.Unknown;
+            }
+        }
     }
 }

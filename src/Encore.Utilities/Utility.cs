@@ -211,5 +211,20 @@ namespace Encore.Utilities
             DateTime parsed;
             return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
         }
+
+        public static bool? GetSafeNullableBoolean(this object value)
+        {
+            return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
+        }
+
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        public static uint GetSafeUint(this object value)
+        {
+            return (uint)GetSafeInt64(value);
+        }
     }
 }

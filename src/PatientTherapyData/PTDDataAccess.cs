@@ -1653,7 +1653,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
         }
 
 	      /// <summary>
-	      /// Converts stored DownloadSourceID values 1 to 6 into transport types, and any other
+	      /// Converts stored DownloadSourceID values (DalTransportTypes) into transport types, and any other
 	      /// value into Unknown. These IDs need to stay in agreement with the mapping the save path
 	      /// uses through mapTransportType, or loaded downloads will report the wrong transport.
 	      /// </summary>
@@ -1664,24 +1664,21 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
 
       switch (downloadSourceID)
         {
-            case 1:
+            case (int)DalTransportTypes.USB:
         tt = TransportTypes.USB;
         break;
-            case 2:
-                tt = TransportTypes.SerialCable;
+            case (int)DalTransportTypes.Modem:
+                tt = TransportTypes.Serial;
                 break;
-            case 3:
-                tt = TransportTypes.Cellular;
+            case (int)DalTransportTypes.Network:
+                tt = TransportTypes.Ethernet;
                 break;
-            case 4:
-                tt = TransportTypes.EncoreAnywhere;
+            case (int)DalTransportTypes.ManualImport:
+                tt = TransportTypes.SmartCard;
                 break;
-            case 5:
-                tt = TransportTypes.ExpressCard;
+            case (int)DalTransportTypes.Hosting:
+                tt = TransportTypes.RoHIAPI;
                 break;
-      case 6:
-        tt = TransportTypes.BluetoothUSB;
-        break;
             default:
         tt = TransportTypes.Unknown;
                 break;

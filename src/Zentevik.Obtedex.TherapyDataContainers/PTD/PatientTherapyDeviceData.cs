@@ -27,6 +27,8 @@ namespace Zentevik.Obtedex.TherapyDataContainers.PTD
 
         public DateTime EndRange { get; set; }
 
+        public IList<TherapySession> Sessions { get; set; }
+
         public IDictionary<uint, List<Channel>> ChannelSets { get; set; }
     }
 }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Encore.DataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
+using Zentevik.Obtedex.TherapyDataContainers.PSTD.V4;
+using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
 
 namespace Zentevik.Obtedex.TherapyDataContainers.Serialization
 {
@@ -19,6 +22,8 @@ namespace Zentevik.Obtedex.TherapyDataContainers.Serialization
                 writer.Write(session.Information.StartTime.ToBinary());
                 writer.Write(session.Information.EndTime.ToBinary());
                 writer.Write(session.Suspect);
+                SessionInfoV6 information = session.Information as SessionInfoV6;
+                writer.Write((int)(information != null ? information.TherapyMode : TherapyModes.Unknown));
             });
         }
 
@@ -68,11 +73,12 @@ namespace Zentevik.Obtedex.TherapyDataContainers.Serialization
             SummarizedSession read = null;
             EncoreBinarySerializationStatus status = Read(serialized, EncoreBinarySerializedTypes.SerializedSessionSummarizationV5, reader =>
             {
-                read = new SummarizedSession();
-                read.Information.SessionID = reader.ReadUInt32();
-                read.Information.StartTime = DateTime.FromBinary(reader.ReadInt64());
-                read.Information.EndTime = DateTime.FromBinary(reader.ReadInt64());
-                read.Suspect = reader.ReadBoolean();
+                SessionInfoV6 information = new SessionInfoV6();
+                information.SessionID = reader.ReadUInt32();
+                information.StartTime = DateTime.FromBinary(reader.ReadInt64());
+                information.EndTime = DateTime.FromBinary(reader.ReadInt64());
+                read = new SummarizedSessionV4 { Information = information, Suspect = reader.ReadBoolean() };
+                information.TherapyMode = (TherapyModes)reader.ReadInt32();
             });
             if (status == EncoreBinarySerializationStatus.Success)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Encore.DAL.Serialization;
+using Encore.DataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
@@ -44,6 +45,13 @@ namespace Zentevik.Obtedex.TherapyDataContainers.Serialization
                     WriteString(writer, ptd.ModemEncoreID);
                     writer.Write(ptd.StartRange.ToBinary());
                     writer.Write(ptd.EndRange.ToBinary());
+                    IList<TherapySession> sessions = ptd.Sessions ?? new List<TherapySession>();
+                    writer.Write(sessions.Count);
+                    foreach (TherapySession session in sessions)
+                    {
+                        writer.Write(session.SessionID);
+                        writer.Write((int)session.TherapyMode);
+                    }
                 })
             };
             return EncoreSerializationStatus.ConversionSuccess;
@@ -102,6 +110,12 @@ namespace Zentevik.Obtedex.TherapyDataContainers.Serialization
                 read.ModemEncoreID = ReadString(reader);
                 read.StartRange = DateTime.FromBinary(reader.ReadInt64());
                 read.EndRange = DateTime.FromBinary(reader.ReadInt64());
+                int count = reader.ReadInt32();
+                read.Sessions = new List<TherapySession>();
+                for (int i = 0; i < count; i++)
+                {
+                    read.Sessions.Add(new TherapySession { SessionID = reader.ReadUInt32(), TherapyMode = (TherapyModes)reader.ReadInt32() });
+                }
             });
             if (status == EncoreSerializationStatus.ConversionSuccess)
             {

@@ -129,7 +129,9 @@ CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, Notifi
     CompanyID INT NULL, PatientID INT NULL, UserName NVARCHAR(256) NULL, NotificationText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL,
     EffectiveDateRangeStart DATE NULL, EffectiveDateRangeEnd DATE NULL, Acknowledged BIT NOT NULL DEFAULT 0, AcknowledgementDate DATETIME NULL,
     AcknowledgedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
-CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL);
+CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
+    InteractionCount INT NULL, LastInteractionTime DATETIME NULL, UsagePercentage TINYINT NULL, UsageDays TINYINT NULL, QuickScore TINYINT NULL,
+    Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL);
 CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
     CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
     LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
@@ -142,3 +144,57 @@ SELECT n.NotificationID, n.NotificationTypeID, n.NotificationCategoryID, n.DateC
 FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe ON pe.PersonID = p.PatientID
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID LEFT JOIN Users cu ON cu.UserName = n.UserName;
+
+-- Therapy data, summaries and recalculation (issue 7). Downloads are interactions (type 1) with a Download row; their blobs,
+-- waveforms and the therapy data repository are in EncoreWarehouse. Days and sessions are summarized per patient.
+CREATE TYPE dbo.udtGenBigIDs AS TABLE (ID BIGINT);
+CREATE TYPE dbo.udtGenDates AS TABLE (GenDate DATETIME);
+CREATE TYPE dbo.udtSessionDates AS TABLE (StartDate DATETIME, EndDate DATETIME);
+CREATE TYPE dbo.udtDeviceSessions AS TABLE (CompanyID INT, PatientID INT, StartTime DATETIME, EndTime DATETIME, AppSessionID BIGINT,
+    TherapySessionSummaryData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapyDayStorage AS TABLE (PatientID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapySplitDayStorage AS TABLE (PatientID INT, InteractionID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX),
+    Version INT, SerializedType INT, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL, PeriodicBreathingMinutes REAL,
+    CompressionTypeID INT, DuplicateTypeID INT, UpdateStoredAsDuplicate BIT, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL,
+    AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL, NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL);
+CREATE TYPE dbo.udtTherapyDayStatData AS TABLE (PatientID INT, DayStorageDate DATETIME, StatsSerializedType INT, StatsVersion INT,
+    TherapyDayStatsData VARBINARY(MAX), Usage INT);
+CREATE TYPE dbo.udtTherapyAggregates AS TABLE (PatientID INT, DayStorageDate DATETIME, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL,
+    PeriodicBreathingMinutes REAL, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL, AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL,
+    NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL, Suspect BIT);
+CREATE TYPE dbo.udtWaveForms AS TABLE (CompanyID INT, InteractionID INT, AppSessionID BIGINT, WaveFormData VARBINARY(MAX), Version INT,
+    SerializedType INT, CompressionTypeID INT, PeriodicChannelTypeID TINYINT);
+CREATE TYPE dbo.udtTherapyData AS TABLE (CompanyID INT, InteractionID INT, Version INT, SerializedType INT, TherapyData VARBINARY(MAX), CompressionTypeID INT);
+CREATE TABLE PatientComplianceInactiveDays (PatientID INT NOT NULL, CompanyID INT NULL, InactiveDayDate DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (PatientID, InactiveDayDate));
+CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
+    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
+    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
+CREATE TABLE DeviceSessions (CompanyID INT NULL, PatientID INT NOT NULL, StartTime DATETIME NOT NULL, EndTime DATETIME NULL, AppSessionID BIGINT NOT NULL,
+    TherapySessionSummaryData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, StartTime));
+CREATE TABLE TherapyDayStorage (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, StatsSerializedType INT NULL, StatsVersion INT NULL,
+    TherapyDayStatsData VARBINARY(MAX) NULL, Usage INT NULL, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapySplitDayStorage (PatientID INT NOT NULL, InteractionID INT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    Version INT NULL, SerializedType INT NULL, CompressionTypeID TINYINT NOT NULL, DuplicateTypeID INT NULL, UpdateStoredAsDuplicate BIT NULL,
+    PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapyDayAggregate (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, Usage INT NOT NULL, AHI REAL NULL, LargeLeakMinutes REAL NULL,
+    ClearAirwayApnea REAL NULL, PeriodicBreathingMinutes REAL NULL, BlowerTimeDuration REAL NULL, AverageLeak REAL NULL, AverageCPAP REAL NULL,
+    AverageEPAP REAL NULL, AverageIPAP REAL NULL, NinetyPctCPAP REAL NULL, NinetyPctEPAP REAL NULL, NinetyPctIPAP REAL NULL, AutoCPAPPeakAverage REAL NULL,
+    Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE SummarizedDataCache (PatientID INT PRIMARY KEY, SummarizedData VARBINARY(MAX) NULL, LastAccessed DATETIME NOT NULL);
+CREATE TABLE ComplianceVIC (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DaysMoreThan4Hours INT NULL, Checkcode NVARCHAR(50) NULL,
+    ProvidedBy NVARCHAR(100) NULL, RecordedBy NVARCHAR(100) NULL, StartDateFromDevice DATETIME NULL);
+CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, CompanyID INT NULL, VIC90Code NVARCHAR(50) NULL, ProvidedBy NVARCHAR(100) NULL,
+    RecordedBy NVARCHAR(100) NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, StartDate DATE NULL, EndDate DATE NULL,
+    Best30StartDate DATE NULL, Best30EndDate DATE NULL, Best30CompliantDays TINYINT NULL, AverageTherapyHoursPerDay DECIMAL(5,2) NULL,
+    AverageCode BIT NOT NULL DEFAULT 0, RangeAchieved BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientRecalculationQueue (QueueID BIGINT IDENTITY(1,1) PRIMARY KEY, Precedence TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL,
+    RecalculationTypeID TINYINT NOT NULL, RecalculationAttempt TINYINT NOT NULL DEFAULT 0, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    Locked BIT NOT NULL DEFAULT 0, LockedTime DATETIME NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE FailedPatientRecalculation (FailedQueueID BIGINT NOT NULL, RetryQueueID BIGINT NOT NULL, RecalculationTypeID TINYINT NOT NULL,
+    RecalculationAttempt TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    DateCreated DATETIME NOT NULL);
+CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (InteractionID, ReminderID));

@@ -8,3 +8,4 @@ INSERT INTO PhoneInCompliance (InteractionID, CompanyID, TherapyStartDate, Total
 SELECT @InteractionID, CompanyID, @TherapyStartDate, @TotalBlowerHours, @TotalSessions4Hours, @TotalTherapyHours, @Checksum,
     @HumidifierSettings, @TherapyHours7DayAvg, @TherapyHours30DayAvg, @Sessions4HoursIn7Days, @Sessions4HoursIn30Days
 FROM Interaction WHERE InteractionID = @InteractionID;
+SELECT InteractionGUID AS "@InteractionGUIDout" FROM Interaction WHERE InteractionID = @InteractionID;

@@ -1,0 +1,7 @@
+-- Stand-in for the stored procedure GetLatestComplianceVIC90ByPatientID (SQLite SQL; conventions in ../../README.md).
+-- The patient's latest VIC90.
+SELECT i.PatientID, i.InteractionID, i.InteractionTime, i.CreatedBy, v.VIC90Code, v.CompliantDays, v.Best30CompliantDays, v.AverageTherapyHoursPerDay,
+    v.DaysWithUsage, v.StartDate, v.EndDate, v.Best30StartDate, v.Best30EndDate, v.ProvidedBy, v.RecordedBy, v.AverageCode, v.RangeAchieved
+FROM Interaction i JOIN ComplianceVIC90 v ON v.InteractionID = i.InteractionID
+WHERE i.Deleted = 0 AND i.PatientID = @PatientID
+ORDER BY i.InteractionTime DESC, i.InteractionID DESC;

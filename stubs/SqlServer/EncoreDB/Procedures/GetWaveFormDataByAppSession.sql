@@ -1,0 +1,9 @@
+-- Stand-in for the stored procedure GetWaveFormDataByAppSession (SQLite SQL; conventions in ../../README.md).
+-- The sessions' channels from the patient's downloads that span the day.
+SELECT w.AppSessionID, w.PeriodicChannelTypeID, w.WaveFormData, w.Version, w.SerializedType, w.CompressionTypeID
+FROM EncoreWarehouse.WaveForms w
+JOIN Interaction i ON i.InteractionID = w.InteractionID AND i.Deleted = 0
+JOIN Download d ON d.InteractionID = w.InteractionID
+WHERE w.CompanyID = @CompanyID AND i.PatientID = @PatientID AND w.AppSessionID IN (SELECT ID FROM "@AppSessions")
+    AND date(d.FirstSessionTime) <= date(@DayStorageDate, '+1 day') AND date(d.LastSessionTime) >= date(@DayStorageDate)
+ORDER BY w.AppSessionID, w.PeriodicChannelTypeID;
