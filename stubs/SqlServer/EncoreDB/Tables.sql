@@ -174,7 +174,7 @@ CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, Patien
 CREATE TABLE DeviceSessions (CompanyID INT NULL, PatientID INT NOT NULL, StartTime DATETIME NOT NULL, EndTime DATETIME NULL, AppSessionID BIGINT NOT NULL,
     TherapySessionSummaryData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, StartTime));
 CREATE TABLE TherapyDayStorage (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
-    CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, StatsSerializedType INT NULL, StatsVersion INT NULL,
+    CompressionTypeID TINYINT NULL, Suspect BIT NOT NULL DEFAULT 0, StatsSerializedType INT NULL, StatsVersion INT NULL,
     TherapyDayStatsData VARBINARY(MAX) NULL, Usage INT NULL, PRIMARY KEY (PatientID, DayStorageDate));
 CREATE TABLE TherapySplitDayStorage (PatientID INT NOT NULL, InteractionID INT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
     Version INT NULL, SerializedType INT NULL, CompressionTypeID TINYINT NOT NULL, DuplicateTypeID INT NULL, UpdateStoredAsDuplicate BIT NULL,
