@@ -4,11 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
-using Encore.DataContainers.FilterCriteria;
 using Encore.DataContainers.People;
-using Encore.DataContainers.Search;
 using Encore.DAL.Interface;
-using Encore.DAL.Serialization;
 using Encore.Exception;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
@@ -514,7 +511,7 @@ namespace Encore.DAL.SQLServer
             {
                 DBEncore.RollbackTransaction();
 
-                throw new EncoreSystemException("Could not create referral account" + ex.Message.ToString(), ex.InnerException);
+                throw new EncoreSystemException("Could not create referral account" + ex.Message.ToString(), ex);
             }
 
             return companyID;
