@@ -88,5 +88,42 @@ namespace Encore.Utilities
         {
             return value == null || value is DBNull;
         }
+
+        /// <summary>
+        /// Guid.Empty for null or DBNull; text is parsed.
+        /// </summary>
+        public static Guid GetSafeGuid(this object value)
+        {
+            if (IsNull(value))
+            {
+                return Guid.Empty;
+            }
+
+            if (value is string)
+            {
+                Guid parsed;
+                return Guid.TryParse((string)value, out parsed) ? parsed : Guid.Empty;
+            }
+
+            return value is byte[] ? new Guid((byte[])value) : (Guid)value;
+        }
+
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        public static bool? GetSafeNullableBoolean(this object value)
+        {
+            return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
+        }
+
+        public static DateTime? GetSafeNullableDateTime(this object value)
+        {
+            return IsNull(value) ? (DateTime?)null : GetSafeDateTime(value);
+        }
     }
 }
