@@ -1753,7 +1753,7 @@ namespace Encore.DAL.SQLServer.SupplyReplacement
             }
             catch (System.Exception exGetNotifications)
             {
-                throw new DataAccessException("Could not retrieve Supply Replacement Clinical Notifications", exGetNotifications);
+                throw new DataAccessException("Could not retrieve Supply Replacement Order Notifications", exGetNotifications);
             }
             finally
             {
@@ -2282,7 +2282,7 @@ namespace Encore.DAL.SQLServer.SupplyReplacement
             }
             catch (System.Exception expUpdatePrescription)
             {
-                throw new DataAccessException("Could not insert or update modem in queue", expUpdatePrescription);
+                throw new DataAccessException("Could not insert or update mask in queue", expUpdatePrescription);
             }
 
             return success;
@@ -2304,7 +2304,7 @@ namespace Encore.DAL.SQLServer.SupplyReplacement
             }
             catch (System.Exception expUpdatePrescription)
             {
-                throw new DataAccessException("Could not delete modem from queue", expUpdatePrescription);
+                throw new DataAccessException("Could not delete mask from queue", expUpdatePrescription);
             }
             return success;
         }
@@ -2340,7 +2340,7 @@ namespace Encore.DAL.SQLServer.SupplyReplacement
             }
             catch (System.Exception ex)
             {
-                throw new DataAccessException("Could get patient access count using GUIDs.", ex);
+                throw new DataAccessException("Could not get masks from mask queue.", ex);
             }
             finally
             {
