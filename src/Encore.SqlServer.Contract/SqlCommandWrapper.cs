@@ -26,7 +26,9 @@ namespace Encore.SqlServer.Contract
         {
             if (value is Enum)
             {
-                value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
+                // A text parameter gets the enum's name, a numeric one its number.
+                bool text = dbType == SqlDbType.NVarChar || dbType == SqlDbType.VarChar || dbType == SqlDbType.NChar || dbType == SqlDbType.Char;
+                value = text ? value.ToString() : Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
             }
 
             Command.Parameters.Add(new SqlParameter(ParameterName(name), dbType) { Value = value ?? DBNull.Value });
