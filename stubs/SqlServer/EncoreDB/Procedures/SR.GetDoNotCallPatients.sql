@@ -1,0 +1,9 @@
+-- Stand-in for the stored procedure SR.GetDoNotCallPatients (SQLite SQL; conventions in ../../README.md).
+SELECT p.BirthDate, p.HomePhone, p.AlternatePhone, p.PersonGUID, p.PatientID, p.PatientFirstName, p.PatientLastName, p.PatientMiddleName,
+    p.PatientUUID, p.OfficeName, p.PrimaryInsuranceProviderName, p.PrimaryInsurancePlanName, p.SetupDate, p.DoNotCall, p.Mask, p.MaskDate,
+    p.InsuranceProviderID, p.EligibilityDate, p.NextEligibleDate
+FROM vSRPatient p
+JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND (u.OfficeID IS NULL OR u.OfficeID = p.OfficeID)
+WHERE p.CompanyID = @CompanyID AND p.DoNotCall = 1 AND CASE @SearchType WHEN 'SearchAll' THEN 1 WHEN 'Archived' THEN p.Active = 0 ELSE p.Active = 1 END
+ORDER BY p.PatientLastName, p.PatientFirstName
+LIMIT IFNULL(@ResultSetSize, -1);

@@ -1,0 +1,13 @@
+-- Stand-in for the stored procedure SR.GetPatientOutreachDetailByCompanyIDUsingDates (SQLite SQL; conventions in ../../README.md).
+-- Outreaches created within [@StartDate, @EndDate]; a bound not sent is open.
+SELECT po.PatientOutreachGUID, p.PatientID, p.PersonGUID, p.PatientUUID, p.PatientFirstName, p.PatientMiddleName, p.PatientLastName,
+    p.BirthDate, p.HomePhone, p.OfficeName, p.PrimaryInsuranceProviderName, p.PrimaryInsurancePlanName, po.EligibilityDate, po.IsActive,
+    po.OutreachOutcomeID, po.OutComeGeneratorID, po.OutcomeDate, po.OutreachContactStatusID, po.VoicePhone,
+    EXISTS (SELECT 1 FROM SROrder so WHERE so.PatientOutreachGUID = po.PatientOutreachGUID) AS "ResultedInOrder::bit",
+    po.ClinicalNotification, po.KitRequest, po.PatientInfoChanged, po.StoppedUsingDevice, po.NumAttempts, po.PhysicianAppointment
+FROM SRPatientOutreach po
+JOIN vSRPatient p ON p.PatientID = po.PatientID
+JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND (u.OfficeID IS NULL OR u.OfficeID = p.OfficeID)
+WHERE po.CompanyID = @CompanyID AND CASE @SearchType WHEN 'SearchAll' THEN 1 WHEN 'Archived' THEN p.Active = 0 ELSE p.Active = 1 END AND (IFNULL(@ActiveOnly, 0) = 0 OR po.IsActive = 1)
+    AND (@StartDate IS NULL OR po.DateCreated >= @StartDate) AND (@EndDate IS NULL OR po.DateCreated <= @EndDate)
+ORDER BY po.DateCreated DESC, po.PatientOutreachID DESC;

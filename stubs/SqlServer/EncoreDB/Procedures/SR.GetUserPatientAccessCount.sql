@@ -1,0 +1,3 @@
+-- Stand-in for the stored procedure SR.GetUserPatientAccessCount (SQLite SQL; conventions in ../../README.md).
+SELECT COUNT(*) AS "Count::int" FROM vSRPatient p JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND (u.OfficeID IS NULL OR u.OfficeID = p.OfficeID)
+WHERE p.CompanyID = @CompanyID AND p.PatientID IN (SELECT ID FROM "@PatientIDs");

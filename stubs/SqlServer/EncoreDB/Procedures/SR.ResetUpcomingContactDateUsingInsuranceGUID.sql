@@ -1,0 +1,4 @@
+-- Stand-in for the stored procedure SR.ResetUpcomingContactDateUsingInsuranceGUID (SQLite SQL; conventions in ../../README.md).
+UPDATE SRPatient SET UpcomingContactDate = NULL WHERE CompanyID = @CompanyID AND PatientID IN (
+    SELECT p.PatientID FROM vSRPatient p WHERE p.CompanyID = @CompanyID AND (p.InsuranceProviderID IN (SELECT ip.InsuranceProviderID FROM InsuranceProvider ip WHERE ip.InsuranceProviderGUID IN (SELECT ID FROM "@InsuranceGUIDs"))
+        OR (IFNULL(@ResetEntriesWithoutInsurance, 0) = 1 AND p.InsuranceProviderID IS NULL)));
