@@ -19,15 +19,18 @@ namespace Encore.DAL.SQLServer.Tests
 
         /// <summary>
         /// Company 5 with offices North (1) and South (2), insurance provider Acme (1), a mask (1), the user "nurse"
-        /// who sees every office and "clerk" who sees only South.
+        /// who sees every patient and "clerk" who sees only the patients of South.
         /// </summary>
         public SupplyReplacementTests()
         {
-            StandIn.Sql("INSERT INTO Company (CompanyID, CountryID) VALUES (5, 840)");
-            StandIn.Sql("INSERT INTO Office (OfficeGUID, CompanyID, OfficeName, Phone) VALUES (@p0, 5, 'North', '555-0100'), (@p1, 5, 'South', '555-0200')", NorthGuid, SouthGuid);
+            StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CountryID) VALUES (5, @p0, 'Sleep Co', 840)", Guid.NewGuid());
+            StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, WorkPhone) VALUES (1, 5, '555-0100'), (2, 5, '555-0200')");
+            StandIn.Sql("INSERT INTO Office (OfficeGUID, CompanyID, ContactInformationID, OfficeTypeID, OfficeName, LastUpdateTime) VALUES (@p0, 5, 1, 1, 'North', @p2), (@p1, 5, 2, 1, 'South', @p2)",
+                NorthGuid, SouthGuid, DateTime.UtcNow);
             StandIn.Sql("INSERT INTO InsuranceProvider (InsuranceProviderGUID, CompanyID, Name, PlanName) VALUES (@p0, 5, 'Acme', 'Gold')", AcmeGuid);
             StandIn.Sql("INSERT INTO Equipment (EquipmentGUID, CompanyID, EquipmentTypeID, Description) VALUES (@p0, 5, 1, 'Nasal mask')", MaskGuid);
-            StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName, OfficeID) VALUES (1, 5, 'nurse', NULL), (2, 5, 'clerk', 2)");
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID) VALUES (1, @p0, 5, 1), (2, @p1, 5, 2)", Guid.NewGuid(), Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName, PatientAccessFilter) VALUES (1, 5, 'nurse', 0), (2, 5, 'clerk', 1)");
             new SupplyReplacementDataAccess().EnableCompanyForSR(new SRCompany { CompanyID = Company, SystemSREnabled = true, SREnabled = true, OutreachesEnabled = true });
         }
 
@@ -39,7 +42,8 @@ namespace Encore.DAL.SQLServer.Tests
         private static Guid Patient(int id, string lastName, int officeId, bool insured = true, bool active = true)
         {
             Guid guid = Guid.NewGuid();
-            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, BirthDate, HomePhone) VALUES (@p0, @p1, 5, @p2, 'Pat', @p3, @p4, '555-1000')",
+            StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, HomePhone) VALUES (@p0, 5, '555-1000')", id);
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, ContactInformationID, FirstName, LastName, BirthDate) VALUES (@p0, @p1, 5, @p2, @p0, 'Pat', @p3, @p4)",
                 id, guid, officeId, lastName, new DateTime(1960, 2, 3));
             StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, PatientUUID, SetupDate, Active, PrimaryInsuranceProviderID) VALUES (@p0, 5, @p1, @p2, @p3, @p4)",
                 id, "UUID-" + id, new DateTime(2025, 1, 10), active, insured ? (object)1 : DBNull.Value);

@@ -8,7 +8,10 @@ SELECT p.PatientUUID, p.PatientFirstName, p.PatientMiddleName, p.PatientLastName
         IFNULL((SELECT MAX(po.OutcomeDate) FROM SRPatientOutreach po WHERE po.PatientID = p.PatientID), '')), '') AS "LastInteraction::datetime",
     p.Active
 FROM vSRPatient p
-JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND (u.OfficeID IS NULL OR u.OfficeID = p.OfficeID)
+JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND u.Deleted = 0
+    AND (u.PatientAccessFilter = 0
+        OR (u.PatientAccessFilter = 1 AND p.OfficeID = (SELECT up.OfficeID FROM Person up WHERE up.PersonID = u.UserID))
+        OR (u.PatientAccessFilter = 2 AND EXISTS (SELECT 1 FROM UserPatients x WHERE x.UserID = u.UserID AND x.PatientID = p.PatientID)))
 LEFT JOIN SRInsuranceProvider si ON si.InsuranceProviderID = p.InsuranceProviderID
 LEFT JOIN SROffice so ON so.OfficeID = p.OfficeID
 WHERE p.CompanyID = @CompanyID AND CASE @SearchType WHEN 'SearchAll' THEN 1 WHEN 'Archived' THEN p.Active = 0 ELSE p.Active = 1 END

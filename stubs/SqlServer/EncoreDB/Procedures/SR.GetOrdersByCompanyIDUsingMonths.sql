@@ -8,7 +8,10 @@ SELECT p.BirthDate, p.HomePhone, p.PersonGUID, p.PatientID, p.PatientFirstName, 
     IFNULL(se.IsObtedex, 0) AS "IsObtedex::bit", po.PhysicianAppointment
 FROM SROrder so
 JOIN vSRPatient p ON p.PatientID = so.PatientID
-JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND (u.OfficeID IS NULL OR u.OfficeID = p.OfficeID)
+JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND u.Deleted = 0
+    AND (u.PatientAccessFilter = 0
+        OR (u.PatientAccessFilter = 1 AND p.OfficeID = (SELECT up.OfficeID FROM Person up WHERE up.PersonID = u.UserID))
+        OR (u.PatientAccessFilter = 2 AND EXISTS (SELECT 1 FROM UserPatients x WHERE x.UserID = u.UserID AND x.PatientID = p.PatientID)))
 LEFT JOIN SRPatientOutreach po ON po.PatientOutreachGUID = so.PatientOutreachGUID
 LEFT JOIN Equipment e ON e.EquipmentGUID = so.MaskGUID
 LEFT JOIN SREquipment se ON se.EquipmentID = e.EquipmentID AND se.CompanyID = so.CompanyID

@@ -5,7 +5,10 @@ SELECT po.PatientOutreachGUID, p.PatientID, p.PersonGUID, p.PatientUUID, p.Patie
     po.OutreachOutcomeID, po.OutComeGeneratorID, po.OutcomeDate, po.OutreachContactStatusID, po.VoicePhone
 FROM SRPatientOutreach po
 JOIN vSRPatient p ON p.PatientID = po.PatientID
-JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND (u.OfficeID IS NULL OR u.OfficeID = p.OfficeID)
+JOIN Users u ON u.UserName = @Username AND u.CompanyID = p.CompanyID AND u.Deleted = 0
+    AND (u.PatientAccessFilter = 0
+        OR (u.PatientAccessFilter = 1 AND p.OfficeID = (SELECT up.OfficeID FROM Person up WHERE up.PersonID = u.UserID))
+        OR (u.PatientAccessFilter = 2 AND EXISTS (SELECT 1 FROM UserPatients x WHERE x.UserID = u.UserID AND x.PatientID = p.PatientID)))
 WHERE po.CompanyID = @CompanyID AND CASE @SearchType WHEN 'SearchAll' THEN 1 WHEN 'Archived' THEN p.Active = 0 ELSE p.Active = 1 END AND (IFNULL(@ActiveOnly, 0) = 0 OR po.IsActive = 1)
     AND (@NumMonths IS NULL OR po.DateCreated >= strftime('%Y-%m-%d %H:%M:%f', 'now', '-' || ABS(@NumMonths) || ' months'))
 ORDER BY po.DateCreated DESC, po.PatientOutreachID DESC;
