@@ -189,5 +189,18 @@ namespace Encore.Utilities
         {
             return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
         }
+
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        public static bool? GetSafeNullableBoolean(this object value)
+        {
+            return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
+        }
     }
 }
