@@ -414,7 +414,7 @@ namespace Encore.DAL.SQLServer.BulkImport
                         {
                             // The procedure returns one row per status with a JobCount, so the
                             // counts are summed rather than taken from a single row.
-                            EDIJobStatus ediStatus = (EDIJobStatus)Utility.GetSafeInt(reader["EDIEntityJobStatusID"]);
+                            EDIJobStatus ediStatus = GetEDIJobStatus(Utility.GetSafeInt(reader["EDIEntityJobStatusID"]));
                             int jobCount = Utility.GetSafeInt(reader["JobCount"]);
                             // Only ImportComplete and ImportCompleteWarnings count as imported.
                             // Every other status, errors and aborts included, goes to the
@@ -621,7 +621,7 @@ namespace Encore.DAL.SQLServer.BulkImport
             }
             catch(System.Exception ex)
             {
-                throw new Encore.Exception.DataAccessException("Could not add entity mapping, CompanyID: " + companyId, ex);
+                throw new Encore.Exception.DataAccessException("Could not add edi job set, CompanyID: " + companyId, ex);
             }
         }
 
@@ -924,7 +924,7 @@ namespace Encore.DAL.SQLServer.BulkImport
                     command.AddOutParameter("@EDIJobStatus", SqlDbType.TinyInt, 1);
                     command.AddOutParameter("@EDIJobSetID", SqlDbType.Int, 1);
                     DBEncore.ExecuteNonQuery(command);
-                    ediJobStatus = (EDIJobStatus)Utility.GetSafeInt(command.GetParameterValue("EDIJobStatus"));
+                    ediJobStatus = GetEDIJobStatus(Utility.GetSafeInt(command.GetParameterValue("EDIJobStatus")));
 
                 }
             }
@@ -952,7 +952,7 @@ namespace Encore.DAL.SQLServer.BulkImport
                     command.AddInParameter("@EDIEntityJobID", SqlDbType.Int, ediJobId);
                     command.AddOutParameter("@EDIJobStatus", SqlDbType.TinyInt, 1);
                     DBEncore.ExecuteNonQuery(command);
-                    ediJobStatus = (EDIJobStatus)Utility.GetSafeInt(command.GetParameterValue("EDIJobStatus"));
+                    ediJobStatus = GetEDIJobStatus(Utility.GetSafeInt(command.GetParameterValue("EDIJobStatus")));
 
                 }
             }
@@ -985,7 +985,7 @@ namespace Encore.DAL.SQLServer.BulkImport
                     command.AddOutParameter("@EDIJobStatus", SqlDbType.TinyInt, 1);
                     command.AddOutParameter("@EDIJobSetID", SqlDbType.Int, 4);
                     DBEncore.ExecuteNonQuery(command);
-                    ediJobStatus = (EDIJobStatus)Utility.GetSafeInt(command.GetParameterValue("EDIJobStatus"));
+                    ediJobStatus = GetEDIJobStatus(Utility.GetSafeInt(command.GetParameterValue("EDIJobStatus")));
                     // This is the job set that the job belongs to, taken from the second output
                     // parameter.
                     ediJobSetID = Utility.GetSafeInt(command.GetParameterValue("EDIJobSetID"));
@@ -2147,7 +2147,7 @@ namespace Encore.DAL.SQLServer.BulkImport
                     // The cast truncates to whole minutes, the same as the one-argument overload.
                     // For example, 2.9 minutes becomes 2.
                     command.AddInParameter("@StalledMinutes", SqlDbType.Int, (int)stalledTime.TotalMinutes);
-                    command.AddInParameter("@EDIEntityJobStatus", SqlDbType.TinyInt, (int)ediEntityJobStatus);
+                    command.AddInParameter("@EDIEntityJobStatus", SqlDbType.TinyInt, GetEDIJobStatusDBID(ediEntityJobStatus));
                     using (IDataReader reader = DBEncore.GetDataReader(command))
                     {
                         while (reader.Read())

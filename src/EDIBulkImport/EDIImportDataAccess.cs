@@ -2,15 +2,11 @@ using System;
 using System.Data;
 
 using Encore.DataContainers;
-using Encore.DAL.Interface.Common;
 using Encore.DAL.Interface.EDIBulkImport;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.Prescription;
-using Encore.DataContainers.Security;
-using Encore.EDI.DataContainers.EDIClient;
 using Encore.Exception;
 using Encore.DAL.Publisher;
-using Encore.DAL.Serialization;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
 

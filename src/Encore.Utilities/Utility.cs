@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 
 namespace Encore.Utilities
 {
@@ -87,6 +89,40 @@ namespace Encore.Utilities
         private static bool IsNull(object value)
         {
             return value == null || value is DBNull;
+        }
+
+        /// <summary>
+        /// Guid.Empty for null, DBNull or text that is not a GUID.
+        /// </summary>
+        public static Guid GetSafeGuid(this object value)
+        {
+            if (IsNull(value))
+            {
+                return Guid.Empty;
+            }
+
+            if (value is Guid)
+            {
+                return (Guid)value;
+            }
+
+            Guid parsed;
+            return Guid.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out parsed) ? parsed : Guid.Empty;
+        }
+
+        /// <summary>
+        /// Writes the ids as an XML document, one element named elementName per id:
+        /// &lt;Root&gt;&lt;EDIEntityJobID&gt;1&lt;/EDIEntityJobID&gt;...&lt;/Root&gt;.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<int> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (int id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString(CultureInfo.InvariantCulture)).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
         }
     }
 }

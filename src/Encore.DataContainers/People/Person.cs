@@ -1,0 +1,7 @@
+namespace Encore.DataContainers.People
+{
+    public class Person
+    {
+        public int Id { get; set; }
+    }
+}
