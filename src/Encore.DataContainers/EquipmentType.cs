@@ -1,8 +1,5 @@
 namespace Encore.DataContainers
 {
-    /// <summary>
-    /// The kind of a piece of equipment, stored as its number (EquipmentTypeID).
-    /// </summary>
     public enum EquipmentType
     {
         Mask = 1,

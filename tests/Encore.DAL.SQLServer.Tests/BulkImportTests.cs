@@ -52,7 +52,7 @@ namespace Encore.DAL.SQLServer.Tests
 
             Assert.Equal(2, StandIn.Sql("SELECT InteractionCount FROM PatientSummarizedData WHERE PatientID = @p0", patientId));
             Assert.Equal(new DateTime(2026, 3, 9), StandIn.Sql("SELECT LastInteractionTime FROM PatientSummarizedData WHERE PatientID = @p0", patientId));
-            Assert.Equal("importer", StandIn.Sql("SELECT UpdatedBy FROM PatientSummarizedData WHERE PatientID = @p0", patientId));
+            Assert.Equal("importer", StandIn.Sql("SELECT LastUpdatedBy FROM PatientSummarizedData WHERE PatientID = @p0", patientId));
         }
 
         [Fact]

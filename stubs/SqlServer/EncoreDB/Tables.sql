@@ -48,26 +48,31 @@ CREATE TABLE CompanyFeature (CompanyID INT NOT NULL, FeatureID INT NOT NULL, PRI
 CREATE TABLE FeatureSet (FeatureSetID SMALLINT PRIMARY KEY, FeatureSetName NVARCHAR(50) NOT NULL, IsLPPR BIT NOT NULL DEFAULT 0);
 CREATE TABLE CompanyFeatureSet (CompanyID INT PRIMARY KEY, FeatureSetID SMALLINT NOT NULL);
 
--- Bulk import and EDI import (issue 11). Person, Patient, Interaction, Reminder, Equipment: minimal forms with the
--- columns these procedures use (the people, patient, interaction and equipment areas own the full tables).
-CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NULL,
-    FirstName NVARCHAR(100) NULL, MiddleName NVARCHAR(100) NULL, LastName NVARCHAR(100) NULL);
-CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID INT NOT NULL, PatientUUID NVARCHAR(100) NULL, Active BIT NOT NULL DEFAULT 1);
-CREATE TABLE Interaction (InteractionID INT IDENTITY(1,1) PRIMARY KEY, InteractionGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
-    PatientID INT NOT NULL, InteractionTypeID INT NOT NULL, InteractionTime DATETIME NOT NULL, LastUpdateTime DATETIME NULL,
-    CreatedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
-CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
-    PatientID INT NOT NULL, ReminderText NVARCHAR(1000) NULL, Deleted BIT NOT NULL DEFAULT 0);
-CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL, CompanyID INT NULL,
-    EquipmentTypeID TINYINT NOT NULL, Description NVARCHAR(200) NOT NULL, ExternalID NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0);
+-- Bulk import and EDI import (issue 11). Person (issue 3), Patient, Interaction, Reminder, PatientSummarizedData (issue 9) and
+-- Equipment (issue 10) are copies of those areas' definitions; added here: PatientSummarizedData.InteractionCount/LastInteractionTime,
+-- Equipment.Deleted.
+CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NOT NULL, CompanyID SMALLINT NOT NULL, OfficeID INT NULL,
+    ContactInformationID INT NULL, GenderID TINYINT NOT NULL DEFAULT 0, MaritalStatusID TINYINT NOT NULL DEFAULT 0, FirstName NVARCHAR(25) NULL,
+    MiddleName NVARCHAR(25) NULL, LastName NVARCHAR(25) NULL, Suffix NVARCHAR(10) NULL, Title NVARCHAR(50) NULL, BirthDate DATETIME NULL,
+    DateCreated DATETIME NULL, DateUpdated DATETIME NULL, Registered BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
+    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1);
+CREATE TABLE Interaction (InteractionID INT IDENTITY(1,1) PRIMARY KEY, InteractionGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NULL,
+    PatientID INT NOT NULL, InteractionTypeID SMALLINT NOT NULL, InteractionTime DATETIME NULL, LastUpdateTime DATETIME NULL, CreatedBy INT NULL,
+    Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
+    InteractionCount INT NULL, LastInteractionTime DATETIME NULL);
+CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
+    CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
+    LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
+CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
+    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE Notes (NoteID INT IDENTITY(1,1) PRIMARY KEY, NoteGUID UNIQUEIDENTIFIER NOT NULL, PatientID INT NOT NULL, NoteTypeID TINYINT NOT NULL,
     NoteText NVARCHAR(MAX) NULL, toUserID INT NULL, fromUserID INT NULL, DateCreated DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL);
 CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
     PRIMARY KEY (InteractionID, ReminderID));
 CREATE TABLE DownloadPrescription (DownloadInteractionID INT NOT NULL, PrescriptionInteractionID INT NOT NULL, CompanyID INT NOT NULL,
     CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DownloadInteractionID, PrescriptionInteractionID));
-CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, InteractionCount INT NOT NULL, LastInteractionTime DATETIME NULL,
-    LastUpdateTime DATETIME NOT NULL, UpdatedBy NVARCHAR(256) NULL);
 CREATE TABLE ImportEntityMapping (ImportEntityMappingID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL,
     MappedEntityTypeID INT NOT NULL, EncoreAnywhereGUID UNIQUEIDENTIFIER NOT NULL, CreatedBy NVARCHAR(256) NULL,
     UNIQUE (CompanyID, MappedEntityTypeID, EntityID));

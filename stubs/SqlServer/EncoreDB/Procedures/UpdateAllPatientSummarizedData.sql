@@ -1,3 +1,5 @@
 -- Stand-in for the stored procedure UpdateAllPatientSummarizedData (SQLite SQL; conventions in ../../README.md).
-INSERT OR REPLACE INTO PatientSummarizedData (PatientID, InteractionCount, LastInteractionTime, LastUpdateTime, UpdatedBy)
-SELECT @PatientID, COUNT(*), MAX(InteractionTime), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'), @Username FROM Interaction WHERE PatientID = @PatientID AND Deleted = 0;
+INSERT INTO PatientSummarizedData (PatientID, LastUpdatedBy, InteractionCount, LastInteractionTime)
+SELECT @PatientID, @Username, COUNT(*), MAX(InteractionTime) FROM Interaction WHERE PatientID = @PatientID AND Deleted = 0
+ON CONFLICT (PatientID) DO UPDATE SET LastUpdatedBy = excluded.LastUpdatedBy, InteractionCount = excluded.InteractionCount,
+    LastInteractionTime = excluded.LastInteractionTime;
