@@ -1,0 +1,12 @@
+namespace Encore.DataContainers
+{
+    public class FollowUpFormData : QuestionnaireData
+    {
+        public FollowUpFormData()
+        {
+            InteractionType = InteractionTypes.FUF;
+        }
+
+        public int Score { get; set; }
+    }
+}
