@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlTypes;
 using System.Globalization;
 using System.Reflection;
+using System.Text;
 
 namespace Encore.Utilities
 {
@@ -201,6 +202,21 @@ namespace Encore.Utilities
         public static bool? GetSafeNullableBoolean(this object value)
         {
             return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
+        }
+
+        /// <summary>
+        /// Writes the ids as an XML document, one element named elementName per id:
+        /// &lt;Root&gt;&lt;EDIEntityJobID&gt;1&lt;/EDIEntityJobID&gt;...&lt;/Root&gt;.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<int> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (int id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString(CultureInfo.InvariantCulture)).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
         }
     }
 }
