@@ -99,7 +99,8 @@ CREATE TABLE ReferralAccountCreationResult (CreationID INT IDENTITY(1,1) PRIMARY
 
 -- Patients (the columns the questionnaire, notification and MyDay procedures read) and a user's access level to a patient
 CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
-    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1);
+    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1, SetupDate DATETIME NULL,
+    PrimaryInsuranceProviderID INT NULL);
 CREATE TABLE PatientAccessLevel (UserID INT NOT NULL, PatientID INT NOT NULL, AccessLevelID TINYINT NOT NULL, PRIMARY KEY (UserID, PatientID));
 
 -- Questionnaires and interactions: custom templates, ESS/FOSQ/short FOSQ/follow-up answers, phone-in compliance
@@ -144,6 +145,111 @@ SELECT n.NotificationID, n.NotificationTypeID, n.NotificationCategoryID, n.DateC
 FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe ON pe.PersonID = p.PatientID
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID LEFT JOIN Users cu ON cu.UserName = n.UserName;
+
+-- Supply replacement: company, office, insurance and equipment settings; each patient's eligibility; the info-entry
+-- work list; outreaches, orders, notifications, the mask prescription queue and Medicare survey answers
+CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
+    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TYPE sr.udtPatientEligibility AS TABLE (CompanyID SMALLINT, PatientID INT, LastResupplyDate DATETIME, NextEligibleDate DATETIME,
+    DoNotCall BIT, EligibilityDate DATETIME);
+CREATE TYPE sr.udtPatientContactInfo AS TABLE (CompanyID SMALLINT, PatientID INT, HomePhone NVARCHAR(50), AlternatePhone NVARCHAR(50));
+CREATE TYPE sr.udtOrder AS TABLE (OrderID BIGINT, OrderGUID UNIQUEIDENTIFIER, PatientID INT, CompanyID SMALLINT, PatientOutreachGUID UNIQUEIDENTIFIER,
+    MaskGUID UNIQUEIDENTIFIER, OrderStatusID SMALLINT, OrderDate DATETIME, FullfilledDate DATETIME, OrderNote NVARCHAR(MAX), OrderTypeID SMALLINT,
+    OrderIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtSRNotification AS TABLE (NotificationID INT, NotificationGUID UNIQUEIDENTIFIER, NotificationTypeID INT, PatientID INT, CompanyID INT,
+    NotificationText NVARCHAR(MAX), PatientOutreachGUID UNIQUEIDENTIFIER, EffectiveDateRangeStart DATETIME, EffectiveDateRangeEnd DATETIME,
+    DELETED BIT, NotificationIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtPatientOutreach AS TABLE (PatientOutreachGUID UNIQUEIDENTIFIER, PatientID INT, CompanyID SMALLINT, EligibilityDate DATETIME,
+    IsActive BIT, OutreachOutcomeID SMALLINT, OutComeGeneratorID SMALLINT, OutcomeDate DATETIME, OutreachContactStatusID SMALLINT,
+    VoicePhone NVARCHAR(50), PatientOutreachIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtOutreachOutcome AS TABLE (PatientID INT, CompanyID SMALLINT, PatientOutreachID UNIQUEIDENTIFIER, IsNewOutreach BIT,
+    OutreachOutcomeID SMALLINT, HasOutcomeChanged BIT, OutComeGeneratorID SMALLINT);
+CREATE TYPE sr.udtInsuranceProvider AS TABLE (CompanyID INT, InsuranceProviderGUID UNIQUEIDENTIFIER, SREnabled BIT, ResupplyCycle SMALLINT,
+    IsMedicareProvider BIT, AskUnopenedSupplies BIT, AskGenericSupplyQuestion BIT, AskSpecificSupplyQuestion BIT, AskMaskHeadgearQuestion BIT,
+    AskCushionPillowQuestion BIT, AskTubingQuestion BIT, AskFilterQuestion BIT);
+CREATE TYPE sr.udtOffice AS TABLE (CompanyID INT, OfficeGUID UNIQUEIDENTIFIER, SREnabled BIT, UseOfficePhoneAsCallerID BIT);
+CREATE TYPE sr.udtEquipment AS TABLE (CompanyID SMALLINT, EquipmentID INT, IsObtedex BIT);
+
+CREATE TABLE SRCompany (CompanyID SMALLINT PRIMARY KEY, SystemSREnabled BIT NOT NULL DEFAULT 0, SREnabled BIT NOT NULL DEFAULT 0,
+    OutreachesEnabled BIT NOT NULL DEFAULT 0, CallerID NVARCHAR(50) NULL, ResupplyCycle SMALLINT NOT NULL DEFAULT 90, MaxOrderAge SMALLINT NOT NULL DEFAULT 30,
+    MaxClinicalNotificationAge SMALLINT NOT NULL DEFAULT 30, RemindPatientsWithoutInsurance BIT NOT NULL DEFAULT 1, AskForClinicalIssues BIT NOT NULL DEFAULT 0,
+    AskForKit BIT NOT NULL DEFAULT 0, AskForAppointment BIT NOT NULL DEFAULT 0, CampaignsPaused BIT NOT NULL DEFAULT 0, OrderLimit SMALLINT NOT NULL DEFAULT 0,
+    NotificationLimit SMALLINT NOT NULL DEFAULT 0, UseMaskPrescription BIT NOT NULL DEFAULT 0, AskPhysicianAppointment BIT NOT NULL DEFAULT 0);
+CREATE TABLE SROutreachEngineAccount (OutreachEngineAccountID INT IDENTITY(1,1) PRIMARY KEY, AccountIdentifier NVARCHAR(100) NOT NULL,
+    AccountName NVARCHAR(100) NOT NULL);
+CREATE TABLE SROffice (OfficeID INT PRIMARY KEY, SREnabled BIT NOT NULL DEFAULT 1, UseOfficePhoneAsCallerID BIT NOT NULL DEFAULT 0);
+CREATE TABLE SRInsuranceProvider (InsuranceProviderID INT PRIMARY KEY, SREnabled BIT NOT NULL DEFAULT 1, ResupplyCycle SMALLINT NULL,
+    IsMedicareProvider BIT NOT NULL DEFAULT 0, AskUnopenedSupplies BIT NOT NULL DEFAULT 0, AskGenericSupplyQuestion BIT NOT NULL DEFAULT 0,
+    AskSpecificSupplyQuestion BIT NOT NULL DEFAULT 0, AskMaskHeadgearQuestion BIT NOT NULL DEFAULT 0, AskCushionPillowQuestion BIT NOT NULL DEFAULT 0,
+    AskTubingQuestion BIT NOT NULL DEFAULT 0, AskFilterQuestion BIT NOT NULL DEFAULT 0);
+CREATE TABLE SRPatient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, LastResupplyDate DATETIME NULL, NextEligibleDate DATETIME NULL,
+    EligibilityDate DATETIME NULL, DoNotCall BIT NOT NULL DEFAULT 0, UpcomingContactDate DATETIME NULL);
+CREATE TABLE SRPatientInfoEntry (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SRPatientOutreach (PatientOutreachID INT IDENTITY(1,1) PRIMARY KEY, PatientOutreachGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, EligibilityDate DATETIME NULL, IsActive BIT NOT NULL DEFAULT 1,
+    OutreachOutcomeID SMALLINT NOT NULL DEFAULT 0, OutComeGeneratorID SMALLINT NULL, OutcomeDate DATETIME NULL, OutreachContactStatusID SMALLINT NULL,
+    VoicePhone NVARCHAR(50) NULL, NumAttempts INT NOT NULL DEFAULT 0, ClinicalNotification BIT NULL, KitRequest BIT NULL, PatientInfoChanged BIT NULL,
+    StoppedUsingDevice BIT NULL, PhysicianAppointment BIT NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SROrder (OrderID BIGINT IDENTITY(1,1) PRIMARY KEY, OrderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, PatientID INT NOT NULL,
+    CompanyID SMALLINT NOT NULL, PatientOutreachGUID UNIQUEIDENTIFIER NULL, MaskGUID UNIQUEIDENTIFIER NULL, OrderStatusID SMALLINT NOT NULL,
+    OrderDate DATETIME NULL, FullfilledDate DATETIME NULL, OrderNote NVARCHAR(MAX) NULL, OrderTypeID SMALLINT NOT NULL);
+CREATE TABLE SRNotification (NotificationID INT IDENTITY(1,1) PRIMARY KEY, NotificationGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    NotificationTypeID INT NOT NULL, PatientID INT NOT NULL, CompanyID INT NOT NULL, NotificationText NVARCHAR(MAX) NULL,
+    PatientOutreachGUID UNIQUEIDENTIFIER NULL, EffectiveDateRangeStart DATETIME NULL, EffectiveDateRangeEnd DATETIME NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SREquipment (CompanyID SMALLINT NOT NULL, EquipmentID INT NOT NULL, IsObtedex BIT NOT NULL, PRIMARY KEY (CompanyID, EquipmentID));
+CREATE TABLE SRMaskQueue (QueueID INT IDENTITY(1,1) PRIMARY KEY, OrderID BIGINT NOT NULL, Username NVARCHAR(256) NULL,
+    PatientGUID UNIQUEIDENTIFIER NOT NULL, PrescriptionDate DATETIME NULL, EquipmentID INT NULL, EquipmentDesc NVARCHAR(100) NULL,
+    EquipmentGUID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SRMedicareSurvey (PatientOutreachGUID UNIQUEIDENTIFIER PRIMARY KEY, UnopenedSupplies BIT NULL, AllSuppliesDysfunctional BIT NULL,
+    MaskHeadgearDysfunctional BIT NULL, CushionsPillowsDysfunctional BIT NULL, TubingDysfunctional BIT NULL, FilterDysfunctional BIT NULL,
+    OtherSupplies BIT NULL);
+-- A supply-replacement patient with the person, office, insurance, eligibility and latest-mask columns the work lists read
+CREATE VIEW vSRPatient AS
+SELECT pa.PatientID, pa.CompanyID, pe.OfficeID, pa.Active, pe.PersonGUID, pa.PatientUUID, pe.FirstName AS PatientFirstName,
+    pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName, pe.BirthDate, ci.HomePhone, ci.AlternatePhone,
+    ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, o.OfficeName, pa.SetupDate,
+    ip.InsuranceProviderID, ip.Name AS PrimaryInsuranceProviderName, ip.PlanName AS PrimaryInsurancePlanName,
+    IFNULL(sp.DoNotCall, 0) AS DoNotCall, sp.LastResupplyDate, sp.NextEligibleDate, sp.EligibilityDate, sp.UpcomingContactDate,
+    (SELECT e.Description FROM SROrder so JOIN Equipment e ON e.EquipmentGUID = so.MaskGUID WHERE so.PatientID = pa.PatientID
+        ORDER BY so.OrderDate DESC LIMIT 1) AS Mask,
+    (SELECT so.OrderDate FROM SROrder so WHERE so.PatientID = pa.PatientID AND so.MaskGUID IS NOT NULL ORDER BY so.OrderDate DESC LIMIT 1) AS MaskDate
+FROM Patient pa
+JOIN Person pe ON pe.PersonID = pa.PatientID AND pe.Deleted = 0
+LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
+LEFT JOIN InsuranceProvider ip ON ip.InsuranceProviderID = pa.PrimaryInsuranceProviderID
+LEFT JOIN SRPatient sp ON sp.PatientID = pa.PatientID;
+
+-- Bulk import and EDI import
+CREATE TABLE Notes (NoteID INT IDENTITY(1,1) PRIMARY KEY, NoteGUID UNIQUEIDENTIFIER NOT NULL, PatientID INT NOT NULL, NoteTypeID TINYINT NOT NULL,
+    NoteText NVARCHAR(MAX) NULL, toUserID INT NULL, fromUserID INT NULL, DateCreated DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (InteractionID, ReminderID));
+CREATE TABLE DownloadPrescription (DownloadInteractionID INT NOT NULL, PrescriptionInteractionID INT NOT NULL, CompanyID INT NOT NULL,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DownloadInteractionID, PrescriptionInteractionID));
+CREATE TABLE ImportEntityMapping (ImportEntityMappingID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL,
+    MappedEntityTypeID INT NOT NULL, EncoreAnywhereGUID UNIQUEIDENTIFIER NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    UNIQUE (CompanyID, MappedEntityTypeID, EntityID));
+-- Set status codes 1-10 (7 error, 8 complete, 9 aborted, 10 complete with warnings); job status codes 1-11 (3 pending compliance,
+-- 6 error, 7 complete, 8 aborted, 9 manually cleared, 10 manually cleaned up, 11 complete with warnings).
+CREATE TABLE EDIJobSet (EDIJobSetID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, Username NVARCHAR(256) NULL,
+    EDIJobStatusID TINYINT NOT NULL DEFAULT 1, DataSourceName NVARCHAR(256) NULL, EDIVersion NVARCHAR(50) NULL, MachineID NVARCHAR(256) NULL,
+    CreatedDate DATETIME NOT NULL, LastUpdate DATETIME NOT NULL, UserNotified BIT NOT NULL DEFAULT 0, EDIEntityJobCount INT NOT NULL DEFAULT 0,
+    EDIDataSourceTypeID TINYINT NOT NULL DEFAULT 0);
+CREATE TABLE EDIEntityJob (EDIEntityJobID INT IDENTITY(1,1) PRIMARY KEY, EDIJobSetID INT NOT NULL REFERENCES EDIJobSet (EDIJobSetID),
+    CompanyID INT NOT NULL, EDIEntityTypeID INT NOT NULL, EntityIdentifier NVARCHAR(256) NOT NULL, EDIEntityJobStatusID TINYINT NOT NULL DEFAULT 1,
+    MachineID NVARCHAR(256) NULL, Priority TINYINT NOT NULL DEFAULT 0, AllInteractionDataSuccessful BIT NOT NULL DEFAULT 1,
+    FirstName NVARCHAR(100) NULL, MiddleName NVARCHAR(100) NULL, LastName NVARCHAR(100) NULL, PatientUUID NVARCHAR(100) NULL,
+    CreatedBy NVARCHAR(256) NULL, LastUpdate DATETIME NOT NULL);
+CREATE TABLE EDIComplianceImportJob (EDIEntityJobID INT PRIMARY KEY, CompanyID INT NOT NULL, ComplianceData VARBINARY(MAX) NULL,
+    UserName NVARCHAR(256) NULL, EDIComplianceImportJobTypeID TINYINT NOT NULL, CompressionTypeID TINYINT NOT NULL, CreateDate DATETIME NOT NULL);
+CREATE TABLE EDIPatientCreationJob (EDIPatientCreationJobID INT IDENTITY(1,1) PRIMARY KEY, EDIJobSetID INT NOT NULL, CompanyID INT NOT NULL,
+    PatientData VARBINARY(MAX) NULL, UserName NVARCHAR(256) NULL, CompressionTypeID TINYINT NOT NULL, StartTime DATETIME NULL,
+    CreateDate DATETIME NOT NULL);
+CREATE TABLE ImportComplianceInteractionStatus (CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL, ComplianceComplete BIT NOT NULL DEFAULT 0,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (CompanyID, EntityID));
 
 -- Therapy data, summaries and recalculation (issue 7). Downloads are interactions (type 1) with a Download row; their blobs,
 -- waveforms and the therapy data repository are in EncoreWarehouse. Days and sessions are summarized per patient.
@@ -196,5 +302,3 @@ CREATE TABLE PatientRecalculationQueue (QueueID BIGINT IDENTITY(1,1) PRIMARY KEY
 CREATE TABLE FailedPatientRecalculation (FailedQueueID BIGINT NOT NULL, RetryQueueID BIGINT NOT NULL, RecalculationTypeID TINYINT NOT NULL,
     RecalculationAttempt TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL, StartTime DATETIME NULL, EndTime DATETIME NULL,
     DateCreated DATETIME NOT NULL);
-CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
-    PRIMARY KEY (InteractionID, ReminderID));
