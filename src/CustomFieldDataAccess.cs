@@ -163,6 +163,46 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
+        /// Returns the company's field definitions for one kind of record, keyed like
+        /// GetUserDefinedFieldValues: by the upper-cased definition key.
+        /// </summary>
+        public IDictionary<string, UserFieldDefinition> GetUserFieldDefinitions(int companyID, UserFieldDefinitionEntity entity)
+        {
+            var definitions = new Dictionary<string, UserFieldDefinition>();
+            try
+            {
+                using (var db = CreateDataContext())
+                {
+                    var coID = (short)companyID;
+                    var fieldDefinitions = (from d in db.FieldDefinitions
+                                            where d.CompanyID == coID && d.FieldNameSpaceID == (short)entity
+                                            orderby d.ValueColumn
+                                            select d).ToList();
+                    foreach (var d in fieldDefinitions)
+                    {
+                        var ufd = new UserFieldDefinition
+                        {
+                            Key = d.Key.ToString().ToUpper(),
+                            Label = d.Label,
+                            DefaultValue = d.DefaultValue,
+                            MaximumLength = d.MaximumLength,
+                            MinimumLength = d.MinimumLength,
+                            IsRequired = d.RequiredValue,
+                            ParentEntity = entity,
+                            ListOfValues = d.FieldAvailableValues.Select(v => v.Value).ToList()
+                        };
+                        definitions.Add(ufd.Key, ufd);
+                    }
+                }
+            }
+            catch (System.Exception e)
+            {
+                throw new DataAccessException("Could not retrieve the user defined field definitions", e);
+            }
+            return definitions;
+        }
+
+        /// <summary>
         /// Returns a dictionary keyed by the upper-cased definition key. Each entry holds the
         /// stored value for that field, or null for every field when the entity has no value row
         /// yet.

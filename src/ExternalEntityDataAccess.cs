@@ -6,6 +6,7 @@ using Encore.DAL.Interface;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.People;
+using Encore.DataContainers.Security;
 using Encore.Exception;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;

@@ -8,6 +8,7 @@ using Encore.DAL.SQLServer.Entity;
 using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.People;
+using Encore.DataContainers.Security;
 using Encore.DataContainers.Settings;
 using Encore.DI;
 using Encore.Exception;

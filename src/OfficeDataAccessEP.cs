@@ -6,17 +6,16 @@ namespace Encore.DAL.SQLServer
     using Encore.Exception;
 	using Encore.SqlServer.Contract;
     using Encore.DAL.Interface;
-    using Encore.DAL.Serialization;
     using Encore.DAL.SQLServer.Entity;
     using Encore.DAL.SQLServer.DBML;
     using Encore.DataContainers;
     using Encore.DataContainers.BusinessUnits;
     using Encore.DataContainers.People;
+    using Encore.DataContainers.Security;
     using Encore.DataContainers.Settings;
     using Encore.DI;
     using Encore.Logger;
     using Encore.Utilities;
-    using Encore.Validation;
     using Encore.DAL.Publisher;
     using Encore.DAL.Publisher.Events;
     using System.Linq;

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
 using System.Globalization;
+using System.Reflection;
+using System.Text;
 
 namespace Encore.Utilities
 {
@@ -82,6 +87,119 @@ namespace Encore.Utilities
             }
 
             return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Guid.Empty for null, DBNull or text that is not a guid.
+        /// </summary>
+        public static Guid GetSafeGuid(this object value)
+        {
+            if (IsNull(value))
+            {
+                return Guid.Empty;
+            }
+
+            if (value is Guid)
+            {
+                return (Guid)value;
+            }
+
+            if (value is byte[] && ((byte[])value).Length == 16)
+            {
+                return new Guid((byte[])value);
+            }
+
+            Guid parsed;
+            return Guid.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out parsed) ? parsed : Guid.Empty;
+        }
+
+        /// <summary>
+        /// The enum value's [Description] text, else its name.
+        /// </summary>
+        public static string ConvertEnumToString(Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            DescriptionAttribute description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description == null ? value.ToString() : description.Description;
+        }
+
+        /// <summary>
+        /// A one-column table of the ids, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(int));
+            foreach (int id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        /// <summary>
+        /// A one-column table of the strings, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromStringsIDS(IList<string> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(string));
+            foreach (string id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        public static double GetSafeDouble(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                double parsed;
+                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        /// <summary>
+        /// False (and 0) for null, DBNull or a value that is not an integer.
+        /// </summary>
+        public static bool TryGetSafeInt(this object value, out int result)
+        {
+            result = 0;
+            if (IsNull(value))
+            {
+                return false;
+            }
+
+            return int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
+        }
+
+        /// <summary>
+        /// &lt;Root&gt;&lt;elementName&gt;guid&lt;/elementName&gt;...&lt;/Root&gt;, for an Xml parameter.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<Guid> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (Guid id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString()).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
         }
 
         private static bool IsNull(object value)

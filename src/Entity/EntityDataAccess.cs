@@ -4,7 +4,6 @@ using System.Xml;
 using System.Data.SqlTypes;
 using System.Data;
 using System.Data.SqlClient;
-using ZLibNet;
 using System.Data.Common;
 using Encore.Logger;
 using Encore.Exception;

@@ -1,0 +1,11 @@
+namespace Encore.DataContainers
+{
+    public enum PhysicianSearchType
+    {
+        FirstName,
+        LastName,
+        UPIN,
+        PostalCode,
+        City
+    }
+}

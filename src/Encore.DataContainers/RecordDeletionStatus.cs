@@ -1,0 +1,8 @@
+namespace Encore.DataContainers
+{
+    public enum RecordDeletionStatus
+    {
+        NotDeleted = 0,
+        Deleted = 1
+    }
+}

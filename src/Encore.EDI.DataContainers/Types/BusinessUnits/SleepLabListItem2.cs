@@ -1,0 +1,17 @@
+using System;
+
+namespace Encore.EDI.DataContainers.Types.BusinessUnits
+{
+    public class SleepLabListItem2
+    {
+        public Guid EAGuid { get; set; }
+
+        public string Name { get; set; }
+
+        public string ExternalID { get; set; }
+
+        public bool Deleted { get; set; }
+
+        public EncoreListItemSerializationVersion SerializationVersion { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Encore.EDI.DataContainers.Types.People
+{
+    public class PatientListItem
+    {
+        public Guid EAGuid { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string MiddleName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string FacilityPatientId { get; set; }
+
+        public Guid OfficeGuid { get; set; }
+
+        public bool Deleted { get; set; }
+
+        public EncoreListItemSerializationVersion SerializationVersion { get; set; }
+    }
+}

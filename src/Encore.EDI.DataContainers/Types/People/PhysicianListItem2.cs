@@ -1,0 +1,23 @@
+using System;
+
+namespace Encore.EDI.DataContainers.Types.People
+{
+    public class PhysicianListItem2
+    {
+        public Guid EAGuid { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string MiddleName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string Title { get; set; }
+
+        public string CompanyPhysicianExternalID { get; set; }
+
+        public bool Deleted { get; set; }
+
+        public EncoreListItemSerializationVersion SerializationVersion { get; set; }
+    }
+}
