@@ -76,7 +76,7 @@ namespace Encore.DAL.SQLServer
             {
                 // Every failure, including one in the cast or the procedure, is wrapped as
                 // DataAccessException, so callers see a single exception type.
-                throw new DataAccessException("Could not insert field definition", e);
+                throw new DataAccessException("Could not delete field definition", e);
             }
         }
 

@@ -636,7 +636,7 @@ namespace Encore.DAL.SQLServer
             }
             catch (Exception ex)
             {
-                throw new DataAccessException("Could not get company name for id:  " + companyId + ".", ex);
+                throw new DataAccessException("Could not get company name for id:  " + officeId + ".", ex);
             }
             return companyId;
         }
@@ -659,10 +659,9 @@ namespace Encore.DAL.SQLServer
 
                     using (System.Data.DataTable dt = DBEncore.GetDataTable(cmd))
                     {
-                        // When no row comes back, office stays null.
-                        if (dt.Rows.Count > 0)
+                        // When no row comes back, an empty office is returned.
                         {
-                            System.Data.DataRow dr = dt.Rows[0];
+                            System.Data.DataRow dr = dt.Rows.Count > 0 ? dt.Rows[0] : null;
 
                             if (dr != null)
                             {

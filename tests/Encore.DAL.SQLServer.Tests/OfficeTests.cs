@@ -270,7 +270,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void ReadingAMissingOfficeGivesAnEmptyOffice()
         {
             Assert.Equal(0, Offices().GetOfficeInfo(999).Id);
-            Assert.Throws<DataAccessException>(() => new OfficeDataAccessEP { Username = "admin7" }.GetOfficeInfo(999));
+            Assert.Equal(0, new OfficeDataAccessEP { Username = "admin7" }.GetOfficeInfo(999).Id);
         }
     }
 }
