@@ -1,0 +1,6 @@
+-- Stand-in for the stored procedure UpdateCompany (SQLite SQL; conventions in ../../README.md).
+SELECT CASE WHEN NOT EXISTS (SELECT 1 FROM Company WHERE CompanyID = @CompanyID) THEN 'No company ' || COALESCE(@CompanyID, 'NULL') END AS "@ERROR";
+UPDATE Company SET CompanyName = COALESCE(@CompanyName, CompanyName), CompanyTypeID = COALESCE(@CompanyTypeID, CompanyTypeID),
+    SoldToCompanyID = COALESCE(@SoldToCompanyID, SoldToCompanyID), ShipToCompanyID = COALESCE(@ShipToCompanyID, ShipToCompanyID),
+    CountryID = COALESCE(@CountryNumericCode, CountryID), Deleted = COALESCE(@Deleted, Deleted)
+WHERE CompanyID = @CompanyID;
