@@ -104,6 +104,27 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void OfficeWrittenByTheEPClassReadsTheSameThroughTheFullerOne()
+        {
+            AddOfficeWithUser("Main");
+            OfficeDataAccessEP ep = new OfficeDataAccessEP { Username = "admin7", CompanyID = 7 };
+            Office office = new Office(OfficeTypes.Clinic, "EP Clinic");
+            office.ContactMethods.Add(new ContactMethodData(ContactMethodTypes.Work, "555-0122"));
+            office.ContactMethods.Add(new ContactMethodData(ContactMethodTypes.Alternate, "555-0133"));
+            office.TimeZone.Id = 5;
+
+            ep.AddOffice(office);
+            office.Name = "EP Clinic 2";
+            ep.UpdateOffice(office);
+            Office read = Offices().GetOfficeInfo(office.Id);
+
+            Assert.Equal("EP Clinic 2", read.Name);
+            Assert.Equal("555-0122", read.ContactMethods.GetValue(ContactMethodTypes.Phone));
+            Assert.Equal("555-0133", read.ContactMethods.GetValue(ContactMethodTypes.AlternatePhone));
+            Assert.Equal("EP Clinic 2", ep.GetAllOfficesBaseInfo(7, office.Id, OfficeTypes.Any, null).Single().Name);
+        }
+
+        [Fact]
         public void OfficesOfTheCompanyAreListedWithTheirTimeZones()
         {
             AddOfficeWithUser("Main");
