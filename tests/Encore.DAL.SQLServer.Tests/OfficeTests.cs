@@ -173,6 +173,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(0, offices.GetOfficeIDByGuid(Guid.Empty));
             Assert.Equal(id, offices.GetOfficeIdByName(7, "Main"));
             Assert.Equal(id, offices.GetOfficeIdByPersonId(70));
+            Assert.Equal(id, offices.GetOfficeInfo("admin7").Id);
             Assert.Equal(7, offices.GetCompanyIdByOfficeId(id));
             Assert.Equal("Acme", offices.GetCompanyNameById(7));
             Assert.Equal(OfficeTypes.Clinic, offices.GetOfficeTypeByID(id));
