@@ -154,6 +154,34 @@ namespace Encore.Utilities
             return table;
         }
 
+        /// <summary>
+        /// False (and 0) for null, DBNull or a value that is not an integer.
+        /// </summary>
+        public static bool TryGetSafeInt(this object value, out int result)
+        {
+            result = 0;
+            if (IsNull(value))
+            {
+                return false;
+            }
+
+            return int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
+        }
+
+        /// <summary>
+        /// &lt;Root&gt;&lt;elementName&gt;guid&lt;/elementName&gt;...&lt;/Root&gt;, for an Xml parameter.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<Guid> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (Guid id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString()).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
+        }
+
         private static bool IsNull(object value)
         {
             return value == null || value is DBNull;

@@ -50,7 +50,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             Person person = new Person("Ann", username);
             person.PersonsOffice.Id = OfficeId;
-            person.ContactMethods.Add(new Encore.DataContainers.Communications.ContactMethodData(ContactMethodTypes.Email, username + "@acme.test"));
+            person.ContactMethods.Add(new Encore.DataContainers.ContactMethodData(ContactMethodTypes.Email, username + "@acme.test"));
             UserPersonProfile profile = new UserPersonProfile(username, person) { Password = "Secret1", ExternalId = "X-" + username, PatientAccessFilter = PatientAccessFilter.Office };
             foreach (EncoreRoleType role in roles)
             {

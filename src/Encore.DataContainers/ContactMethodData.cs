@@ -1,4 +1,4 @@
-namespace Encore.DataContainers.Communications
+namespace Encore.DataContainers
 {
     public class ContactMethodData
     {
