@@ -9,10 +9,11 @@ using Encore.DataContainers.Security;
 using Encore.Utilities;
 using DataException = Encore.Exception.DataAccessException;
 using Encore.DataContainers.People;
-using Zentevik.Obtedex.TherapyDataContainers;
 
 namespace Encore.DAL.SQLServer
 {
+    using Exception = System.Exception;
+
     /// <summary>
     /// Data layer function
     /// </summary>

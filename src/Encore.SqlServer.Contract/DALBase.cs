@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using Encore.DataContainers.Security;
 
 namespace Encore.SqlServer.Contract
 {
@@ -22,6 +23,11 @@ namespace Encore.SqlServer.Contract
         public int CompanyID { get; set; }
 
         public string CultureCode { get; set; }
+
+        /// <summary>
+        /// Which patients the caller's user sees; the reports choose their search type by it.
+        /// </summary>
+        public PatientAccessFilter PatientAccessFilter { get; set; }
 
         /// <summary>
         /// Whether reads that may be served by the cache database go there.

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
 using System.Globalization;
+using System.Reflection;
 
 namespace Encore.Utilities
 {
@@ -84,9 +88,158 @@ namespace Encore.Utilities
             return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// Guid.Empty for null, DBNull or text that is not a guid.
+        /// </summary>
+        public static Guid GetSafeGuid(this object value)
+        {
+            if (IsNull(value))
+            {
+                return Guid.Empty;
+            }
+
+            if (value is Guid)
+            {
+                return (Guid)value;
+            }
+
+            if (value is byte[] && ((byte[])value).Length == 16)
+            {
+                return new Guid((byte[])value);
+            }
+
+            Guid parsed;
+            return Guid.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out parsed) ? parsed : Guid.Empty;
+        }
+
+        /// <summary>
+        /// The enum value's [Description] text, else its name.
+        /// </summary>
+        public static string ConvertEnumToString(Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            DescriptionAttribute description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description == null ? value.ToString() : description.Description;
+        }
+
+        /// <summary>
+        /// A one-column table of the ids, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(int));
+            foreach (int id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
+        /// <summary>
+        /// A one-column table of the strings, for a table-valued parameter.
+        /// </summary>
+        public static DataTable GetTableFromStringsIDS(IList<string> ids, string tableName, string columnName)
+        {
+            DataTable table = new DataTable(tableName);
+            table.Columns.Add(columnName, typeof(string));
+            foreach (string id in ids)
+            {
+                table.Rows.Add(id);
+            }
+
+            return table;
+        }
+
         private static bool IsNull(object value)
         {
             return value == null || value is DBNull;
+        }
+
+        /// <summary>
+        /// The display text of an enum value: its Description attribute, else its name.
+        /// </summary>
+        public static string ConvertEnumToString<TEnum>(TEnum value)
+        {
+            return ConvertEnumToString((Enum)(object)value);
+        }
+
+        /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
+        public static double GetSafeDouble(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                double parsed;
+                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
+        public static decimal GetSafeDecimal(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                decimal parsed;
+                return decimal.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+        }
+
+        public static byte? GetSafeNullableByte(this object value)
+        {
+            return IsNull(value) ? (byte?)null : Convert.ToByte(value, CultureInfo.InvariantCulture);
+        }
+
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        public static float? GetSafeNullableFloat(this object value)
+        {
+            return IsNull(value) ? (float?)null : (float)GetSafeDouble(value);
+        }
+
+        public static DateTime? GetSafeNullableDateTime(this object value)
+        {
+            return IsNull(value) ? (DateTime?)null : GetSafeDateTime(value);
+        }
+
+        /// <summary>
+        /// The value as a date, or null when it is null, DBNull or not a date.
+        /// </summary>
+        public static DateTime? TryGetDateTime(this object value)
+        {
+            if (IsNull(value))
+            {
+                return null;
+            }
+
+            if (value is DateTime)
+            {
+                return (DateTime)value;
+            }
+
+            DateTime parsed;
+            return DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
         }
     }
 }

@@ -31,16 +31,8 @@ namespace Encore.DAL.SQLServer.SampleData
         {
             IList<PatientSearchResults> patientSearchResultList = new List<PatientSearchResults>();
 
-            XmlReader xsd;
-            using (StringReader sw = new StringReader(Encore.DAL.SQLServer.Properties.Resources.SamplePatientSearchSchema))
-            {
-                xsd = XmlReader.Create(sw);
-            }
-            XmlReader xml;
-            using (StringReader sw = new StringReader(Encore.DAL.SQLServer.Properties.Resources.SamplePatientSearch))
-            {
-                xml = XmlReader.Create(sw);
-            }
+            using (XmlReader xsd = XmlReader.Create(new StringReader(Encore.DAL.SQLServer.Properties.Resources.SamplePatientSearchSchema)))
+            using (XmlReader xml = XmlReader.Create(new StringReader(Encore.DAL.SQLServer.Properties.Resources.SamplePatientSearch)))
 
             // The table name is expected to match the table defined in the embedded schema, so
             // that the rows in the sample XML load into this table.

@@ -314,7 +314,7 @@ namespace Encore.DAL.SQLServer.Settings
                     {
                         newView["ViewOwner"] = currentIdentity.UserId;
                     }
-                    else if (gridView.GridViewOwner == -1)
+                    else if (gridView.GridViewOwner != -1)
                     {
                         newView["ViewOwner"] = gridView.GridViewOwner;
                     }

@@ -1,0 +1,11 @@
+using System;
+
+namespace Encore.DAL.Interface
+{
+    public interface IOfficeDataAccess
+    {
+        Guid GetOfficeGuidById(int officeId);
+
+        int GetCompanyIdByOfficeId(int officeId);
+    }
+}

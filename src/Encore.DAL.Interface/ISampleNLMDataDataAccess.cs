@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Encore.DataContainers;
+
+namespace Encore.DAL.Interface
+{
+    public interface ISampleNLMDataDataAccess
+    {
+        IList<PatientSearchResults> GetSampleDataPatientSearch();
+    }
+}

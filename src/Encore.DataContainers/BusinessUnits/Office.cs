@@ -1,0 +1,49 @@
+using System;
+using Encore.DataContainers.Communications;
+
+namespace Encore.DataContainers.BusinessUnits
+{
+    public class Office
+    {
+        public Office()
+        {
+            ParentCompany = new Company();
+            TimeZone = new EncoreTimeZone();
+            Address = new Address();
+            ContactMethods = new ContactMethods();
+        }
+
+        public Office(OfficeTypes type)
+            : this()
+        {
+            Type = type;
+        }
+
+        public Office(OfficeTypes type, string name)
+            : this(type)
+        {
+            Name = name;
+        }
+
+        public int Id { get; set; }
+
+        public Guid OfficeGuid { get; set; }
+
+        public string Name { get; set; }
+
+        public OfficeTypes Type { get; set; }
+
+        public Company ParentCompany { get; set; }
+
+        public EncoreTimeZone TimeZone { get; set; }
+
+        public Address Address { get; set; }
+
+        public ContactMethods ContactMethods { get; set; }
+
+        /// <summary>
+        /// Whether the office is to be registered along with the physician that names it.
+        /// </summary>
+        public bool ToBeRegistered { get; set; }
+    }
+}

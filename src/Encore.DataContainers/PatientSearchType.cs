@@ -1,0 +1,17 @@
+namespace Encore.DataContainers
+{
+    public enum PatientSearchType
+    {
+        AllPatients,
+        Mine,
+        OpenPatients,
+        SearchAll,
+        Archived,
+        CrossAssociatedPatients,
+        DispensingData,
+        LowHoursOfUse,
+        BadSignal,
+        NotEnoughDaysOfUse,
+        TherapyDiscontinued
+    }
+}

@@ -1,0 +1,31 @@
+using Encore.DataContainers.BusinessUnits;
+using Encore.DataContainers.Security;
+
+namespace Encore.DataContainers.People
+{
+    public class Physician : EncorePersonRole
+    {
+        public Physician(Person person)
+            : base(EncoreRoleType.Physician, person)
+        {
+            GroupPractice = new Office(OfficeTypes.GroupPractice);
+        }
+
+        public string UniquePhysicianId { get; set; }
+
+        public PhysicianSpecialty PhysicianSpecialtyID { get; set; }
+
+        public string PhysicianSpecialityDesc { get; set; }
+
+        public string HospitalAffiliation { get; set; }
+
+        public string ExternalId { get; set; }
+
+        public Office GroupPractice { get; set; }
+
+        public bool IsRegistered
+        {
+            get { return AssociatedPerson.IsRegistered; }
+        }
+    }
+}

@@ -1,0 +1,2 @@
+-- Stand-in for the stored procedure GetCompanyPCMLogo (SQLite SQL; conventions in ../../README.md).
+SELECT CompanyPCMLogo FROM Company WHERE CompanyID = @CompanyID;

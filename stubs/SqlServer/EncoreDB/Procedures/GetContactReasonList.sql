@@ -1,0 +1,4 @@
+-- Stand-in for the stored procedure GetContactReasonList (SQLite SQL; conventions in ../../README.md).
+SELECT ContactReasonID, Description FROM ContactReason
+WHERE CompanyID = (SELECT CompanyID FROM Users WHERE UserName = @Username)
+ORDER BY Description;

@@ -1,0 +1,4 @@
+-- Stand-in for the stored procedure GetContactTypeList (SQLite SQL; conventions in ../../README.md).
+SELECT PatientContactTypeID, Description FROM PatientContactType
+WHERE CompanyID = (SELECT CompanyID FROM Users WHERE UserName = @Username)
+ORDER BY Description;
