@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Data.SqlTypes;
 using System.Globalization;
 using System.Reflection;
 
@@ -208,19 +209,38 @@ namespace Encore.Utilities
             return IsNull(value) ? (byte?)null : Convert.ToByte(value, CultureInfo.InvariantCulture);
         }
 
-        public static int? GetSafeNullableInt(this object value)
-        {
-            return IsNull(value) ? (int?)null : GetSafeInt(value);
-        }
-
         public static float? GetSafeNullableFloat(this object value)
         {
             return IsNull(value) ? (float?)null : (float)GetSafeDouble(value);
         }
 
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
         public static DateTime? GetSafeNullableDateTime(this object value)
         {
             return IsNull(value) ? (DateTime?)null : GetSafeDateTime(value);
+        }
+
+        /// <summary>
+        /// Whether SQL Server's datetime can hold the value (1753-01-01 to 9999-12-31).
+        /// </summary>
+        public static bool IsSqlDateTime(DateTime value)
+        {
+            return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
+        }
+
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        public static bool? GetSafeNullableBoolean(this object value)
+        {
+            return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
         }
 
         /// <summary>

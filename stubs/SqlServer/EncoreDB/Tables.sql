@@ -48,12 +48,9 @@ CREATE TABLE CompanyFeature (CompanyID INT NOT NULL, FeatureID INT NOT NULL, PRI
 CREATE TABLE FeatureSet (FeatureSetID SMALLINT PRIMARY KEY, FeatureSetName NVARCHAR(50) NOT NULL, IsLPPR BIT NOT NULL DEFAULT 0);
 CREATE TABLE CompanyFeatureSet (CompanyID INT PRIMARY KEY, FeatureSetID SMALLINT NOT NULL);
 
--- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Company, ContactInformation, Office, Person, Users,
--- Role, PersonRole, Physician, AuthorizedPhysician (issue 3), Patient, UserPatients, Interaction, PhoneInCompliance (issue 9),
--- InsuranceProvider (issue 10), Equipment and PatientSummarizedData (issue 11) are copies of those areas' definitions; added here:
--- Company.CompanyPCMLogo, Office.PCMLogo, Physician.ExternalID, Patient.OfficeID/PcpID/SleepLabID/PrimaryInsuranceProviderID/
--- SecondaryInsuranceProviderID/GovernmentID/BestTimeToContact, InsuranceProvider.MaskReplacementMonths/MaskReplacementRate,
--- PatientSummarizedData.Best30StartDate/CMSCompliancePercentage/CMSNotificationCreatedDate/CMSNotificationDeletedDate.
+-- Users, security, people and company provisioning
+CREATE TYPE dbo.udtList AS TABLE (ListItem NVARCHAR(100));
+CREATE TYPE dbo.udtKeyValuePair AS TABLE ([Key] NVARCHAR(100), Value NVARCHAR(4000));
 CREATE TABLE Company (CompanyID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyGUID UNIQUEIDENTIFIER NOT NULL, CompanyName NVARCHAR(100) NOT NULL,
     CompanyTypeID TINYINT NOT NULL DEFAULT 0, SoldToCompanyID NVARCHAR(10) NULL, ShipToCompanyID NVARCHAR(10) NULL, CsrID NVARCHAR(50) NULL,
     SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL,
@@ -78,25 +75,159 @@ CREATE TABLE PersonRole (PersonID INT NOT NULL, RoleID TINYINT NOT NULL, PRIMARY
 CREATE TABLE Physician (PhysicianID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, SpecialtyID INT NOT NULL DEFAULT 0, UPIN NVARCHAR(25) NULL,
     HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL, ExternalID NVARCHAR(50) NULL);
 CREATE TABLE AuthorizedPhysician (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, AuthorizedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
-CREATE TABLE LoginHistory (LoginHistoryID INT IDENTITY(1,1) PRIMARY KEY, UserID INT NOT NULL, Username NVARCHAR(50) NOT NULL, LoginDate DATETIME NOT NULL);
-CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
-    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1, OfficeID INT NULL, PcpID INT NULL, SleepLabID INT NULL,
-    PrimaryInsuranceProviderID INT NULL, SecondaryInsuranceProviderID INT NULL, GovernmentID NVARCHAR(50) NULL, BestTimeToContact NVARCHAR(50) NULL);
+CREATE TABLE PhysicianInvitation (InvitationGUID UNIQUEIDENTIFIER PRIMARY KEY, InviterUserID INT NOT NULL, CompanyID SMALLINT NOT NULL,
+    PhysicianEmail NVARCHAR(100) NOT NULL, EmailText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL, Confirmed BIT NOT NULL DEFAULT 0,
+    Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PasswordHistory (UserID INT NOT NULL, Password VARBINARY(64) NOT NULL, DateChanged DATETIME NOT NULL);
+CREATE TABLE UserPreference (UserID INT NOT NULL, PreferenceID SMALLINT NOT NULL, Value NVARCHAR(4000) NULL, PRIMARY KEY (UserID, PreferenceID));
+CREATE TABLE UserDefinedFieldValue (UserID INT NOT NULL, [Key] NVARCHAR(100) NOT NULL, Value NVARCHAR(4000) NULL, PRIMARY KEY (UserID, [Key]));
+CREATE TABLE PatientGroup (GroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, GroupName NVARCHAR(100) NOT NULL, IsActive BIT NOT NULL DEFAULT 1);
+CREATE TABLE UserPatientGroup (UserID INT NOT NULL, GroupID INT NOT NULL, SortOrder INT NOT NULL, PRIMARY KEY (UserID, GroupID));
 CREATE TABLE UserPatients (UserID INT NOT NULL, PatientID INT NOT NULL, PRIMARY KEY (UserID, PatientID));
+CREATE TABLE AuthenticationToken (Token NVARCHAR(100) NOT NULL, WebServiceID INT NOT NULL, Username NVARCHAR(50) NOT NULL, MachineID VARBINARY(64) NULL,
+    CreateDate DATETIME NOT NULL, ExpireDate DATETIME NOT NULL, DeltaExpire INT NOT NULL, Locked BIT NOT NULL DEFAULT 0, PRIMARY KEY (Token, WebServiceID));
+CREATE TABLE LoginHistory (LoginHistoryID INT IDENTITY(1,1) PRIMARY KEY, UserID INT NOT NULL, Username NVARCHAR(50) NOT NULL, LoginDate DATETIME NOT NULL);
+CREATE TABLE FailedLogin (FailedLoginID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(50) NOT NULL, AttemptDate DATETIME NOT NULL);
+CREATE TABLE AuthorizationRule (AuthorizationRuleID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(100) NOT NULL UNIQUE,
+    Expression NVARCHAR(MAX) NOT NULL, AccessLevelID INT NOT NULL DEFAULT 1, CreatedBy NVARCHAR(50) NULL);
+CREATE TABLE SystemAuthentication (AuthenticationTypeID INT NOT NULL);
+CREATE TABLE ExternalAuthorization (OfficeID INT NOT NULL, AuthorizedCompanyID SMALLINT NOT NULL, AccessLevelID INT NOT NULL, PRIMARY KEY (OfficeID, AuthorizedCompanyID));
+CREATE TABLE Agreement (AgreementID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(50) NOT NULL, DateAccepted DATETIME NOT NULL,
+    DigitalSignature NVARCHAR(100) NULL, AgreementTypeID SMALLINT NOT NULL, AgreementText NVARCHAR(MAX) NULL, AuthorizerName NVARCHAR(100) NULL,
+    AuthorizerTitle NVARCHAR(100) NULL, PrimaryContact NVARCHAR(100) NULL, AuthorizerPhone NVARCHAR(25) NULL, AuthorizerEmail NVARCHAR(100) NULL);
+CREATE TABLE ReferralAccountCreationResult (CreationID INT IDENTITY(1,1) PRIMARY KEY, PassPhrase NVARCHAR(100) NOT NULL, InitialUsername NVARCHAR(50) NULL,
+    ReferralAccountCreationResult NVARCHAR(4000) NULL);
+
+-- Patients (the columns the questionnaire, notification and MyDay procedures read) and a user's access level to a patient
+CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
+    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1, SetupDate DATETIME NULL,
+    PrimaryInsuranceProviderID INT NULL, SecondaryInsuranceProviderID INT NULL, PcpID INT NULL, SleepLabID INT NULL, GovernmentID NVARCHAR(50) NULL,
+    BestTimeToContact NVARCHAR(50) NULL);
+CREATE TABLE PatientAccessLevel (UserID INT NOT NULL, PatientID INT NOT NULL, AccessLevelID TINYINT NOT NULL, PRIMARY KEY (UserID, PatientID));
+
+-- Questionnaires and interactions: custom templates, ESS/FOSQ/short FOSQ/follow-up answers, phone-in compliance
+CREATE TYPE dbo.udtQuestions AS TABLE (QuestionID INT, QuestionOrderID INT, QuestionText NVARCHAR(1000), IsRequired BIT, QuestionTypeID INT);
+CREATE TABLE QuestionnaireTemplate (QuestionnaireTemplateID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, TemplateName VARCHAR(200) NOT NULL,
+    TemplateVersion INT NOT NULL DEFAULT 1, IsActive BIT NOT NULL, ModifiedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE QuestionnaireQuestion (QuestionID INT IDENTITY(1,1) PRIMARY KEY, QuestionnaireTemplateID INT NOT NULL, QuestionOrderID INT NOT NULL,
+    QuestionText NVARCHAR(1000) NOT NULL, IsRequired BIT NOT NULL, QuestionTypeID INT NOT NULL);
+CREATE TABLE QuestionnaireAnswer (InteractionID INT NOT NULL, QuestionID INT NOT NULL, Answer NVARCHAR(MAX) NULL, PRIMARY KEY (InteractionID, QuestionID));
 CREATE TABLE Interaction (InteractionID INT IDENTITY(1,1) PRIMARY KEY, InteractionGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NULL,
     PatientID INT NOT NULL, InteractionTypeID SMALLINT NOT NULL, InteractionTime DATETIME NULL, LastUpdateTime DATETIME NULL, CreatedBy INT NULL,
     Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE QuestionnaireTest (InteractionID INT NOT NULL, PatientID INT NOT NULL, QuestionNum TINYINT NOT NULL, Answer TINYINT NULL,
+    PRIMARY KEY (InteractionID, QuestionNum));
+CREATE TABLE QuestionnaireSummary (InteractionID INT PRIMARY KEY, PatientID INT NOT NULL, Score FLOAT NULL);
 CREATE TABLE PhoneInCompliance (InteractionID INT PRIMARY KEY, CompanyID INT NULL, TherapyStartDate DATETIME NULL, TotalBlowerHours FLOAT NULL,
     TotalSessions4Hours INT NULL, TotalTherapyHours FLOAT NULL, Checksum INT NULL, HumidifierSettings INT NULL, TherapyHours7DayAvg FLOAT NULL,
     TherapyHours30DayAvg FLOAT NULL, Sessions4HoursIn7Days INT NULL, Sessions4HoursIn30Days INT NULL);
+
+-- Notifications, reminders and MyDay
+CREATE TYPE dbo.udtNotificationData AS TABLE (CompanyID INT, PatientID INT, NotificationCategoryID INT, NotificationTypeID INT,
+    NotificationText NVARCHAR(MAX), EffectiveDateRangeStart DATETIME, EffectiveDateRangeEnd DATETIME);
+CREATE TYPE dbo.udtTypeAndSubtype AS TABLE (TypeID INT, SubTypeID INT);
+CREATE TABLE NotificationTypes (NotificationTypeID INT PRIMARY KEY, NotificationCategoryID SMALLINT NOT NULL, NotificationEventID INT NOT NULL,
+    Description NVARCHAR(100) NULL, CountGroup NVARCHAR(20) NULL);
+CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, NotificationTypeID INT NOT NULL, NotificationCategoryID SMALLINT NULL,
+    CompanyID INT NULL, PatientID INT NULL, UserName NVARCHAR(256) NULL, NotificationText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL,
+    EffectiveDateRangeStart DATE NULL, EffectiveDateRangeEnd DATE NULL, Acknowledged BIT NOT NULL DEFAULT 0, AcknowledgementDate DATETIME NULL,
+    AcknowledgedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
+    Best30StartDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL, CMSNotificationDeletedDate DATETIME NULL);
+CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
+    CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
+    LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
+-- A patient's notifications with the patient, the patient's company and the sleep doctor's company
+CREATE VIEW vPatientNotification AS
+SELECT n.NotificationID, n.NotificationTypeID, n.NotificationCategoryID, n.DateCreated AS NotificationDateCreated, n.EffectiveDateRangeStart,
+    n.EffectiveDateRangeEnd, n.NotificationText, n.Acknowledged, n.AcknowledgementDate, n.Deleted, n.UserName, p.PatientID, p.CompanyID AS PatientCompanyID,
+    p.ClinicianID, p.SleepDrID, pe.PersonGUID, pe.FirstName, pe.LastName, pe.MiddleName, p.DateCreated, ci.HomePhone, c.CompanyName, sd.CompanyID AS SleepDrCompanyID,
+    cu.CompanyID AS UserCompanyID
+FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe ON pe.PersonID = p.PatientID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+    LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID LEFT JOIN Users cu ON cu.UserName = n.UserName;
+
+-- Supply replacement: company, office, insurance and equipment settings; each patient's eligibility; the info-entry
+-- work list; outreaches, orders, notifications, the mask prescription queue and Medicare survey answers
 CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
     CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0,
     MaskReplacementMonths INT NULL, MaskReplacementRate NVARCHAR(50) NULL);
 CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
     EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0);
-CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
-    InteractionCount INT NOT NULL DEFAULT 0, LastInteractionTime DATETIME NULL, Best30StartDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL,
-    CMSNotificationCreatedDate DATETIME NULL, CMSNotificationDeletedDate DATETIME NULL);
+CREATE TYPE sr.udtPatientEligibility AS TABLE (CompanyID SMALLINT, PatientID INT, LastResupplyDate DATETIME, NextEligibleDate DATETIME,
+    DoNotCall BIT, EligibilityDate DATETIME);
+CREATE TYPE sr.udtPatientContactInfo AS TABLE (CompanyID SMALLINT, PatientID INT, HomePhone NVARCHAR(50), AlternatePhone NVARCHAR(50));
+CREATE TYPE sr.udtOrder AS TABLE (OrderID BIGINT, OrderGUID UNIQUEIDENTIFIER, PatientID INT, CompanyID SMALLINT, PatientOutreachGUID UNIQUEIDENTIFIER,
+    MaskGUID UNIQUEIDENTIFIER, OrderStatusID SMALLINT, OrderDate DATETIME, FullfilledDate DATETIME, OrderNote NVARCHAR(MAX), OrderTypeID SMALLINT,
+    OrderIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtSRNotification AS TABLE (NotificationID INT, NotificationGUID UNIQUEIDENTIFIER, NotificationTypeID INT, PatientID INT, CompanyID INT,
+    NotificationText NVARCHAR(MAX), PatientOutreachGUID UNIQUEIDENTIFIER, EffectiveDateRangeStart DATETIME, EffectiveDateRangeEnd DATETIME,
+    DELETED BIT, NotificationIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtPatientOutreach AS TABLE (PatientOutreachGUID UNIQUEIDENTIFIER, PatientID INT, CompanyID SMALLINT, EligibilityDate DATETIME,
+    IsActive BIT, OutreachOutcomeID SMALLINT, OutComeGeneratorID SMALLINT, OutcomeDate DATETIME, OutreachContactStatusID SMALLINT,
+    VoicePhone NVARCHAR(50), PatientOutreachIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtOutreachOutcome AS TABLE (PatientID INT, CompanyID SMALLINT, PatientOutreachID UNIQUEIDENTIFIER, IsNewOutreach BIT,
+    OutreachOutcomeID SMALLINT, HasOutcomeChanged BIT, OutComeGeneratorID SMALLINT);
+CREATE TYPE sr.udtInsuranceProvider AS TABLE (CompanyID INT, InsuranceProviderGUID UNIQUEIDENTIFIER, SREnabled BIT, ResupplyCycle SMALLINT,
+    IsMedicareProvider BIT, AskUnopenedSupplies BIT, AskGenericSupplyQuestion BIT, AskSpecificSupplyQuestion BIT, AskMaskHeadgearQuestion BIT,
+    AskCushionPillowQuestion BIT, AskTubingQuestion BIT, AskFilterQuestion BIT);
+CREATE TYPE sr.udtOffice AS TABLE (CompanyID INT, OfficeGUID UNIQUEIDENTIFIER, SREnabled BIT, UseOfficePhoneAsCallerID BIT);
+CREATE TYPE sr.udtEquipment AS TABLE (CompanyID SMALLINT, EquipmentID INT, IsObtedex BIT);
+
+CREATE TABLE SRCompany (CompanyID SMALLINT PRIMARY KEY, SystemSREnabled BIT NOT NULL DEFAULT 0, SREnabled BIT NOT NULL DEFAULT 0,
+    OutreachesEnabled BIT NOT NULL DEFAULT 0, CallerID NVARCHAR(50) NULL, ResupplyCycle SMALLINT NOT NULL DEFAULT 90, MaxOrderAge SMALLINT NOT NULL DEFAULT 30,
+    MaxClinicalNotificationAge SMALLINT NOT NULL DEFAULT 30, RemindPatientsWithoutInsurance BIT NOT NULL DEFAULT 1, AskForClinicalIssues BIT NOT NULL DEFAULT 0,
+    AskForKit BIT NOT NULL DEFAULT 0, AskForAppointment BIT NOT NULL DEFAULT 0, CampaignsPaused BIT NOT NULL DEFAULT 0, OrderLimit SMALLINT NOT NULL DEFAULT 0,
+    NotificationLimit SMALLINT NOT NULL DEFAULT 0, UseMaskPrescription BIT NOT NULL DEFAULT 0, AskPhysicianAppointment BIT NOT NULL DEFAULT 0);
+CREATE TABLE SROutreachEngineAccount (OutreachEngineAccountID INT IDENTITY(1,1) PRIMARY KEY, AccountIdentifier NVARCHAR(100) NOT NULL,
+    AccountName NVARCHAR(100) NOT NULL);
+CREATE TABLE SROffice (OfficeID INT PRIMARY KEY, SREnabled BIT NOT NULL DEFAULT 1, UseOfficePhoneAsCallerID BIT NOT NULL DEFAULT 0);
+CREATE TABLE SRInsuranceProvider (InsuranceProviderID INT PRIMARY KEY, SREnabled BIT NOT NULL DEFAULT 1, ResupplyCycle SMALLINT NULL,
+    IsMedicareProvider BIT NOT NULL DEFAULT 0, AskUnopenedSupplies BIT NOT NULL DEFAULT 0, AskGenericSupplyQuestion BIT NOT NULL DEFAULT 0,
+    AskSpecificSupplyQuestion BIT NOT NULL DEFAULT 0, AskMaskHeadgearQuestion BIT NOT NULL DEFAULT 0, AskCushionPillowQuestion BIT NOT NULL DEFAULT 0,
+    AskTubingQuestion BIT NOT NULL DEFAULT 0, AskFilterQuestion BIT NOT NULL DEFAULT 0);
+CREATE TABLE SRPatient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, LastResupplyDate DATETIME NULL, NextEligibleDate DATETIME NULL,
+    EligibilityDate DATETIME NULL, DoNotCall BIT NOT NULL DEFAULT 0, UpcomingContactDate DATETIME NULL);
+CREATE TABLE SRPatientInfoEntry (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SRPatientOutreach (PatientOutreachID INT IDENTITY(1,1) PRIMARY KEY, PatientOutreachGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, EligibilityDate DATETIME NULL, IsActive BIT NOT NULL DEFAULT 1,
+    OutreachOutcomeID SMALLINT NOT NULL DEFAULT 0, OutComeGeneratorID SMALLINT NULL, OutcomeDate DATETIME NULL, OutreachContactStatusID SMALLINT NULL,
+    VoicePhone NVARCHAR(50) NULL, NumAttempts INT NOT NULL DEFAULT 0, ClinicalNotification BIT NULL, KitRequest BIT NULL, PatientInfoChanged BIT NULL,
+    StoppedUsingDevice BIT NULL, PhysicianAppointment BIT NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SROrder (OrderID BIGINT IDENTITY(1,1) PRIMARY KEY, OrderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, PatientID INT NOT NULL,
+    CompanyID SMALLINT NOT NULL, PatientOutreachGUID UNIQUEIDENTIFIER NULL, MaskGUID UNIQUEIDENTIFIER NULL, OrderStatusID SMALLINT NOT NULL,
+    OrderDate DATETIME NULL, FullfilledDate DATETIME NULL, OrderNote NVARCHAR(MAX) NULL, OrderTypeID SMALLINT NOT NULL);
+CREATE TABLE SRNotification (NotificationID INT IDENTITY(1,1) PRIMARY KEY, NotificationGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    NotificationTypeID INT NOT NULL, PatientID INT NOT NULL, CompanyID INT NOT NULL, NotificationText NVARCHAR(MAX) NULL,
+    PatientOutreachGUID UNIQUEIDENTIFIER NULL, EffectiveDateRangeStart DATETIME NULL, EffectiveDateRangeEnd DATETIME NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SREquipment (CompanyID SMALLINT NOT NULL, EquipmentID INT NOT NULL, IsObtedex BIT NOT NULL, PRIMARY KEY (CompanyID, EquipmentID));
+CREATE TABLE SRMaskQueue (QueueID INT IDENTITY(1,1) PRIMARY KEY, OrderID BIGINT NOT NULL, Username NVARCHAR(256) NULL,
+    PatientGUID UNIQUEIDENTIFIER NOT NULL, PrescriptionDate DATETIME NULL, EquipmentID INT NULL, EquipmentDesc NVARCHAR(100) NULL,
+    EquipmentGUID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SRMedicareSurvey (PatientOutreachGUID UNIQUEIDENTIFIER PRIMARY KEY, UnopenedSupplies BIT NULL, AllSuppliesDysfunctional BIT NULL,
+    MaskHeadgearDysfunctional BIT NULL, CushionsPillowsDysfunctional BIT NULL, TubingDysfunctional BIT NULL, FilterDysfunctional BIT NULL,
+    OtherSupplies BIT NULL);
+-- A supply-replacement patient with the person, office, insurance, eligibility and latest-mask columns the work lists read
+CREATE VIEW vSRPatient AS
+SELECT pa.PatientID, pa.CompanyID, pe.OfficeID, pa.Active, pe.PersonGUID, pa.PatientUUID, pe.FirstName AS PatientFirstName,
+    pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName, pe.BirthDate, ci.HomePhone, ci.AlternatePhone,
+    ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, o.OfficeName, pa.SetupDate,
+    ip.InsuranceProviderID, ip.Name AS PrimaryInsuranceProviderName, ip.PlanName AS PrimaryInsurancePlanName,
+    IFNULL(sp.DoNotCall, 0) AS DoNotCall, sp.LastResupplyDate, sp.NextEligibleDate, sp.EligibilityDate, sp.UpcomingContactDate,
+    (SELECT e.Description FROM SROrder so JOIN Equipment e ON e.EquipmentGUID = so.MaskGUID WHERE so.PatientID = pa.PatientID
+        ORDER BY so.OrderDate DESC LIMIT 1) AS Mask,
+    (SELECT so.OrderDate FROM SROrder so WHERE so.PatientID = pa.PatientID AND so.MaskGUID IS NOT NULL ORDER BY so.OrderDate DESC LIMIT 1) AS MaskDate
+FROM Patient pa
+JOIN Person pe ON pe.PersonID = pa.PatientID AND pe.Deleted = 0
+LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
+LEFT JOIN InsuranceProvider ip ON ip.InsuranceProviderID = pa.PrimaryInsuranceProviderID
+LEFT JOIN SRPatient sp ON sp.PatientID = pa.PatientID;
+
+-- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
+-- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
+-- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.Best30StartDate/CMSCompliancePercentage/
+-- CMSNotificationCreatedDate/CMSNotificationDeletedDate.
 CREATE TABLE Specialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
 CREATE TABLE MaritalStatus (MaritalStatusID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);

@@ -5,7 +5,7 @@ SELECT pa.PatientUUID, pe.FirstName AS PatientFirstName, pe.MiddleName AS Patien
     v.AverageTherapyHoursPerDayOverLast90
 FROM ComplianceVIC90 v JOIN Interaction i ON i.InteractionID = v.InteractionID
 JOIN Patient pa ON pa.PatientID = v.PatientID JOIN Person pe ON pe.PersonID = pa.PatientID
-LEFT JOIN Office o ON o.OfficeID = pa.OfficeID
+LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
 LEFT JOIN InsuranceProvider ip ON ip.InsuranceProviderID = pa.PrimaryInsuranceProviderID
 WHERE pa.CompanyID = @CompanyID AND v.StartDate >= @StartDate AND i.Deleted = 0
 ORDER BY pe.LastName, pe.FirstName, v.StartDate;

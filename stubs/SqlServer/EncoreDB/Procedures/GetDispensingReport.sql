@@ -10,7 +10,7 @@ JOIN Patient pa ON pa.PatientID = r.PatientID JOIN Person pe ON pe.PersonID = pa
 LEFT JOIN InteractionType it ON it.InteractionTypeID = i.InteractionTypeID
 LEFT JOIN Equipment e ON e.EquipmentID = r.EquipmentID
 LEFT JOIN InsuranceProvider ip ON ip.InsuranceProviderID = pa.PrimaryInsuranceProviderID
-LEFT JOIN Office o ON o.OfficeID = pa.OfficeID
+LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
 LEFT JOIN Person cl ON cl.PersonID = pa.ClinicianID
 LEFT JOIN Person pcp ON pcp.PersonID = pa.PcpID
 LEFT JOIN Office sl ON sl.OfficeID = pa.SleepLabID
@@ -19,5 +19,5 @@ WHERE pa.CompanyID = @CompanyID AND i.Deleted = 0
     AND r.StartDate >= @StartTime AND r.StartDate <= @EndTime
     AND (@CurrentPrescription = 0 OR r.IsCurrent = 1)
     AND i.InteractionTypeID IN (SELECT ID FROM "@PrescriptionInteractionTypes")
-    AND pa.OfficeID IN (SELECT ID FROM "@Offices")
+    AND pe.OfficeID IN (SELECT ID FROM "@Offices")
 ORDER BY pe.LastName, pe.FirstName, r.StartDate;
