@@ -247,7 +247,8 @@ namespace SqlServerStandIn
                         int tl = d.Length - 5; var utc = DateFrom3(d, tl).AddTicks(TimeTicks(d, 0, tl, t.Scale));
                         return utc.AddMinutes(BitConverter.ToInt16(d, d.Length - 2));
                     }
-                case 0xE7: case 0xEF: case 0x63: case 0xF1: return Encoding.Unicode.GetString(d);
+                case 0xE7: case 0xEF: case 0x63: return Encoding.Unicode.GetString(d);
+                case 0xF1: return Encoding.Unicode.GetString(d).TrimStart('\uFEFF'); // xml keeps no byte-order mark
                 case 0xA7: case 0xAF: case 0x23: return Tds7.Ansi.GetString(d);
                 case 0x62: return DecodeVariant(d);
                 default: return d;
