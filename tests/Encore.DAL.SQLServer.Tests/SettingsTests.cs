@@ -95,7 +95,7 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void UserDefinedFieldsAreNamedByEntityAndColumn()
         {
-            StandIn.Sql("INSERT INTO FieldDefinition (CompanyID, FieldNamespaceID, Label, ValueColumn, [Key]) VALUES (1, 1, 'Referral', 3, @p0), (1, 3, 'Group no.', 5, @p1), (2, 1, 'Other', 1, @p2)",
+            StandIn.Sql("INSERT INTO FieldDefinition (CompanyID, FieldNamespaceID, Label, ValueColumn, [Key]) VALUES (1, 1, 'Referral', 3, @p0), (1, 6, 'Group no.', 5, @p1), (2, 1, 'Other', 1, @p2)",
                 System.Guid.NewGuid(), System.Guid.NewGuid(), System.Guid.NewGuid());
 
             UserDefinedFieldsInfo[] fields = new SettingsDataAccess().GetUserDefindedFieldsForGridSettings().ToArray();

@@ -10,6 +10,7 @@ namespace Encore.DataContainers.Settings
         public GridView()
         {
             Columns = new List<string>();
+            SortExpressions = new List<string>();
         }
 
         public int GridViewID { get; set; }
@@ -23,6 +24,16 @@ namespace Encore.DataContainers.Settings
         public GridSettings Settings { get; set; }
 
         public List<string> Columns { get; set; }
+
+        /// <summary>
+        /// Sort expressions over the grid's field names, e.g. "City DESC".
+        /// </summary>
+        public List<string> SortExpressions { get; set; }
+
+        /// <summary>
+        /// A Dynamic LINQ filter over the grid's field names, e.g. "State == \"PA\"".
+        /// </summary>
+        public string FilterExpression { get; set; }
 
         public static string GetDefaultGridViewName(string gridName)
         {
