@@ -27,5 +27,13 @@ namespace Encore.Utilities
                 throw new ArgumentNullException(paramName);
             }
         }
+
+        /// <summary>
+        /// The same check for a value of any type; a value type is never null.
+        /// </summary>
+        public static void CheckForNullReference<T>(T value, string paramName)
+        {
+            CheckForNullReference((object)value, paramName);
+        }
     }
 }

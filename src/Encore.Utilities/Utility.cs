@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlTypes;
 using System.Globalization;
 using System.Reflection;
+using System.Text;
 
 namespace Encore.Utilities
 {
@@ -204,11 +205,6 @@ namespace Encore.Utilities
             return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
         }
 
-        public static byte? GetSafeNullableByte(this object value)
-        {
-            return IsNull(value) ? (byte?)null : Convert.ToByte(value, CultureInfo.InvariantCulture);
-        }
-
         public static float? GetSafeNullableFloat(this object value)
         {
             return IsNull(value) ? (float?)null : (float)GetSafeDouble(value);
@@ -225,7 +221,7 @@ namespace Encore.Utilities
         /// <summary>
         /// Whether SQL Server's datetime can hold the value (1753-01-01 to 9999-12-31).
         /// </summary>
-        public static bool IsSqlDateTime(DateTime value)
+        public static bool IsSqlDateTime(this DateTime value)
         {
             return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
         }
@@ -241,6 +237,48 @@ namespace Encore.Utilities
         public static bool? GetSafeNullableBoolean(this object value)
         {
             return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
+        }
+
+        /// <summary>
+        /// Writes the ids as an XML document, one element named elementName per id:
+        /// &lt;Root&gt;&lt;EDIEntityJobID&gt;1&lt;/EDIEntityJobID&gt;...&lt;/Root&gt;.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<int> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (int id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString(CultureInfo.InvariantCulture)).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
+        }
+
+        public static byte? GetSafeNullableByte(this object value)
+        {
+            return IsNull(value) ? (byte?)null : (byte)GetSafeInt64(value);
+        }
+
+        public static uint GetSafeUint(this object value)
+        {
+            return (uint)GetSafeInt64(value);
+        }
+
+        /// <summary>
+        /// Whether the value is set and SQL Server's datetime can hold it.
+        /// </summary>
+        public static bool IsSqlDateTime(DateTime? value)
+        {
+            return value.HasValue && IsSqlDateTime(value.Value);
+        }
+
+        /// <summary>
+        /// Whether the text is a date that SQL Server's datetime can hold.
+        /// </summary>
+        public static bool IsSqlDateTime(string value)
+        {
+            DateTime parsed;
+            return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
         }
 
         /// <summary>

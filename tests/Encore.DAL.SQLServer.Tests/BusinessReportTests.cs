@@ -36,8 +36,9 @@ namespace Encore.DAL.SQLServer.Tests
                 Today.AddDays(-100), Today.AddDays(-80));
             StandIn.Sql("INSERT INTO PatientModem VALUES (20, 'M-20')");
             StandIn.Sql("INSERT INTO PatientSummarizedData (PatientID, Best30StartDate, CMSCompliancePercentage) VALUES (20, @p0, 86.5)", Today.AddDays(-60));
-            StandIn.Sql("INSERT INTO ComplianceVIC90 (InteractionID, PatientID, VIC90Code, StartDate, EndDate, CompliantDays, DaysWithUsage, AverageTherapyHoursPerDayOverLast90) "
-                + "VALUES (103, 20, 'V1', @p0, @p1, 70, 85, 5.5)", new DateTime(2026, 3, 1), new DateTime(2026, 3, 31, 18, 0, 0));
+            StandIn.Sql("INSERT INTO ComplianceVIC90 (InteractionID, CompanyID, VIC90Code, StartDate, EndDate, CompliantDays, DaysWithUsage) VALUES (103, 1, 'V1', @p0, @p1, 70, 85)",
+                new DateTime(2026, 3, 1), new DateTime(2026, 3, 31));
+            StandIn.Sql("INSERT INTO TherapyDay VALUES (20, @p0, 5), (20, @p1, 6), (20, @p2, 8)", new DateTime(2026, 1, 10), new DateTime(2026, 3, 10), new DateTime(2026, 3, 31));
         }
 
         private static BusinessReportDataAccess Reports(PatientAccessFilter filter = PatientAccessFilter.Open)
@@ -119,9 +120,9 @@ namespace Encore.DAL.SQLServer.Tests
         {
             CrossPatientVIC90Details pat = Reports().GetCrossPatientVIC90List(1, new DateTime(2026, 1, 1)).Single();
 
-            Assert.Equal(new object[] { "P-20", "V1", "North", 30, (byte?)70, (byte?)85, (float?)5.5f, null, null },
+            Assert.Equal(new object[] { "P-20", "V1", "North", 30, (byte?)70, (byte?)85, (float?)7f, (float?)(float)(19.0 / 3), null },
                 new object[] { pat.PatientID, pat.VIC90Code, pat.PatientOffice, pat.TotalNumberOfDays, pat.CompliantDaysIn90DayPeriod, pat.DaysWithUsageIn90DayPeriod,
-                    pat.AverageTherapyHoursPerDayOverLast90, pat.AverageTherapyHoursPerDayOverLast30, pat.Best30StartDate });
+                    pat.AverageTherapyHoursPerDayOverLast30, pat.AverageTherapyHoursPerDayOverLast90, pat.Best30StartDate });
             Assert.Empty(Reports().GetCrossPatientVIC90List(1, new DateTime(2026, 4, 1)));
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Encore.DAL;
 using Encore.DAL.Interface.Reporting;
 using Encore.DAL.SQLServer.Reporting;
 using Encore.DataContainers;

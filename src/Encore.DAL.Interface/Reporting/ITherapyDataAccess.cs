@@ -22,7 +22,7 @@ namespace Encore.DAL.Interface.Reporting
 
         DataSet GetCrossPatientPhonedInComplianceStatistics(string userName, int companyId, List<int> patientIds, string field, DateTime startDate, DateTime endDate);
 
-        DeviceDataSource mapDeviceDataSource(Encore.DAL.DalDeviceDataSource dalDeviceDataSource);
+        DeviceDataSource mapDeviceDataSource(DalDeviceDataSource dalDeviceDataSource);
 
         IDictionary<int, int> GetIntendedLeakTable();
     }

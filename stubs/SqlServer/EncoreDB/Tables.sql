@@ -133,7 +133,9 @@ CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, Notifi
     EffectiveDateRangeStart DATE NULL, EffectiveDateRangeEnd DATE NULL, Acknowledged BIT NOT NULL DEFAULT 0, AcknowledgementDate DATETIME NULL,
     AcknowledgedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
-    Best30StartDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL, CMSNotificationDeletedDate DATETIME NULL);
+    InteractionCount INT NULL, LastInteractionTime DATETIME NULL, UsagePercentage TINYINT NULL, UsageDays TINYINT NULL, QuickScore TINYINT NULL,
+    Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL,
+    CMSNotificationDeletedDate DATETIME NULL);
 CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
     CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
     LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
@@ -224,10 +226,91 @@ LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
 LEFT JOIN InsuranceProvider ip ON ip.InsuranceProviderID = pa.PrimaryInsuranceProviderID
 LEFT JOIN SRPatient sp ON sp.PatientID = pa.PatientID;
 
+-- Bulk import and EDI import
+CREATE TABLE Notes (NoteID INT IDENTITY(1,1) PRIMARY KEY, NoteGUID UNIQUEIDENTIFIER NOT NULL, PatientID INT NOT NULL, NoteTypeID TINYINT NOT NULL,
+    NoteText NVARCHAR(MAX) NULL, toUserID INT NULL, fromUserID INT NULL, DateCreated DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (InteractionID, ReminderID));
+CREATE TABLE DownloadPrescription (DownloadInteractionID INT NOT NULL, PrescriptionInteractionID INT NOT NULL, CompanyID INT NOT NULL,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DownloadInteractionID, PrescriptionInteractionID));
+CREATE TABLE ImportEntityMapping (ImportEntityMappingID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL,
+    MappedEntityTypeID INT NOT NULL, EncoreAnywhereGUID UNIQUEIDENTIFIER NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    UNIQUE (CompanyID, MappedEntityTypeID, EntityID));
+-- Set status codes 1-10 (7 error, 8 complete, 9 aborted, 10 complete with warnings); job status codes 1-11 (3 pending compliance,
+-- 6 error, 7 complete, 8 aborted, 9 manually cleared, 10 manually cleaned up, 11 complete with warnings).
+CREATE TABLE EDIJobSet (EDIJobSetID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, Username NVARCHAR(256) NULL,
+    EDIJobStatusID TINYINT NOT NULL DEFAULT 1, DataSourceName NVARCHAR(256) NULL, EDIVersion NVARCHAR(50) NULL, MachineID NVARCHAR(256) NULL,
+    CreatedDate DATETIME NOT NULL, LastUpdate DATETIME NOT NULL, UserNotified BIT NOT NULL DEFAULT 0, EDIEntityJobCount INT NOT NULL DEFAULT 0,
+    EDIDataSourceTypeID TINYINT NOT NULL DEFAULT 0);
+CREATE TABLE EDIEntityJob (EDIEntityJobID INT IDENTITY(1,1) PRIMARY KEY, EDIJobSetID INT NOT NULL REFERENCES EDIJobSet (EDIJobSetID),
+    CompanyID INT NOT NULL, EDIEntityTypeID INT NOT NULL, EntityIdentifier NVARCHAR(256) NOT NULL, EDIEntityJobStatusID TINYINT NOT NULL DEFAULT 1,
+    MachineID NVARCHAR(256) NULL, Priority TINYINT NOT NULL DEFAULT 0, AllInteractionDataSuccessful BIT NOT NULL DEFAULT 1,
+    FirstName NVARCHAR(100) NULL, MiddleName NVARCHAR(100) NULL, LastName NVARCHAR(100) NULL, PatientUUID NVARCHAR(100) NULL,
+    CreatedBy NVARCHAR(256) NULL, LastUpdate DATETIME NOT NULL);
+CREATE TABLE EDIComplianceImportJob (EDIEntityJobID INT PRIMARY KEY, CompanyID INT NOT NULL, ComplianceData VARBINARY(MAX) NULL,
+    UserName NVARCHAR(256) NULL, EDIComplianceImportJobTypeID TINYINT NOT NULL, CompressionTypeID TINYINT NOT NULL, CreateDate DATETIME NOT NULL);
+CREATE TABLE EDIPatientCreationJob (EDIPatientCreationJobID INT IDENTITY(1,1) PRIMARY KEY, EDIJobSetID INT NOT NULL, CompanyID INT NOT NULL,
+    PatientData VARBINARY(MAX) NULL, UserName NVARCHAR(256) NULL, CompressionTypeID TINYINT NOT NULL, StartTime DATETIME NULL,
+    CreateDate DATETIME NOT NULL);
+CREATE TABLE ImportComplianceInteractionStatus (CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL, ComplianceComplete BIT NOT NULL DEFAULT 0,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (CompanyID, EntityID));
+
+-- Therapy data, summaries and recalculation (issue 7). Downloads are interactions (type 1) with a Download row; their blobs,
+-- waveforms and the therapy data repository are in EncoreWarehouse. Days and sessions are summarized per patient.
+CREATE TYPE dbo.udtGenBigIDs AS TABLE (ID BIGINT);
+CREATE TYPE dbo.udtGenDates AS TABLE (GenDate DATETIME);
+CREATE TYPE dbo.udtSessionDates AS TABLE (StartDate DATETIME, EndDate DATETIME);
+CREATE TYPE dbo.udtDeviceSessions AS TABLE (CompanyID INT, PatientID INT, StartTime DATETIME, EndTime DATETIME, AppSessionID BIGINT,
+    TherapySessionSummaryData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapyDayStorage AS TABLE (PatientID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapySplitDayStorage AS TABLE (PatientID INT, InteractionID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX),
+    Version INT, SerializedType INT, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL, PeriodicBreathingMinutes REAL,
+    CompressionTypeID INT, DuplicateTypeID INT, UpdateStoredAsDuplicate BIT, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL,
+    AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL, NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL);
+CREATE TYPE dbo.udtTherapyDayStatData AS TABLE (PatientID INT, DayStorageDate DATETIME, StatsSerializedType INT, StatsVersion INT,
+    TherapyDayStatsData VARBINARY(MAX), Usage INT);
+CREATE TYPE dbo.udtTherapyAggregates AS TABLE (PatientID INT, DayStorageDate DATETIME, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL,
+    PeriodicBreathingMinutes REAL, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL, AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL,
+    NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL, Suspect BIT);
+CREATE TYPE dbo.udtWaveForms AS TABLE (CompanyID INT, InteractionID INT, AppSessionID BIGINT, WaveFormData VARBINARY(MAX), Version INT,
+    SerializedType INT, CompressionTypeID INT, PeriodicChannelTypeID TINYINT);
+CREATE TYPE dbo.udtTherapyData AS TABLE (CompanyID INT, InteractionID INT, Version INT, SerializedType INT, TherapyData VARBINARY(MAX), CompressionTypeID INT);
+CREATE TABLE PatientComplianceInactiveDays (PatientID INT NOT NULL, CompanyID INT NULL, InactiveDayDate DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (PatientID, InactiveDayDate));
+CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
+    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
+    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
+CREATE TABLE DeviceSessions (CompanyID INT NULL, PatientID INT NOT NULL, StartTime DATETIME NOT NULL, EndTime DATETIME NULL, AppSessionID BIGINT NOT NULL,
+    TherapySessionSummaryData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, StartTime));
+CREATE TABLE TherapyDayStorage (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    CompressionTypeID TINYINT NULL, Suspect BIT NOT NULL DEFAULT 0, StatsSerializedType INT NULL, StatsVersion INT NULL,
+    TherapyDayStatsData VARBINARY(MAX) NULL, Usage INT NULL, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapySplitDayStorage (PatientID INT NOT NULL, InteractionID INT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    Version INT NULL, SerializedType INT NULL, CompressionTypeID TINYINT NOT NULL, DuplicateTypeID INT NULL, UpdateStoredAsDuplicate BIT NULL,
+    PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapyDayAggregate (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, Usage INT NOT NULL, AHI REAL NULL, LargeLeakMinutes REAL NULL,
+    ClearAirwayApnea REAL NULL, PeriodicBreathingMinutes REAL NULL, BlowerTimeDuration REAL NULL, AverageLeak REAL NULL, AverageCPAP REAL NULL,
+    AverageEPAP REAL NULL, AverageIPAP REAL NULL, NinetyPctCPAP REAL NULL, NinetyPctEPAP REAL NULL, NinetyPctIPAP REAL NULL, AutoCPAPPeakAverage REAL NULL,
+    Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE SummarizedDataCache (PatientID INT PRIMARY KEY, SummarizedData VARBINARY(MAX) NULL, LastAccessed DATETIME NOT NULL);
+CREATE TABLE ComplianceVIC (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DaysMoreThan4Hours INT NULL, Checkcode NVARCHAR(50) NULL,
+    ProvidedBy NVARCHAR(100) NULL, RecordedBy NVARCHAR(100) NULL, StartDateFromDevice DATETIME NULL);
+CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, CompanyID INT NULL, VIC90Code NVARCHAR(50) NULL, ProvidedBy NVARCHAR(100) NULL,
+    RecordedBy NVARCHAR(100) NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, StartDate DATE NULL, EndDate DATE NULL,
+    Best30StartDate DATE NULL, Best30EndDate DATE NULL, Best30CompliantDays TINYINT NULL, AverageTherapyHoursPerDay DECIMAL(5,2) NULL,
+    AverageCode BIT NOT NULL DEFAULT 0, RangeAchieved BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientRecalculationQueue (QueueID BIGINT IDENTITY(1,1) PRIMARY KEY, Precedence TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL,
+    RecalculationTypeID TINYINT NOT NULL, RecalculationAttempt TINYINT NOT NULL DEFAULT 0, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    Locked BIT NOT NULL DEFAULT 0, LockedTime DATETIME NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE FailedPatientRecalculation (FailedQueueID BIGINT NOT NULL, RetryQueueID BIGINT NOT NULL, RecalculationTypeID TINYINT NOT NULL,
+    RecalculationAttempt TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    DateCreated DATETIME NOT NULL);
+
 -- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
 -- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
--- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.Best30StartDate/CMSCompliancePercentage/
--- CMSNotificationCreatedDate/CMSNotificationDeletedDate.
+-- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.CMSNotificationCreatedDate/
+-- CMSNotificationDeletedDate. FieldDefinition is issue 4's definition.
 CREATE TABLE Specialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
 CREATE TABLE MaritalStatus (MaritalStatusID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
@@ -245,9 +328,6 @@ CREATE TABLE Prescription (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, Interac
 CREATE TABLE PatientModem (PatientID INT PRIMARY KEY, EncoreID NVARCHAR(50) NOT NULL);
 -- Therapy hours per patient and day, from downloads
 CREATE TABLE TherapyDay (PatientID INT NOT NULL, TherapyDate DATETIME NOT NULL, UsageHours FLOAT NOT NULL, PRIMARY KEY (PatientID, TherapyDate));
-CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, PatientID INT NOT NULL, VIC90Code NVARCHAR(20) NULL, StartDate DATETIME NOT NULL,
-    EndDate DATETIME NOT NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, Best30StartDate DATETIME NULL, Best30CompliantDays TINYINT NULL,
-    AverageTherapyHoursPerDayOverLast30 REAL NULL, AverageTherapyHoursPerDayOverLast90 REAL NULL);
 CREATE TABLE CNAMBillingCycle (PatientID INT NOT NULL, BillingDate DATETIME NOT NULL, CycleStart DATETIME NOT NULL, CycleEnd DATETIME NOT NULL,
     ComplianceBillingCycle NVARCHAR(20) NULL, PRIMARY KEY (PatientID, CycleStart));
 CREATE TABLE IntendedLeak (Pressure INT PRIMARY KEY, IntendedLeak INT NOT NULL);
@@ -261,5 +341,6 @@ CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(1
 CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
     ViewIdentity UNIQUEIDENTIFIER);
 CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
-CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNamespaceID INT NOT NULL,
-    Label NVARCHAR(100) NOT NULL, ValueColumn INT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL);
+CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNameSpaceID SMALLINT NOT NULL,
+    Label NVARCHAR(50) NOT NULL, ValueColumn TINYINT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL, DefaultValue NVARCHAR(4000) NULL, MaximumLength INT NULL,
+    MinimumLength INT NULL, RequiredValue BIT NOT NULL DEFAULT 0);
