@@ -9,6 +9,7 @@ using Encore.DataContainers.Security;
 using Encore.Utilities;
 using DataException = Encore.Exception.DataAccessException;
 using Encore.DataContainers.People;
+using Zentevik.Obtedex.TherapyDataContainers;
 
 namespace Encore.DAL.SQLServer
 {

@@ -943,7 +943,7 @@ namespace Encore.DAL.SQLServer
             {
                 // The company ID is included in the message so the failing company can be
                 // identified.
-                throw new DataAccessException("ReminderDataAccess: Error in GetReminderGroups. CompanyID : " + companyID, ex);
+                throw new DataAccessException("ListDataAccess: Error in GetReminderGroupsByCompany. CompanyID : " + companyID, ex);
             }
             finally
             {

@@ -8,8 +8,10 @@ using Encore.SqlServer.Contract;
 using Encore.Utilities;
 
 using Zentevik.Obtedex.TherapyDataContainers.Base;
+using Zentevik.Obtedex.TherapyDataContainers.DeviceMessaging;
 using Zentevik.Obtedex.TherapyDataContainers.Exception;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
+using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 
 namespace Encore.DAL.SQLServer.Reporting
 {

@@ -9,8 +9,10 @@ using Encore.SqlServer.Contract;
 using Encore.Utilities;
 
 using Zentevik.Obtedex.TherapyDataContainers.Base;
+using Zentevik.Obtedex.TherapyDataContainers.DeviceMessaging;
 using Zentevik.Obtedex.TherapyDataContainers.Exception;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
+using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 
 namespace Encore.DAL.SQLServer.Reporting
 {
@@ -233,7 +235,7 @@ namespace Encore.DAL.SQLServer.Reporting
             }
             catch (System.Exception ex)
             {
-                throw new DataAccessException("Could not retrieve cross patient data for company " + companyId, ex);
+                throw new DataAccessException("Could not retrieve cross patient phoned-in compliance data for company " + companyId, ex);
             }
 
             return dtPhonedInCompliance;
