@@ -13,6 +13,8 @@ using Zentevik.Obtedex.TherapyDataContainers;
 
 namespace Encore.DAL.SQLServer
 {
+    using Exception = System.Exception;
+
     /// <summary>
     /// Data layer function
     /// </summary>

@@ -187,6 +187,17 @@ namespace Encore.Utilities
             return value == null || value is DBNull;
         }
 
+        /// <summary>
+        /// The display text of an enum value: its Description attribute, else its name.
+        /// </summary>
+        public static string ConvertEnumToString<TEnum>(TEnum value)
+        {
+            return ConvertEnumToString((Enum)(object)value);
+        }
+
+        /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
         public static double GetSafeDouble(this object value)
         {
             if (IsNull(value))
@@ -201,6 +212,30 @@ namespace Encore.Utilities
             }
 
             return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
+        public static decimal GetSafeDecimal(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                decimal parsed;
+                return decimal.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+        }
+
+        public static float? GetSafeNullableFloat(this object value)
+        {
+            return IsNull(value) ? (float?)null : (float)GetSafeDouble(value);
         }
 
         /// <summary>
@@ -272,6 +307,25 @@ namespace Encore.Utilities
         {
             DateTime parsed;
             return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
+        }
+
+        /// <summary>
+        /// The value as a date, or null when it is null, DBNull or not a date.
+        /// </summary>
+        public static DateTime? TryGetDateTime(this object value)
+        {
+            if (IsNull(value))
+            {
+                return null;
+            }
+
+            if (value is DateTime)
+            {
+                return (DateTime)value;
+            }
+
+            DateTime parsed;
+            return DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
         }
     }
 }

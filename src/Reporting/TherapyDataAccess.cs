@@ -235,7 +235,7 @@ namespace Encore.DAL.SQLServer.Reporting
             }
             catch (System.Exception ex)
             {
-                throw new DataAccessException("Could not retrieve cross patient data for company " + companyId, ex);
+                throw new DataAccessException("Could not retrieve cross patient phoned-in compliance data for company " + companyId, ex);
             }
 
             return dtPhonedInCompliance;

@@ -19,6 +19,8 @@ namespace Encore.DataContainers.People
 
         public string HospitalAffiliation { get; set; }
 
+        public string ExternalId { get; set; }
+
         public Office GroupPractice { get; set; }
 
         public bool IsRegistered

@@ -53,7 +53,8 @@ CREATE TYPE dbo.udtList AS TABLE (ListItem NVARCHAR(100));
 CREATE TYPE dbo.udtKeyValuePair AS TABLE ([Key] NVARCHAR(100), Value NVARCHAR(4000));
 CREATE TABLE Company (CompanyID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyGUID UNIQUEIDENTIFIER NOT NULL, CompanyName NVARCHAR(100) NOT NULL,
     CompanyTypeID TINYINT NOT NULL DEFAULT 0, SoldToCompanyID NVARCHAR(10) NULL, ShipToCompanyID NVARCHAR(10) NULL, CsrID NVARCHAR(50) NULL,
-    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL);
+    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL,
+    CompanyPCMLogo VARBINARY(MAX) NULL);
 CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Address1 NVARCHAR(100) NULL,
     Address2 NVARCHAR(100) NULL, City NVARCHAR(50) NULL, State NVARCHAR(50) NULL, PostalCode NVARCHAR(20) NULL, Country NVARCHAR(50) NULL,
     HomePhone NVARCHAR(25) NULL, WorkPhone NVARCHAR(25) NULL, AlternatePhone NVARCHAR(25) NULL, Fax NVARCHAR(25) NULL, Email NVARCHAR(100) NULL,
@@ -61,7 +62,7 @@ CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY 
 CREATE TABLE Office (OfficeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ContactInformationID INT NOT NULL, OfficeTypeID TINYINT NOT NULL,
     TimeZoneID SMALLINT NOT NULL DEFAULT 0, OfficeGUID UNIQUEIDENTIFIER NOT NULL, OfficeName NVARCHAR(50) NOT NULL, ContactName NVARCHAR(100) NULL,
     Logo VARBINARY(MAX) NULL, LastUpdateTime SMALLDATETIME NOT NULL, Registered BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0,
-    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL);
+    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL, PCMLogo VARBINARY(MAX) NULL);
 CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NOT NULL, CompanyID SMALLINT NOT NULL, OfficeID INT NULL,
     ContactInformationID INT NULL, GenderID TINYINT NOT NULL DEFAULT 0, MaritalStatusID TINYINT NOT NULL DEFAULT 0, FirstName NVARCHAR(25) NULL,
     MiddleName NVARCHAR(25) NULL, LastName NVARCHAR(25) NULL, Suffix NVARCHAR(10) NULL, Title NVARCHAR(50) NULL, BirthDate DATETIME NULL,
@@ -72,7 +73,7 @@ CREATE TABLE Users (UserID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, UserNam
 CREATE TABLE Role (RoleID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
 CREATE TABLE PersonRole (PersonID INT NOT NULL, RoleID TINYINT NOT NULL, PRIMARY KEY (PersonID, RoleID));
 CREATE TABLE Physician (PhysicianID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, SpecialtyID INT NOT NULL DEFAULT 0, UPIN NVARCHAR(25) NULL,
-    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL);
+    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL, ExternalID NVARCHAR(50) NULL);
 CREATE TABLE AuthorizedPhysician (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, AuthorizedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
 CREATE TABLE PhysicianInvitation (InvitationGUID UNIQUEIDENTIFIER PRIMARY KEY, InviterUserID INT NOT NULL, CompanyID SMALLINT NOT NULL,
     PhysicianEmail NVARCHAR(100) NOT NULL, EmailText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL, Confirmed BIT NOT NULL DEFAULT 0,
@@ -100,7 +101,8 @@ CREATE TABLE ReferralAccountCreationResult (CreationID INT IDENTITY(1,1) PRIMARY
 -- Patients (the columns the questionnaire, notification and MyDay procedures read) and a user's access level to a patient
 CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
     Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1, SetupDate DATETIME NULL,
-    PrimaryInsuranceProviderID INT NULL);
+    PrimaryInsuranceProviderID INT NULL, SecondaryInsuranceProviderID INT NULL, PcpID INT NULL, SleepLabID INT NULL, GovernmentID NVARCHAR(50) NULL,
+    BestTimeToContact NVARCHAR(50) NULL);
 CREATE TABLE PatientAccessLevel (UserID INT NOT NULL, PatientID INT NOT NULL, AccessLevelID TINYINT NOT NULL, PRIMARY KEY (UserID, PatientID));
 
 -- Questionnaires and interactions: custom templates, ESS/FOSQ/short FOSQ/follow-up answers, phone-in compliance
@@ -132,7 +134,8 @@ CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, Notifi
     AcknowledgedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
     InteractionCount INT NULL, LastInteractionTime DATETIME NULL, UsagePercentage TINYINT NULL, UsageDays TINYINT NULL, QuickScore TINYINT NULL,
-    Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL);
+    Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL,
+    CMSNotificationDeletedDate DATETIME NULL);
 CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
     CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
     LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
@@ -149,7 +152,8 @@ FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe 
 -- Supply replacement: company, office, insurance and equipment settings; each patient's eligibility; the info-entry
 -- work list; outreaches, orders, notifications, the mask prescription queue and Medicare survey answers
 CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
-    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0);
+    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0,
+    MaskReplacementMonths INT NULL, MaskReplacementRate NVARCHAR(50) NULL);
 CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
     EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TYPE sr.udtPatientEligibility AS TABLE (CompanyID SMALLINT, PatientID INT, LastResupplyDate DATETIME, NextEligibleDate DATETIME,
@@ -313,7 +317,6 @@ ALTER TABLE Company ADD COLUMN ServiceAgreementAccepted BIT NOT NULL DEFAULT 0;
 ALTER TABLE Company ADD COLUMN ResupplyAgreementAccepted BIT NOT NULL DEFAULT 0;
 ALTER TABLE Company ADD COLUMN ResupplyEnabled BIT NOT NULL DEFAULT 0;
 ALTER TABLE Company ADD COLUMN SleepMapperEnabled BIT NOT NULL DEFAULT 0;
-ALTER TABLE Physician ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
 CREATE TABLE TimeZone (TimeZoneID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, Modifier FLOAT NOT NULL);
 CREATE TABLE Country (NumericCode SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, SAPCode NVARCHAR(10) NULL, InstanceID INT NOT NULL,
     DateTimeFormat TINYINT NULL);
@@ -336,3 +339,38 @@ CREATE TABLE OfficeCustomFields (OfficeID INT NOT NULL, CompanyID SMALLINT NOT N
 CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
     Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
 CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10) NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
+
+-- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
+-- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
+-- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.CMSNotificationCreatedDate/
+-- CMSNotificationDeletedDate.
+CREATE TABLE Specialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE MaritalStatus (MaritalStatusID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ListItem (ListItemID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ListTypeID INT NOT NULL, Description NVARCHAR(100) NULL,
+    SortOrder INT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL);
+CREATE TABLE ReminderGroup (ReminderGroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ReminderGroupName NVARCHAR(100) NOT NULL,
+    ApplyToNewPatients BIT NOT NULL DEFAULT 0);
+-- Prescriptions are interactions (InteractionTypeID names the kind); a device prescription carries DeviceID/UnitModeID, an equipment one EquipmentID.
+CREATE TABLE InteractionType (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE Prescription (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, PatientID INT NOT NULL, DeviceID SMALLINT NULL,
+    DeviceModel NVARCHAR(50) NULL, UnitModeID INT NULL, EquipmentID INT NULL, SerialNumber NVARCHAR(50) NULL, StartDate DATETIME NULL, EndDate DATETIME NULL,
+    Comment NVARCHAR(500) NULL, IsCurrent BIT NOT NULL DEFAULT 1);
+CREATE TABLE PatientModem (PatientID INT PRIMARY KEY, EncoreID NVARCHAR(50) NOT NULL);
+-- Therapy hours per patient and day, from downloads
+CREATE TABLE TherapyDay (PatientID INT NOT NULL, TherapyDate DATETIME NOT NULL, UsageHours FLOAT NOT NULL, PRIMARY KEY (PatientID, TherapyDate));
+CREATE TABLE CNAMBillingCycle (PatientID INT NOT NULL, BillingDate DATETIME NOT NULL, CycleStart DATETIME NOT NULL, CycleEnd DATETIME NOT NULL,
+    ComplianceBillingCycle NVARCHAR(20) NULL, PRIMARY KEY (PatientID, CycleStart));
+CREATE TABLE IntendedLeak (Pressure INT PRIMARY KEY, IntendedLeak INT NOT NULL);
+CREATE TYPE dbo.udtEntitySetting AS TABLE (EntityID INT);
+-- Grid configuration and saved views
+CREATE TABLE GridColumnSettings (GridColumnSettingsID INT IDENTITY(1,1) PRIMARY KEY, ColumnSettings NVARCHAR(MAX) NOT NULL);
+CREATE TABLE GridSettings (GridSettingsID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL UNIQUE, Settings NVARCHAR(MAX) NOT NULL);
+CREATE TABLE NLMSupportedGrid (GridID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL);
+CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(100) NOT NULL, ViewOwner INT NULL, CompanyID INT NOT NULL,
+    ViewData NVARCHAR(MAX) NOT NULL, ViewType INT NOT NULL, GridSettingsID INT NOT NULL, ViewIdentity UNIQUEIDENTIFIER NOT NULL);
+CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
+    ViewIdentity UNIQUEIDENTIFIER);
+CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
