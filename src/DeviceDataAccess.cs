@@ -809,8 +809,7 @@ namespace Encore.DAL.SQLServer
         }
 
         /// <summary>
-        /// The same lookup keyed by device code; the value is sent with the parameter type declared
-        /// here.
+        /// The same lookup keyed by device code.
         /// </summary>
         public IList<GenericListItem> GetDeviceSupportTypesByDeviceCode(string deviceCode)
         {
@@ -819,7 +818,7 @@ namespace Encore.DAL.SQLServer
             {
                 using (ISqlCommandWrapper command = DBEncore.CreateCommand("GetDeviceSupportTypesByDeviceCode"))
                 {
-                    command.AddInParameter("@DeviceCode", SqlDbType.Int, deviceCode);
+                    command.AddInParameter("@DeviceCode", SqlDbType.NVarChar, deviceCode);
                     
  
                     using (var dr = DBEncore.GetDataReader(command))

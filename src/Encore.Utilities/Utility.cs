@@ -226,5 +226,24 @@ namespace Encore.Utilities
         {
             return (uint)GetSafeInt64(value);
         }
+
+        /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
+        public static decimal GetSafeDecimal(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                decimal parsed;
+                return decimal.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -605,7 +605,7 @@ namespace Encore.DAL.SQLServer.Prescription
                     }
 
                     command.AddInParameter("@Username", SqlDbType.NVarChar, userName);
-                    command.AddInParameter("@PrescriptionID", SqlDbType.NVarChar, dp.ID);
+                    command.AddInParameter("@PrescriptionID", SqlDbType.Int, dp.ID);
                     // The byte cast matches the TinyInt parameter.
                     command.AddInParameter("@PrescriptionTypeID", SqlDbType.TinyInt, (byte)prescriptionHistory.PrescriptionType);
                     command.AddInParameter("@ActionDate", SqlDbType.DateTime, prescriptionHistory.ActionDate);

@@ -110,14 +110,18 @@ namespace Encore.DAL.SQLServer.Prescription
                     command.AddInParameter("@Username", SqlDbType.NVarChar, userName);
                     command.AddInParameter("@Description", SqlDbType.NVarChar, equipmentData.Description);
                     command.AddInParameter("@EquipmentTypeID", SqlDbType.TinyInt, equipmentData.Type);
+                    command.AddInParameter("@CompanyID", SqlDbType.Int, CompanyID);
+                    command.AddInParameter("@ExternalID", SqlDbType.NVarChar, equipmentData.ExternalId);
                     // The id of the new row comes back here and is written onto the passed
                     // container.
                     command.AddOutParameter("@EquipmentID", SqlDbType.Int, 4);
+                    command.AddOutParameter("@EquipmentGUIDout", SqlDbType.UniqueIdentifier, 16);
 
                     this.DBEncore.ExecuteNonQuery(command);
 
                     // The read uses the name without "@"; a null output leaves the id as 0.
                     equipmentData.ID = Utility.GetSafeInt(command.GetParameterValue("EquipmentID"));
+                    equipmentData.EquipmentGuid = Utility.GetSafeGuid(command.GetParameterValue("EquipmentGUIDout"));
                 }
             }
             catch (Exception ex)

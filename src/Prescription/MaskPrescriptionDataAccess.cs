@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Encore.DataContainers;
 using Encore.DataContainers.Prescription;
-using Encore.DataContainers.Provider;
 using Encore.DAL.Interface;
 using Encore.DAL.Interface.Prescription;
 using Encore.Exception;

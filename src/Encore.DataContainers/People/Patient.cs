@@ -19,5 +19,14 @@ namespace Encore.DataContainers.People
         public Office DmeOffice { get; private set; }
 
         public DateTime? SetupDate { get; set; }
+
+        /// <summary>
+        /// The id of the patient's person.
+        /// </summary>
+        public int PatientID
+        {
+            get { return AssociatedPerson.Id; }
+            set { AssociatedPerson.Id = value; }
+        }
     }
 }

@@ -1,4 +1,4 @@
-namespace Encore.DataContainers.Communications
+namespace Encore.DataContainers
 {
     /// <summary>
     /// The unit of a reminder's recurrence.

@@ -1,0 +1,9 @@
+namespace Encore.DataContainers.Prescription
+{
+    /// <summary>
+    /// The state of a device prescription (column PrescriptionStateID).
+    /// </summary>
+    public enum PrescriptionState
+    {
+    }
+}
