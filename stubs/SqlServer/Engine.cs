@@ -227,8 +227,9 @@ namespace SqlServerStandIn
                 var dir = Path.Combine(root, CatalogFolder(s), "Procedures");
                 var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(bare, StringComparison.OrdinalIgnoreCase)) : null;
                 if (file == null) throw new SqlServerError(2812, "Could not find stored procedure '" + bare + "'.");
-                CreateTvps(ctx, ps);
-                ExecAll(ctx, Rewrites.SplitStatements(Rewrites.StripComments(File.ReadAllText(file))), false);
+                string procText = File.ReadAllText(file);
+                CreateTvps(ctx, ps, procText);
+                ExecAll(ctx, Rewrites.SplitStatements(Rewrites.StripComments(procText)), false);
             }, ps);
         }
 
@@ -291,11 +292,17 @@ namespace SqlServerStandIn
             }
         }
 
-        void CreateTvps(Ctx ctx, IEnumerable<RpcParam> ps)
+        void CreateTvps(Ctx ctx, IEnumerable<RpcParam> ps, string procText = null)
         {
             foreach (var p in ps.Where(p => p.Type.Tds == 0xF3))
             {
                 string tn = LastPart(p.Type.TvpTypeName ?? "");
+                if (tn.Length == 0 && procText != null)
+                {
+                    // Sent without a type name: SQL Server takes the type from the procedure's declaration "@Name dbo.udtX READONLY".
+                    var decl = Regex.Match(procText, Regex.Escape(p.Name) + @"\s+(?:\w+\.)?(\w+)\s+READONLY", RX);
+                    if (decl.Success) tn = decl.Groups[1].Value;
+                }
                 if (!tableTypes.TryGetValue(tn, out var cols))
                     throw new SqlServerError(50000, "SQL Server stand-in: table type '" + p.Type.TvpTypeName + "' has no CREATE TYPE in Tables.sql");
                 string table = "\"" + p.Name + "\"";
