@@ -17,7 +17,7 @@ CREATE TABLE WebService (WebServiceID INT IDENTITY(1,1) PRIMARY KEY, WebServiceT
 -- Device catalogue and definitions
 CREATE TABLE Device (DeviceID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NULL, Description NVARCHAR(100) NOT NULL, SortOrder INT NULL,
     DeviceCode NVARCHAR(50) NOT NULL UNIQUE, DeviceDefinition NVARCHAR(MAX) NULL, DeviceCategory NVARCHAR(50) NOT NULL,
-    DualPrescriptionSupported BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(256) NULL);
+    DualPrescriptionSupported BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(256) NULL, DeviceMediaClassID TINYINT NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE DeviceSupport (DeviceID INT NOT NULL, DeviceSupportType NVARCHAR(50) NOT NULL, PRIMARY KEY (DeviceID, DeviceSupportType));
 CREATE TABLE DeviceModel (DeviceID INT NOT NULL, UnitModel NVARCHAR(50) NOT NULL, CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DeviceID, UnitModel));
 CREATE TABLE DeviceMode (DeviceCode NVARCHAR(50) NOT NULL, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, CreatedBy NVARCHAR(256) NULL,
@@ -198,3 +198,69 @@ CREATE TABLE FailedPatientRecalculation (FailedQueueID BIGINT NOT NULL, RetryQue
     DateCreated DATETIME NOT NULL);
 CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
     PRIMARY KEY (InteractionID, ReminderID));
+
+-- Devices, equipment and prescriptions (issue 8): a company's equipment list, unit modes and which devices run them, device
+-- support types, company and country availability of devices; device and equipment prescriptions with their settings per rank
+-- and history; modems and their queued requests; diagnostics, device status, trials, performance checks, invalid downloads
+CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
+    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, SortOrder INT NULL);
+CREATE TABLE UnitMode (UnitModeID INT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE DeviceSupportType (DeviceSupportTypeID INT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE DeviceCountry (DeviceID INT NOT NULL, CountryID SMALLINT NOT NULL, PRIMARY KEY (DeviceID, CountryID));
+CREATE TABLE CompanyDevice (CompanyID INT NOT NULL, DeviceID INT NOT NULL, Enabled BIT NOT NULL DEFAULT 1, PRIMARY KEY (CompanyID, DeviceID));
+CREATE TABLE CircuitType (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE Prescriptions (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL,
+    PrescriptionTypeID TINYINT NOT NULL, EquipmentID INT NULL, DeviceID SMALLINT NULL, UnitModeID INT NULL, SerialNumber NVARCHAR(50) NULL,
+    Comments NVARCHAR(1000) NULL, PrescribedBy INT NULL, ReminderID INT NULL, CheckSum INT NULL, UnitModelNumber NVARCHAR(50) NULL,
+    CircuitTypeID TINYINT NULL, PrescriptionStateID TINYINT NULL, Valid BIT NOT NULL DEFAULT 1, EncoreID NVARCHAR(50) NULL, ModemEnabled INT NULL,
+    DownloadInteractionID INT NULL, ExpirationDate DATETIME NULL, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PrescriptionHistory (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL,
+    CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID INT PRIMARY KEY, SettingCode NVARCHAR(50) NOT NULL UNIQUE,
+    DataType NVARCHAR(10) NOT NULL);
+CREATE TABLE PrescriptionSettings (PrescriptionSettingsID INT IDENTITY(1,1) PRIMARY KEY, PrescriptionID INT NOT NULL, UnitModeID INT NULL,
+    Rank SMALLINT NOT NULL);
+CREATE TABLE PrescriptionSettingsInt (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value INT NULL);
+CREATE TABLE PrescriptionSettingsDecimal (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value DECIMAL(18,4) NULL);
+CREATE TABLE PrescriptionSettingsString (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value NVARCHAR(1000) NULL);
+CREATE TYPE dbo.udtDevicePrescription AS TABLE (Mode NVARCHAR(50), Attribute NVARCHAR(50), Rank SMALLINT, SettingCode NVARCHAR(50),
+    SettingValueInt INT, SettingValueString NVARCHAR(1000), SettingValueFloat DECIMAL(18,4), SettingDataType NVARCHAR(10));
+CREATE TABLE Modem (ModemSerialNumber NVARCHAR(50) PRIMARY KEY, EncoreID NVARCHAR(50) NULL, DeviceSerialNumber NVARCHAR(50) NULL, ICCID NVARCHAR(50) NULL,
+    CompanyID SMALLINT NULL, PatientID INT NULL, NextCall DATETIME NULL);
+CREATE TABLE ModemQueue (ModemQueueID INT IDENTITY(1,1) PRIMARY KEY, ModemQueueTypeID INT NOT NULL, ReferenceID INT NULL, PatientID INT NULL,
+    DeviceSerialNumber NVARCHAR(50) NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+-- An equipment prescription with its interaction, equipment and replacement reminder
+CREATE VIEW vEquipmentPrescription AS
+SELECT i.InteractionID, i.InteractionGUID, i.PatientID, i.CompanyID, i.CreatedBy, i.InteractionTime, i.LastUpdateTime AS InteractionLastUpdateTime,
+    p.PrescriptionID, p.Comments, p.PrescribedBy, p.EquipmentID, e.EquipmentTypeID, e.Description, p.SerialNumber, r.ReminderID, r.ReminderGUID,
+    r.CreationDate, r.DueDate, r.Completed, r.ReminderText, r.CompletedDate, r.LastUpdateTime AS ReminderLastUpdateTime, r.Increment,
+    r.DurationType AS Duration
+FROM Prescriptions p JOIN Interaction i ON i.InteractionID = p.InteractionID AND i.Deleted = 0
+JOIN Equipment e ON e.EquipmentID = p.EquipmentID
+LEFT JOIN Reminder r ON r.ReminderID = p.ReminderID
+WHERE p.Deleted = 0;
+-- A device prescription with its interaction, device code and circuit type
+CREATE VIEW vDevicePrescription AS
+SELECT i.InteractionID, i.InteractionGUID, i.PatientID, i.CompanyID, i.InteractionTime, i.LastUpdateTime, i.CreatedBy, p.PrescriptionID AS PrescriptionId,
+    p.Comments, p.PrescribedBy, p.CheckSum, p.UnitModelNumber, d.DeviceCode AS Device, c.Description AS CircuitType, p.PrescriptionStateID,
+    p.PrescriptionTypeID, p.SerialNumber, p.Valid, p.UnitModeID
+FROM Prescriptions p JOIN Interaction i ON i.InteractionID = p.InteractionID AND i.Deleted = 0
+JOIN Device d ON d.DeviceID = p.DeviceID
+LEFT JOIN CircuitType c ON c.CircuitTypeID = p.CircuitTypeID
+WHERE p.Deleted = 0 AND p.PrescriptionTypeID = 1;
+-- Each stored prescription setting with its code, data type, rank and value
+CREATE VIEW vPrescriptionSetting AS
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, CAST(v.Value AS TEXT) AS Value
+FROM PrescriptionSettings s JOIN PrescriptionSettingsInt v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID
+UNION ALL
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, CAST(v.Value AS TEXT)
+FROM PrescriptionSettings s JOIN PrescriptionSettingsDecimal v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID
+UNION ALL
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, v.Value
+FROM PrescriptionSettings s JOIN PrescriptionSettingsString v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID;
