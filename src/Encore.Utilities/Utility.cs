@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlTypes;
 using System.Globalization;
 using System.Reflection;
+using System.Text;
 
 namespace Encore.Utilities
 {
@@ -190,9 +191,42 @@ namespace Encore.Utilities
             return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
         }
 
+        /// <summary>
+        /// null for null or DBNull.
+        /// </summary>
+        public static int? GetSafeNullableInt(this object value)
+        {
+            return IsNull(value) ? (int?)null : GetSafeInt(value);
+        }
+
+        public static bool? GetSafeNullableBoolean(this object value)
+        {
+            return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
+        }
+
+        /// <summary>
+        /// Writes the ids as an XML document, one element named elementName per id:
+        /// &lt;Root&gt;&lt;EDIEntityJobID&gt;1&lt;/EDIEntityJobID&gt;...&lt;/Root&gt;.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<int> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (int id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString(CultureInfo.InvariantCulture)).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
+        }
+
         public static byte? GetSafeNullableByte(this object value)
         {
             return IsNull(value) ? (byte?)null : (byte)GetSafeInt64(value);
+        }
+
+        public static uint GetSafeUint(this object value)
+        {
+            return (uint)GetSafeInt64(value);
         }
 
         /// <summary>
@@ -210,21 +244,6 @@ namespace Encore.Utilities
         {
             DateTime parsed;
             return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
-        }
-
-        public static bool? GetSafeNullableBoolean(this object value)
-        {
-            return IsNull(value) ? (bool?)null : GetSafeBoolean(value);
-        }
-
-        public static int? GetSafeNullableInt(this object value)
-        {
-            return IsNull(value) ? (int?)null : GetSafeInt(value);
-        }
-
-        public static uint GetSafeUint(this object value)
-        {
-            return (uint)GetSafeInt64(value);
         }
 
         /// <summary>
