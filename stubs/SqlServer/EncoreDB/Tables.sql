@@ -366,3 +366,25 @@ UNION ALL
 SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, v.Value
 FROM PrescriptionSettings s JOIN PrescriptionSettingsString v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
 JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID;
+CREATE TYPE dbo.udtDeviceDiagnosticInformation AS TABLE (PatientID INT, Timestamp DATETIME, DeviceSerial NVARCHAR(50), EventCode INT, EventCategoryID INT,
+    DeviceModel NVARCHAR(50), AdditionalArgs VARBINARY(MAX), InteractionID INT, DeviceFirmwareVersion NVARCHAR(50), EncoreID NVARCHAR(50));
+CREATE TYPE dbo.udtDevicePerformanceCheck AS TABLE (CodeID INT, ObfuscatedStringData NVARCHAR(MAX), RawData VARBINARY(MAX), SequenceNumber SMALLINT);
+CREATE TABLE DeviceDiagnosticInformation (DeviceDiagnosticInformationID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, Timestamp DATETIME NOT NULL,
+    DeviceSerial NVARCHAR(50) NULL, EventCode INT NOT NULL, EventCategoryID INT NOT NULL, DeviceModel NVARCHAR(50) NULL, AdditionalArgs VARBINARY(MAX) NULL,
+    InteractionID INT NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL);
+CREATE TABLE DeviceStatus (SerialNumber NVARCHAR(50) PRIMARY KEY, CompanyID SMALLINT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
+    TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
+    ContinuousTherapyHoursAchieved BIT NULL, IsInAutoTrialMode BIT NULL, IsInCPAPCheckMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
+    BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, CPAPCheckCapable BIT NULL, GPAPCapable BIT NULL, AutoModeCapable BIT NULL,
+    SuperComplianceCapable BIT NULL, LastUpdatedBy NVARCHAR(256) NULL, LastUpdateTime DATETIME NULL);
+CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
+CREATE TABLE DevicePerformanceCheck (InteractionID INT NOT NULL, DownloadSourceID TINYINT NULL, CodeID TINYINT NOT NULL, SequenceNumber TINYINT NOT NULL,
+    RawData VARBINARY(MAX) NOT NULL, ObfuscatedStringData NVARCHAR(MAX) NULL);
+CREATE TABLE InvalidSmartCard (InvalidSmartCardID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, InteractionID INT NULL,
+    SmartCardDownloadProblemID TINYINT NOT NULL, UnitModel NVARCHAR(50) NULL, UnitSerial NVARCHAR(50) NULL, BadChecksumSessionCount SMALLINT NULL,
+    DuplicateTimestampSessionCount SMALLINT NULL, ProfileSessionCount SMALLINT NULL, TrendSessionCount SMALLINT NULL, GoodTherapySessionCount SMALLINT NULL,
+    DiscardedTherapySessionCount SMALLINT NULL, SmartCardImage VARBINARY(MAX) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE InvalidUDFDownload (InvalidUDFDownloadID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, InteractionID INT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, UDFDownloadImage VARBINARY(MAX) NULL,
+    TotalSessionCount INT NULL, UDFDownloadFailureReasonID TINYINT NOT NULL, EncoreID NVARCHAR(50) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE InvalidUDFPacket (InvalidUDFDownloadID INT NOT NULL, UDFPacketFailureReasonID TINYINT NOT NULL);

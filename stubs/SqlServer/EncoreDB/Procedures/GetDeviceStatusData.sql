@@ -1,0 +1,2 @@
+-- Stand-in for the stored procedure GetDeviceStatusData (SQLite SQL; conventions in ../../README.md).
+SELECT SerialNumber, UnitModel, DeviceFirmwareVersion, TotalAutoTrialDays, AutoTrialRxDaysIssued, AutoTrialRxDaysUsed, MinimumTherapyHoursAchieved, ContinuousTherapyHoursAchieved, IsInAutoTrialMode, IsInCPAPCheckMode, AutoBiLevelTrialCapable, BiLevelTrialCapable, AutoTrialCapable, CPAPCheckCapable, GPAPCapable, AutoModeCapable, SuperComplianceCapable FROM DeviceStatus WHERE SerialNumber = @SerialNumber;
