@@ -126,6 +126,17 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void PrescriptionSummaryValuesAreKeptForThePatient()
+        {
+            DeviceRxDataAccess rxData = new DeviceRxDataAccess { Username = "nurse" };
+
+            rxData.UpdatePrescriptionSummaryValues(Seed.PatientID, 6.5m, 12m, true, 2, 9, 1);
+            rxData.UpdatePrescriptionSummaryValues(Seed.PatientID, 7m, 12m, false, 1, 10, null);
+
+            Assert.Equal("7.0|12.0|0|1|10|", StandIn.Sql("SELECT PressureMin || '|' || PressureMax || '|' || Auto || '|' || LastUnitModeID || '|' || LastDevicePrescriptionID || '|' || IFNULL(LastSecondaryUnitModeID, '') FROM PatientSummarizedData WHERE PatientID = 20"));
+        }
+
+        [Fact]
         public void MaskPrescriptionIsSavedWithItsReminderAndLoaded()
         {
             int maskId = new DeviceDataAccess { Username = "nurse", CompanyID = 1 }.AddMask(new Mask { Description = "Nasal M" });
