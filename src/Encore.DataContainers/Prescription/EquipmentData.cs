@@ -19,5 +19,22 @@ namespace Encore.DataContainers.Prescription
         public Guid EquipmentGuid { get; set; }
 
         public string Description { get; set; }
+
+        /// <summary>
+        /// The equipment type, under the name the device data access uses.
+        /// </summary>
+        public EquipmentType Type
+        {
+            get { return EquipmentType; }
+            set { EquipmentType = value; }
+        }
+
+        public string ExternalId { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public int SortOrder { get; set; }
+
+        public bool Deleted { get; set; }
     }
 }

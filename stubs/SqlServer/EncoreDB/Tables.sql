@@ -17,7 +17,7 @@ CREATE TABLE WebService (WebServiceID INT IDENTITY(1,1) PRIMARY KEY, WebServiceT
 -- Device catalogue and definitions
 CREATE TABLE Device (DeviceID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NULL, Description NVARCHAR(100) NOT NULL, SortOrder INT NULL,
     DeviceCode NVARCHAR(50) NOT NULL UNIQUE, DeviceDefinition NVARCHAR(MAX) NULL, DeviceCategory NVARCHAR(50) NOT NULL,
-    DualPrescriptionSupported BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(256) NULL);
+    DualPrescriptionSupported BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(256) NULL, DeviceMediaClassID TINYINT NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE DeviceSupport (DeviceID INT NOT NULL, DeviceSupportType NVARCHAR(50) NOT NULL, PRIMARY KEY (DeviceID, DeviceSupportType));
 CREATE TABLE DeviceModel (DeviceID INT NOT NULL, UnitModel NVARCHAR(50) NOT NULL, CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DeviceID, UnitModel));
 CREATE TABLE DeviceMode (DeviceCode NVARCHAR(50) NOT NULL, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, CreatedBy NVARCHAR(256) NULL,
@@ -135,7 +135,8 @@ CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, Notifi
 CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
     InteractionCount INT NULL, LastInteractionTime DATETIME NULL, UsagePercentage TINYINT NULL, UsageDays TINYINT NULL, QuickScore TINYINT NULL,
     Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL,
-    CMSNotificationDeletedDate DATETIME NULL);
+    CMSNotificationDeletedDate DATETIME NULL, PressureMin FLOAT NULL, PressureMax FLOAT NULL,
+    Auto BIT NULL, LastUnitModeID INT NULL, LastDevicePrescriptionID INT NULL, LastSecondaryUnitModeID INT NULL);
 CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
     CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
     LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
@@ -155,7 +156,7 @@ CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KE
     CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0,
     MaskReplacementMonths INT NULL, MaskReplacementRate NVARCHAR(50) NULL);
 CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
-    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0);
+    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, SortOrder INT NULL);
 CREATE TYPE sr.udtPatientEligibility AS TABLE (CompanyID SMALLINT, PatientID INT, LastResupplyDate DATETIME, NextEligibleDate DATETIME,
     DoNotCall BIT, EligibilityDate DATETIME);
 CREATE TYPE sr.udtPatientContactInfo AS TABLE (CompanyID SMALLINT, PatientID INT, HomePhone NVARCHAR(50), AlternatePhone NVARCHAR(50));
@@ -323,7 +324,6 @@ CREATE TABLE Country (NumericCode SMALLINT PRIMARY KEY, Description NVARCHAR(100
 CREATE TABLE OfficeSystemSettings (OfficeID INT PRIMARY KEY);
 CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
 ALTER TABLE InsuranceProvider ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
-ALTER TABLE Equipment ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
 CREATE TABLE Modem (ModemSerialNumber NVARCHAR(50) PRIMARY KEY, EncoreID NVARCHAR(50) NULL, DeviceSerialNumber NVARCHAR(50) NULL, ICCID NVARCHAR(50) NULL,
     CompanyID SMALLINT NULL, PatientID INT NULL);
 CREATE TABLE RegisteredPhysicianMapping (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
@@ -374,3 +374,87 @@ CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(1
 CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
     ViewIdentity UNIQUEIDENTIFIER);
 CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
+
+-- Devices, equipment and prescriptions (issue 8): a company's equipment list, unit modes and which devices run them, device
+-- support types, company and country availability of devices; device and equipment prescriptions with their settings per rank
+-- and history; modems and their queued requests; diagnostics, device status, trials, performance checks, invalid downloads
+CREATE TABLE UnitMode (UnitModeID INT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE DeviceSupportType (DeviceSupportTypeID INT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE DeviceCountry (DeviceID INT NOT NULL, CountryID SMALLINT NOT NULL, PRIMARY KEY (DeviceID, CountryID));
+CREATE TABLE CompanyDevice (CompanyID INT NOT NULL, DeviceID INT NOT NULL, Enabled BIT NOT NULL DEFAULT 1, PRIMARY KEY (CompanyID, DeviceID));
+CREATE TABLE CircuitType (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE Prescriptions (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL,
+    PrescriptionTypeID TINYINT NOT NULL, EquipmentID INT NULL, DeviceID SMALLINT NULL, UnitModeID INT NULL, SerialNumber NVARCHAR(50) NULL,
+    Comments NVARCHAR(1000) NULL, PrescribedBy INT NULL, ReminderID INT NULL, CheckSum INT NULL, UnitModelNumber NVARCHAR(50) NULL,
+    CircuitTypeID TINYINT NULL, PrescriptionStateID TINYINT NULL, Valid BIT NOT NULL DEFAULT 1, EncoreID NVARCHAR(50) NULL, ModemEnabled INT NULL,
+    DownloadInteractionID INT NULL, ExpirationDate DATETIME NULL, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PrescriptionHistory (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL,
+    CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID INT PRIMARY KEY, SettingCode NVARCHAR(50) NOT NULL UNIQUE,
+    DataType NVARCHAR(10) NOT NULL);
+CREATE TABLE PrescriptionSettings (PrescriptionSettingsID INT IDENTITY(1,1) PRIMARY KEY, PrescriptionID INT NOT NULL, UnitModeID INT NULL,
+    Rank SMALLINT NOT NULL);
+CREATE TABLE PrescriptionSettingsInt (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value INT NULL);
+CREATE TABLE PrescriptionSettingsDecimal (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value DECIMAL(18,4) NULL);
+CREATE TABLE PrescriptionSettingsString (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value NVARCHAR(1000) NULL);
+CREATE TYPE dbo.udtDevicePrescription AS TABLE (Mode NVARCHAR(50), Attribute NVARCHAR(50), Rank SMALLINT, SettingCode NVARCHAR(50),
+    SettingValueInt INT, SettingValueString NVARCHAR(1000), SettingValueFloat DECIMAL(18,4), SettingDataType NVARCHAR(10));
+ALTER TABLE Modem ADD COLUMN NextCall DATETIME NULL;
+CREATE TABLE ModemQueue (ModemQueueID INT IDENTITY(1,1) PRIMARY KEY, ModemQueueTypeID INT NOT NULL, ReferenceID INT NULL, PatientID INT NULL,
+    DeviceSerialNumber NVARCHAR(50) NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+-- An equipment prescription with its interaction, equipment and replacement reminder
+CREATE VIEW vEquipmentPrescription AS
+SELECT i.InteractionID, i.InteractionGUID, i.PatientID, i.CompanyID, i.CreatedBy, i.InteractionTime, i.LastUpdateTime AS InteractionLastUpdateTime,
+    p.PrescriptionID, p.Comments, p.PrescribedBy, p.EquipmentID, e.EquipmentTypeID, e.Description, p.SerialNumber, r.ReminderID, r.ReminderGUID,
+    r.CreationDate, r.DueDate, r.Completed, r.ReminderText, r.CompletedDate, r.LastUpdateTime AS ReminderLastUpdateTime, r.Increment,
+    r.DurationType AS Duration
+FROM Prescriptions p JOIN Interaction i ON i.InteractionID = p.InteractionID AND i.Deleted = 0
+JOIN Equipment e ON e.EquipmentID = p.EquipmentID
+LEFT JOIN Reminder r ON r.ReminderID = p.ReminderID
+WHERE p.Deleted = 0;
+-- A device prescription with its interaction, device code and circuit type
+CREATE VIEW vDevicePrescription AS
+SELECT i.InteractionID, i.InteractionGUID, i.PatientID, i.CompanyID, i.InteractionTime, i.LastUpdateTime, i.CreatedBy, p.PrescriptionID AS PrescriptionId,
+    p.Comments, p.PrescribedBy, p.CheckSum, p.UnitModelNumber, d.DeviceCode AS Device, c.Description AS CircuitType, p.PrescriptionStateID,
+    p.PrescriptionTypeID, p.SerialNumber, p.Valid, p.UnitModeID
+FROM Prescriptions p JOIN Interaction i ON i.InteractionID = p.InteractionID AND i.Deleted = 0
+JOIN Device d ON d.DeviceID = p.DeviceID
+LEFT JOIN CircuitType c ON c.CircuitTypeID = p.CircuitTypeID
+WHERE p.Deleted = 0 AND p.PrescriptionTypeID = 1;
+-- Each stored prescription setting with its code, data type, rank and value
+CREATE VIEW vPrescriptionSetting AS
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, CAST(v.Value AS TEXT) AS Value
+FROM PrescriptionSettings s JOIN PrescriptionSettingsInt v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID
+UNION ALL
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, CAST(v.Value AS TEXT)
+FROM PrescriptionSettings s JOIN PrescriptionSettingsDecimal v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID
+UNION ALL
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, v.Value
+FROM PrescriptionSettings s JOIN PrescriptionSettingsString v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID;
+CREATE TYPE dbo.udtDeviceDiagnosticInformation AS TABLE (PatientID INT, Timestamp DATETIME, DeviceSerial NVARCHAR(50), EventCode INT, EventCategoryID INT,
+    DeviceModel NVARCHAR(50), AdditionalArgs VARBINARY(MAX), InteractionID INT, DeviceFirmwareVersion NVARCHAR(50), EncoreID NVARCHAR(50));
+CREATE TYPE dbo.udtDevicePerformanceCheck AS TABLE (CodeID INT, ObfuscatedStringData NVARCHAR(MAX), RawData VARBINARY(MAX), SequenceNumber SMALLINT);
+CREATE TABLE DeviceDiagnosticInformation (DeviceDiagnosticInformationID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, Timestamp DATETIME NOT NULL,
+    DeviceSerial NVARCHAR(50) NULL, EventCode INT NOT NULL, EventCategoryID INT NOT NULL, DeviceModel NVARCHAR(50) NULL, AdditionalArgs VARBINARY(MAX) NULL,
+    InteractionID INT NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL);
+CREATE TABLE DeviceStatus (SerialNumber NVARCHAR(50) PRIMARY KEY, CompanyID SMALLINT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
+    TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
+    ContinuousTherapyHoursAchieved BIT NULL, IsInAutoTrialMode BIT NULL, IsInCPAPCheckMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
+    BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, CPAPCheckCapable BIT NULL, GPAPCapable BIT NULL, AutoModeCapable BIT NULL,
+    SuperComplianceCapable BIT NULL, LastUpdatedBy NVARCHAR(256) NULL, LastUpdateTime DATETIME NULL);
+CREATE TABLE DevicePerformanceCheck (InteractionID INT NOT NULL, DownloadSourceID TINYINT NULL, CodeID TINYINT NOT NULL, SequenceNumber TINYINT NOT NULL,
+    RawData VARBINARY(MAX) NOT NULL, ObfuscatedStringData NVARCHAR(MAX) NULL);
+CREATE TABLE InvalidSmartCard (InvalidSmartCardID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, InteractionID INT NULL,
+    SmartCardDownloadProblemID TINYINT NOT NULL, UnitModel NVARCHAR(50) NULL, UnitSerial NVARCHAR(50) NULL, BadChecksumSessionCount SMALLINT NULL,
+    DuplicateTimestampSessionCount SMALLINT NULL, ProfileSessionCount SMALLINT NULL, TrendSessionCount SMALLINT NULL, GoodTherapySessionCount SMALLINT NULL,
+    DiscardedTherapySessionCount SMALLINT NULL, SmartCardImage VARBINARY(MAX) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE InvalidUDFDownload (InvalidUDFDownloadID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, InteractionID INT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, UDFDownloadImage VARBINARY(MAX) NULL,
+    TotalSessionCount INT NULL, UDFDownloadFailureReasonID TINYINT NOT NULL, EncoreID NVARCHAR(50) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE InvalidUDFPacket (InvalidUDFDownloadID INT NOT NULL, UDFPacketFailureReasonID TINYINT NOT NULL);
