@@ -76,7 +76,7 @@ namespace Encore.DAL.SQLServer
             {
                 // Every failure, including one in the cast or the procedure, is wrapped as
                 // DataAccessException, so callers see a single exception type.
-                throw new DataAccessException("Could not insert field definition", e);
+                throw new DataAccessException("Could not delete field definition", e);
             }
         }
 
@@ -160,6 +160,46 @@ namespace Encore.DAL.SQLServer
             {
                 throw new DataAccessException("Could not update field definition", e);
             }
+        }
+
+        /// <summary>
+        /// Returns the company's field definitions for one kind of record, keyed like
+        /// GetUserDefinedFieldValues: by the upper-cased definition key.
+        /// </summary>
+        public IDictionary<string, UserFieldDefinition> GetUserFieldDefinitions(int companyID, UserFieldDefinitionEntity entity)
+        {
+            var definitions = new Dictionary<string, UserFieldDefinition>();
+            try
+            {
+                using (var db = CreateDataContext())
+                {
+                    var coID = (short)companyID;
+                    var fieldDefinitions = (from d in db.FieldDefinitions
+                                            where d.CompanyID == coID && d.FieldNameSpaceID == (short)entity
+                                            orderby d.ValueColumn
+                                            select d).ToList();
+                    foreach (var d in fieldDefinitions)
+                    {
+                        var ufd = new UserFieldDefinition
+                        {
+                            Key = d.Key.ToString().ToUpper(),
+                            Label = d.Label,
+                            DefaultValue = d.DefaultValue,
+                            MaximumLength = d.MaximumLength,
+                            MinimumLength = d.MinimumLength,
+                            IsRequired = d.RequiredValue,
+                            ParentEntity = entity,
+                            ListOfValues = d.FieldAvailableValues.Select(v => v.Value).ToList()
+                        };
+                        definitions.Add(ufd.Key, ufd);
+                    }
+                }
+            }
+            catch (System.Exception e)
+            {
+                throw new DataAccessException("Could not retrieve the user defined field definitions", e);
+            }
+            return definitions;
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Encore.EDI.DataContainers.Types.People ;
 using Encore.EDI.DataContainers.EDIClient;
 using Encore.EDI.DataContainers.Types.Insurance;
 using Encore.EDI.DataContainers.Types.Prescription;
+using Encore.DataContainers.Prescription;
 using Encore.EDI.DataContainers.Types.Interaction ;
 using Encore.Exception ;
 using Encore.SqlServer.Contract ;

@@ -256,6 +256,8 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void InteractionStubsOfDownloads()
         {
+            // The stubs' T-SQL reads PatientID unqualified, so it runs on a Download table without a PatientID of its own.
+            StandIn.Sql("ALTER TABLE Download DROP COLUMN PatientID");
             int download = Interaction(20, 1, "2026-02-01");
             Interaction(20, 1, "2026-02-02");
             StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, UnitSerial) VALUES (@p0, 1, 'SN1')", download);
@@ -327,10 +329,10 @@ namespace Encore.DAL.SQLServer.Tests
             int id = Interaction(20, 6, "2026-01-10");
             StandIn.Sql("INSERT INTO Devices (DeviceID, DeviceCode) VALUES (3, 'DEV-3')");
             StandIn.Sql("INSERT INTO CircuitTypes (CircuitTypeID, Description) VALUES (1, 'Single limb')");
-            StandIn.Sql("INSERT INTO UnitMode (UnitModeID, Mode, Attribute) VALUES (2, 'CPAP', 'Fixed')");
+            StandIn.Sql("INSERT INTO UnitMode (UnitModeID, Mode, Attribute, Description) VALUES (2, 'CPAP', 'Fixed', 'CPAP')");
             StandIn.Sql("INSERT INTO PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID, SettingCode, DataType) VALUES (4, 'EPAP_LO', 'Float'), (7, 'RAMP', 'Integer'), (8, 'MODE', 'String')");
             StandIn.Sql("INSERT INTO " + table + " (PrescriptionID, InteractionID, CompanyID, DeviceID, PrescribedBy, Comments, SerialNumber, UnitModelNumber, CheckSum, UnitModeID"
-                + (table == "Prescriptions" ? ", CircuitTypeID, PrescriptionStateID" : "") + ") VALUES (1, @p0, 1, 3, 10, 'nightly', 'SN-1', 'M-1', 99, 2" + (table == "Prescriptions" ? ", 1, 2" : "") + ")", id);
+                + (table == "Prescriptions" ? ", CircuitTypeID, PrescriptionStateID, PrescriptionTypeID" : "") + ") VALUES (1, @p0, 1, 3, 10, 'nightly', 'SN-1', 'M-1', 99, 2" + (table == "Prescriptions" ? ", 1, 2, 1" : "") + ")", id);
             StandIn.Sql("INSERT INTO " + (table == "Prescriptions" ? "PrescriptionHistory" : "PrescriptionHistory_Old") + " (PrescriptionID, PrescriptionTypeID, ActionDate) VALUES (1, 1, '2026-01-10')");
             return id;
         }
@@ -340,9 +342,9 @@ namespace Encore.DAL.SQLServer.Tests
         {
             DevicePrescription();
             StandIn.Sql("INSERT INTO PrescriptionSettings (PrescriptionSettingsID, PrescriptionID, UnitModeID, Rank) VALUES (5, 1, 2, 1)");
-            StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionSettingsID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 4, 6.5)");
-            StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionSettingsID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 7, 15)");
-            StandIn.Sql("INSERT INTO PrescriptionSettingsString (PrescriptionSettingsID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 8, 'auto')");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 1, 4, 6.5)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 1, 7, 15)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsString (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 1, 8, 'auto')");
 
             var company = (DevicePrescription3DT)Export().GetDevicePrescriptions(1, 2, 4)[20].Single();
             var listed = (DevicePrescription3DT)Export().GetDevicePrescriptions(new List<int> { 20 }, 3, 0)[20].Single();
@@ -363,8 +365,8 @@ namespace Encore.DAL.SQLServer.Tests
         public void SecondGenerationDevicePrescriptionsMapEpapAndValueTypes()
         {
             DevicePrescription();
-            StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (1, 4, 6.5)");
-            StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (1, 7, 15)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (0, 1, 4, 6.5)");
+            StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (0, 1, 7, 15)");
 
             var company = (DevicePrescription2DT)Export().GetDevicePrescriptions(1, 2, 2)[20].Single();
             var listed = (DevicePrescription2DT)Export().GetDevicePrescriptions(new List<int> { 20 }, 2, 3)[20].Single();
@@ -397,7 +399,7 @@ namespace Encore.DAL.SQLServer.Tests
             Guid mask = Guid.NewGuid();
             StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description) VALUES (1, @p0, 1, 1, 'Full face mask')", mask);
             int id = Interaction(20, 7, "2026-01-12");
-            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, CompanyID, EquipmentID, PrescribedBy, Comments, SerialNumber) VALUES (@p0, 1, 1, 10, 'size M', 'LOT-7')", id);
+            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, CompanyID, PrescriptionTypeID, EquipmentID, PrescribedBy, Comments, SerialNumber) VALUES (@p0, 1, 3, 1, 10, 'size M', 'LOT-7')", id);
             int old = Interaction(20, 7, "2025-01-12");
             StandIn.Sql("INSERT INTO Prescriptions_Old (InteractionID, CompanyID, EquipmentID, PrescribedBy, Comments, SerialNumber) VALUES (@p0, 1, 1, 10, 'size S', 'LOT-1')", old);
 
@@ -418,7 +420,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             int id = Interaction(20, 1, "2026-02-01");
             StandIn.Sql("INSERT INTO DownloadSources (DownloadSourceID, Description) VALUES (2, 'Internet')");
-            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, PatientID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 20, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
             StandIn.Sql("EncoreWarehouse", "INSERT INTO TherapyDataRepository (CompanyID, InteractionID, Version, SerializedType, TherapyData, CompressionTypeID, Compressed) VALUES (1, @p0, 3, 20, @p1, @p2, @p3)",
                 id, compressed || compression != Compression.CompressionTypes.Raw ? Compression.Compression.Compress(data, Compression.CompressionTypes.GZip) : data, (int)compression, compressed);
             return id;
@@ -484,7 +486,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description, ExternalID) VALUES (1, NEWID(), 1, 3, 'Filter', 'EQ-1')");
             int id = Interaction(20, 7, "2026-01-12");
-            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, CompanyID, EquipmentID) VALUES (@p0, 1, 1)", id);
+            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, CompanyID, PrescriptionTypeID, EquipmentID) VALUES (@p0, 1, 4, 1)", id);
 
             Encore.EDI.DataContainers.Types.Prescription.Equipment v22 = Export().GetAllEquipmentDataContainers(1, 2, 2).Single();
             Encore.EDI.DataContainers.Types.Prescription.Equipment v23 = Export().GetAllEquipmentDataContainers(1, 2, 3).Single();

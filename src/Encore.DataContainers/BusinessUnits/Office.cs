@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Encore.DataContainers.Communications;
 
 namespace Encore.DataContainers.BusinessUnits
@@ -11,6 +12,8 @@ namespace Encore.DataContainers.BusinessUnits
             TimeZone = new EncoreTimeZone();
             Address = new Address();
             ContactMethods = new ContactMethods();
+            Logo = new byte[0];
+            UserDefinedFields = new Dictionary<string, object>();
         }
 
         public Office(OfficeTypes type)
@@ -45,5 +48,22 @@ namespace Encore.DataContainers.BusinessUnits
         /// Whether the office is to be registered along with the physician that names it.
         /// </summary>
         public bool ToBeRegistered { get; set; }
+
+        public string ContactName { get; set; }
+
+        public string ExternalId { get; set; }
+
+        public string BillTo { get; set; }
+
+        public bool HasLogo { get; set; }
+
+        public byte[] Logo { get; set; }
+
+        public DateTime? LastUpdateTime { get; set; }
+
+        /// <summary>
+        /// The office's user-defined field values by upper-cased field key.
+        /// </summary>
+        public IDictionary<string, object> UserDefinedFields { get; set; }
     }
 }

@@ -17,7 +17,7 @@ CREATE TABLE WebService (WebServiceID INT IDENTITY(1,1) PRIMARY KEY, WebServiceT
 -- Device catalogue and definitions
 CREATE TABLE Device (DeviceID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NULL, Description NVARCHAR(100) NOT NULL, SortOrder INT NULL,
     DeviceCode NVARCHAR(50) NOT NULL UNIQUE, DeviceDefinition NVARCHAR(MAX) NULL, DeviceCategory NVARCHAR(50) NOT NULL,
-    DualPrescriptionSupported BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(256) NULL);
+    DualPrescriptionSupported BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(256) NULL, DeviceMediaClassID TINYINT NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE DeviceSupport (DeviceID INT NOT NULL, DeviceSupportType NVARCHAR(50) NOT NULL, PRIMARY KEY (DeviceID, DeviceSupportType));
 CREATE TABLE DeviceModel (DeviceID INT NOT NULL, UnitModel NVARCHAR(50) NOT NULL, CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DeviceID, UnitModel));
 CREATE TABLE DeviceMode (DeviceCode NVARCHAR(50) NOT NULL, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, CreatedBy NVARCHAR(256) NULL,
@@ -53,7 +53,8 @@ CREATE TYPE dbo.udtList AS TABLE (ListItem NVARCHAR(100));
 CREATE TYPE dbo.udtKeyValuePair AS TABLE ([Key] NVARCHAR(100), Value NVARCHAR(4000));
 CREATE TABLE Company (CompanyID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyGUID UNIQUEIDENTIFIER NOT NULL, CompanyName NVARCHAR(100) NOT NULL,
     CompanyTypeID TINYINT NOT NULL DEFAULT 0, SoldToCompanyID NVARCHAR(10) NULL, ShipToCompanyID NVARCHAR(10) NULL, CsrID NVARCHAR(50) NULL,
-    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL);
+    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL,
+    CompanyPCMLogo VARBINARY(MAX) NULL);
 CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Address1 NVARCHAR(100) NULL,
     Address2 NVARCHAR(100) NULL, City NVARCHAR(50) NULL, State NVARCHAR(50) NULL, PostalCode NVARCHAR(20) NULL, Country NVARCHAR(50) NULL,
     HomePhone NVARCHAR(25) NULL, WorkPhone NVARCHAR(25) NULL, AlternatePhone NVARCHAR(25) NULL, Fax NVARCHAR(25) NULL, Email NVARCHAR(100) NULL,
@@ -61,7 +62,7 @@ CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY 
 CREATE TABLE Office (OfficeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ContactInformationID INT NOT NULL, OfficeTypeID TINYINT NOT NULL,
     TimeZoneID SMALLINT NOT NULL DEFAULT 0, OfficeGUID UNIQUEIDENTIFIER NOT NULL, OfficeName NVARCHAR(50) NOT NULL, ContactName NVARCHAR(100) NULL,
     Logo VARBINARY(MAX) NULL, LastUpdateTime SMALLDATETIME NOT NULL, Registered BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0,
-    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL);
+    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL, PCMLogo VARBINARY(MAX) NULL);
 CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NOT NULL, CompanyID SMALLINT NOT NULL, OfficeID INT NULL,
     ContactInformationID INT NULL, GenderID TINYINT NOT NULL DEFAULT 0, MaritalStatusID TINYINT NOT NULL DEFAULT 0, FirstName NVARCHAR(25) NULL,
     MiddleName NVARCHAR(25) NULL, LastName NVARCHAR(25) NULL, Suffix NVARCHAR(10) NULL, Title NVARCHAR(50) NULL, BirthDate DATETIME NULL,
@@ -72,7 +73,7 @@ CREATE TABLE Users (UserID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, UserNam
 CREATE TABLE Role (RoleID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
 CREATE TABLE PersonRole (PersonID INT NOT NULL, RoleID TINYINT NOT NULL, PRIMARY KEY (PersonID, RoleID));
 CREATE TABLE Physician (PhysicianID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, SpecialtyID INT NOT NULL DEFAULT 0, UPIN NVARCHAR(25) NULL,
-    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL);
+    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL, ExternalID NVARCHAR(50) NULL);
 CREATE TABLE AuthorizedPhysician (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, AuthorizedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
 CREATE TABLE PhysicianInvitation (InvitationGUID UNIQUEIDENTIFIER PRIMARY KEY, InviterUserID INT NOT NULL, CompanyID SMALLINT NOT NULL,
     PhysicianEmail NVARCHAR(100) NOT NULL, EmailText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL, Confirmed BIT NOT NULL DEFAULT 0,
@@ -99,7 +100,9 @@ CREATE TABLE ReferralAccountCreationResult (CreationID INT IDENTITY(1,1) PRIMARY
 
 -- Patients (the columns the questionnaire, notification and MyDay procedures read) and a user's access level to a patient
 CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
-    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1);
+    Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1, SetupDate DATETIME NULL,
+    PrimaryInsuranceProviderID INT NULL, SecondaryInsuranceProviderID INT NULL, PcpID INT NULL, SleepLabID INT NULL, GovernmentID NVARCHAR(50) NULL,
+    BestTimeToContact NVARCHAR(50) NULL);
 CREATE TABLE PatientAccessLevel (UserID INT NOT NULL, PatientID INT NOT NULL, AccessLevelID TINYINT NOT NULL, PRIMARY KEY (UserID, PatientID));
 
 -- Questionnaires and interactions: custom templates, ESS/FOSQ/short FOSQ/follow-up answers, phone-in compliance
@@ -129,7 +132,11 @@ CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, Notifi
     CompanyID INT NULL, PatientID INT NULL, UserName NVARCHAR(256) NULL, NotificationText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL,
     EffectiveDateRangeStart DATE NULL, EffectiveDateRangeEnd DATE NULL, Acknowledged BIT NOT NULL DEFAULT 0, AcknowledgementDate DATETIME NULL,
     AcknowledgedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
-CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL);
+CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
+    InteractionCount INT NULL, LastInteractionTime DATETIME NULL, UsagePercentage TINYINT NULL, UsageDays TINYINT NULL, QuickScore TINYINT NULL,
+    Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL,
+    CMSNotificationDeletedDate DATETIME NULL, PressureMin FLOAT NULL, PressureMax FLOAT NULL,
+    Auto BIT NULL, LastUnitModeID INT NULL, LastDevicePrescriptionID INT NULL, LastSecondaryUnitModeID INT NULL);
 CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
     CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
     LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
@@ -143,27 +150,331 @@ FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe 
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID LEFT JOIN Users cu ON cu.UserName = n.UserName;
 
+-- Supply replacement: company, office, insurance and equipment settings; each patient's eligibility; the info-entry
+-- work list; outreaches, orders, notifications, the mask prescription queue and Medicare survey answers
+CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0,
+    MaskReplacementMonths INT NULL, MaskReplacementRate NVARCHAR(50) NULL);
+CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
+    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, SortOrder INT NULL);
+CREATE TYPE sr.udtPatientEligibility AS TABLE (CompanyID SMALLINT, PatientID INT, LastResupplyDate DATETIME, NextEligibleDate DATETIME,
+    DoNotCall BIT, EligibilityDate DATETIME);
+CREATE TYPE sr.udtPatientContactInfo AS TABLE (CompanyID SMALLINT, PatientID INT, HomePhone NVARCHAR(50), AlternatePhone NVARCHAR(50));
+CREATE TYPE sr.udtOrder AS TABLE (OrderID BIGINT, OrderGUID UNIQUEIDENTIFIER, PatientID INT, CompanyID SMALLINT, PatientOutreachGUID UNIQUEIDENTIFIER,
+    MaskGUID UNIQUEIDENTIFIER, OrderStatusID SMALLINT, OrderDate DATETIME, FullfilledDate DATETIME, OrderNote NVARCHAR(MAX), OrderTypeID SMALLINT,
+    OrderIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtSRNotification AS TABLE (NotificationID INT, NotificationGUID UNIQUEIDENTIFIER, NotificationTypeID INT, PatientID INT, CompanyID INT,
+    NotificationText NVARCHAR(MAX), PatientOutreachGUID UNIQUEIDENTIFIER, EffectiveDateRangeStart DATETIME, EffectiveDateRangeEnd DATETIME,
+    DELETED BIT, NotificationIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtPatientOutreach AS TABLE (PatientOutreachGUID UNIQUEIDENTIFIER, PatientID INT, CompanyID SMALLINT, EligibilityDate DATETIME,
+    IsActive BIT, OutreachOutcomeID SMALLINT, OutComeGeneratorID SMALLINT, OutcomeDate DATETIME, OutreachContactStatusID SMALLINT,
+    VoicePhone NVARCHAR(50), PatientOutreachIdentity UNIQUEIDENTIFIER);
+CREATE TYPE sr.udtOutreachOutcome AS TABLE (PatientID INT, CompanyID SMALLINT, PatientOutreachID UNIQUEIDENTIFIER, IsNewOutreach BIT,
+    OutreachOutcomeID SMALLINT, HasOutcomeChanged BIT, OutComeGeneratorID SMALLINT);
+CREATE TYPE sr.udtInsuranceProvider AS TABLE (CompanyID INT, InsuranceProviderGUID UNIQUEIDENTIFIER, SREnabled BIT, ResupplyCycle SMALLINT,
+    IsMedicareProvider BIT, AskUnopenedSupplies BIT, AskGenericSupplyQuestion BIT, AskSpecificSupplyQuestion BIT, AskMaskHeadgearQuestion BIT,
+    AskCushionPillowQuestion BIT, AskTubingQuestion BIT, AskFilterQuestion BIT);
+CREATE TYPE sr.udtOffice AS TABLE (CompanyID INT, OfficeGUID UNIQUEIDENTIFIER, SREnabled BIT, UseOfficePhoneAsCallerID BIT);
+CREATE TYPE sr.udtEquipment AS TABLE (CompanyID SMALLINT, EquipmentID INT, IsObtedex BIT);
+
+CREATE TABLE SRCompany (CompanyID SMALLINT PRIMARY KEY, SystemSREnabled BIT NOT NULL DEFAULT 0, SREnabled BIT NOT NULL DEFAULT 0,
+    OutreachesEnabled BIT NOT NULL DEFAULT 0, CallerID NVARCHAR(50) NULL, ResupplyCycle SMALLINT NOT NULL DEFAULT 90, MaxOrderAge SMALLINT NOT NULL DEFAULT 30,
+    MaxClinicalNotificationAge SMALLINT NOT NULL DEFAULT 30, RemindPatientsWithoutInsurance BIT NOT NULL DEFAULT 1, AskForClinicalIssues BIT NOT NULL DEFAULT 0,
+    AskForKit BIT NOT NULL DEFAULT 0, AskForAppointment BIT NOT NULL DEFAULT 0, CampaignsPaused BIT NOT NULL DEFAULT 0, OrderLimit SMALLINT NOT NULL DEFAULT 0,
+    NotificationLimit SMALLINT NOT NULL DEFAULT 0, UseMaskPrescription BIT NOT NULL DEFAULT 0, AskPhysicianAppointment BIT NOT NULL DEFAULT 0);
+CREATE TABLE SROutreachEngineAccount (OutreachEngineAccountID INT IDENTITY(1,1) PRIMARY KEY, AccountIdentifier NVARCHAR(100) NOT NULL,
+    AccountName NVARCHAR(100) NOT NULL);
+CREATE TABLE SROffice (OfficeID INT PRIMARY KEY, SREnabled BIT NOT NULL DEFAULT 1, UseOfficePhoneAsCallerID BIT NOT NULL DEFAULT 0);
+CREATE TABLE SRInsuranceProvider (InsuranceProviderID INT PRIMARY KEY, SREnabled BIT NOT NULL DEFAULT 1, ResupplyCycle SMALLINT NULL,
+    IsMedicareProvider BIT NOT NULL DEFAULT 0, AskUnopenedSupplies BIT NOT NULL DEFAULT 0, AskGenericSupplyQuestion BIT NOT NULL DEFAULT 0,
+    AskSpecificSupplyQuestion BIT NOT NULL DEFAULT 0, AskMaskHeadgearQuestion BIT NOT NULL DEFAULT 0, AskCushionPillowQuestion BIT NOT NULL DEFAULT 0,
+    AskTubingQuestion BIT NOT NULL DEFAULT 0, AskFilterQuestion BIT NOT NULL DEFAULT 0);
+CREATE TABLE SRPatient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, LastResupplyDate DATETIME NULL, NextEligibleDate DATETIME NULL,
+    EligibilityDate DATETIME NULL, DoNotCall BIT NOT NULL DEFAULT 0, UpcomingContactDate DATETIME NULL);
+CREATE TABLE SRPatientInfoEntry (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SRPatientOutreach (PatientOutreachID INT IDENTITY(1,1) PRIMARY KEY, PatientOutreachGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, EligibilityDate DATETIME NULL, IsActive BIT NOT NULL DEFAULT 1,
+    OutreachOutcomeID SMALLINT NOT NULL DEFAULT 0, OutComeGeneratorID SMALLINT NULL, OutcomeDate DATETIME NULL, OutreachContactStatusID SMALLINT NULL,
+    VoicePhone NVARCHAR(50) NULL, NumAttempts INT NOT NULL DEFAULT 0, ClinicalNotification BIT NULL, KitRequest BIT NULL, PatientInfoChanged BIT NULL,
+    StoppedUsingDevice BIT NULL, PhysicianAppointment BIT NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SROrder (OrderID BIGINT IDENTITY(1,1) PRIMARY KEY, OrderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, PatientID INT NOT NULL,
+    CompanyID SMALLINT NOT NULL, PatientOutreachGUID UNIQUEIDENTIFIER NULL, MaskGUID UNIQUEIDENTIFIER NULL, OrderStatusID SMALLINT NOT NULL,
+    OrderDate DATETIME NULL, FullfilledDate DATETIME NULL, OrderNote NVARCHAR(MAX) NULL, OrderTypeID SMALLINT NOT NULL);
+CREATE TABLE SRNotification (NotificationID INT IDENTITY(1,1) PRIMARY KEY, NotificationGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
+    NotificationTypeID INT NOT NULL, PatientID INT NOT NULL, CompanyID INT NOT NULL, NotificationText NVARCHAR(MAX) NULL,
+    PatientOutreachGUID UNIQUEIDENTIFIER NULL, EffectiveDateRangeStart DATETIME NULL, EffectiveDateRangeEnd DATETIME NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE SREquipment (CompanyID SMALLINT NOT NULL, EquipmentID INT NOT NULL, IsObtedex BIT NOT NULL, PRIMARY KEY (CompanyID, EquipmentID));
+CREATE TABLE SRMaskQueue (QueueID INT IDENTITY(1,1) PRIMARY KEY, OrderID BIGINT NOT NULL, Username NVARCHAR(256) NULL,
+    PatientGUID UNIQUEIDENTIFIER NOT NULL, PrescriptionDate DATETIME NULL, EquipmentID INT NULL, EquipmentDesc NVARCHAR(100) NULL,
+    EquipmentGUID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SRMedicareSurvey (PatientOutreachGUID UNIQUEIDENTIFIER PRIMARY KEY, UnopenedSupplies BIT NULL, AllSuppliesDysfunctional BIT NULL,
+    MaskHeadgearDysfunctional BIT NULL, CushionsPillowsDysfunctional BIT NULL, TubingDysfunctional BIT NULL, FilterDysfunctional BIT NULL,
+    OtherSupplies BIT NULL);
+-- A supply-replacement patient with the person, office, insurance, eligibility and latest-mask columns the work lists read
+CREATE VIEW vSRPatient AS
+SELECT pa.PatientID, pa.CompanyID, pe.OfficeID, pa.Active, pe.PersonGUID, pa.PatientUUID, pe.FirstName AS PatientFirstName,
+    pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName, pe.BirthDate, ci.HomePhone, ci.AlternatePhone,
+    ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, o.OfficeName, pa.SetupDate,
+    ip.InsuranceProviderID, ip.Name AS PrimaryInsuranceProviderName, ip.PlanName AS PrimaryInsurancePlanName,
+    IFNULL(sp.DoNotCall, 0) AS DoNotCall, sp.LastResupplyDate, sp.NextEligibleDate, sp.EligibilityDate, sp.UpcomingContactDate,
+    (SELECT e.Description FROM SROrder so JOIN Equipment e ON e.EquipmentGUID = so.MaskGUID WHERE so.PatientID = pa.PatientID
+        ORDER BY so.OrderDate DESC LIMIT 1) AS Mask,
+    (SELECT so.OrderDate FROM SROrder so WHERE so.PatientID = pa.PatientID AND so.MaskGUID IS NOT NULL ORDER BY so.OrderDate DESC LIMIT 1) AS MaskDate
+FROM Patient pa
+JOIN Person pe ON pe.PersonID = pa.PatientID AND pe.Deleted = 0
+LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
+LEFT JOIN InsuranceProvider ip ON ip.InsuranceProviderID = pa.PrimaryInsuranceProviderID
+LEFT JOIN SRPatient sp ON sp.PatientID = pa.PatientID;
+
+-- Bulk import and EDI import
+CREATE TABLE Notes (NoteID INT IDENTITY(1,1) PRIMARY KEY, NoteGUID UNIQUEIDENTIFIER NOT NULL, PatientID INT NOT NULL, NoteTypeID TINYINT NOT NULL,
+    NoteText NVARCHAR(MAX) NULL, toUserID INT NULL, fromUserID INT NULL, DateCreated DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE InteractionReminderResolution (InteractionID INT NOT NULL, ReminderID INT NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (InteractionID, ReminderID));
+CREATE TABLE DownloadPrescription (DownloadInteractionID INT NOT NULL, PrescriptionInteractionID INT NOT NULL, CompanyID INT NOT NULL,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DownloadInteractionID, PrescriptionInteractionID));
+CREATE TABLE ImportEntityMapping (ImportEntityMappingID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL,
+    MappedEntityTypeID INT NOT NULL, EncoreAnywhereGUID UNIQUEIDENTIFIER NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    UNIQUE (CompanyID, MappedEntityTypeID, EntityID));
+-- Set status codes 1-10 (7 error, 8 complete, 9 aborted, 10 complete with warnings); job status codes 1-11 (3 pending compliance,
+-- 6 error, 7 complete, 8 aborted, 9 manually cleared, 10 manually cleaned up, 11 complete with warnings).
+CREATE TABLE EDIJobSet (EDIJobSetID INT IDENTITY(1,1) PRIMARY KEY, CompanyID INT NOT NULL, Username NVARCHAR(256) NULL,
+    EDIJobStatusID TINYINT NOT NULL DEFAULT 1, DataSourceName NVARCHAR(256) NULL, EDIVersion NVARCHAR(50) NULL, MachineID NVARCHAR(256) NULL,
+    CreatedDate DATETIME NOT NULL, LastUpdate DATETIME NOT NULL, UserNotified BIT NOT NULL DEFAULT 0, EDIEntityJobCount INT NOT NULL DEFAULT 0,
+    EDIDataSourceTypeID TINYINT NOT NULL DEFAULT 0);
+CREATE TABLE EDIEntityJob (EDIEntityJobID INT IDENTITY(1,1) PRIMARY KEY, EDIJobSetID INT NOT NULL REFERENCES EDIJobSet (EDIJobSetID),
+    CompanyID INT NOT NULL, EDIEntityTypeID INT NOT NULL, EntityIdentifier NVARCHAR(256) NOT NULL, EDIEntityJobStatusID TINYINT NOT NULL DEFAULT 1,
+    MachineID NVARCHAR(256) NULL, Priority TINYINT NOT NULL DEFAULT 0, AllInteractionDataSuccessful BIT NOT NULL DEFAULT 1,
+    FirstName NVARCHAR(100) NULL, MiddleName NVARCHAR(100) NULL, LastName NVARCHAR(100) NULL, PatientUUID NVARCHAR(100) NULL,
+    CreatedBy NVARCHAR(256) NULL, LastUpdate DATETIME NOT NULL);
+CREATE TABLE EDIComplianceImportJob (EDIEntityJobID INT PRIMARY KEY, CompanyID INT NOT NULL, ComplianceData VARBINARY(MAX) NULL,
+    UserName NVARCHAR(256) NULL, EDIComplianceImportJobTypeID TINYINT NOT NULL, CompressionTypeID TINYINT NOT NULL, CreateDate DATETIME NOT NULL);
+CREATE TABLE EDIPatientCreationJob (EDIPatientCreationJobID INT IDENTITY(1,1) PRIMARY KEY, EDIJobSetID INT NOT NULL, CompanyID INT NOT NULL,
+    PatientData VARBINARY(MAX) NULL, UserName NVARCHAR(256) NULL, CompressionTypeID TINYINT NOT NULL, StartTime DATETIME NULL,
+    CreateDate DATETIME NOT NULL);
+CREATE TABLE ImportComplianceInteractionStatus (CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL, ComplianceComplete BIT NOT NULL DEFAULT 0,
+    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (CompanyID, EntityID));
+
+-- Therapy data, summaries and recalculation (issue 7). Downloads are interactions (type 1) with a Download row; their blobs,
+-- waveforms and the therapy data repository are in EncoreWarehouse. Days and sessions are summarized per patient.
+CREATE TYPE dbo.udtGenBigIDs AS TABLE (ID BIGINT);
+CREATE TYPE dbo.udtGenDates AS TABLE (GenDate DATETIME);
+CREATE TYPE dbo.udtSessionDates AS TABLE (StartDate DATETIME, EndDate DATETIME);
+CREATE TYPE dbo.udtDeviceSessions AS TABLE (CompanyID INT, PatientID INT, StartTime DATETIME, EndTime DATETIME, AppSessionID BIGINT,
+    TherapySessionSummaryData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapyDayStorage AS TABLE (PatientID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapySplitDayStorage AS TABLE (PatientID INT, InteractionID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX),
+    Version INT, SerializedType INT, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL, PeriodicBreathingMinutes REAL,
+    CompressionTypeID INT, DuplicateTypeID INT, UpdateStoredAsDuplicate BIT, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL,
+    AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL, NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL);
+CREATE TYPE dbo.udtTherapyDayStatData AS TABLE (PatientID INT, DayStorageDate DATETIME, StatsSerializedType INT, StatsVersion INT,
+    TherapyDayStatsData VARBINARY(MAX), Usage INT);
+CREATE TYPE dbo.udtTherapyAggregates AS TABLE (PatientID INT, DayStorageDate DATETIME, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL,
+    PeriodicBreathingMinutes REAL, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL, AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL,
+    NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL, Suspect BIT);
+CREATE TYPE dbo.udtWaveForms AS TABLE (CompanyID INT, InteractionID INT, AppSessionID BIGINT, WaveFormData VARBINARY(MAX), Version INT,
+    SerializedType INT, CompressionTypeID INT, PeriodicChannelTypeID TINYINT);
+CREATE TYPE dbo.udtTherapyData AS TABLE (CompanyID INT, InteractionID INT, Version INT, SerializedType INT, TherapyData VARBINARY(MAX), CompressionTypeID INT);
+CREATE TABLE PatientComplianceInactiveDays (PatientID INT NOT NULL, CompanyID INT NULL, InactiveDayDate DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (PatientID, InactiveDayDate));
+CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
+    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
+    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
+CREATE TABLE DeviceSessions (CompanyID INT NULL, PatientID INT NOT NULL, StartTime DATETIME NOT NULL, EndTime DATETIME NULL, AppSessionID BIGINT NOT NULL,
+    TherapySessionSummaryData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, StartTime));
+CREATE TABLE TherapyDayStorage (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    CompressionTypeID TINYINT NULL, Suspect BIT NOT NULL DEFAULT 0, StatsSerializedType INT NULL, StatsVersion INT NULL,
+    TherapyDayStatsData VARBINARY(MAX) NULL, Usage INT NULL, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapySplitDayStorage (PatientID INT NOT NULL, InteractionID INT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    Version INT NULL, SerializedType INT NULL, CompressionTypeID TINYINT NOT NULL, DuplicateTypeID INT NULL, UpdateStoredAsDuplicate BIT NULL,
+    PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapyDayAggregate (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, Usage INT NOT NULL, AHI REAL NULL, LargeLeakMinutes REAL NULL,
+    ClearAirwayApnea REAL NULL, PeriodicBreathingMinutes REAL NULL, BlowerTimeDuration REAL NULL, AverageLeak REAL NULL, AverageCPAP REAL NULL,
+    AverageEPAP REAL NULL, AverageIPAP REAL NULL, NinetyPctCPAP REAL NULL, NinetyPctEPAP REAL NULL, NinetyPctIPAP REAL NULL, AutoCPAPPeakAverage REAL NULL,
+    Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE SummarizedDataCache (PatientID INT PRIMARY KEY, SummarizedData VARBINARY(MAX) NULL, LastAccessed DATETIME NOT NULL);
+CREATE TABLE ComplianceVIC (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DaysMoreThan4Hours INT NULL, Checkcode NVARCHAR(50) NULL,
+    ProvidedBy NVARCHAR(100) NULL, RecordedBy NVARCHAR(100) NULL, StartDateFromDevice DATETIME NULL);
+CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, CompanyID INT NULL, VIC90Code NVARCHAR(50) NULL, ProvidedBy NVARCHAR(100) NULL,
+    RecordedBy NVARCHAR(100) NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, StartDate DATE NULL, EndDate DATE NULL,
+    Best30StartDate DATE NULL, Best30EndDate DATE NULL, Best30CompliantDays TINYINT NULL, AverageTherapyHoursPerDay DECIMAL(5,2) NULL,
+    AverageCode BIT NOT NULL DEFAULT 0, RangeAchieved BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientRecalculationQueue (QueueID BIGINT IDENTITY(1,1) PRIMARY KEY, Precedence TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL,
+    RecalculationTypeID TINYINT NOT NULL, RecalculationAttempt TINYINT NOT NULL DEFAULT 0, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    Locked BIT NOT NULL DEFAULT 0, LockedTime DATETIME NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE FailedPatientRecalculation (FailedQueueID BIGINT NOT NULL, RetryQueueID BIGINT NOT NULL, RecalculationTypeID TINYINT NOT NULL,
+    RecalculationAttempt TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    DateCreated DATETIME NOT NULL);
+
+-- Offices, companies, EDI entities, external entities, modems and custom fields
+CREATE TYPE dbo.udtGenExpression AS TABLE (Expression NVARCHAR(4000));
+ALTER TABLE Office ADD COLUMN BillTo NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Company ADD COLUMN ContactInformationID INT NULL;
+ALTER TABLE Company ADD COLUMN SetupComplete BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN BusinessAgreementAccepted BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN ServiceAgreementAccepted BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN ResupplyAgreementAccepted BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN ResupplyEnabled BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN SleepMapperEnabled BIT NOT NULL DEFAULT 0;
+CREATE TABLE TimeZone (TimeZoneID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, Modifier FLOAT NOT NULL);
+CREATE TABLE Country (NumericCode SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, SAPCode NVARCHAR(10) NULL, InstanceID INT NOT NULL,
+    DateTimeFormat TINYINT NULL);
+CREATE TABLE OfficeSystemSettings (OfficeID INT PRIMARY KEY);
+CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
+ALTER TABLE InsuranceProvider ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+CREATE TABLE Modem (ModemSerialNumber NVARCHAR(50) PRIMARY KEY, EncoreID NVARCHAR(50) NULL, DeviceSerialNumber NVARCHAR(50) NULL, ICCID NVARCHAR(50) NULL,
+    CompanyID SMALLINT NULL, PatientID INT NULL);
+CREATE TABLE RegisteredPhysicianMapping (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
+CREATE TABLE RegisteredSleepLabMapping (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
+CREATE TABLE FieldNameSpace (FieldNameSpaceID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE FieldDataType (FieldDataTypeID TINYINT PRIMARY KEY, Description NVARCHAR(10) NOT NULL);
+CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNameSpaceID SMALLINT NOT NULL,
+    Label NVARCHAR(50) NOT NULL, ValueColumn TINYINT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL, DefaultValue NVARCHAR(4000) NULL, MaximumLength INT NULL,
+    MinimumLength INT NULL, RequiredValue BIT NOT NULL DEFAULT 0);
+CREATE TABLE FieldAvailableValue (FieldAvailableValueID INT IDENTITY(1,1) PRIMARY KEY, FieldDefinitionID INT NOT NULL, Value NVARCHAR(4000) NOT NULL);
+CREATE TABLE OfficeCustomFields (OfficeID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
+    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (OfficeID, CompanyID));
+CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
+    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
+CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10) NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
+
+-- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
+-- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
+-- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.CMSNotificationCreatedDate/
+-- CMSNotificationDeletedDate.
+CREATE TABLE Specialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE MaritalStatus (MaritalStatusID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ListItem (ListItemID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ListTypeID INT NOT NULL, Description NVARCHAR(100) NULL,
+    SortOrder INT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL);
+CREATE TABLE ReminderGroup (ReminderGroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ReminderGroupName NVARCHAR(100) NOT NULL,
+    ApplyToNewPatients BIT NOT NULL DEFAULT 0);
+-- Prescriptions are interactions (InteractionTypeID names the kind); a device prescription carries DeviceID/UnitModeID, an equipment one EquipmentID.
+CREATE TABLE InteractionType (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE Prescription (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, PatientID INT NOT NULL, DeviceID SMALLINT NULL,
+    DeviceModel NVARCHAR(50) NULL, UnitModeID INT NULL, EquipmentID INT NULL, SerialNumber NVARCHAR(50) NULL, StartDate DATETIME NULL, EndDate DATETIME NULL,
+    Comment NVARCHAR(500) NULL, IsCurrent BIT NOT NULL DEFAULT 1);
+CREATE TABLE PatientModem (PatientID INT PRIMARY KEY, EncoreID NVARCHAR(50) NOT NULL);
+-- Therapy hours per patient and day, from downloads
+CREATE TABLE TherapyDay (PatientID INT NOT NULL, TherapyDate DATETIME NOT NULL, UsageHours FLOAT NOT NULL, PRIMARY KEY (PatientID, TherapyDate));
+CREATE TABLE CNAMBillingCycle (PatientID INT NOT NULL, BillingDate DATETIME NOT NULL, CycleStart DATETIME NOT NULL, CycleEnd DATETIME NOT NULL,
+    ComplianceBillingCycle NVARCHAR(20) NULL, PRIMARY KEY (PatientID, CycleStart));
+CREATE TABLE IntendedLeak (Pressure INT PRIMARY KEY, IntendedLeak INT NOT NULL);
+CREATE TYPE dbo.udtEntitySetting AS TABLE (EntityID INT);
+-- Grid configuration and saved views
+CREATE TABLE GridColumnSettings (GridColumnSettingsID INT IDENTITY(1,1) PRIMARY KEY, ColumnSettings NVARCHAR(MAX) NOT NULL);
+CREATE TABLE GridSettings (GridSettingsID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL UNIQUE, Settings NVARCHAR(MAX) NOT NULL);
+CREATE TABLE NLMSupportedGrid (GridID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL);
+CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(100) NOT NULL, ViewOwner INT NULL, CompanyID INT NOT NULL,
+    ViewData NVARCHAR(MAX) NOT NULL, ViewType INT NOT NULL, GridSettingsID INT NOT NULL, ViewIdentity UNIQUEIDENTIFIER NOT NULL);
+CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
+    ViewIdentity UNIQUEIDENTIFIER);
+CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
+
+-- Devices, equipment and prescriptions (issue 8): a company's equipment list, unit modes and which devices run them, device
+-- support types, company and country availability of devices; device and equipment prescriptions with their settings per rank
+-- and history; modems and their queued requests; diagnostics, device status, trials, performance checks, invalid downloads
+CREATE TABLE UnitMode (UnitModeID INT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE DeviceSupportType (DeviceSupportTypeID INT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE DeviceCountry (DeviceID INT NOT NULL, CountryID SMALLINT NOT NULL, PRIMARY KEY (DeviceID, CountryID));
+CREATE TABLE CompanyDevice (CompanyID INT NOT NULL, DeviceID INT NOT NULL, Enabled BIT NOT NULL DEFAULT 1, PRIMARY KEY (CompanyID, DeviceID));
+CREATE TABLE CircuitType (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+CREATE TABLE Prescriptions (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL,
+    PrescriptionTypeID TINYINT NOT NULL, EquipmentID INT NULL, DeviceID SMALLINT NULL, UnitModeID INT NULL, SerialNumber NVARCHAR(50) NULL,
+    Comments NVARCHAR(1000) NULL, PrescribedBy INT NULL, ReminderID INT NULL, CheckSum INT NULL, UnitModelNumber NVARCHAR(50) NULL,
+    CircuitTypeID TINYINT NULL, PrescriptionStateID TINYINT NULL, Valid BIT NOT NULL DEFAULT 1, EncoreID NVARCHAR(50) NULL, ModemEnabled INT NULL,
+    DownloadInteractionID INT NULL, ExpirationDate DATETIME NULL, Deleted BIT NOT NULL DEFAULT 0);
+CREATE TABLE PrescriptionHistory (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL,
+    CreatedBy NVARCHAR(256) NULL);
+CREATE TABLE PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID INT PRIMARY KEY, SettingCode NVARCHAR(50) NOT NULL UNIQUE,
+    DataType NVARCHAR(10) NOT NULL);
+CREATE TABLE PrescriptionSettings (PrescriptionSettingsID INT IDENTITY(1,1) PRIMARY KEY, PrescriptionID INT NOT NULL, UnitModeID INT NULL,
+    Rank SMALLINT NOT NULL);
+CREATE TABLE PrescriptionSettingsInt (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value INT NULL);
+CREATE TABLE PrescriptionSettingsDecimal (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value DECIMAL(18,4) NULL);
+CREATE TABLE PrescriptionSettingsString (PrescriptionSettingsID INT NOT NULL, PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL,
+    Value NVARCHAR(1000) NULL);
+CREATE TYPE dbo.udtDevicePrescription AS TABLE (Mode NVARCHAR(50), Attribute NVARCHAR(50), Rank SMALLINT, SettingCode NVARCHAR(50),
+    SettingValueInt INT, SettingValueString NVARCHAR(1000), SettingValueFloat DECIMAL(18,4), SettingDataType NVARCHAR(10));
+ALTER TABLE Modem ADD COLUMN NextCall DATETIME NULL;
+CREATE TABLE ModemQueue (ModemQueueID INT IDENTITY(1,1) PRIMARY KEY, ModemQueueTypeID INT NOT NULL, ReferenceID INT NULL, PatientID INT NULL,
+    DeviceSerialNumber NVARCHAR(50) NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+-- An equipment prescription with its interaction, equipment and replacement reminder
+CREATE VIEW vEquipmentPrescription AS
+SELECT i.InteractionID, i.InteractionGUID, i.PatientID, i.CompanyID, i.CreatedBy, i.InteractionTime, i.LastUpdateTime AS InteractionLastUpdateTime,
+    p.PrescriptionID, p.Comments, p.PrescribedBy, p.EquipmentID, e.EquipmentTypeID, e.Description, p.SerialNumber, r.ReminderID, r.ReminderGUID,
+    r.CreationDate, r.DueDate, r.Completed, r.ReminderText, r.CompletedDate, r.LastUpdateTime AS ReminderLastUpdateTime, r.Increment,
+    r.DurationType AS Duration
+FROM Prescriptions p JOIN Interaction i ON i.InteractionID = p.InteractionID AND i.Deleted = 0
+JOIN Equipment e ON e.EquipmentID = p.EquipmentID
+LEFT JOIN Reminder r ON r.ReminderID = p.ReminderID
+WHERE p.Deleted = 0;
+-- A device prescription with its interaction, device code and circuit type
+CREATE VIEW vDevicePrescription AS
+SELECT i.InteractionID, i.InteractionGUID, i.PatientID, i.CompanyID, i.InteractionTime, i.LastUpdateTime, i.CreatedBy, p.PrescriptionID AS PrescriptionId,
+    p.Comments, p.PrescribedBy, p.CheckSum, p.UnitModelNumber, d.DeviceCode AS Device, c.Description AS CircuitType, p.PrescriptionStateID,
+    p.PrescriptionTypeID, p.SerialNumber, p.Valid, p.UnitModeID
+FROM Prescriptions p JOIN Interaction i ON i.InteractionID = p.InteractionID AND i.Deleted = 0
+JOIN Device d ON d.DeviceID = p.DeviceID
+LEFT JOIN CircuitType c ON c.CircuitTypeID = p.CircuitTypeID
+WHERE p.Deleted = 0 AND p.PrescriptionTypeID = 1;
+-- Each stored prescription setting with its code, data type, rank and value
+CREATE VIEW vPrescriptionSetting AS
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, CAST(v.Value AS TEXT) AS Value
+FROM PrescriptionSettings s JOIN PrescriptionSettingsInt v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID
+UNION ALL
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, CAST(v.Value AS TEXT)
+FROM PrescriptionSettings s JOIN PrescriptionSettingsDecimal v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID
+UNION ALL
+SELECT s.PrescriptionID, s.Rank, d.SettingCode, d.DataType, v.Value
+FROM PrescriptionSettings s JOIN PrescriptionSettingsString v ON v.PrescriptionSettingsID = s.PrescriptionSettingsID
+JOIN PrescriptionSettingsDefinition d ON d.PrescriptionSettingsDefinitionID = v.PrescriptionSettingsDefinitionID;
+CREATE TYPE dbo.udtDeviceDiagnosticInformation AS TABLE (PatientID INT, Timestamp DATETIME, DeviceSerial NVARCHAR(50), EventCode INT, EventCategoryID INT,
+    DeviceModel NVARCHAR(50), AdditionalArgs VARBINARY(MAX), InteractionID INT, DeviceFirmwareVersion NVARCHAR(50), EncoreID NVARCHAR(50));
+CREATE TYPE dbo.udtDevicePerformanceCheck AS TABLE (CodeID INT, ObfuscatedStringData NVARCHAR(MAX), RawData VARBINARY(MAX), SequenceNumber SMALLINT);
+CREATE TABLE DeviceDiagnosticInformation (DeviceDiagnosticInformationID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, Timestamp DATETIME NOT NULL,
+    DeviceSerial NVARCHAR(50) NULL, EventCode INT NOT NULL, EventCategoryID INT NOT NULL, DeviceModel NVARCHAR(50) NULL, AdditionalArgs VARBINARY(MAX) NULL,
+    InteractionID INT NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL);
+CREATE TABLE DeviceStatus (SerialNumber NVARCHAR(50) PRIMARY KEY, CompanyID SMALLINT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
+    TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
+    ContinuousTherapyHoursAchieved BIT NULL, IsInAutoTrialMode BIT NULL, IsInCPAPCheckMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
+    BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, CPAPCheckCapable BIT NULL, GPAPCapable BIT NULL, AutoModeCapable BIT NULL,
+    SuperComplianceCapable BIT NULL, LastUpdatedBy NVARCHAR(256) NULL, LastUpdateTime DATETIME NULL);
+CREATE TABLE DevicePerformanceCheck (InteractionID INT NOT NULL, DownloadSourceID TINYINT NULL, CodeID TINYINT NOT NULL, SequenceNumber TINYINT NOT NULL,
+    RawData VARBINARY(MAX) NOT NULL, ObfuscatedStringData NVARCHAR(MAX) NULL);
+CREATE TABLE InvalidSmartCard (InvalidSmartCardID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, InteractionID INT NULL,
+    SmartCardDownloadProblemID TINYINT NOT NULL, UnitModel NVARCHAR(50) NULL, UnitSerial NVARCHAR(50) NULL, BadChecksumSessionCount SMALLINT NULL,
+    DuplicateTimestampSessionCount SMALLINT NULL, ProfileSessionCount SMALLINT NULL, TrendSessionCount SMALLINT NULL, GoodTherapySessionCount SMALLINT NULL,
+    DiscardedTherapySessionCount SMALLINT NULL, SmartCardImage VARBINARY(MAX) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE InvalidUDFDownload (InvalidUDFDownloadID INT IDENTITY(1,1) PRIMARY KEY, PatientID INT NOT NULL, InteractionID INT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, UDFDownloadImage VARBINARY(MAX) NULL,
+    TotalSessionCount INT NULL, UDFDownloadFailureReasonID TINYINT NOT NULL, EncoreID NVARCHAR(50) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE InvalidUDFPacket (InvalidUDFDownloadID INT NOT NULL, UDFPacketFailureReasonID TINYINT NOT NULL);
+
 -- EDI export: the columns its T-SQL reads from tables defined above, and the tables it reads that no area above defines
 ALTER TABLE Patient ADD COLUMN Comments NVARCHAR(1000) NULL;
-ALTER TABLE Patient ADD COLUMN GovernmentID NVARCHAR(50) NULL;
 ALTER TABLE Patient ADD COLUMN FullName NVARCHAR(100) NULL;
-ALTER TABLE Patient ADD COLUMN BestTimeToContact NVARCHAR(50) NULL;
 ALTER TABLE Patient ADD COLUMN LastUpdateTime DATETIME NULL;
 ALTER TABLE Patient ADD COLUMN StartOfDayHour TINYINT NULL;
 ALTER TABLE Patient ADD COLUMN FirstNamePronunciation NVARCHAR(100) NULL;
 ALTER TABLE Patient ADD COLUMN LastNamePronunciation NVARCHAR(100) NULL;
 ALTER TABLE Patient ADD COLUMN PatientPreferredContactMethodID TINYINT NULL;
-ALTER TABLE Patient ADD COLUMN SleepLabID INT NULL;
-ALTER TABLE Patient ADD COLUMN PCPID INT NULL;
 ALTER TABLE Patient ADD COLUMN InsuranceProviderID1 INT NULL;
 ALTER TABLE Patient ADD COLUMN InsuranceProviderID2 INT NULL;
 ALTER TABLE Patient ADD COLUMN LowSaturationThreshold TINYINT NULL;
 ALTER TABLE Reminder ADD COLUMN Duration INT NULL;
-CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
 CREATE TABLE InteractionTypes (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
-CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
-    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL,
-    ContactInformationID INT NULL, ContactName NVARCHAR(100) NULL, LastUpdateTime DATETIME NULL);
+ALTER TABLE InsuranceProvider ADD COLUMN ContactInformationID INT NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN ContactName NVARCHAR(100) NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN LastUpdateTime DATETIME NULL;
 CREATE TABLE InsurancePolicy (PatientID INT NOT NULL, InsurancePolicyTypeID TINYINT NOT NULL, InsuranceNum NVARCHAR(50) NULL, GroupNum NVARCHAR(50) NULL,
     PolicyHolderName NVARCHAR(100) NULL, PolicyRelationship NVARCHAR(50) NULL, PRIMARY KEY (PatientID, InsurancePolicyTypeID));
 CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, EntityID INT NOT NULL, EntitySettingDefinitionID INT NOT NULL,
@@ -171,60 +482,27 @@ CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, Entity
 CREATE TABLE CompanyPhysicians (CompanyID SMALLINT NOT NULL, PersonID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PersonID));
 CREATE TABLE CompanySleepLabs (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
 CREATE TABLE PhysicianSpecialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
-CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
-    EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL);
-CREATE TABLE Notes (NoteID INT IDENTITY(1,1) PRIMARY KEY, NoteGUID UNIQUEIDENTIFIER NOT NULL, PatientID INT NOT NULL, NoteTypeID TINYINT NOT NULL,
-    NoteText NVARCHAR(MAX) NULL, toUserID INT NULL, fromUserID INT NULL, DateCreated DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL);
 CREATE TABLE InteractionReminders (InteractionID INT NOT NULL, ReminderID INT NOT NULL, PRIMARY KEY (InteractionID, ReminderID));
-CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL,
-    ContactTypeGUID UNIQUEIDENTIFIER NULL, ExternalID NVARCHAR(50) NULL);
-CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL,
-    ContactReasonGUID UNIQUEIDENTIFIER NULL, ExternalID NVARCHAR(50) NULL);
+ALTER TABLE PatientContactType ADD COLUMN ContactTypeGUID UNIQUEIDENTIFIER NULL;
+ALTER TABLE PatientContactType ADD COLUMN ExternalID NVARCHAR(50) NULL;
+ALTER TABLE ContactReason ADD COLUMN ContactReasonGUID UNIQUEIDENTIFIER NULL;
+ALTER TABLE ContactReason ADD COLUMN ExternalID NVARCHAR(50) NULL;
 CREATE TABLE PatientContact (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientContactTypeID INT NULL, ContactReasonID INT NULL,
     ContactDate DATETIME NULL, Notes NVARCHAR(MAX) NULL);
-CREATE TABLE ComplianceVIC (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DaysMoreThan4Hours INT NULL, Checkcode NVARCHAR(50) NULL,
-    ProvidedBy NVARCHAR(100) NULL, RecordedBy NVARCHAR(100) NULL, StartDateFromDevice DATETIME NULL);
-CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, CompanyID INT NULL, VIC90Code NVARCHAR(50) NULL, ProvidedBy NVARCHAR(100) NULL,
-    RecordedBy NVARCHAR(100) NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, StartDate DATE NULL, EndDate DATE NULL,
-    Best30StartDate DATE NULL, Best30EndDate DATE NULL, Best30CompliantDays TINYINT NULL, AverageTherapyHoursPerDay DECIMAL(5,2) NULL,
-    AverageCode BIT NOT NULL DEFAULT 0, RangeAchieved BIT NOT NULL DEFAULT 0);
-CREATE TABLE PatientComplianceInactiveDays (PatientID INT NOT NULL, CompanyID INT NULL, InactiveDayDate DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL,
-    PRIMARY KEY (PatientID, InactiveDayDate));
 CREATE TABLE DownloadSources (DownloadSourceID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
-CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
-    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
-    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
-    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
-CREATE TABLE DownloadPrescription (DownloadInteractionID INT NOT NULL, PrescriptionInteractionID INT NOT NULL, CompanyID INT NOT NULL,
-    CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (DownloadInteractionID, PrescriptionInteractionID));
 CREATE TABLE Devices (DeviceID SMALLINT PRIMARY KEY, DeviceCode NVARCHAR(50) NOT NULL, Description NVARCHAR(100) NULL);
 CREATE TABLE CircuitTypes (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
-CREATE TABLE UnitMode (UnitModeID SMALLINT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL);
-CREATE TABLE Prescriptions (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL, DeviceID SMALLINT NULL,
-    EquipmentID INT NULL, PrescribedBy INT NULL, Comments NVARCHAR(1000) NULL, SerialNumber NVARCHAR(50) NULL, UnitModelNumber NVARCHAR(50) NULL,
-    Deleted BIT NOT NULL DEFAULT 0, CheckSum INT NULL, UnitModeID SMALLINT NULL, CircuitTypeID TINYINT NULL, PrescriptionStateID TINYINT NULL);
 CREATE TABLE Prescriptions_Old (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL, DeviceID SMALLINT NULL,
     EquipmentID INT NULL, PrescribedBy INT NULL, Comments NVARCHAR(1000) NULL, SerialNumber NVARCHAR(50) NULL, UnitModelNumber NVARCHAR(50) NULL,
     Deleted BIT NOT NULL DEFAULT 0, CheckSum INT NULL, UnitModeID SMALLINT NULL);
-CREATE TABLE PrescriptionSettings (PrescriptionSettingsID INT IDENTITY(1,1) PRIMARY KEY, PrescriptionID INT NOT NULL, UnitModeID SMALLINT NULL, Rank INT NULL);
-CREATE TABLE PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID INT PRIMARY KEY, SettingCode NVARCHAR(50) NOT NULL, DataType NVARCHAR(20) NOT NULL);
-CREATE TABLE PrescriptionSettingsDecimal (PrescriptionSettingsID INT NULL, PrescriptionID INT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value DECIMAL(18,4) NULL);
-CREATE TABLE PrescriptionSettingsInt (PrescriptionSettingsID INT NULL, PrescriptionID INT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value INT NULL);
-CREATE TABLE PrescriptionSettingsString (PrescriptionSettingsID INT NULL, PrescriptionID INT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value NVARCHAR(100) NULL);
 CREATE TABLE PrescriptionSettingsDecimal_Old (PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value DECIMAL(18,4) NULL);
 CREATE TABLE PrescriptionSettingsInt_Old (PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value INT NULL);
 CREATE TABLE PrescriptionSettingsString_Old (PrescriptionID INT NOT NULL, PrescriptionSettingsDefinitionID INT NOT NULL, Value NVARCHAR(100) NULL);
-CREATE TABLE PrescriptionHistory (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL);
 CREATE TABLE PrescriptionHistory_Old (PrescriptionID INT NOT NULL, PrescriptionTypeID TINYINT NOT NULL, ActionDate DATETIME NOT NULL);
 CREATE TABLE DeviceTrialStatus (SerialNumber NVARCHAR(50) NOT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
     TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
     ContinuousTherapyHoursAchieved BIT NULL, IsInAutoCheckMode BIT NULL, IsInAutoTrialMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
     BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, AutoCheckCapable BIT NULL);
-CREATE TABLE DeviceStatus (SerialNumber NVARCHAR(50) NOT NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL,
-    TotalAutoTrialDays SMALLINT NULL, AutoTrialRxDaysIssued TINYINT NULL, AutoTrialRxDaysUsed TINYINT NULL, MinimumTherapyHoursAchieved BIT NULL,
-    ContinuousTherapyHoursAchieved BIT NULL, IsInCPAPCheckMode BIT NULL, IsInAutoTrialMode BIT NULL, AutoBiLevelTrialCapable BIT NULL,
-    BiLevelTrialCapable BIT NULL, AutoTrialCapable BIT NULL, CPAPCheckCapable BIT NULL, GPAPCapable BIT NULL, AutoModeCapable BIT NULL,
-    SuperComplianceCapable BIT NULL);
 -- Clinicians: people of a company holding the clinician role (RoleID 1, as the export's T-SQL numbers it)
 CREATE VIEW vClinicianProfiles AS
 SELECT p.PersonID, p.PersonID AS ClinicianID, p.PersonGUID, p.CompanyID, p.FirstName, p.LastName, p.MiddleName, p.Title, p.DateUpdated, p.Deleted,

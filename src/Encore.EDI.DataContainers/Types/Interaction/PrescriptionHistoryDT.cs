@@ -1,5 +1,5 @@
 using System;
-using Encore.EDI.DataContainers.Types.Prescription;
+using Encore.DataContainers.Prescription;
 
 namespace Encore.EDI.DataContainers.Types.Interaction
 {

@@ -7,3 +7,4 @@ UPDATE Office SET OfficeTypeID = @OfficeTypeID, OfficeName = @OfficeName, TimeZo
 UPDATE ContactInformation SET Address1 = @Address1, Address2 = @Address2, City = @City, State = @State, Country = @Country, PostalCode = @PostalCode,
     WorkPhone = @WorkPhone, Fax = @Fax WHERE ContactInformationID = @ContactInformationID;
 UPDATE Person SET FirstName = @FirstName, LastName = @LastName, DateUpdated = strftime('%Y-%m-%d %H:%M:%f','now','localtime') WHERE PersonID = (SELECT UserID FROM Users WHERE UserName = @UserName);
+UPDATE Company SET SetupComplete = 1 WHERE CompanyID = @CompanyID;

@@ -1,6 +1,0 @@
-namespace Encore.EDI.DataContainers.Types.Prescription
-{
-    public enum PrescriptionTypes
-    {
-    }
-}
