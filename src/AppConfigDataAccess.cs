@@ -15,7 +15,6 @@ using Encore.DataContainers;
 using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.Entity;
 using Encore.DataContainers.Entity.EntitySettingDefinition;
-using Encore.DataContainers.Insurance;
 using Encore.DataContainers.People;
 using Encore.DataContainers.UserFields;
 using Encore.DI;
@@ -23,6 +22,7 @@ using Encore.Exception;
 using Encore.Logger;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
+using EncoreRoleType = Encore.DataContainers.Security.EncoreRoleType;
 
 #endregion
 
@@ -975,7 +975,7 @@ namespace Encore.DAL.SQLServer
         {
             // An insert changes the caller's object: ProviderId and InsurancePlanGuid are filled
             // from the output parameters.
-            ArgumentValidator.CheckForNullReference(insurancePlan, "ip");
+            ArgumentValidator.CheckForNullReference(insurancePlan, "insurancePlan");
 
             try
             {
@@ -3046,7 +3046,7 @@ namespace Encore.DAL.SQLServer
             {
                 using (ISqlCommandWrapper cmd = DBEncore.CreateCommand("dbo.InsertPatientGroups"))
                 {
-                    cmd.AddInParameter("@CompanyID", SqlDbType.Int, CompanyID);
+                    cmd.AddInParameter("@CompanyID", SqlDbType.Int, companyID);
                     cmd.AddInParameter("@GroupName", SqlDbType.NVarChar, groupInfo.Name);
 
                     DBEncore.ExecuteNonQuery(cmd);

@@ -327,5 +327,41 @@ namespace Encore.Utilities
             DateTime parsed;
             return DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
         }
+
+        /// <summary>
+        /// The value (an enum, a number or a name) as T: an enum member of T, or the value converted to T.
+        /// </summary>
+        public static T EnumTypeTo<T>(object value)
+        {
+            Type type = typeof(T);
+            if (type.IsEnum)
+            {
+                string name = value as string;
+                return (T)(name != null ? Enum.Parse(type, name, true) : Enum.ToObject(type, value));
+            }
+
+            return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The value as T, or the fallback when it is null, DBNull, not convertible or (for an enum) not a member.
+        /// </summary>
+        public static T EnumTypeTo<T>(object value, T fallback)
+        {
+            if (IsNull(value))
+            {
+                return fallback;
+            }
+
+            try
+            {
+                T result = EnumTypeTo<T>(value);
+                return !typeof(T).IsEnum || Enum.IsDefined(typeof(T), result) ? result : fallback;
+            }
+            catch (System.Exception ex) when (ex is ArgumentException || ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+            {
+                return fallback;
+            }
+        }
     }
 }

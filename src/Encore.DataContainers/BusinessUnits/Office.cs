@@ -61,6 +61,13 @@ namespace Encore.DataContainers.BusinessUnits
 
         public DateTime? LastUpdateTime { get; set; }
 
+        public int? SortOrder { get; set; }
+
+        /// <summary>
+        /// Whether the office is registered (read with the office; the first commit's lower-case name).
+        /// </summary>
+        public bool isRegistered { get; set; }
+
         /// <summary>
         /// The office's user-defined field values by upper-cased field key.
         /// </summary>

@@ -15,7 +15,7 @@ namespace Encore.DataContainers.People
 
         public EncoreRoleType RoleType { get; private set; }
 
-        public Person AssociatedPerson { get; private set; }
+        public Person AssociatedPerson { get; set; }
 
         /// <summary>
         /// A role of the type bound to the person (not added to the person's roles); null for None.

@@ -44,7 +44,7 @@ namespace Encore.DataContainers.People
 
         public string LastNamePronunciation { get; set; }
 
-        public DateTime DateCreated { get; set; }
+        public DateTime? DateCreated { get; set; }
 
         public DateTime? LastUpdateTime { get; set; }
 

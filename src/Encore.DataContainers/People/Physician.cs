@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Encore.DataContainers.BusinessUnits;
 using Encore.DataContainers.Security;
 
@@ -9,6 +10,7 @@ namespace Encore.DataContainers.People
             : base(EncoreRoleType.Physician, person)
         {
             GroupPractice = new Office(OfficeTypes.GroupPractice);
+            UserDefinedFields = new Dictionary<string, object>();
         }
 
         public string UniquePhysicianId { get; set; }
@@ -22,6 +24,10 @@ namespace Encore.DataContainers.People
         public string ExternalId { get; set; }
 
         public Office GroupPractice { get; set; }
+
+        public IDictionary<string, object> UserDefinedFields { get; set; }
+
+        public int? SortOrder { get; set; }
 
         public bool IsRegistered
         {

@@ -374,3 +374,34 @@ CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(1
 CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
     ViewIdentity UNIQUEIDENTIFIER);
 CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
+
+-- App configuration: company backup schedule, entity settings, contact types and reasons, insurance providers, unregistered
+-- physicians and clinicians, sleep labs, patient groups, system fields, database versions. Columns added to earlier tables:
+-- Company.CompanyName2, PatientContactType/ContactReason ExternalID/GUID/SortOrder/Deleted, InsuranceProvider contact columns,
+-- Person.ExternalID; a unique index on a company's patient group names.
+ALTER TABLE Company ADD COLUMN CompanyName2 NVARCHAR(100) COLLATE NOCASE NULL;
+CREATE TABLE CompanyBackupSettings (CompanyID INT PRIMARY KEY, BackupReoccurance INT NOT NULL, BackupTime DATETIME NULL, BackupWeekday INT NOT NULL,
+    EnableScheduleBackup BIT NOT NULL DEFAULT 0);
+CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, EntityID INT NOT NULL, EntitySettingDefinitionID INT NOT NULL,
+    Value NVARCHAR(4000) NULL, PRIMARY KEY (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID));
+CREATE TYPE dbo.GenIDs AS TABLE (ID INT);
+CREATE TYPE dbo.udtEntitySettingValuesNonVariant AS TABLE (EntityHierarchyLevelID TINYINT, EntityID INT, EntitySettingDefinitionID SMALLINT,
+    IntValue INT, SmallIntValue SMALLINT, TinyIntValue TINYINT, BitValue BIT, StringValue NVARCHAR(4000), DateTimeValue DATETIME);
+ALTER TABLE PatientContactType ADD COLUMN ContactTypeGUID UNIQUEIDENTIFIER NULL;
+ALTER TABLE PatientContactType ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE PatientContactType ADD COLUMN SortOrder INT NULL;
+ALTER TABLE PatientContactType ADD COLUMN Deleted BIT NOT NULL DEFAULT 0;
+ALTER TABLE ContactReason ADD COLUMN ContactReasonGUID UNIQUEIDENTIFIER NULL;
+ALTER TABLE ContactReason ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE ContactReason ADD COLUMN SortOrder INT NULL;
+ALTER TABLE ContactReason ADD COLUMN Deleted BIT NOT NULL DEFAULT 0;
+ALTER TABLE InsuranceProvider ADD COLUMN ContactInformationID INT NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN ContactName NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN LastUpdateTime DATETIME NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN SortOrder INT NULL;
+ALTER TABLE Person ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+CREATE UNIQUE INDEX IX_PatientGroup_CompanyGroupName ON PatientGroup (CompanyID, GroupName);
+CREATE TABLE SystemFields (SystemFieldsID INT PRIMARY KEY, FieldNameSpaceID INT NOT NULL, UILabel NVARCHAR(100) NOT NULL);
+CREATE TABLE CompanySystemFields (CompanyID SMALLINT NOT NULL, SystemFieldsID INT NOT NULL, IsRequired BIT NOT NULL DEFAULT 0,
+    UpdatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SystemFieldsID));
+CREATE TABLE DatabaseVersion (Version VARCHAR(50) PRIMARY KEY, DateApplied DATETIME NOT NULL);

@@ -1,4 +1,6 @@
 -- Stand-in for the stored procedure InsertOffice (SQLite SQL; conventions in ../../README.md).
+-- A caller that sends no company adds the office to the user's company.
+SELECT COALESCE(@CompanyID, (SELECT CompanyID FROM Users WHERE UserName = @Username)) AS "@CompanyID";
 CREATE TEMP TABLE IF NOT EXISTS "@Values" ([Key] NVARCHAR(100), Value NVARCHAR(4000));
 INSERT INTO ContactInformation (CompanyID, Address1, Address2, City, State, PostalCode, Country, HomePhone, WorkPhone, AlternatePhone, Fax, Email, URL)
 VALUES (@CompanyID, @Address1, @Address2, @City, @State, @PostalCode, @Country, @HomePhone, @WorkPhone, @AlternatePhone, @Fax, @Email, @URL);

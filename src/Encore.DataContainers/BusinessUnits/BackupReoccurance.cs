@@ -1,0 +1,8 @@
+namespace Encore.DataContainers.BusinessUnits
+{
+    public enum BackupReoccurance
+    {
+        Daily = 1,
+        Weekly = 2
+    }
+}
