@@ -7,10 +7,12 @@ namespace Encore.DataContainers.Entity
     /// </summary>
     public class EntitySetting
     {
+        object value;
+
         public EntitySetting(bool isNew, object value, int entityId, SettingDefinition definition, EntityHierarchyLevel level)
         {
             IsNew = isNew;
-            Value = value;
+            this.value = value;
             EntityId = entityId;
             Definition = definition;
             Level = level;
@@ -18,7 +20,23 @@ namespace Encore.DataContainers.Entity
 
         public bool IsNew { get; set; }
 
-        public object Value { get; set; }
+        /// <summary>
+        /// Setting a value other than the one held marks the setting as modified.
+        /// </summary>
+        public object Value
+        {
+            get { return value; }
+            set
+            {
+                if (!Equals(this.value, value))
+                {
+                    this.value = value;
+                    WasModified = true;
+                }
+            }
+        }
+
+        public bool WasModified { get; set; }
 
         public int EntityId { get; set; }
 

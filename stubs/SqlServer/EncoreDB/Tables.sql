@@ -459,6 +459,36 @@ CREATE TABLE InvalidUDFDownload (InvalidUDFDownloadID INT IDENTITY(1,1) PRIMARY 
     TotalSessionCount INT NULL, UDFDownloadFailureReasonID TINYINT NOT NULL, EncoreID NVARCHAR(50) NULL, DateCreated DATETIME NOT NULL);
 CREATE TABLE InvalidUDFPacket (InvalidUDFDownloadID INT NOT NULL, UDFPacketFailureReasonID TINYINT NOT NULL);
 
+-- App configuration: company backup schedule, entity settings, contact types and reasons, insurance providers, unregistered
+-- physicians and clinicians, sleep labs, patient groups, system fields, database versions. Columns added to earlier tables:
+-- Company.CompanyName2, PatientContactType/ContactReason ExternalID/GUID/SortOrder/Deleted, InsuranceProvider contact columns,
+-- Person.ExternalID; a unique index on a company's patient group names.
+ALTER TABLE Company ADD COLUMN CompanyName2 NVARCHAR(100) COLLATE NOCASE NULL;
+CREATE TABLE CompanyBackupSettings (CompanyID INT PRIMARY KEY, BackupReoccurance INT NOT NULL, BackupTime DATETIME NULL, BackupWeekday INT NOT NULL,
+    EnableScheduleBackup BIT NOT NULL DEFAULT 0);
+CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, EntityID INT NOT NULL, EntitySettingDefinitionID INT NOT NULL,
+    Value NVARCHAR(4000) NULL, PRIMARY KEY (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID));
+CREATE TYPE dbo.udtEntitySettingValuesNonVariant AS TABLE (EntityHierarchyLevelID TINYINT, EntityID INT, EntitySettingDefinitionID SMALLINT,
+    IntValue INT, SmallIntValue SMALLINT, TinyIntValue TINYINT, BitValue BIT, StringValue NVARCHAR(4000), DateTimeValue DATETIME);
+ALTER TABLE PatientContactType ADD COLUMN ContactTypeGUID UNIQUEIDENTIFIER NULL;
+ALTER TABLE PatientContactType ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE PatientContactType ADD COLUMN SortOrder INT NULL;
+ALTER TABLE PatientContactType ADD COLUMN Deleted BIT NOT NULL DEFAULT 0;
+ALTER TABLE ContactReason ADD COLUMN ContactReasonGUID UNIQUEIDENTIFIER NULL;
+ALTER TABLE ContactReason ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE ContactReason ADD COLUMN SortOrder INT NULL;
+ALTER TABLE ContactReason ADD COLUMN Deleted BIT NOT NULL DEFAULT 0;
+ALTER TABLE InsuranceProvider ADD COLUMN ContactInformationID INT NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN ContactName NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN LastUpdateTime DATETIME NULL;
+ALTER TABLE InsuranceProvider ADD COLUMN SortOrder INT NULL;
+ALTER TABLE Person ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+CREATE UNIQUE INDEX IX_PatientGroup_CompanyGroupName ON PatientGroup (CompanyID, GroupName);
+CREATE TABLE SystemFields (SystemFieldsID INT PRIMARY KEY, FieldNameSpaceID INT NOT NULL, UILabel NVARCHAR(100) NOT NULL);
+CREATE TABLE CompanySystemFields (CompanyID SMALLINT NOT NULL, SystemFieldsID INT NOT NULL, IsRequired BIT NOT NULL DEFAULT 0,
+    UpdatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SystemFieldsID));
+CREATE TABLE DatabaseVersion (Version VARCHAR(50) PRIMARY KEY, DateApplied DATETIME NOT NULL);
+
 -- EDI export: the columns its T-SQL reads from tables defined above, and the tables it reads that no area above defines
 ALTER TABLE Patient ADD COLUMN Comments NVARCHAR(1000) NULL;
 ALTER TABLE Patient ADD COLUMN FullName NVARCHAR(100) NULL;
@@ -472,21 +502,12 @@ ALTER TABLE Patient ADD COLUMN InsuranceProviderID2 INT NULL;
 ALTER TABLE Patient ADD COLUMN LowSaturationThreshold TINYINT NULL;
 ALTER TABLE Reminder ADD COLUMN Duration INT NULL;
 CREATE TABLE InteractionTypes (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
-ALTER TABLE InsuranceProvider ADD COLUMN ContactInformationID INT NULL;
-ALTER TABLE InsuranceProvider ADD COLUMN ContactName NVARCHAR(100) NULL;
-ALTER TABLE InsuranceProvider ADD COLUMN LastUpdateTime DATETIME NULL;
 CREATE TABLE InsurancePolicy (PatientID INT NOT NULL, InsurancePolicyTypeID TINYINT NOT NULL, InsuranceNum NVARCHAR(50) NULL, GroupNum NVARCHAR(50) NULL,
     PolicyHolderName NVARCHAR(100) NULL, PolicyRelationship NVARCHAR(50) NULL, PRIMARY KEY (PatientID, InsurancePolicyTypeID));
-CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, EntityID INT NOT NULL, EntitySettingDefinitionID INT NOT NULL,
-    Value NVARCHAR(4000) NULL, PRIMARY KEY (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID));
 CREATE TABLE CompanyPhysicians (CompanyID SMALLINT NOT NULL, PersonID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PersonID));
 CREATE TABLE CompanySleepLabs (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
 CREATE TABLE PhysicianSpecialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE InteractionReminders (InteractionID INT NOT NULL, ReminderID INT NOT NULL, PRIMARY KEY (InteractionID, ReminderID));
-ALTER TABLE PatientContactType ADD COLUMN ContactTypeGUID UNIQUEIDENTIFIER NULL;
-ALTER TABLE PatientContactType ADD COLUMN ExternalID NVARCHAR(50) NULL;
-ALTER TABLE ContactReason ADD COLUMN ContactReasonGUID UNIQUEIDENTIFIER NULL;
-ALTER TABLE ContactReason ADD COLUMN ExternalID NVARCHAR(50) NULL;
 CREATE TABLE PatientContact (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientContactTypeID INT NULL, ContactReasonID INT NULL,
     ContactDate DATETIME NULL, Notes NVARCHAR(MAX) NULL);
 CREATE TABLE DownloadSources (DownloadSourceID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
