@@ -12,7 +12,6 @@ using Encore.Exception;
 using Encore.Logger;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
-using Encore.Validation;
 
 namespace Encore.DAL.SQLServer
 {

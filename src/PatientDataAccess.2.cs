@@ -3,19 +3,16 @@ namespace Encore.DAL.SQLServer
     #region
 
     using Encore.DAL.Interface;
-    using Encore.DAL.Interface.Validation;
     using Encore.DataContainers;
     using Encore.DataContainers.Communications;
     using Encore.DataContainers.CustomQuestionnaire;
     using Encore.DataContainers.People;
-    using Encore.DataContainers.People.EDI;
     using Encore.DataContainers.Prescription;
     using Encore.DI;
     using Encore.Exception;
     using Encore.SqlServer.Contract;
     using Encore.Utilities;
     using HL7Encore.DataContainers;
-    using Obtedex.HL7.HL7Encore.DataContainers;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -6,11 +6,9 @@ using System.Data;
 
 using Encore.DataContainers;
 using Encore.DataContainers.People;
-using Encore.DAL.Interface.Events;
 using Encore.Exception;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
-using Encore.Validation;
 
 #endregion
 
@@ -788,7 +786,7 @@ namespace Encore.DAL.SQLServer
         /// </summary>
         public void InsertPatient(Patient patient, string userName, int companyId)
         {
-            ArgumentValidation.CheckForNullReference(patient, "Patient");
+            ArgumentValidator.CheckForNullReference(patient, "Patient");
 
             try
             {

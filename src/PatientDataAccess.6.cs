@@ -2,14 +2,9 @@ namespace Encore.DAL.SQLServer
 {
     using DAL.Interface;
     using DAL.SQLServer.Entity;
-    using DAL.SQLServer.Pager;
     using DataContainers;
-    using DataContainers.AuditLoggingTypes;
     using DataContainers.BusinessUnits;
-    using DataContainers.Compliance.Enum;
     using DataContainers.Communications;
-    using DataContainers.EventsMessages;
-    using DataContainers.Insurance;
     using DataContainers.People;
     using Encore.Exception;
     using Encore.Logger;
@@ -18,7 +13,6 @@ namespace Encore.DAL.SQLServer
     using System;
     using System.Data;
     using System.Linq;
-    using Events;
 
     public partial class PatientDataAccess : DALBase, IPatientDataAccess
     {
@@ -157,8 +151,8 @@ namespace Encore.DAL.SQLServer
                 // The integer is turned into text and parsed by name or number; a value outside
                 // the enum still parses to an unnamed number, and DBNull goes through GetSafeInt
                 // first, so a missing id yields whatever that helper returns for null.
-                patient.Gender = (Gender)Enum.Parse(typeof(Gender), Utility.GetSafeInt(dr["GenderID"]).ToString());
-                patient.MaritalStatus = (MaritalStatus)Enum.Parse(typeof(MaritalStatus), Utility.GetSafeInt(dr["MaritalStatusID"]).ToString());
+                patient.Gender = (GenderType)Enum.Parse(typeof(GenderType), Utility.GetSafeInt(dr["GenderID"]).ToString());
+                patient.MaritalStatus = (MaritalStatusType)Enum.Parse(typeof(MaritalStatusType), Utility.GetSafeInt(dr["MaritalStatusID"]).ToString());
                 patient.Comments = Utility.GetSafeString(dr["Comments"]);
 
                 // The primary care physician and the sleep doctor each get a new Person so that
@@ -238,9 +232,9 @@ namespace Encore.DAL.SQLServer
             }
         }
 
-        private AddressData PopulateAddress(DataRow dr)
+        private Address PopulateAddress(DataRow dr)
         {
-            return new AddressData
+            return new Address
                 {
                     Street1 = Utility.GetSafeString(dr["Address1"]),
                     Street2 = Utility.GetSafeString(dr["Address2"]),
@@ -255,9 +249,9 @@ namespace Encore.DAL.SQLServer
         /// Always returns all five contact methods, including those with empty values, in a fixed
         /// order: email, fax, home, work, alternate.
         /// </summary>
-        private ContactMethodsData PopulateContactMethods(DataRow dr)
+        private ContactMethods PopulateContactMethods(DataRow dr)
         {
-            var contactMethodsData = new ContactMethodsData();
+            var contactMethodsData = new ContactMethods();
             var emailContactMethod = new ContactMethodData(ContactMethodTypes.EmailAddress,
                 Utility.GetSafeString(dr["Email"]));
             var faxContactMethod = new ContactMethodData(ContactMethodTypes.Fax,

@@ -4,24 +4,17 @@ using System.Linq;
 using System.Linq.Dynamic;
 using Encore.DAL.Interface;
 using Encore.DataContainers;
-using Encore.DAL.SQLServer.DBMLHelper;
-using Encore.DataContainers.Criteria;
 using Encore.DataContainers.Settings;
 using Encore.SqlServer.Contract;
 using Dynamic;
 using Encore.DataContainers.People;
-using Encore.DAL.Serialization.Enumerations;
 using System.Data.Linq;
 using Encore.DAL.SQLServer.DBML;
-using Encore.Validation;
-using Encore.Validation.Integration;
 using Encore.Exception;
 using Encore.Logger;
 using Encore.DAL.Publisher;
 using Encore.DAL.Publisher.Events;
-using DeviceTranslation = Encore.DataContainers.DeviceTranslation;
 using Encore.DataContainers.BusinessUnits;
-using UnitMode = Encore.DataContainers.UnitMode;
 
 namespace Encore.DAL.SQLServer
 {

@@ -10,8 +10,6 @@ using DI = Encore.DI;
 using Util = Encore.Utilities.Utility;
 using Encore.Utilities;
 using Encore.DataContainers.Communications;
-using Encore.Validation;
-using Encore.Validation.Metadata.Search;
 using Encore.Exception;
 using Encore.DataContainers.People;
 using Encore.DAL.Publisher;

@@ -14,7 +14,6 @@ namespace Encore.DAL.SQLServer
     using Encore.Exception;
     using Encore.SqlServer.Contract;
     using Encore.Utilities;
-    using Encore.Validation;
 
     public class ReminderDataAccess : DALBase, IReminderDataAccess
     {
@@ -502,14 +501,14 @@ namespace Encore.DAL.SQLServer
 
         public void InsertReminder(Reminder reminder)
         {
-            ArgumentValidation.CheckForNullReference(reminder, "Reminder");
+            ArgumentValidator.CheckForNullReference(reminder, "Reminder");
 
             this.InsertReminder(reminder, Username , CompanyID);
         }
 
         public void InsertReminders(IList<Reminder> reminders)
         {
-            ArgumentValidation.CheckForNullReference(reminders, "Reminders");
+            ArgumentValidator.CheckForNullReference(reminders, "Reminders");
 
             this.InsertReminders(reminders, this.Username, this.CompanyID);
         }
@@ -768,7 +767,7 @@ namespace Encore.DAL.SQLServer
             foreach (ReminderTemplate remTemplate in reminderTemplates)
             {
                 DataRow row = remTemplates.NewRow();
-                row["ReminderTemplateID"] = remTemplate.ID;
+                row["ReminderTemplateID"] = remTemplate.TemplateID;
                 row["OrdinalVal"] = remTemplate.Number;
                 row["TemplateText"] = remTemplate.Text;
                 row["DaysOffsetVal"] = remTemplate.Interval;

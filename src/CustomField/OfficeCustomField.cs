@@ -1,5 +1,4 @@
 using System;
-using Encore.DAL.Interface.CustomField;
 using System.Data.Linq.Mapping;
 
 namespace Encore.DAL.SQLServer.CustomField

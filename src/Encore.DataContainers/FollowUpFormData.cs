@@ -8,5 +8,9 @@ namespace Encore.DataContainers
         }
 
         public int Score { get; set; }
+
+        public string CreatedByFirstName { get; set; }
+
+        public string CreatedByLastName { get; set; }
     }
 }

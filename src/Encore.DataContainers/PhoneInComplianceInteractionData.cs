@@ -31,5 +31,10 @@ namespace Encore.DataContainers
         public double TherapyHours7DayAverage { get; set; }
 
         public double TherapyHours30DayAverage { get; set; }
+
+        /// <summary>
+        /// Whether the therapy data behind the interaction has been fully processed.
+        /// </summary>
+        public bool ComplianceDataComplete { get; set; }
     }
 }

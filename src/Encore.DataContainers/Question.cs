@@ -8,5 +8,7 @@ namespace Encore.DataContainers
         public int QuestionNumber { get; set; }
 
         public int Answer { get; set; }
+
+        public string TextAnswer { get; set; }
     }
 }

@@ -15,6 +15,8 @@ namespace Encore.DataContainers
 
         public QuestionnaireTypes QuestionnaireType { get; set; }
 
+        public string Name { get; set; }
+
         public IList<Question> Questions { get; private set; }
 
         /// <summary>

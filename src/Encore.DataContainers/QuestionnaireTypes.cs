@@ -5,6 +5,7 @@ namespace Encore.DataContainers
         ESS,
         FOSQ,
         ShortFOSQ,
-        FollowUp
+        FollowUp,
+        FOSQTest
     }
 }

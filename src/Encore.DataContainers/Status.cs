@@ -6,6 +6,8 @@ namespace Encore.DataContainers
     public enum Status
     {
         Unread,
-        All
+        All,
+        Pending,
+        Completed
     }
 }

@@ -13,6 +13,11 @@ namespace Encore.Logger
             Trace.TraceError("{0}: {1} {2}", source, message, exception);
         }
 
+        public static void LogError(string message, Type source)
+        {
+            Trace.TraceError("{0}: {1}", source, message);
+        }
+
         public static void LogWarn(string message, Type source)
         {
             Trace.TraceWarning("{0}: {1}", source, message);

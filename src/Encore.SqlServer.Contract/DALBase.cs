@@ -21,6 +21,11 @@ namespace Encore.SqlServer.Contract
 
         public int CompanyID { get; set; }
 
+        /// <summary>
+        /// The caller's user id, where a class records who made a change.
+        /// </summary>
+        public int UserID { get; set; }
+
         public string CultureCode { get; set; }
 
         /// <summary>

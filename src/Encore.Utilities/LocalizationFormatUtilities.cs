@@ -42,5 +42,22 @@ namespace Encore.Utilities
         {
             return GetDefaultCountry((object)value);
         }
+
+        /// <summary>
+        /// How a full name is written, last name first, in the current UI culture: "%LastName%, %FirstName%",
+        /// or "%LastName% %FirstName%" where names are written without a comma (Japanese, Chinese, Korean).
+        /// </summary>
+        public static string GetFullNameTemplateLastFirstMiddle()
+        {
+            switch (System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+            {
+                case "ja":
+                case "zh":
+                case "ko":
+                    return "%LastName% %FirstName%";
+                default:
+                    return "%LastName%, %FirstName%";
+            }
+        }
     }
 }

@@ -117,7 +117,7 @@ namespace Encore.Utilities
         /// <summary>
         /// The enum value's [Description] text, else its name.
         /// </summary>
-        public static string ConvertEnumToString(Enum value)
+        public static string ConvertEnumToString(this Enum value)
         {
             FieldInfo field = value.GetType().GetField(value.ToString());
             DescriptionAttribute description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
@@ -127,7 +127,7 @@ namespace Encore.Utilities
         /// <summary>
         /// A one-column table of the ids, for a table-valued parameter.
         /// </summary>
-        public static DataTable GetTableFromIDS(IList<int> ids, string tableName, string columnName)
+        public static DataTable GetTableFromIDS(this IList<int> ids, string tableName, string columnName)
         {
             DataTable table = new DataTable(tableName);
             table.Columns.Add(columnName, typeof(int));
@@ -217,6 +217,20 @@ namespace Encore.Utilities
             }
 
             xml = builder.Append("</Root>").ToString();
+        }
+
+        public static float GetSafeSingle(this object value)
+        {
+            return (float)GetSafeDouble(value);
+        }
+
+        /// <summary>
+        /// The name template with %FirstName% and %LastName% replaced by the given first and last name
+        /// (or field expressions).
+        /// </summary>
+        public static string GetFullName(string firstName, string lastName, string nameTemplate)
+        {
+            return nameTemplate.Replace("%FirstName%", firstName).Replace("%LastName%", lastName);
         }
     }
 }

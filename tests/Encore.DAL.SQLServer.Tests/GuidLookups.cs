@@ -20,5 +20,15 @@ namespace Encore.DAL.SQLServer.Tests
         {
             return Utility.GetSafeGuid(StandIn.Sql("SELECT CAST(OfficeGUID AS NVARCHAR(36)) FROM Office WHERE OfficeID = @p0", officeId));
         }
+
+        public int GetCompanyIdByOfficeId(int officeId)
+        {
+            return Utility.GetSafeInt(StandIn.Sql("SELECT CompanyID FROM Office WHERE OfficeID = @p0", officeId));
+        }
+
+        public int GetOfficeIdByPersonId(int personId)
+        {
+            return Utility.GetSafeInt(StandIn.Sql("SELECT OfficeID FROM Person WHERE PersonID = @p0", personId));
+        }
     }
 }

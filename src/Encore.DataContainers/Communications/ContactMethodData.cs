@@ -6,10 +6,31 @@ namespace Encore.DataContainers.Communications
         {
             Type = type;
             Value = value;
+            IsNew = true;
+            IsDirty = true;
         }
 
         public ContactMethodTypes Type { get; set; }
 
         public string Value { get; set; }
+
+        /// <summary>
+        /// Whether the value has not been stored yet.
+        /// </summary>
+        public bool IsNew { get; private set; }
+
+        /// <summary>
+        /// Whether the value has changed since it was loaded or stored.
+        /// </summary>
+        public bool IsDirty { get; private set; }
+
+        /// <summary>
+        /// Marks the value as loaded from the database: neither new nor changed.
+        /// </summary>
+        public void MarkOld()
+        {
+            IsNew = false;
+            IsDirty = false;
+        }
     }
 }

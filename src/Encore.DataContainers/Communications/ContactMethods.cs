@@ -24,5 +24,13 @@ namespace Encore.DataContainers.Communications
             ContactMethodData method = Find(m => m.Type == type);
             return method == null ? null : method.Value;
         }
+
+        /// <summary>
+        /// The method held for the kind, or null.
+        /// </summary>
+        public ContactMethodData Get(ContactMethodTypes type)
+        {
+            return Find(m => m.Type == type);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Encore.DataContainers.People;
 
 namespace Encore.DataContainers.Communications
 {
@@ -7,6 +8,11 @@ namespace Encore.DataContainers.Communications
     /// </summary>
     public class Reminder
     {
+        public Reminder()
+        {
+            Patient = new Patient();
+        }
+
         public int ReminderId { get; set; }
 
         public Guid ReminderGUID { get; set; }
@@ -30,5 +36,9 @@ namespace Encore.DataContainers.Communications
         public bool Deleted { get; set; }
 
         public int CreatedById { get; set; }
+
+        public Patient Patient { get; set; }
+
+        public string PatientUUID { get; set; }
     }
 }

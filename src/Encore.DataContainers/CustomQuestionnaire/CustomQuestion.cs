@@ -16,5 +16,7 @@ namespace Encore.DataContainers.CustomQuestionnaire
         public string Text { get; set; }
 
         public CustomQuestionType Type { get; set; }
+
+        public string Response { get; set; }
     }
 }

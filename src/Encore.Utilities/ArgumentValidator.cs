@@ -1,6 +1,6 @@
 using System;
 
-namespace Encore.Validation
+namespace Encore.Utilities
 {
     /// <summary>
     /// Checks of method arguments that throw the matching ArgumentException.
@@ -26,6 +26,14 @@ namespace Encore.Validation
             {
                 throw new ArgumentNullException(paramName);
             }
+        }
+
+        /// <summary>
+        /// The same check for a value of any type; a value type is never null.
+        /// </summary>
+        public static void CheckForNullReference<T>(T value, string paramName)
+        {
+            CheckForNullReference((object)value, paramName);
         }
     }
 }

@@ -1,0 +1,9 @@
+using System;
+
+namespace Encore.DAL.Interface
+{
+    public interface IPatientDataAccess
+    {
+        Guid GetPatientGUIDByID(int patientId);
+    }
+}

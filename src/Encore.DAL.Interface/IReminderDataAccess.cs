@@ -1,0 +1,6 @@
+namespace Encore.DAL.Interface
+{
+    public interface IReminderDataAccess
+    {
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace Encore.DataContainers.CustomQuestionnaire
+{
+    /// <summary>
+    /// A custom questionnaire answered by a patient.
+    /// </summary>
+    public class CustomQuestionnaireInteractionData : InteractionData
+    {
+        public CustomQuestionnaireInteractionData()
+        {
+            InteractionType = InteractionTypes.CustomQuestionnaire;
+            Questions = new List<CustomQuestion>();
+        }
+
+        public int QuestionnaireTemplateID { get; set; }
+
+        public string QuestionnaireTitle { get; set; }
+
+        public int QuestionnaireVersion { get; set; }
+
+        public string InteractionCreatedByTitle { get; set; }
+
+        public string InteractionCreatedByFirstName { get; set; }
+
+        public string InteractionCreatedByLastName { get; set; }
+
+        public IList<CustomQuestion> Questions { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Encore.DataContainers
+{
+    public static class TherapyModeUtilities
+    {
+        public static TherapyModes MapUnitMode(UnitModes unitMode)
+        {
+            switch (unitMode)
+            {
+                case UnitModes.CPAP:
+                    return TherapyModes.CPAP;
+                case UnitModes.AutoCPAP:
+                    return TherapyModes.AutoCPAP;
+                case UnitModes.BiLevel:
+                case UnitModes.AutoBiLevel:
+                    return TherapyModes.BiLevel;
+                default:
+                    return TherapyModes.Unknown;
+            }
+        }
+    }
+}
