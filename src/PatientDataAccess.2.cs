@@ -311,6 +311,7 @@ namespace Encore.DAL.SQLServer
                                     ComplianceVIC90InteractionData vic90InterationData = new ComplianceVIC90InteractionData();
                                     PopulateInteractionData(dr, vic90InterationData);
                                     IPatientTherapyDataDataAccess vic90TherapyDA = (IPatientTherapyDataDataAccess)DIContext.GetObject("PatientTherapyDataDataAccess");
+                                    vic90InterationData.ComplianceDataComplete = vic90TherapyDA.IsPatientTherapyInteractionComplete(vic90InterationData.InteractionID);
                                     listInteractionData.Add(vic90InterationData);
                                     break;
                                 case InteractionTypes.HL7Order:

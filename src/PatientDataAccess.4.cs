@@ -72,7 +72,7 @@ namespace Encore.DAL.SQLServer
                             _briefPatient.HasTidalVolumeNotifications = Utility.GetSafeBoolean(dataReader["TidalVolumeThreshold"]);
                             _briefPatient.HasChangeinTidalVolumeNotifications = Utility.GetSafeBoolean(dataReader["TidalVolumeTrend"]);
                             _briefPatient.HasMinuteVentilationNotifications = Utility.GetSafeBoolean(dataReader["MinuteVentilationThreshold"]);
-                            _briefPatient.HasChangeinTidalVolumeNotifications = Utility.GetSafeBoolean(dataReader["MinuteVentilationTrend"]);
+                            _briefPatient.HasChangeinMinuteVentilationNotifications = Utility.GetSafeBoolean(dataReader["MinuteVentilationTrend"]);
                             _briefPatient.HasExcessivePressureNotifications = Utility.GetSafeBoolean(dataReader["ExcessivePressureThreshold"]);
                             _briefPatient.PatientUUID = Utility.GetSafeString(dataReader["PatientUUID"]);
                             _briefPatient.HasOximetryDataAvailableNotification = Utility.GetSafeBoolean(dataReader["OximetryDataAvailable"]);

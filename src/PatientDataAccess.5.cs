@@ -124,7 +124,7 @@ namespace Encore.DAL.SQLServer
                     command.AddInParameter("@Email", SqlDbType.NVarChar, patient.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Email));
                     command.AddInParameter("@HomePhone", SqlDbType.NVarChar, patient.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.HomePhone));
                     command.AddInParameter("@WorkPhone", SqlDbType.NVarChar, patient.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.WorkPhone));
-                    command.AddInParameter("@AlternatePhone", SqlDbType.NVarChar, patient.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Voicemail));
+                    command.AddInParameter("@AlternatePhone", SqlDbType.NVarChar, patient.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Alternate));
                     command.AddInParameter("@Fax", SqlDbType.NVarChar, patient.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Fax));
                     command.AddInParameter("@BestTimeToContact", SqlDbType.NVarChar, patient.BestTimeToContact);
                     command.AddInParameter("@PatientUUID", SqlDbType.NVarChar, patient.CompanyPatientId);

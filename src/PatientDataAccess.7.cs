@@ -219,11 +219,11 @@ namespace Encore.DAL.SQLServer
             fieldSet.Add("SleepMapperLinked", new Field("PCMLink"));
             fieldSet.Add("CMSCompliance", new Field("CMSCompliance"));
             fieldSet.Add("CMSComplianceDate", new Field("CMSComplianceDate"));
-            // Only ResDBA offices get the OfficeUDF columns, and their PatientUDF columns come
+            // Only HomeCare offices get the OfficeUDF columns, and their PatientUDF columns come
             // from PatientCustomField. Any other office type reads PatientUDF from the external
             // company patient path and has no OfficeUDF keys, so a lookup of OfficeUDF1 to
             // OfficeUDF5 fails for them.
-            if (officeType == OfficeTypes.ResDBA)
+            if (officeType == OfficeTypes.HomeCare)
             {
                 fieldSet.Add("OfficeUDF1", new Field("OfficeCustomField.OfficeField1"));
                 fieldSet.Add("OfficeUDF2", new Field("OfficeCustomField.OfficeField2"));
@@ -249,10 +249,10 @@ namespace Encore.DAL.SQLServer
             fieldSet.Add("UsagePercentage", new Field("UsagePercentage"));
             fieldSet.Add("UsageDays", new Field("UsageDays"));
             fieldSet.Add("HasModem", new Field("HasModem"));
-            fieldSet.Add("SleepPhysCompanyID", new Field("vPatientSleepPhysician.CompanyID"));
-            fieldSet.Add("SleepLabCompanyID", new Field("vPatientSleepLab.CompanyID"));
-            fieldSet.Add("PCPCompanyID", new Field("vPatientPcpPhysician.CompanyID"));
-            fieldSet.Add("ClinCompanyID", new Field("vPatientClinician.CompanyID"));
+            fieldSet.Add("SleepPhysCompanyID", new Field("vPatientSleepPhysician.SleepPhysCompanyID"));
+            fieldSet.Add("SleepLabCompanyID", new Field("vPatientSleepLab.SleepLabCompanyID"));
+            fieldSet.Add("PCPCompanyID", new Field("vPatientPcpPhysician.PCPCompanyID"));
+            fieldSet.Add("ClinCompanyID", new Field("vPatientClinician.ClinCompanyID"));
         }
         #endregion
     }

@@ -58,7 +58,7 @@ namespace Encore.DAL.SQLServer
                 };
 
                 //if page < 0 then we want to export
-                if (view.SortExpressions.Count == 0 && page > 0)
+                if (view.SortExpressions.Count == 0 && page >= 0)
                 {
                     //user cannot be allowed to be in a state where there are no sort expressions and 
                     //no pageing because this could result in an extreamly large query.

@@ -31,7 +31,7 @@ namespace Encore.DAL.SQLServer
 
 			try
 			{
-				if (view.SortExpressions.Count == 0 && page > 0) view.SortExpressions.Add("PatientID ASC");
+				if (view.SortExpressions.Count == 0 && page >= 0) view.SortExpressions.Add("PatientID ASC");
 		
 				string OrderFields = string.Join(",", view.SortExpressions.ToArray());
 				string filter = view.FilterExpression;

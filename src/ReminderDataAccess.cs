@@ -97,7 +97,7 @@ namespace Encore.DAL.SQLServer
             }
             catch (Exception ex)
             {
-                throw new Encore.Exception.DataAccessException(string.Concat("Could not retrieve reminder for ID: ", reminderId), ex.InnerException);
+                throw new Encore.Exception.DataAccessException(string.Concat("Could not retrieve reminder for ID: ", reminderId), ex);
             }
             finally
             {

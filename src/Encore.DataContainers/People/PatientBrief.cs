@@ -47,6 +47,8 @@ namespace Encore.DataContainers.People
 
         public bool HasMinuteVentilationNotifications { get; set; }
 
+        public bool HasChangeinMinuteVentilationNotifications { get; set; }
+
         public bool HasNotEnoughDaysOfUseNotification { get; set; }
 
         public bool HasOximetryDataAvailableNotification { get; set; }
