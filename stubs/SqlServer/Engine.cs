@@ -347,6 +347,7 @@ namespace SqlServerStandIn
                         }
                         continue;
                     }
+                    if (ExecProcedure(ctx, st)) continue;
                     if (Regex.IsMatch(st, @"^SELECT\s+@\w+\s*=", RX)) st = Rewrites.AssignmentSelect(st);
                     st = Rewrites.Apply(st);
                 }
@@ -354,6 +355,35 @@ namespace SqlServerStandIn
                     st = Rewrites.Rx(st, @"(?<![""\w@])" + Regex.Escape(t) + @"\b", "\"" + t + "\"");
                 ExecOne(ctx, st);
             }
+        }
+
+        /// <summary>
+        /// EXEC [@ret =] [dbo].[Proc] @Param = value|@var [OUTPUT], ... inside T-SQL text (as LINQ to SQL sends a
+        /// procedure call): runs the procedure file with those parameters, then copies OUTPUT parameters and the
+        /// return status back to the caller's variables.
+        /// </summary>
+        bool ExecProcedure(Ctx ctx, string st)
+        {
+            var m = Regex.Match(st, @"^EXEC(?:UTE)?\s+(?:(@\w+)\s*=\s*)?((?:\[?\w+\]?\.)*\[?\w+\]?)\s*(.*)$", RX | RegexOptions.Singleline);
+            if (!m.Success || m.Groups[2].Value.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) return false;
+            string bare = LastPart(m.Groups[2].Value);
+            var dir = Path.Combine(root, CatalogFolder(ctx.S), "Procedures");
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(bare, StringComparison.OrdinalIgnoreCase)) : null;
+            if (file == null) throw new SqlServerError(2812, "Could not find stored procedure '" + bare + "'.");
+            var inner = new Ctx { S = ctx.S, W = ctx.W, InProc = true, NoCount = ctx.NoCount };
+            var outputs = new List<KeyValuePair<string, string>>();
+            foreach (var arg in Rewrites.SplitTopLevel(m.Groups[3].Value, ',').Select(a => a.Trim()).Where(a => a.Length > 0))
+            {
+                var am = Regex.Match(arg, @"^(@\w+)\s*=\s*(.+?)(\s+OUT(?:PUT)?)?$", RX | RegexOptions.Singleline);
+                if (!am.Success) throw new SqlServerError(102, "Incorrect syntax near '" + arg + "' (stand-in: EXEC takes named parameters only).");
+                string value = am.Groups[2].Value.Trim();
+                inner.Vars[am.Groups[1].Value] = Regex.IsMatch(value, @"^@\w+$") ? (ctx.Vars.TryGetValue(value, out var v) ? v : null) : Scalar(ctx, "SELECT " + Rewrites.Apply(value));
+                if (am.Groups[3].Success && Regex.IsMatch(value, @"^@\w+$")) outputs.Add(new KeyValuePair<string, string>(am.Groups[1].Value, value));
+            }
+            ExecAll(inner, Rewrites.SplitStatements(Rewrites.StripComments(File.ReadAllText(file))), false);
+            foreach (var o in outputs) ctx.Vars[o.Value] = inner.Vars.TryGetValue(o.Key, out var v) ? v : null;
+            if (m.Groups[1].Success) ctx.Vars[m.Groups[1].Value] = inner.Return;
+            return true;
         }
 
         SqliteCommand Command(Ctx ctx, string sql)

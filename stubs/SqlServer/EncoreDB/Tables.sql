@@ -249,3 +249,81 @@ CREATE TABLE EDIPatientCreationJob (EDIPatientCreationJobID INT IDENTITY(1,1) PR
     CreateDate DATETIME NOT NULL);
 CREATE TABLE ImportComplianceInteractionStatus (CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL, ComplianceComplete BIT NOT NULL DEFAULT 0,
     CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (CompanyID, EntityID));
+
+-- Patients and reminders (issue 6): the patient's own columns, insurance, bi-level trial, contacts, groups, downloads' serial
+-- numbers, reminder groups and templates; vPatientRow joins a patient with the person, contact information, office, physicians,
+-- clinician, sleep lab and insurance for the patient reads.
+CREATE TYPE dbo.udtQuestionResponses AS TABLE (QuestionID INT, Response NVARCHAR(MAX));
+CREATE TYPE dbo.udtReminder AS TABLE (ReminderID INT, ReminderText NVARCHAR(1000), PatientID INT, DueDate DATETIME, ReminderGUID UNIQUEIDENTIFIER,
+    CreationDate DATETIME, Completed TINYINT, CompletedDate DATETIME, Increment SMALLINT, Duration TINYINT, LastUpdatedTime DATETIME, CreatedByID INT,
+    Deleted TINYINT);
+CREATE TYPE dbo.udtReminderTemplate AS TABLE (ReminderTemplateID INT, OrdinalVal INT, TemplateText NVARCHAR(1000), DaysOffsetVal SMALLINT,
+    DaysOffsetReferenceID TINYINT, ReminderTemplateIdentity UNIQUEIDENTIFIER);
+ALTER TABLE Patient ADD COLUMN PcpID INT NULL;
+ALTER TABLE Patient ADD COLUMN SleepLabID INT NULL;
+ALTER TABLE Patient ADD COLUMN BestTimeToContact NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN GovernmentID NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PatientPreferredContactMethodID INT NOT NULL DEFAULT 0;
+ALTER TABLE Patient ADD COLUMN StartOfDayHour SMALLINT NOT NULL DEFAULT 0;
+ALTER TABLE Patient ADD COLUMN LowSaturationThreshold SMALLINT NULL;
+ALTER TABLE Patient ADD COLUMN PCMLink BIT NOT NULL DEFAULT 0;
+ALTER TABLE Patient ADD COLUMN NoAutomatedCalls BIT NOT NULL DEFAULT 0;
+ALTER TABLE Patient ADD COLUMN Comments NVARCHAR(4000) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN FirstNamePronunciation NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN LastNamePronunciation NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN InsuranceNum NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN GroupNum NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyHolderName NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyRelationship NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN InsuranceProviderID2 INT NULL;
+ALTER TABLE Patient ADD COLUMN InsuranceNum2 NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN GroupNum2 NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyHolderName2 NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyRelationship2 NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN LastUpdateTime DATETIME NULL;
+CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
+CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE PatientContact (PatientContactID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, PatientID INT NOT NULL,
+    PatientContactTypeID INT NULL, ContactReasonID INT NULL, Notes NVARCHAR(MAX) NULL, ContactDate DATETIME NULL);
+CREATE TABLE PatientGroupPatient (GroupID INT NOT NULL, PatientID INT NOT NULL, PRIMARY KEY (GroupID, PatientID));
+CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
+    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
+    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
+CREATE TABLE ReminderGroup (ReminderGroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ReminderGroupName NVARCHAR(100) NOT NULL,
+    ApplyToNewPatients BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL);
+CREATE TABLE ReminderTemplate (ReminderTemplateID INT IDENTITY(1,1) PRIMARY KEY, ReminderGroupID INT NOT NULL, OrdinalVal INT NOT NULL,
+    TemplateText NVARCHAR(1000) NULL, DaysOffsetVal SMALLINT NOT NULL DEFAULT 0, DaysOffsetReferenceID TINYINT NOT NULL DEFAULT 1,
+    ReminderTemplateIdentity UNIQUEIDENTIFIER NULL);
+-- Custom-field tables and device translations, as issue 4 defines them (the patient detail and the searches read them)
+CREATE TABLE FieldNameSpace (FieldNameSpaceID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE FieldDataType (FieldDataTypeID TINYINT PRIMARY KEY, Description NVARCHAR(10) NOT NULL);
+CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNameSpaceID SMALLINT NOT NULL,
+    Label NVARCHAR(50) NOT NULL, ValueColumn TINYINT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL, DefaultValue NVARCHAR(4000) NULL, MaximumLength INT NULL,
+    MinimumLength INT NULL, RequiredValue BIT NOT NULL DEFAULT 0);
+CREATE TABLE FieldAvailableValue (FieldAvailableValueID INT IDENTITY(1,1) PRIMARY KEY, FieldDefinitionID INT NOT NULL, Value NVARCHAR(4000) NOT NULL);
+CREATE TABLE OfficeCustomFields (OfficeID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
+    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (OfficeID, CompanyID));
+CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
+    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
+CREATE TABLE TimeZone (TimeZoneID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, Modifier FLOAT NOT NULL);
+CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10) NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
+CREATE VIEW vPatientRow AS
+SELECT p.PatientID, p.CompanyID, pe.PersonGUID, pe.FirstName, pe.MiddleName, pe.LastName, pe.Title AS PatientTitle, pe.Suffix, pe.Registered,
+    pe.BirthDate, pe.GenderID, pe.MaritalStatusID, pe.OfficeID, o.OfficeName, c.CompanyName, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode,
+    ci.Country, ci.Email, ci.HomePhone, ci.WorkPhone, ci.AlternatePhone, ci.Fax, p.PatientUUID, p.Photo, p.Photo IS NOT NULL AS HasPhoto,
+    p.DateCreated, p.SetupDate, p.Active, p.ClinicianID, p.SleepDrID, p.PcpID, p.SleepLabID, p.BestTimeToContact, p.GovernmentID,
+    p.PatientPreferredContactMethodID, p.StartOfDayHour, p.LowSaturationThreshold, p.PCMLink, p.NoAutomatedCalls, p.Comments,
+    p.FirstNamePronunciation, p.LastNamePronunciation, p.PrimaryInsuranceProviderID AS InsuranceProviderID1, ip1.Name AS InsuranceProviderName,
+    ip1.PlanName AS InsurancePlanName, p.InsuranceNum, p.GroupNum, p.PolicyHolderName, p.PolicyRelationship, p.InsuranceProviderID2,
+    ip2.Name AS InsuranceProviderName2, ip2.PlanName AS InsurancePlanName2, p.InsuranceNum2, p.GroupNum2, p.PolicyHolderName2, p.PolicyRelationship2,
+    cl.FirstName AS ClinFirstName, cl.LastName AS ClinLastName, cl.Title AS ClinTitle, cl.Registered AS ClinRegistered,
+    sd.FirstName AS SDRFirstName, sd.LastName AS SDRLastName, sd.Title AS SDRTitle, sd.Registered AS SleepDoctorRegistered,
+    pcp.FirstName AS PCPFirstName, pcp.LastName AS PCPLastName, pcp.Title AS PCPTitle, pcp.Registered AS PcpRegistered, sl.OfficeName AS SleepLabName
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
+    LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person cl ON cl.PersonID = p.ClinicianID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID
+    LEFT JOIN Person pcp ON pcp.PersonID = p.PcpID LEFT JOIN Office sl ON sl.OfficeID = p.SleepLabID
+    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
+    LEFT JOIN InsuranceProvider ip2 ON ip2.InsuranceProviderID = p.InsuranceProviderID2;
