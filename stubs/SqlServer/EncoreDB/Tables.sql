@@ -259,6 +259,7 @@ CREATE TYPE dbo.udtReminder AS TABLE (ReminderID INT, ReminderText NVARCHAR(1000
     Deleted TINYINT);
 CREATE TYPE dbo.udtReminderTemplate AS TABLE (ReminderTemplateID INT, OrdinalVal INT, TemplateText NVARCHAR(1000), DaysOffsetVal SMALLINT,
     DaysOffsetReferenceID TINYINT, ReminderTemplateIdentity UNIQUEIDENTIFIER);
+ALTER TABLE QuestionnaireTest ADD COLUMN FollowUp NVARCHAR(4000) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN PcpID INT NULL;
 ALTER TABLE Patient ADD COLUMN SleepLabID INT NULL;
 ALTER TABLE Patient ADD COLUMN BestTimeToContact NVARCHAR(100) COLLATE NOCASE NULL;

@@ -1,0 +1,36 @@
+-- Stand-in for the stored procedure GetFOSQuestionnaires (SQLite SQL; conventions in ../../README.md).
+SELECT i.InteractionID, i.InteractionTime, i.PatientID, i.CreatedBy,
+    MAX(CASE WHEN t.QuestionNum = 1 THEN t.Answer END) AS "Q1::int",
+    MAX(CASE WHEN t.QuestionNum = 2 THEN t.Answer END) AS "Q2::int",
+    MAX(CASE WHEN t.QuestionNum = 3 THEN t.Answer END) AS "Q3::int",
+    MAX(CASE WHEN t.QuestionNum = 4 THEN t.Answer END) AS "Q4::int",
+    MAX(CASE WHEN t.QuestionNum = 5 THEN t.Answer END) AS "Q5::int",
+    MAX(CASE WHEN t.QuestionNum = 6 THEN t.Answer END) AS "Q6::int",
+    MAX(CASE WHEN t.QuestionNum = 7 THEN t.Answer END) AS "Q7::int",
+    MAX(CASE WHEN t.QuestionNum = 8 THEN t.Answer END) AS "Q8::int",
+    MAX(CASE WHEN t.QuestionNum = 9 THEN t.Answer END) AS "Q9::int",
+    MAX(CASE WHEN t.QuestionNum = 10 THEN t.Answer END) AS "Q10::int",
+    MAX(CASE WHEN t.QuestionNum = 11 THEN t.Answer END) AS "Q11::int",
+    MAX(CASE WHEN t.QuestionNum = 12 THEN t.Answer END) AS "Q12::int",
+    MAX(CASE WHEN t.QuestionNum = 13 THEN t.Answer END) AS "Q13::int",
+    MAX(CASE WHEN t.QuestionNum = 14 THEN t.Answer END) AS "Q14::int",
+    MAX(CASE WHEN t.QuestionNum = 15 THEN t.Answer END) AS "Q15::int",
+    MAX(CASE WHEN t.QuestionNum = 16 THEN t.Answer END) AS "Q16::int",
+    MAX(CASE WHEN t.QuestionNum = 17 THEN t.Answer END) AS "Q17::int",
+    MAX(CASE WHEN t.QuestionNum = 18 THEN t.Answer END) AS "Q18::int",
+    MAX(CASE WHEN t.QuestionNum = 19 THEN t.Answer END) AS "Q19::int",
+    MAX(CASE WHEN t.QuestionNum = 20 THEN t.Answer END) AS "Q20::int",
+    MAX(CASE WHEN t.QuestionNum = 21 THEN t.Answer END) AS "Q21::int",
+    MAX(CASE WHEN t.QuestionNum = 22 THEN t.Answer END) AS "Q22::int",
+    MAX(CASE WHEN t.QuestionNum = 23 THEN t.Answer END) AS "Q23::int",
+    MAX(CASE WHEN t.QuestionNum = 24 THEN t.Answer END) AS "Q24::int",
+    MAX(CASE WHEN t.QuestionNum = 25 THEN t.Answer END) AS "Q25::int",
+    MAX(CASE WHEN t.QuestionNum = 26 THEN t.Answer END) AS "Q26::int",
+    MAX(CASE WHEN t.QuestionNum = 27 THEN t.Answer END) AS "Q27::int",
+    MAX(CASE WHEN t.QuestionNum = 28 THEN t.Answer END) AS "Q28::int",
+    MAX(CASE WHEN t.QuestionNum = 29 THEN t.Answer END) AS "Q29::int",
+    MAX(CASE WHEN t.QuestionNum = 30 THEN t.Answer END) AS "Q30::int"
+FROM Interaction i LEFT JOIN QuestionnaireTest t ON t.InteractionID = i.InteractionID
+WHERE i.PatientID = @PatientID AND i.InteractionTypeID = 3 AND i.Deleted = 0 AND (@InteractionID IS NULL OR i.InteractionID = @InteractionID)
+GROUP BY i.InteractionID, i.InteractionTime, i.PatientID, i.CreatedBy
+ORDER BY i.InteractionTime DESC, i.InteractionID DESC;

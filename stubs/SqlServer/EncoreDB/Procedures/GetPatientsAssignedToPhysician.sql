@@ -1,0 +1,3 @@
+-- Stand-in for the stored procedure GetPatientsAssignedToPhysician (SQLite SQL; conventions in ../../README.md).
+SELECT v.PatientID, v.LastName, v.FirstName FROM vPatientRow v WHERE v.CompanyID = (SELECT CompanyID FROM Users WHERE UserName = @Username) AND v.Active = 1 AND (v.PcpID = @PhysicianID OR v.SleepDrID = @PhysicianID)
+ORDER BY v.LastName, v.FirstName, v.PatientID;
