@@ -328,3 +328,10 @@ FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID
     LEFT JOIN Person pcp ON pcp.PersonID = p.PcpID LEFT JOIN Office sl ON sl.OfficeID = p.SleepLabID
     LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
     LEFT JOIN InsuranceProvider ip2 ON ip2.InsuranceProviderID = p.InsuranceProviderID2;
+-- A patient of vPatientRow with the device columns of the patient lists: the latest download's unit mode and session, and the
+-- latest EDI job of the patient
+CREATE VIEW vPatientUsageRow AS
+SELECT v.*, d.LastUnitModeID, d.LastSessionTime AS UsageAsOfDate, NULL AS PressureMin, NULL AS PressureMax, NULL AS Mask,
+    (SELECT j.EDIEntityJobStatusID FROM EDIEntityJob j WHERE j.CompanyID = v.CompanyID AND j.EntityIdentifier = v.PersonGUID
+        ORDER BY j.LastUpdate DESC, j.EDIEntityJobID DESC LIMIT 1) AS EDIEntityJobStatusID
+FROM vPatientRow v LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = v.PatientID);
