@@ -6,17 +6,16 @@ namespace Encore.DAL.SQLServer
     using Encore.Exception;
 	using Encore.SqlServer.Contract;
     using Encore.DAL.Interface;
-    using Encore.DAL.Serialization;
     using Encore.DAL.SQLServer.Entity;
     using Encore.DAL.SQLServer.DBML;
     using Encore.DataContainers;
     using Encore.DataContainers.BusinessUnits;
     using Encore.DataContainers.People;
+    using Encore.DataContainers.Security;
     using Encore.DataContainers.Settings;
     using Encore.DI;
     using Encore.Logger;
     using Encore.Utilities;
-    using Encore.Validation;
     using Encore.DAL.Publisher;
     using Encore.DAL.Publisher.Events;
     using System.Linq;
@@ -637,7 +636,7 @@ namespace Encore.DAL.SQLServer
             }
             catch (Exception ex)
             {
-                throw new DataAccessException("Could not get company name for id:  " + companyId + ".", ex);
+                throw new DataAccessException("Could not get company name for id:  " + officeId + ".", ex);
             }
             return companyId;
         }
@@ -660,10 +659,9 @@ namespace Encore.DAL.SQLServer
 
                     using (System.Data.DataTable dt = DBEncore.GetDataTable(cmd))
                     {
-                        // When no row comes back, office stays null.
-                        if (dt.Rows.Count > 0)
+                        // When no row comes back, an empty office is returned.
                         {
-                            System.Data.DataRow dr = dt.Rows[0];
+                            System.Data.DataRow dr = dt.Rows.Count > 0 ? dt.Rows[0] : null;
 
                             if (dr != null)
                             {

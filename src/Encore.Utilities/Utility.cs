@@ -154,11 +154,50 @@ namespace Encore.Utilities
             return table;
         }
 
+        /// <summary>
+        /// False (and 0) for null, DBNull or a value that is not an integer.
+        /// </summary>
+        public static bool TryGetSafeInt(this object value, out int result)
+        {
+            result = 0;
+            if (IsNull(value))
+            {
+                return false;
+            }
+
+            return int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
+        }
+
+        /// <summary>
+        /// &lt;Root&gt;&lt;elementName&gt;guid&lt;/elementName&gt;...&lt;/Root&gt;, for an Xml parameter.
+        /// </summary>
+        public static void GetXMLString(string elementName, List<Guid> ids, ref string xml)
+        {
+            StringBuilder builder = new StringBuilder("<Root>");
+            foreach (Guid id in ids)
+            {
+                builder.Append('<').Append(elementName).Append('>').Append(id.ToString()).Append("</").Append(elementName).Append('>');
+            }
+
+            xml = builder.Append("</Root>").ToString();
+        }
+
         private static bool IsNull(object value)
         {
             return value == null || value is DBNull;
         }
 
+        /// <summary>
+        /// The display text of an enum value: its Description attribute, else its name.
+        /// </summary>
+        public static string ConvertEnumToString<TEnum>(TEnum value)
+        {
+            return ConvertEnumToString((Enum)(object)value);
+        }
+
+        /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
         public static double GetSafeDouble(this object value)
         {
             if (IsNull(value))
@@ -176,6 +215,30 @@ namespace Encore.Utilities
         }
 
         /// <summary>
+        /// 0 for null, DBNull or text that is not a number.
+        /// </summary>
+        public static decimal GetSafeDecimal(this object value)
+        {
+            if (IsNull(value))
+            {
+                return 0;
+            }
+
+            if (value is string)
+            {
+                decimal parsed;
+                return decimal.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
+            }
+
+            return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+        }
+
+        public static float? GetSafeNullableFloat(this object value)
+        {
+            return IsNull(value) ? (float?)null : (float)GetSafeDouble(value);
+        }
+
+        /// <summary>
         /// null for null or DBNull.
         /// </summary>
         public static DateTime? GetSafeNullableDateTime(this object value)
@@ -186,7 +249,7 @@ namespace Encore.Utilities
         /// <summary>
         /// Whether SQL Server's datetime can hold the value (1753-01-01 to 9999-12-31).
         /// </summary>
-        public static bool IsSqlDateTime(DateTime value)
+        public static bool IsSqlDateTime(this DateTime value)
         {
             return value >= SqlDateTime.MinValue.Value && value <= SqlDateTime.MaxValue.Value;
         }
@@ -217,6 +280,52 @@ namespace Encore.Utilities
             }
 
             xml = builder.Append("</Root>").ToString();
+        }
+
+        public static byte? GetSafeNullableByte(this object value)
+        {
+            return IsNull(value) ? (byte?)null : (byte)GetSafeInt64(value);
+        }
+
+        public static uint GetSafeUint(this object value)
+        {
+            return (uint)GetSafeInt64(value);
+        }
+
+        /// <summary>
+        /// Whether the value is set and SQL Server's datetime can hold it.
+        /// </summary>
+        public static bool IsSqlDateTime(DateTime? value)
+        {
+            return value.HasValue && IsSqlDateTime(value.Value);
+        }
+
+        /// <summary>
+        /// Whether the text is a date that SQL Server's datetime can hold.
+        /// </summary>
+        public static bool IsSqlDateTime(string value)
+        {
+            DateTime parsed;
+            return DateTime.TryParse(value, out parsed) && IsSqlDateTime(parsed);
+        }
+
+        /// <summary>
+        /// The value as a date, or null when it is null, DBNull or not a date.
+        /// </summary>
+        public static DateTime? TryGetDateTime(this object value)
+        {
+            if (IsNull(value))
+            {
+                return null;
+            }
+
+            if (value is DateTime)
+            {
+                return (DateTime)value;
+            }
+
+            DateTime parsed;
+            return DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed) ? parsed : (DateTime?)null;
         }
 
         public static float GetSafeSingle(this object value)

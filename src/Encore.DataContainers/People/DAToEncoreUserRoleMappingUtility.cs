@@ -13,6 +13,14 @@ namespace Encore.DataContainers.People
         }
 
         /// <summary>
+        /// The EDI role type has the values of the same-named EncoreRoleType.
+        /// </summary>
+        public static int mapEAtoDAUserRoles(Encore.EDI.DataContainers.EncoreRoleType roleType)
+        {
+            return (int)roleType;
+        }
+
+        /// <summary>
         /// None for an id no role type has.
         /// </summary>
         public static EncoreRoleType mapDAtoEAUserRoles(int roleId)

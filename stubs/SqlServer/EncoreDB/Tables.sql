@@ -53,7 +53,8 @@ CREATE TYPE dbo.udtList AS TABLE (ListItem NVARCHAR(100));
 CREATE TYPE dbo.udtKeyValuePair AS TABLE ([Key] NVARCHAR(100), Value NVARCHAR(4000));
 CREATE TABLE Company (CompanyID SMALLINT IDENTITY(1,1) PRIMARY KEY, CompanyGUID UNIQUEIDENTIFIER NOT NULL, CompanyName NVARCHAR(100) NOT NULL,
     CompanyTypeID TINYINT NOT NULL DEFAULT 0, SoldToCompanyID NVARCHAR(10) NULL, ShipToCompanyID NVARCHAR(10) NULL, CsrID NVARCHAR(50) NULL,
-    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL);
+    SAPCode NVARCHAR(10) NULL, CountryID SMALLINT NULL, Deleted BIT NOT NULL DEFAULT 0, CreatedBy NVARCHAR(50) NULL, DateCreated DATETIME NULL,
+    CompanyPCMLogo VARBINARY(MAX) NULL);
 CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Address1 NVARCHAR(100) NULL,
     Address2 NVARCHAR(100) NULL, City NVARCHAR(50) NULL, State NVARCHAR(50) NULL, PostalCode NVARCHAR(20) NULL, Country NVARCHAR(50) NULL,
     HomePhone NVARCHAR(25) NULL, WorkPhone NVARCHAR(25) NULL, AlternatePhone NVARCHAR(25) NULL, Fax NVARCHAR(25) NULL, Email NVARCHAR(100) NULL,
@@ -61,7 +62,7 @@ CREATE TABLE ContactInformation (ContactInformationID INT IDENTITY(1,1) PRIMARY 
 CREATE TABLE Office (OfficeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ContactInformationID INT NOT NULL, OfficeTypeID TINYINT NOT NULL,
     TimeZoneID SMALLINT NOT NULL DEFAULT 0, OfficeGUID UNIQUEIDENTIFIER NOT NULL, OfficeName NVARCHAR(50) NOT NULL, ContactName NVARCHAR(100) NULL,
     Logo VARBINARY(MAX) NULL, LastUpdateTime SMALLDATETIME NOT NULL, Registered BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0,
-    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL);
+    DSTObserved BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL, LanguageCode INT NULL, PCMLogo VARBINARY(MAX) NULL);
 CREATE TABLE Person (PersonID INT IDENTITY(1,1) PRIMARY KEY, PersonGUID UNIQUEIDENTIFIER NOT NULL, CompanyID SMALLINT NOT NULL, OfficeID INT NULL,
     ContactInformationID INT NULL, GenderID TINYINT NOT NULL DEFAULT 0, MaritalStatusID TINYINT NOT NULL DEFAULT 0, FirstName NVARCHAR(25) NULL,
     MiddleName NVARCHAR(25) NULL, LastName NVARCHAR(25) NULL, Suffix NVARCHAR(10) NULL, Title NVARCHAR(50) NULL, BirthDate DATETIME NULL,
@@ -72,7 +73,7 @@ CREATE TABLE Users (UserID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, UserNam
 CREATE TABLE Role (RoleID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
 CREATE TABLE PersonRole (PersonID INT NOT NULL, RoleID TINYINT NOT NULL, PRIMARY KEY (PersonID, RoleID));
 CREATE TABLE Physician (PhysicianID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, SpecialtyID INT NOT NULL DEFAULT 0, UPIN NVARCHAR(25) NULL,
-    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL);
+    HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL, ExternalID NVARCHAR(50) NULL);
 CREATE TABLE AuthorizedPhysician (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, AuthorizedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
 CREATE TABLE PhysicianInvitation (InvitationGUID UNIQUEIDENTIFIER PRIMARY KEY, InviterUserID INT NOT NULL, CompanyID SMALLINT NOT NULL,
     PhysicianEmail NVARCHAR(100) NOT NULL, EmailText NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL, Confirmed BIT NOT NULL DEFAULT 0,
@@ -100,7 +101,8 @@ CREATE TABLE ReferralAccountCreationResult (CreationID INT IDENTITY(1,1) PRIMARY
 -- Patients (the columns the questionnaire, notification and MyDay procedures read) and a user's access level to a patient
 CREATE TABLE Patient (PatientID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, ClinicianID INT NULL, SleepDrID INT NULL, PatientUUID NVARCHAR(50) NULL,
     Photo VARBINARY(MAX) NULL, DateCreated DATETIME NULL, Active BIT NOT NULL DEFAULT 1, SetupDate DATETIME NULL,
-    PrimaryInsuranceProviderID INT NULL);
+    PrimaryInsuranceProviderID INT NULL, SecondaryInsuranceProviderID INT NULL, PcpID INT NULL, SleepLabID INT NULL, GovernmentID NVARCHAR(50) NULL,
+    BestTimeToContact NVARCHAR(50) NULL);
 CREATE TABLE PatientAccessLevel (UserID INT NOT NULL, PatientID INT NOT NULL, AccessLevelID TINYINT NOT NULL, PRIMARY KEY (UserID, PatientID));
 
 -- Questionnaires and interactions: custom templates, ESS/FOSQ/short FOSQ/follow-up answers, phone-in compliance
@@ -131,7 +133,9 @@ CREATE TABLE Notifications (NotificationID INT IDENTITY(1,1) PRIMARY KEY, Notifi
     EffectiveDateRangeStart DATE NULL, EffectiveDateRangeEnd DATE NULL, Acknowledged BIT NOT NULL DEFAULT 0, AcknowledgementDate DATETIME NULL,
     AcknowledgedBy NVARCHAR(256) NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TABLE PatientSummarizedData (PatientID INT PRIMARY KEY, CMSComplianceAchieved BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL,
-    InteractionCount INT NULL, LastInteractionTime DATETIME NULL);
+    InteractionCount INT NULL, LastInteractionTime DATETIME NULL, UsagePercentage TINYINT NULL, UsageDays TINYINT NULL, QuickScore TINYINT NULL,
+    Best30StartDate DATETIME NULL, Best30EndDate DATETIME NULL, CMSCompliancePercentage FLOAT NULL, CMSNotificationCreatedDate DATETIME NULL,
+    CMSNotificationDeletedDate DATETIME NULL);
 CREATE TABLE Reminder (ReminderID INT IDENTITY(1,1) PRIMARY KEY, ReminderGUID UNIQUEIDENTIFIER NULL, PatientID INT NOT NULL, CompanyID INT NULL,
     CreationDate DATETIME NULL, DueDate DATETIME NULL, Completed BIT NOT NULL DEFAULT 0, ReminderText NVARCHAR(1000) NULL, CompletedDate DATETIME NULL,
     LastUpdateTime DATETIME NULL, Increment SMALLINT NULL, DurationType INT NULL, Deleted BIT NOT NULL DEFAULT 0, CreateById INT NULL);
@@ -148,7 +152,8 @@ FROM Notifications n JOIN Patient p ON p.PatientID = n.PatientID JOIN Person pe 
 -- Supply replacement: company, office, insurance and equipment settings; each patient's eligibility; the info-entry
 -- work list; outreaches, orders, notifications, the mask prescription queue and Medicare survey answers
 CREATE TABLE InsuranceProvider (InsuranceProviderID INT IDENTITY(1,1) PRIMARY KEY, InsuranceProviderGUID UNIQUEIDENTIFIER NOT NULL UNIQUE,
-    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0);
+    CompanyID INT NOT NULL, Name NVARCHAR(100) NOT NULL, PlanName NVARCHAR(100) NULL, Deleted BIT NOT NULL DEFAULT 0,
+    MaskReplacementMonths INT NULL, MaskReplacementRate NVARCHAR(50) NULL);
 CREATE TABLE Equipment (EquipmentID INT IDENTITY(1,1) PRIMARY KEY, EquipmentGUID UNIQUEIDENTIFIER NOT NULL UNIQUE, CompanyID INT NOT NULL,
     EquipmentTypeID INT NOT NULL, Description NVARCHAR(100) NOT NULL, Deleted BIT NOT NULL DEFAULT 0);
 CREATE TYPE sr.udtPatientEligibility AS TABLE (CompanyID SMALLINT, PatientID INT, LastResupplyDate DATETIME, NextEligibleDate DATETIME,
@@ -250,9 +255,129 @@ CREATE TABLE EDIPatientCreationJob (EDIPatientCreationJobID INT IDENTITY(1,1) PR
 CREATE TABLE ImportComplianceInteractionStatus (CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL, ComplianceComplete BIT NOT NULL DEFAULT 0,
     CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (CompanyID, EntityID));
 
--- Patients and reminders (issue 6): the patient's own columns, insurance, bi-level trial, contacts, groups, downloads' serial
--- numbers, reminder groups and templates; vPatientRow joins a patient with the person, contact information, office, physicians,
--- clinician, sleep lab and insurance for the patient reads.
+-- Therapy data, summaries and recalculation (issue 7). Downloads are interactions (type 1) with a Download row; their blobs,
+-- waveforms and the therapy data repository are in EncoreWarehouse. Days and sessions are summarized per patient.
+CREATE TYPE dbo.udtGenBigIDs AS TABLE (ID BIGINT);
+CREATE TYPE dbo.udtGenDates AS TABLE (GenDate DATETIME);
+CREATE TYPE dbo.udtSessionDates AS TABLE (StartDate DATETIME, EndDate DATETIME);
+CREATE TYPE dbo.udtDeviceSessions AS TABLE (CompanyID INT, PatientID INT, StartTime DATETIME, EndTime DATETIME, AppSessionID BIGINT,
+    TherapySessionSummaryData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapyDayStorage AS TABLE (PatientID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX), CompressionTypeID INT, Suspect BIT);
+CREATE TYPE dbo.udtTherapySplitDayStorage AS TABLE (PatientID INT, InteractionID INT, DayStorageDate DATETIME, TherapyDayStorageData VARBINARY(MAX),
+    Version INT, SerializedType INT, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL, PeriodicBreathingMinutes REAL,
+    CompressionTypeID INT, DuplicateTypeID INT, UpdateStoredAsDuplicate BIT, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL,
+    AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL, NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL);
+CREATE TYPE dbo.udtTherapyDayStatData AS TABLE (PatientID INT, DayStorageDate DATETIME, StatsSerializedType INT, StatsVersion INT,
+    TherapyDayStatsData VARBINARY(MAX), Usage INT);
+CREATE TYPE dbo.udtTherapyAggregates AS TABLE (PatientID INT, DayStorageDate DATETIME, Usage INT, AHI REAL, LargeLeakMinutes REAL, ClearAirwayApnea REAL,
+    PeriodicBreathingMinutes REAL, BlowerTimeDuration REAL, AverageLeak REAL, AverageCPAP REAL, AverageEPAP REAL, AverageIPAP REAL, NinetyPctCPAP REAL,
+    NinetyPctEPAP REAL, NinetyPctIPAP REAL, AutoCPAPPeakAverage REAL, Suspect BIT);
+CREATE TYPE dbo.udtWaveForms AS TABLE (CompanyID INT, InteractionID INT, AppSessionID BIGINT, WaveFormData VARBINARY(MAX), Version INT,
+    SerializedType INT, CompressionTypeID INT, PeriodicChannelTypeID TINYINT);
+CREATE TYPE dbo.udtTherapyData AS TABLE (CompanyID INT, InteractionID INT, Version INT, SerializedType INT, TherapyData VARBINARY(MAX), CompressionTypeID INT);
+CREATE TABLE PatientComplianceInactiveDays (PatientID INT NOT NULL, CompanyID INT NULL, InactiveDayDate DATETIME NOT NULL, CreatedBy NVARCHAR(256) NULL,
+    PRIMARY KEY (PatientID, InactiveDayDate));
+CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
+    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
+    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
+    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
+CREATE TABLE DeviceSessions (CompanyID INT NULL, PatientID INT NOT NULL, StartTime DATETIME NOT NULL, EndTime DATETIME NULL, AppSessionID BIGINT NOT NULL,
+    TherapySessionSummaryData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, StartTime));
+CREATE TABLE TherapyDayStorage (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    CompressionTypeID TINYINT NULL, Suspect BIT NOT NULL DEFAULT 0, StatsSerializedType INT NULL, StatsVersion INT NULL,
+    TherapyDayStatsData VARBINARY(MAX) NULL, Usage INT NULL, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapySplitDayStorage (PatientID INT NOT NULL, InteractionID INT NULL, DayStorageDate DATETIME NOT NULL, TherapyDayStorageData VARBINARY(MAX) NULL,
+    Version INT NULL, SerializedType INT NULL, CompressionTypeID TINYINT NOT NULL, DuplicateTypeID INT NULL, UpdateStoredAsDuplicate BIT NULL,
+    PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE TherapyDayAggregate (PatientID INT NOT NULL, DayStorageDate DATETIME NOT NULL, Usage INT NOT NULL, AHI REAL NULL, LargeLeakMinutes REAL NULL,
+    ClearAirwayApnea REAL NULL, PeriodicBreathingMinutes REAL NULL, BlowerTimeDuration REAL NULL, AverageLeak REAL NULL, AverageCPAP REAL NULL,
+    AverageEPAP REAL NULL, AverageIPAP REAL NULL, NinetyPctCPAP REAL NULL, NinetyPctEPAP REAL NULL, NinetyPctIPAP REAL NULL, AutoCPAPPeakAverage REAL NULL,
+    Suspect BIT NOT NULL DEFAULT 0, PRIMARY KEY (PatientID, DayStorageDate));
+CREATE TABLE SummarizedDataCache (PatientID INT PRIMARY KEY, SummarizedData VARBINARY(MAX) NULL, LastAccessed DATETIME NOT NULL);
+CREATE TABLE ComplianceVIC (InteractionID INT PRIMARY KEY, CompanyID INT NULL, DaysMoreThan4Hours INT NULL, Checkcode NVARCHAR(50) NULL,
+    ProvidedBy NVARCHAR(100) NULL, RecordedBy NVARCHAR(100) NULL, StartDateFromDevice DATETIME NULL);
+CREATE TABLE ComplianceVIC90 (InteractionID INT PRIMARY KEY, CompanyID INT NULL, VIC90Code NVARCHAR(50) NULL, ProvidedBy NVARCHAR(100) NULL,
+    RecordedBy NVARCHAR(100) NULL, CompliantDays TINYINT NULL, DaysWithUsage TINYINT NULL, StartDate DATE NULL, EndDate DATE NULL,
+    Best30StartDate DATE NULL, Best30EndDate DATE NULL, Best30CompliantDays TINYINT NULL, AverageTherapyHoursPerDay DECIMAL(5,2) NULL,
+    AverageCode BIT NOT NULL DEFAULT 0, RangeAchieved BIT NOT NULL DEFAULT 0);
+CREATE TABLE PatientRecalculationQueue (QueueID BIGINT IDENTITY(1,1) PRIMARY KEY, Precedence TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL,
+    RecalculationTypeID TINYINT NOT NULL, RecalculationAttempt TINYINT NOT NULL DEFAULT 0, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    Locked BIT NOT NULL DEFAULT 0, LockedTime DATETIME NULL, CreatedBy NVARCHAR(256) NULL, DateCreated DATETIME NOT NULL);
+CREATE TABLE FailedPatientRecalculation (FailedQueueID BIGINT NOT NULL, RetryQueueID BIGINT NOT NULL, RecalculationTypeID TINYINT NOT NULL,
+    RecalculationAttempt TINYINT NOT NULL, PatientID INT NOT NULL, CompanyID INT NULL, StartTime DATETIME NULL, EndTime DATETIME NULL,
+    DateCreated DATETIME NOT NULL);
+
+-- Offices, companies, EDI entities, external entities, modems and custom fields
+CREATE TYPE dbo.udtGenExpression AS TABLE (Expression NVARCHAR(4000));
+ALTER TABLE Office ADD COLUMN BillTo NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Company ADD COLUMN ContactInformationID INT NULL;
+ALTER TABLE Company ADD COLUMN SetupComplete BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN BusinessAgreementAccepted BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN ServiceAgreementAccepted BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN ResupplyAgreementAccepted BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN ResupplyEnabled BIT NOT NULL DEFAULT 0;
+ALTER TABLE Company ADD COLUMN SleepMapperEnabled BIT NOT NULL DEFAULT 0;
+CREATE TABLE TimeZone (TimeZoneID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, Modifier FLOAT NOT NULL);
+CREATE TABLE Country (NumericCode SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, SAPCode NVARCHAR(10) NULL, InstanceID INT NOT NULL,
+    DateTimeFormat TINYINT NULL);
+CREATE TABLE OfficeSystemSettings (OfficeID INT PRIMARY KEY);
+CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
+ALTER TABLE InsuranceProvider ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Equipment ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
+CREATE TABLE Modem (ModemSerialNumber NVARCHAR(50) PRIMARY KEY, EncoreID NVARCHAR(50) NULL, DeviceSerialNumber NVARCHAR(50) NULL, ICCID NVARCHAR(50) NULL,
+    CompanyID SMALLINT NULL, PatientID INT NULL);
+CREATE TABLE RegisteredPhysicianMapping (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
+CREATE TABLE RegisteredSleepLabMapping (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
+CREATE TABLE FieldNameSpace (FieldNameSpaceID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE FieldDataType (FieldDataTypeID TINYINT PRIMARY KEY, Description NVARCHAR(10) NOT NULL);
+CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNameSpaceID SMALLINT NOT NULL,
+    Label NVARCHAR(50) NOT NULL, ValueColumn TINYINT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL, DefaultValue NVARCHAR(4000) NULL, MaximumLength INT NULL,
+    MinimumLength INT NULL, RequiredValue BIT NOT NULL DEFAULT 0);
+CREATE TABLE FieldAvailableValue (FieldAvailableValueID INT IDENTITY(1,1) PRIMARY KEY, FieldDefinitionID INT NOT NULL, Value NVARCHAR(4000) NOT NULL);
+CREATE TABLE OfficeCustomFields (OfficeID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
+    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (OfficeID, CompanyID));
+CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
+    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
+CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10) NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
+
+-- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
+-- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
+-- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.CMSNotificationCreatedDate/
+-- CMSNotificationDeletedDate.
+CREATE TABLE Specialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE MaritalStatus (MaritalStatusID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
+CREATE TABLE ListItem (ListItemID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ListTypeID INT NOT NULL, Description NVARCHAR(100) NULL,
+    SortOrder INT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL);
+CREATE TABLE ReminderGroup (ReminderGroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ReminderGroupName NVARCHAR(100) NOT NULL,
+    ApplyToNewPatients BIT NOT NULL DEFAULT 0);
+-- Prescriptions are interactions (InteractionTypeID names the kind); a device prescription carries DeviceID/UnitModeID, an equipment one EquipmentID.
+CREATE TABLE InteractionType (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+CREATE TABLE Prescription (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, PatientID INT NOT NULL, DeviceID SMALLINT NULL,
+    DeviceModel NVARCHAR(50) NULL, UnitModeID INT NULL, EquipmentID INT NULL, SerialNumber NVARCHAR(50) NULL, StartDate DATETIME NULL, EndDate DATETIME NULL,
+    Comment NVARCHAR(500) NULL, IsCurrent BIT NOT NULL DEFAULT 1);
+CREATE TABLE PatientModem (PatientID INT PRIMARY KEY, EncoreID NVARCHAR(50) NOT NULL);
+-- Therapy hours per patient and day, from downloads
+CREATE TABLE TherapyDay (PatientID INT NOT NULL, TherapyDate DATETIME NOT NULL, UsageHours FLOAT NOT NULL, PRIMARY KEY (PatientID, TherapyDate));
+CREATE TABLE CNAMBillingCycle (PatientID INT NOT NULL, BillingDate DATETIME NOT NULL, CycleStart DATETIME NOT NULL, CycleEnd DATETIME NOT NULL,
+    ComplianceBillingCycle NVARCHAR(20) NULL, PRIMARY KEY (PatientID, CycleStart));
+CREATE TABLE IntendedLeak (Pressure INT PRIMARY KEY, IntendedLeak INT NOT NULL);
+CREATE TYPE dbo.udtEntitySetting AS TABLE (EntityID INT);
+-- Grid configuration and saved views
+CREATE TABLE GridColumnSettings (GridColumnSettingsID INT IDENTITY(1,1) PRIMARY KEY, ColumnSettings NVARCHAR(MAX) NOT NULL);
+CREATE TABLE GridSettings (GridSettingsID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL UNIQUE, Settings NVARCHAR(MAX) NOT NULL);
+CREATE TABLE NLMSupportedGrid (GridID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL);
+CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(100) NOT NULL, ViewOwner INT NULL, CompanyID INT NOT NULL,
+    ViewData NVARCHAR(MAX) NOT NULL, ViewType INT NOT NULL, GridSettingsID INT NOT NULL, ViewIdentity UNIQUEIDENTIFIER NOT NULL);
+CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
+    ViewIdentity UNIQUEIDENTIFIER);
+CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
+
+-- Patients and reminders (issue 6): the patient's own columns, second insurance policy, contacts, group membership, reminder
+-- templates; vPatientRow joins a patient with the person, contact information, office, physicians, clinician, sleep lab and
+-- insurance for the patient reads, vPatientUsageRow adds the latest download and EDI job for the patient lists.
 CREATE TYPE dbo.udtQuestionResponses AS TABLE (QuestionID INT, Response NVARCHAR(MAX));
 CREATE TYPE dbo.udtReminder AS TABLE (ReminderID INT, ReminderText NVARCHAR(1000), PatientID INT, DueDate DATETIME, ReminderGUID UNIQUEIDENTIFIER,
     CreationDate DATETIME, Completed TINYINT, CompletedDate DATETIME, Increment SMALLINT, Duration TINYINT, LastUpdatedTime DATETIME, CreatedByID INT,
@@ -260,10 +385,6 @@ CREATE TYPE dbo.udtReminder AS TABLE (ReminderID INT, ReminderText NVARCHAR(1000
 CREATE TYPE dbo.udtReminderTemplate AS TABLE (ReminderTemplateID INT, OrdinalVal INT, TemplateText NVARCHAR(1000), DaysOffsetVal SMALLINT,
     DaysOffsetReferenceID TINYINT, ReminderTemplateIdentity UNIQUEIDENTIFIER);
 ALTER TABLE QuestionnaireTest ADD COLUMN FollowUp NVARCHAR(4000) COLLATE NOCASE NULL;
-ALTER TABLE Patient ADD COLUMN PcpID INT NULL;
-ALTER TABLE Patient ADD COLUMN SleepLabID INT NULL;
-ALTER TABLE Patient ADD COLUMN BestTimeToContact NVARCHAR(100) COLLATE NOCASE NULL;
-ALTER TABLE Patient ADD COLUMN GovernmentID NVARCHAR(50) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN PatientPreferredContactMethodID INT NOT NULL DEFAULT 0;
 ALTER TABLE Patient ADD COLUMN StartOfDayHour SMALLINT NOT NULL DEFAULT 0;
 ALTER TABLE Patient ADD COLUMN LowSaturationThreshold SMALLINT NULL;
@@ -276,40 +397,17 @@ ALTER TABLE Patient ADD COLUMN InsuranceNum NVARCHAR(50) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN GroupNum NVARCHAR(50) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN PolicyHolderName NVARCHAR(100) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN PolicyRelationship NVARCHAR(50) COLLATE NOCASE NULL;
-ALTER TABLE Patient ADD COLUMN InsuranceProviderID2 INT NULL;
 ALTER TABLE Patient ADD COLUMN InsuranceNum2 NVARCHAR(50) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN GroupNum2 NVARCHAR(50) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN PolicyHolderName2 NVARCHAR(100) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN PolicyRelationship2 NVARCHAR(50) COLLATE NOCASE NULL;
 ALTER TABLE Patient ADD COLUMN LastUpdateTime DATETIME NULL;
-CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
-CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
-CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE PatientContact (PatientContactID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, PatientID INT NOT NULL,
     PatientContactTypeID INT NULL, ContactReasonID INT NULL, Notes NVARCHAR(MAX) NULL, ContactDate DATETIME NULL);
 CREATE TABLE PatientGroupPatient (GroupID INT NOT NULL, PatientID INT NOT NULL, PRIMARY KEY (GroupID, PatientID));
-CREATE TABLE Download (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientID INT NOT NULL, DownloadSourceID TINYINT NULL, FormatID SMALLINT NULL,
-    UnitSerial NVARCHAR(50) NULL, UnitModel NVARCHAR(50) NULL, DeviceFirmwareVersion NVARCHAR(50) NULL, EncoreID NVARCHAR(50) NULL,
-    FirstSessionTime DATETIME NULL, LastSessionTime DATETIME NULL, MaxAppSessionID BIGINT NULL, LastUnitModeID SMALLINT NULL,
-    Suspect BIT NOT NULL DEFAULT 0, ComplianceCompleted BIT NOT NULL DEFAULT 0, DateCreated DATETIME NULL);
-CREATE TABLE ReminderGroup (ReminderGroupID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ReminderGroupName NVARCHAR(100) NOT NULL,
-    ApplyToNewPatients BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, LastUpdatedBy NVARCHAR(256) NULL);
 CREATE TABLE ReminderTemplate (ReminderTemplateID INT IDENTITY(1,1) PRIMARY KEY, ReminderGroupID INT NOT NULL, OrdinalVal INT NOT NULL,
     TemplateText NVARCHAR(1000) NULL, DaysOffsetVal SMALLINT NOT NULL DEFAULT 0, DaysOffsetReferenceID TINYINT NOT NULL DEFAULT 1,
     ReminderTemplateIdentity UNIQUEIDENTIFIER NULL);
--- Custom-field tables and device translations, as issue 4 defines them (the patient detail and the searches read them)
-CREATE TABLE FieldNameSpace (FieldNameSpaceID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
-CREATE TABLE FieldDataType (FieldDataTypeID TINYINT PRIMARY KEY, Description NVARCHAR(10) NOT NULL);
-CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNameSpaceID SMALLINT NOT NULL,
-    Label NVARCHAR(50) NOT NULL, ValueColumn TINYINT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL, DefaultValue NVARCHAR(4000) NULL, MaximumLength INT NULL,
-    MinimumLength INT NULL, RequiredValue BIT NOT NULL DEFAULT 0);
-CREATE TABLE FieldAvailableValue (FieldAvailableValueID INT IDENTITY(1,1) PRIMARY KEY, FieldDefinitionID INT NOT NULL, Value NVARCHAR(4000) NOT NULL);
-CREATE TABLE OfficeCustomFields (OfficeID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
-    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (OfficeID, CompanyID));
-CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
-    Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
-CREATE TABLE TimeZone (TimeZoneID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, Modifier FLOAT NOT NULL);
-CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10) NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
 CREATE VIEW vPatientRow AS
 SELECT p.PatientID, p.CompanyID, pe.PersonGUID, pe.FirstName, pe.MiddleName, pe.LastName, pe.Title AS PatientTitle, pe.Suffix, pe.Registered,
     pe.BirthDate, pe.GenderID, pe.MaritalStatusID, pe.OfficeID, o.OfficeName, c.CompanyName, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode,
@@ -317,8 +415,9 @@ SELECT p.PatientID, p.CompanyID, pe.PersonGUID, pe.FirstName, pe.MiddleName, pe.
     p.DateCreated, p.SetupDate, p.Active, p.ClinicianID, p.SleepDrID, p.PcpID, p.SleepLabID, p.BestTimeToContact, p.GovernmentID,
     p.PatientPreferredContactMethodID, p.StartOfDayHour, p.LowSaturationThreshold, p.PCMLink, p.NoAutomatedCalls, p.Comments,
     p.FirstNamePronunciation, p.LastNamePronunciation, p.PrimaryInsuranceProviderID AS InsuranceProviderID1, ip1.Name AS InsuranceProviderName,
-    ip1.PlanName AS InsurancePlanName, p.InsuranceNum, p.GroupNum, p.PolicyHolderName, p.PolicyRelationship, p.InsuranceProviderID2,
-    ip2.Name AS InsuranceProviderName2, ip2.PlanName AS InsurancePlanName2, p.InsuranceNum2, p.GroupNum2, p.PolicyHolderName2, p.PolicyRelationship2,
+    ip1.PlanName AS InsurancePlanName, p.InsuranceNum, p.GroupNum, p.PolicyHolderName, p.PolicyRelationship,
+    p.SecondaryInsuranceProviderID AS InsuranceProviderID2, ip2.Name AS InsuranceProviderName2, ip2.PlanName AS InsurancePlanName2, p.InsuranceNum2,
+    p.GroupNum2, p.PolicyHolderName2, p.PolicyRelationship2,
     cl.FirstName AS ClinFirstName, cl.LastName AS ClinLastName, cl.Title AS ClinTitle, cl.Registered AS ClinRegistered,
     sd.FirstName AS SDRFirstName, sd.LastName AS SDRLastName, sd.Title AS SDRTitle, sd.Registered AS SleepDoctorRegistered,
     pcp.FirstName AS PCPFirstName, pcp.LastName AS PCPLastName, pcp.Title AS PCPTitle, pcp.Registered AS PcpRegistered, sl.OfficeName AS SleepLabName
@@ -327,9 +426,7 @@ FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID
     LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person cl ON cl.PersonID = p.ClinicianID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID
     LEFT JOIN Person pcp ON pcp.PersonID = p.PcpID LEFT JOIN Office sl ON sl.OfficeID = p.SleepLabID
     LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
-    LEFT JOIN InsuranceProvider ip2 ON ip2.InsuranceProviderID = p.InsuranceProviderID2;
--- A patient of vPatientRow with the device columns of the patient lists: the latest download's unit mode and session, and the
--- latest EDI job of the patient
+    LEFT JOIN InsuranceProvider ip2 ON ip2.InsuranceProviderID = p.SecondaryInsuranceProviderID;
 CREATE VIEW vPatientUsageRow AS
 SELECT v.*, d.LastUnitModeID, d.LastSessionTime AS UsageAsOfDate, NULL AS PressureMin, NULL AS PressureMax, NULL AS Mask,
     (SELECT j.EDIEntityJobStatusID FROM EDIEntityJob j WHERE j.CompanyID = v.CompanyID AND j.EntityIdentifier = v.PersonGUID

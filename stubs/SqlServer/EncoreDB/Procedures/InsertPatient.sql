@@ -9,7 +9,7 @@ VALUES (@PersonGuid, @CoID, @OfficeID, @ContactInformationID, COALESCE(@Gender, 
     @Suffix, @Title, @BirthDate, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'));
 SELECT last_insert_rowid() AS "@PatientID";
 INSERT INTO Patient (PatientID, CompanyID, ClinicianID, SleepDrID, PcpID, SleepLabID, PatientUUID, Photo, DateCreated, Active, SetupDate,
-    PrimaryInsuranceProviderID, InsuranceNum, GroupNum, PolicyHolderName, PolicyRelationship, InsuranceProviderID2, InsuranceNum2, GroupNum2,
+    PrimaryInsuranceProviderID, InsuranceNum, GroupNum, PolicyHolderName, PolicyRelationship, SecondaryInsuranceProviderID, InsuranceNum2, GroupNum2,
     PolicyHolderName2, PolicyRelationship2, BestTimeToContact, GovernmentID, PatientPreferredContactMethodID, StartOfDayHour, LowSaturationThreshold,
     Comments, FirstNamePronunciation, LastNamePronunciation, LastUpdateTime)
 VALUES (@PatientID, @CoID, NULLIF(@ClinicianID, 0), NULLIF(@SleepDoctorID, 0), NULLIF(@PcpID, 0), NULLIF(@SleepLabID, 0),

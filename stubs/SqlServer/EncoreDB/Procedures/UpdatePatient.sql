@@ -11,7 +11,7 @@ WHERE PersonID = @PatientID;
 UPDATE Patient SET ClinicianID = NULLIF(@ClinicianID, 0), SleepDrID = @SleepDoctorID, PcpID = @PcpID, SleepLabID = @SleepLabID,
     PatientUUID = COALESCE(NULLIF(@PatientUUID, ''), PatientUUID), Photo = COALESCE(@Photo, Photo), SetupDate = COALESCE(@SetupDate, SetupDate),
     PrimaryInsuranceProviderID = @InsuranceProviderID1, InsuranceNum = @InsuranceNum, GroupNum = @GroupNumber, PolicyHolderName = @PolicyHolderName,
-    PolicyRelationship = @RelationshipToPolicyHolder, InsuranceProviderID2 = NULLIF(@InsuranceProviderID2, 0), InsuranceNum2 = @InsuranceNum2,
+    PolicyRelationship = @RelationshipToPolicyHolder, SecondaryInsuranceProviderID = NULLIF(@InsuranceProviderID2, 0), InsuranceNum2 = @InsuranceNum2,
     GroupNum2 = @GroupNumber2, PolicyHolderName2 = @PolicyHolderName2, PolicyRelationship2 = @RelationshipToPolicyHolder2,
     BestTimeToContact = @BestTimeToContact, GovernmentID = @GovernmentID, PatientPreferredContactMethodID = COALESCE(@PatientPreferredContactMethodID, 0),
     StartOfDayHour = COALESCE(@StartOfDayHour, StartOfDayHour), LowSaturationThreshold = @LowSaturationThreshold, Comments = @Comments,
