@@ -41,6 +41,7 @@ namespace SqlServerStandIn
             Cast_,
             CharIndex,
             Top,
+            TableFunctions,
         };
 
         public static string Apply(string stmt)
@@ -140,6 +141,24 @@ namespace SqlServerStandIn
                 }
                 string body = s.Substring(m.Index + m.Length, end - (m.Index + m.Length)).TrimEnd();
                 s = s.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + body + " LIMIT " + n + (end < s.Length ? s.Substring(end) : "");
+            }
+            return s;
+        }
+
+        /// <summary>A table-valued function in a FROM/JOIN, [dbo.]fnX(a, b, ..), is read from the view fnX (in the catalog's
+        /// Tables.sql) restricted to those arguments: (SELECT * FROM fnX WHERE Arg1 = a AND Arg2 = b ..).</summary>
+        static string TableFunctions(string s)
+        {
+            var starts = Regex.Matches(Mask(s, false), @"\b(?:FROM|JOIN)\s+(\[?[A-Za-z_]\w*\]?)\s*\(", RX).Cast<Match>().Reverse().ToList();
+            foreach (Match m in starts)
+            {
+                int open = m.Index + m.Length - 1, close = MatchParen(Mask(s, true), open);
+                if (close < 0) continue;
+                var args = SplitTopLevel(s.Substring(open + 1, close - open - 1), ',').Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
+                string name = m.Groups[1].Value;
+                string where = string.Join(" AND ", args.Select((a, i) => "Arg" + (i + 1) + " = " + a));
+                string source = args.Count == 0 ? name : "(SELECT * FROM " + name + " WHERE " + where + ")";
+                s = s.Substring(0, m.Groups[1].Index) + source + s.Substring(close + 1);
             }
             return s;
         }
