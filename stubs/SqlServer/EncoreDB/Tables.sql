@@ -432,3 +432,53 @@ SELECT v.*, d.LastUnitModeID, d.LastSessionTime AS UsageAsOfDate, NULL AS Pressu
     (SELECT j.EDIEntityJobStatusID FROM EDIEntityJob j WHERE j.CompanyID = v.CompanyID AND j.EntityIdentifier = v.PersonGUID
         ORDER BY j.LastUpdate DESC, j.EDIEntityJobID DESC LIMIT 1) AS EDIEntityJobStatusID
 FROM vPatientRow v LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = v.PatientID);
+-- The grid searches' LINQ to SQL sources: the patient detail (one row per patient, its own company's internal view and the
+-- external view other companies see through fnGetSearchPatients), the office and user access lists, and fnGetSearchPatients
+-- itself, a table-valued function read as a view on its arguments Arg1 (search type), Arg2 (user name), Arg3 (user's company):
+-- the patients whose office authorized that company, only those assigned to the user for 'Mine'.
+CREATE VIEW vPatientDetailInternal AS
+SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstName, pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName,
+    p.SetupDate, p.Active, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, ci.HomePhone, ci.AlternatePhone, ci.WorkPhone,
+    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, NULL AS HumidifierID,
+    p.PatientUUID AS PatientReference, p.SleepLabID, p.SleepDrID AS SleepDrId, p.ClinicianID, p.SecondaryInsuranceProviderID AS InsuranceProviderID2,
+    NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
+    ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
+    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
+    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, pm.PatientID IS NOT NULL AS HasModem, p.Photo IS NOT NULL AS HasPhoto,
+    NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
+    NULL AS CMSComplianceDate, NULL AS CMSCompliance
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
+    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = p.PatientID)
+    LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
+        AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
+    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
+CREATE VIEW vPatientDetailExternal AS
+SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstName, pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName,
+    p.SetupDate, p.Active, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, ci.HomePhone, ci.AlternatePhone, ci.WorkPhone,
+    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, NULL AS HumidifierID,
+    p.PatientUUID AS PatientReference, p.SleepLabID, p.SleepDrID AS SleepDrId, p.ClinicianID, p.SecondaryInsuranceProviderID AS InsuranceProviderID2,
+    NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
+    ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
+    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
+    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, pm.PatientID IS NOT NULL AS HasModem, p.Photo IS NOT NULL AS HasPhoto,
+    NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
+    NULL AS CMSComplianceDate, NULL AS CMSCompliance
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
+    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = p.PatientID)
+    LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
+        AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
+    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
+CREATE VIEW vInternalOfficePatients AS
+SELECT p.CompanyID, pe.OfficeID, p.PatientID FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID WHERE pe.OfficeID IS NOT NULL;
+CREATE VIEW vInternalUserPatients AS
+SELECT up.UserID, p.CompanyID, p.PatientID FROM UserPatients up JOIN Patient p ON p.PatientID = up.PatientID;
+CREATE VIEW fnGetSearchPatients AS
+SELECT st.column1 AS Arg1, u.UserName AS Arg2, u.CompanyID AS Arg3, p.PatientID
+FROM (VALUES ('AllPatients'), ('Mine'), ('OpenPatients'), ('SearchAll'), ('Archived'), ('CrossAssociatedPatients')) st
+    JOIN Users u JOIN ExternalAuthorization ea ON ea.AuthorizedCompanyID = u.CompanyID
+    JOIN Person pe ON pe.OfficeID = ea.OfficeID JOIN Patient p ON p.PatientID = pe.PersonID
+WHERE st.column1 <> 'Mine' OR EXISTS (SELECT 1 FROM UserPatients up WHERE up.UserID = u.UserID AND up.PatientID = p.PatientID);
