@@ -3,9 +3,10 @@ namespace Encore.DataContainers.Prescription
     /// <summary>
     /// A humidifier prescription given to a patient.
     /// </summary>
-    public class HumidifierPrescriptionData : InteractionData
+    public class HumidifierPrescriptionData : PrescriptionData
     {
         public HumidifierPrescriptionData()
+            : base(EquipmentType.Humidifier)
         {
             InteractionType = InteractionTypes.HumidifierPrescription;
         }

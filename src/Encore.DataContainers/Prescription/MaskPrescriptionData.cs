@@ -3,9 +3,10 @@ namespace Encore.DataContainers.Prescription
     /// <summary>
     /// A mask prescription given to a patient.
     /// </summary>
-    public class MaskPrescriptionData : InteractionData
+    public class MaskPrescriptionData : PrescriptionData
     {
         public MaskPrescriptionData()
+            : base(EquipmentType.Mask)
         {
             InteractionType = InteractionTypes.MaskPrescription;
         }
