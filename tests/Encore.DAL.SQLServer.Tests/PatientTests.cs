@@ -114,6 +114,24 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void UserDefinedFieldsAreStoredWithThePatientAndReadBack()
+        {
+            Guid key = Guid.NewGuid();
+            StandIn.Sql("INSERT INTO FieldDefinition (CompanyID, FieldNameSpaceID, Label, ValueColumn, [Key]) VALUES (1, 1, 'Tier', 2, @p0)", key);
+            Patient patient = NewPatient("Ann", "Lee");
+            patient.UserDefinedFields.Add(key.ToString(), "gold");
+
+            int id = _access.InsertPatient(patient);
+            Patient read = _access.GetPatientDetail(id, "nurse");
+            object stored = read.UserDefinedFields[key.ToString().ToUpper()];
+            read.UserDefinedFields[key.ToString().ToUpper()] = "silver";
+            _access.UpdatePatient(read);
+
+            Assert.Equal("gold", stored);
+            Assert.Equal("silver", _access.GetPatientDetail(id, "nurse").UserDefinedFields[key.ToString().ToUpper()]);
+        }
+
+        [Fact]
         public void PhotoIsStoredAndReadBack()
         {
             _access.SetPatientPhoto(Seed.PatientID, new byte[] { 1, 2, 3 });

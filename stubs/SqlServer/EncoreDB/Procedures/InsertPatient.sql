@@ -18,4 +18,16 @@ VALUES (@PatientID, @CoID, NULLIF(@ClinicianID, 0), NULLIF(@SleepDoctorID, 0), N
     @InsuranceNum2, @GroupNumber2, @PolicyHolderName2, @RelationshipToPolicyHolder2, @BestTimeToContact, @GovernmentID,
     COALESCE(@PatientPreferredContactMethodID, 0), COALESCE(@StartOfDayHour, 0), @LowSaturationThreshold, @Comments, @FirstNamePronunciation,
     @LastNamePronunciation, COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')));
+INSERT OR IGNORE INTO PatientCustomFields (PatientID, CompanyID) SELECT PatientID, CompanyID FROM Patient WHERE PatientID = @PatientID;
+CREATE TEMP TABLE "#Values" AS SELECT d.ValueColumn AS ValueColumn, v.Value AS Value FROM "@Values" v
+    JOIN FieldDefinition d ON d.CompanyID = (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID) AND UPPER(d.[Key]) = UPPER(v.[Key])
+    AND d.FieldNamespaceID = 1;
+UPDATE PatientCustomFields SET
+    Field1 = CASE WHEN EXISTS (SELECT 1 FROM "#Values" WHERE ValueColumn = 1) THEN (SELECT Value FROM "#Values" WHERE ValueColumn = 1) ELSE Field1 END,
+    Field2 = CASE WHEN EXISTS (SELECT 1 FROM "#Values" WHERE ValueColumn = 2) THEN (SELECT Value FROM "#Values" WHERE ValueColumn = 2) ELSE Field2 END,
+    Field3 = CASE WHEN EXISTS (SELECT 1 FROM "#Values" WHERE ValueColumn = 3) THEN (SELECT Value FROM "#Values" WHERE ValueColumn = 3) ELSE Field3 END,
+    Field4 = CASE WHEN EXISTS (SELECT 1 FROM "#Values" WHERE ValueColumn = 4) THEN (SELECT Value FROM "#Values" WHERE ValueColumn = 4) ELSE Field4 END,
+    Field5 = CASE WHEN EXISTS (SELECT 1 FROM "#Values" WHERE ValueColumn = 5) THEN (SELECT Value FROM "#Values" WHERE ValueColumn = 5) ELSE Field5 END
+WHERE PatientID = @PatientID;
+DROP TABLE "#Values";
 SELECT @PatientID AS "@PatientID", (SELECT PatientUUID FROM Patient WHERE PatientID = @PatientID) AS "@NewPatientUUID";
