@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Encore.DataContainers.CustomQuestionnaire
 {
     /// <summary>
@@ -10,10 +8,7 @@ namespace Encore.DataContainers.CustomQuestionnaire
         public CustomQuestionnaireInteractionData()
         {
             InteractionType = InteractionTypes.CustomQuestionnaire;
-            Questions = new List<CustomQuestion>();
         }
-
-        public int QuestionnaireTemplateID { get; set; }
 
         public string QuestionnaireTitle { get; set; }
 
@@ -24,7 +19,5 @@ namespace Encore.DataContainers.CustomQuestionnaire
         public string InteractionCreatedByFirstName { get; set; }
 
         public string InteractionCreatedByLastName { get; set; }
-
-        public IList<CustomQuestion> Questions { get; set; }
     }
 }
