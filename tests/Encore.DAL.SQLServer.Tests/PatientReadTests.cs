@@ -97,7 +97,7 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void InteractionIdIsFoundByGuidInsideACallersTransaction()
+        public void InteractionIdIsFoundByGuidThroughTheTransactionOverload()
         {
             Guid guid = Guid.Parse(Convert.ToString(StandIn.Sql("SELECT CAST(InteractionGUID AS NVARCHAR(36)) FROM Interaction WHERE InteractionID = 2")));
 
