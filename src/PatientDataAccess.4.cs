@@ -6,11 +6,9 @@ using System.Data;
 
 using Encore.DataContainers;
 using Encore.DataContainers.People;
-using Encore.DAL.Interface.Events;
 using Encore.Exception;
 using Encore.SqlServer.Contract;
 using Encore.Utilities;
-using Encore.Validation;
 
 #endregion
 
@@ -74,7 +72,7 @@ namespace Encore.DAL.SQLServer
                             _briefPatient.HasTidalVolumeNotifications = Utility.GetSafeBoolean(dataReader["TidalVolumeThreshold"]);
                             _briefPatient.HasChangeinTidalVolumeNotifications = Utility.GetSafeBoolean(dataReader["TidalVolumeTrend"]);
                             _briefPatient.HasMinuteVentilationNotifications = Utility.GetSafeBoolean(dataReader["MinuteVentilationThreshold"]);
-                            _briefPatient.HasChangeinTidalVolumeNotifications = Utility.GetSafeBoolean(dataReader["MinuteVentilationTrend"]);
+                            _briefPatient.HasChangeinMinuteVentilationNotifications = Utility.GetSafeBoolean(dataReader["MinuteVentilationTrend"]);
                             _briefPatient.HasExcessivePressureNotifications = Utility.GetSafeBoolean(dataReader["ExcessivePressureThreshold"]);
                             _briefPatient.PatientUUID = Utility.GetSafeString(dataReader["PatientUUID"]);
                             _briefPatient.HasOximetryDataAvailableNotification = Utility.GetSafeBoolean(dataReader["OximetryDataAvailable"]);
@@ -788,7 +786,7 @@ namespace Encore.DAL.SQLServer
         /// </summary>
         public void InsertPatient(Patient patient, string userName, int companyId)
         {
-            ArgumentValidation.CheckForNullReference(patient, "Patient");
+            ArgumentValidator.CheckForNullReference(patient, "Patient");
 
             try
             {

@@ -6,31 +6,18 @@ namespace Encore.DAL.SQLServer
     using System.Collections.Generic;
     using System.Linq;
     using Dynamic;
-    using Encore.DAL.DataContainers;
-    using Encore.DAL.Exceptions;
     using Encore.DAL.Interface;
     using Encore.DataContainers;
     using Encore.DataContainers.BusinessUnits;
-    using Encore.DataContainers.Channels.Exceptions;
-    using Encore.DataContainers.Devices;
     using Encore.DataContainers.People;
-    using Encore.DataContainers.Prescriptions;
-    using Encore.DataContainers.Reporting;
-    using Encore.DataContainers.ReportsGallery;
+    using Encore.DataContainers.Security;
     using Encore.DataContainers.Settings;
-    using Encore.DataContainers.TreatmentDM;
-    using Encore.DataContainers.Validation;
     using Encore.DI;
     using Encore.Exception;
     using Encore.Logger;
     using Encore.SqlServer.Contract;
-    using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
     using Zentevik.Obtedex.TherapyDataContainers;
-    using Zentevik.Obtedex.TherapyDataContainers.PTD;
     using Zentevik.Obtedex.TherapyDataContainers.Exception;
-    using Zentevik.Obtedex.TherapySummarization.Main;
-    using HL7Em = Encore.DataContainers.HL7Encore;
-    using Encore.DataContainers.PatientDevices.Exceptions;
     using Encore.DAL.SQLServer.DBML;
     using Encore.CoreExceptions;
 
@@ -71,7 +58,7 @@ namespace Encore.DAL.SQLServer
                 };
 
                 //if page < 0 then we want to export
-                if (view.SortExpressions.Count == 0 && page > 0)
+                if (view.SortExpressions.Count == 0 && page >= 0)
                 {
                     //user cannot be allowed to be in a state where there are no sort expressions and 
                     //no pageing because this could result in an extreamly large query.

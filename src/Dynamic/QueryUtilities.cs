@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using Encore.DataContainers;
 
 namespace Dynamic
 {
@@ -34,6 +38,14 @@ namespace Dynamic
                 if (!fields.TryGetValue(words[0], out field))
                 {
                     throw new ArgumentException("Unknown sort field: " + words[0]);
+                }
+
+                if (field.SortPath != null)
+                {
+                    // The sort list holds its own directions (ASC); a descending sort turns them round.
+                    bool descending = words.Length > 1 && words[1].Equals("DESC", StringComparison.OrdinalIgnoreCase);
+                    parts.Add(descending ? Regex.Replace(field.SortPath, @"\bASC\b", "DESC", RegexOptions.IgnoreCase) : field.SortPath);
+                    continue;
                 }
 
                 words[0] = field.Path;
@@ -70,6 +82,61 @@ namespace Dynamic
             }
 
             return result.ToString();
+        }
+
+        /// <summary>
+        /// Turns the rows of a Dynamic LINQ projection into search results: each visible column's value is
+        /// read by the last segment of its path (e.g. "OfficeTbl.OfficeName" as OfficeName) and set on the
+        /// result property that fieldMappings names for the column.
+        /// </summary>
+        public static List<PatientSearchResults> SetPatientSearchResults(IQueryable rows, SortedDictionary<string, string> fieldMappings, IList<string> visibleColumns)
+        {
+            List<PatientSearchResults> results = new List<PatientSearchResults>();
+            foreach (object row in rows)
+            {
+                PatientSearchResults result = new PatientSearchResults();
+                foreach (string column in visibleColumns)
+                {
+                    string gridName;
+                    if (!fieldMappings.TryGetValue(column, out gridName))
+                    {
+                        continue;
+                    }
+
+                    PropertyInfo source = row.GetType().GetProperty(column.Substring(column.LastIndexOf('.') + 1));
+                    PropertyInfo target = typeof(PatientSearchResults).GetProperty(gridName);
+                    if (source == null || target == null || !target.CanWrite)
+                    {
+                        continue;
+                    }
+
+                    object value = source.GetValue(row, null);
+                    if (value == null)
+                    {
+                        continue;
+                    }
+
+                    Type targetType = Nullable.GetUnderlyingType(target.PropertyType) ?? target.PropertyType;
+                    if (targetType == typeof(string))
+                    {
+                        value = Convert.ToString(value, CultureInfo.InvariantCulture);
+                    }
+                    else if (targetType == typeof(Guid) && !(value is Guid))
+                    {
+                        value = new Guid(Convert.ToString(value, CultureInfo.InvariantCulture));
+                    }
+                    else if (!targetType.IsInstanceOfType(value))
+                    {
+                        value = Convert.ChangeType(value, targetType, CultureInfo.InvariantCulture);
+                    }
+
+                    target.SetValue(result, value, null);
+                }
+
+                results.Add(result);
+            }
+
+            return results;
         }
     }
 }

@@ -32,5 +32,10 @@ namespace Encore.DataContainers
         public bool AverageCode { get; set; }
 
         public bool NinetyDayRangeAchieved { get; set; }
+
+        /// <summary>
+        /// Whether the therapy data behind the interaction has been fully processed.
+        /// </summary>
+        public bool ComplianceDataComplete { get; set; }
     }
 }

@@ -16,5 +16,10 @@ namespace Encore.DataContainers
         public string RecordedBy { get; set; }
 
         public DateTime StartDateFromDevice { get; set; }
+
+        /// <summary>
+        /// Whether the therapy data behind the interaction has been fully processed.
+        /// </summary>
+        public bool ComplianceDataComplete { get; set; }
     }
 }

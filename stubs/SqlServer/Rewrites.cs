@@ -41,6 +41,7 @@ namespace SqlServerStandIn
             Cast_,
             CharIndex,
             Top,
+            TableFunctions,
             TempTables,
             SysColumns,
             SelectAliasAssignment,
@@ -256,6 +257,24 @@ namespace SqlServerStandIn
             const string Zero = "'1900-01-01 00:00:00.000'";
             s = EachCall(s, "DATEDIFF", (a, orig) => a.Count == 3 ? "DATEDIFF(" + a[0] + "," + (a[1].Trim() == "0" ? Zero : a[1]) + "," + (a[2].Trim() == "0" ? Zero : a[2]) + ")" : orig);
             return EachCall(s, "DATEADD", (a, orig) => a.Count == 3 && a[2].Trim() == "0" ? "DATEADD(" + a[0] + "," + a[1] + "," + Zero + ")" : orig);
+        }
+
+        /// <summary>A table-valued function in a FROM/JOIN, [dbo.]fnX(a, b, ..), is read from the view fnX (in the catalog's
+        /// Tables.sql) restricted to those arguments: (SELECT * FROM fnX WHERE Arg1 = a AND Arg2 = b ..).</summary>
+        static string TableFunctions(string s)
+        {
+            var starts = Regex.Matches(Mask(s, false), @"\b(?:FROM|JOIN)\s+(\[?[A-Za-z_]\w*\]?)\s*\(", RX).Cast<Match>().Reverse().ToList();
+            foreach (Match m in starts)
+            {
+                int open = m.Index + m.Length - 1, close = MatchParen(Mask(s, true), open);
+                if (close < 0) continue;
+                var args = SplitTopLevel(s.Substring(open + 1, close - open - 1), ',').Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
+                string name = m.Groups[1].Value;
+                string where = string.Join(" AND ", args.Select((a, i) => "Arg" + (i + 1) + " = " + a));
+                string source = args.Count == 0 ? name : "(SELECT * FROM " + name + " WHERE " + where + ")";
+                s = s.Substring(0, m.Groups[1].Index) + source + s.Substring(close + 1);
+            }
+            return s;
         }
 
         // ---- helpers for rules ----------------------------------------------------------------------

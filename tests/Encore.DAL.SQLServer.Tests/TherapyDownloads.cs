@@ -49,15 +49,4 @@ namespace Encore.DAL.SQLServer.Tests
             return interactionId;
         }
     }
-
-    /// <summary>
-    /// Stands in for PatientDataAccess (not in the build yet) where PatientTherapyDataDataAccess resolves it: the patient's GUID.
-    /// </summary>
-    public class PatientGuidLookup : IPatientDataAccess
-    {
-        public Guid GetPatientGUIDByID(int patientId)
-        {
-            return (Guid)StandIn.Sql("SELECT PersonGUID FROM Person WHERE PersonID = @p0", patientId);
-        }
-    }
 }

@@ -38,5 +38,7 @@ namespace Encore.DataContainers.Communications
         public int CreatedById { get; set; }
 
         public Patient Patient { get; set; }
+
+        public string PatientUUID { get; set; }
     }
 }

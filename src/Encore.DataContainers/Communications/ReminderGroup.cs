@@ -1,7 +1,14 @@
+using System.Collections.Generic;
+
 namespace Encore.DataContainers.Communications
 {
     public class ReminderGroup
     {
+        public ReminderGroup()
+        {
+            ReminderTemplates = new List<ReminderTemplate>();
+        }
+
         public int ID { get; set; }
 
         public string Title { get; set; }
@@ -10,5 +17,7 @@ namespace Encore.DataContainers.Communications
         /// Whether the group is applied to new patients.
         /// </summary>
         public bool AutoCreate { get; set; }
+
+        public IList<ReminderTemplate> ReminderTemplates { get; private set; }
     }
 }

@@ -508,8 +508,6 @@ CREATE TABLE CompanyPhysicians (CompanyID SMALLINT NOT NULL, PersonID INT NOT NU
 CREATE TABLE CompanySleepLabs (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
 CREATE TABLE PhysicianSpecialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE InteractionReminders (InteractionID INT NOT NULL, ReminderID INT NOT NULL, PRIMARY KEY (InteractionID, ReminderID));
-CREATE TABLE PatientContact (InteractionID INT PRIMARY KEY, CompanyID INT NULL, PatientContactTypeID INT NULL, ContactReasonID INT NULL,
-    ContactDate DATETIME NULL, Notes NVARCHAR(MAX) NULL);
 CREATE TABLE DownloadSources (DownloadSourceID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
 CREATE TABLE Devices (DeviceID SMALLINT PRIMARY KEY, DeviceCode NVARCHAR(50) NOT NULL, Description NVARCHAR(100) NULL);
 CREATE TABLE CircuitTypes (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
@@ -530,3 +528,104 @@ SELECT p.PersonID, p.PersonID AS ClinicianID, p.PersonGUID, p.CompanyID, p.First
     o.OfficeGUID, u.ExternalID
 FROM Person p JOIN PersonRole pr ON pr.PersonID = p.PersonID AND pr.RoleID = 1 LEFT JOIN Office o ON o.OfficeID = p.OfficeID
     LEFT JOIN Users u ON u.UserID = p.PersonID;
+
+-- Patients and reminders (issue 6): the patient's own columns, second insurance policy, contacts, group membership, reminder
+-- templates; vPatientRow joins a patient with the person, contact information, office, physicians, clinician, sleep lab and
+-- insurance for the patient reads, vPatientUsageRow adds the latest download and EDI job for the patient lists.
+CREATE TYPE dbo.udtQuestionResponses AS TABLE (QuestionID INT, Response NVARCHAR(MAX));
+CREATE TYPE dbo.udtReminder AS TABLE (ReminderID INT, ReminderText NVARCHAR(1000), PatientID INT, DueDate DATETIME, ReminderGUID UNIQUEIDENTIFIER,
+    CreationDate DATETIME, Completed TINYINT, CompletedDate DATETIME, Increment SMALLINT, Duration TINYINT, LastUpdatedTime DATETIME, CreatedByID INT,
+    Deleted TINYINT);
+CREATE TYPE dbo.udtReminderTemplate AS TABLE (ReminderTemplateID INT, OrdinalVal INT, TemplateText NVARCHAR(1000), DaysOffsetVal SMALLINT,
+    DaysOffsetReferenceID TINYINT, ReminderTemplateIdentity UNIQUEIDENTIFIER);
+ALTER TABLE QuestionnaireTest ADD COLUMN FollowUp NVARCHAR(4000) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PCMLink BIT NOT NULL DEFAULT 0;
+ALTER TABLE Patient ADD COLUMN NoAutomatedCalls BIT NOT NULL DEFAULT 0;
+ALTER TABLE Patient ADD COLUMN InsuranceNum NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN GroupNum NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyHolderName NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyRelationship NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN InsuranceNum2 NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN GroupNum2 NVARCHAR(50) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyHolderName2 NVARCHAR(100) COLLATE NOCASE NULL;
+ALTER TABLE Patient ADD COLUMN PolicyRelationship2 NVARCHAR(50) COLLATE NOCASE NULL;
+CREATE TABLE PatientContact (PatientContactID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL UNIQUE, CompanyID INT NULL,
+    PatientContactTypeID INT NULL, ContactReasonID INT NULL, Notes NVARCHAR(MAX) NULL, ContactDate DATETIME NULL);
+CREATE TABLE PatientGroupPatient (GroupID INT NOT NULL, PatientID INT NOT NULL, PRIMARY KEY (GroupID, PatientID));
+CREATE TABLE ReminderTemplate (ReminderTemplateID INT IDENTITY(1,1) PRIMARY KEY, ReminderGroupID INT NOT NULL, OrdinalVal INT NOT NULL,
+    TemplateText NVARCHAR(1000) NULL, DaysOffsetVal SMALLINT NOT NULL DEFAULT 0, DaysOffsetReferenceID TINYINT NOT NULL DEFAULT 1,
+    ReminderTemplateIdentity UNIQUEIDENTIFIER NULL);
+CREATE VIEW vPatientRow AS
+SELECT p.PatientID, p.CompanyID, pe.PersonGUID, pe.FirstName, pe.MiddleName, pe.LastName, pe.Title AS PatientTitle, pe.Suffix, pe.Registered,
+    pe.BirthDate, pe.GenderID, pe.MaritalStatusID, pe.OfficeID, o.OfficeName, c.CompanyName, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode,
+    ci.Country, ci.Email, ci.HomePhone, ci.WorkPhone, ci.AlternatePhone, ci.Fax, p.PatientUUID, p.Photo, p.Photo IS NOT NULL AS HasPhoto,
+    p.DateCreated, p.SetupDate, p.Active, p.ClinicianID, p.SleepDrID, p.PcpID, p.SleepLabID, p.BestTimeToContact, p.GovernmentID,
+    p.PatientPreferredContactMethodID, p.StartOfDayHour, p.LowSaturationThreshold, p.PCMLink, p.NoAutomatedCalls, p.Comments,
+    p.FirstNamePronunciation, p.LastNamePronunciation, p.PrimaryInsuranceProviderID AS InsuranceProviderID1, ip1.Name AS InsuranceProviderName,
+    ip1.PlanName AS InsurancePlanName, p.InsuranceNum, p.GroupNum, p.PolicyHolderName, p.PolicyRelationship,
+    p.SecondaryInsuranceProviderID AS InsuranceProviderID2, ip2.Name AS InsuranceProviderName2, ip2.PlanName AS InsurancePlanName2, p.InsuranceNum2,
+    p.GroupNum2, p.PolicyHolderName2, p.PolicyRelationship2,
+    cl.FirstName AS ClinFirstName, cl.LastName AS ClinLastName, cl.Title AS ClinTitle, cl.Registered AS ClinRegistered,
+    sd.FirstName AS SDRFirstName, sd.LastName AS SDRLastName, sd.Title AS SDRTitle, sd.Registered AS SleepDoctorRegistered,
+    pcp.FirstName AS PCPFirstName, pcp.LastName AS PCPLastName, pcp.Title AS PCPTitle, pcp.Registered AS PcpRegistered, sl.OfficeName AS SleepLabName
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID LEFT JOIN Office o ON o.OfficeID = pe.OfficeID
+    LEFT JOIN Company c ON c.CompanyID = p.CompanyID LEFT JOIN Person cl ON cl.PersonID = p.ClinicianID LEFT JOIN Person sd ON sd.PersonID = p.SleepDrID
+    LEFT JOIN Person pcp ON pcp.PersonID = p.PcpID LEFT JOIN Office sl ON sl.OfficeID = p.SleepLabID
+    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
+    LEFT JOIN InsuranceProvider ip2 ON ip2.InsuranceProviderID = p.SecondaryInsuranceProviderID;
+CREATE VIEW vPatientUsageRow AS
+SELECT v.*, d.LastUnitModeID, d.LastSessionTime AS UsageAsOfDate, NULL AS PressureMin, NULL AS PressureMax, NULL AS Mask,
+    (SELECT j.EDIEntityJobStatusID FROM EDIEntityJob j WHERE j.CompanyID = v.CompanyID AND j.EntityIdentifier = v.PersonGUID
+        ORDER BY j.LastUpdate DESC, j.EDIEntityJobID DESC LIMIT 1) AS EDIEntityJobStatusID
+FROM vPatientRow v LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = v.PatientID);
+-- The grid searches' LINQ to SQL sources: the patient detail (one row per patient, its own company's internal view and the
+-- external view other companies see through fnGetSearchPatients), the office and user access lists, and fnGetSearchPatients
+-- itself, a table-valued function read as a view on its arguments Arg1 (search type), Arg2 (user name), Arg3 (user's company):
+-- the patients whose office authorized that company, only those assigned to the user for 'Mine'.
+CREATE VIEW vPatientDetailInternal AS
+SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstName, pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName,
+    p.SetupDate, p.Active, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, ci.HomePhone, ci.AlternatePhone, ci.WorkPhone,
+    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, NULL AS HumidifierID,
+    p.PatientUUID AS PatientReference, p.SleepLabID, p.SleepDrID AS SleepDrId, p.ClinicianID, p.SecondaryInsuranceProviderID AS InsuranceProviderID2,
+    NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
+    ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
+    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
+    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, pm.PatientID IS NOT NULL AS HasModem, p.Photo IS NOT NULL AS HasPhoto,
+    NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
+    NULL AS CMSComplianceDate, NULL AS CMSCompliance
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
+    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = p.PatientID)
+    LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
+        AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
+    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
+CREATE VIEW vPatientDetailExternal AS
+SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstName, pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName,
+    p.SetupDate, p.Active, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, ci.HomePhone, ci.AlternatePhone, ci.WorkPhone,
+    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, NULL AS HumidifierID,
+    p.PatientUUID AS PatientReference, p.SleepLabID, p.SleepDrID AS SleepDrId, p.ClinicianID, p.SecondaryInsuranceProviderID AS InsuranceProviderID2,
+    NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
+    ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
+    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
+    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, pm.PatientID IS NOT NULL AS HasModem, p.Photo IS NOT NULL AS HasPhoto,
+    NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
+    NULL AS CMSComplianceDate, NULL AS CMSCompliance
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
+    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
+    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
+    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = p.PatientID)
+    LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
+        AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
+    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
+CREATE VIEW vInternalOfficePatients AS
+SELECT p.CompanyID, pe.OfficeID, p.PatientID FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID WHERE pe.OfficeID IS NOT NULL;
+CREATE VIEW vInternalUserPatients AS
+SELECT up.UserID, p.CompanyID, p.PatientID FROM UserPatients up JOIN Patient p ON p.PatientID = up.PatientID;
+CREATE VIEW fnGetSearchPatients AS
+SELECT st.column1 AS Arg1, u.UserName AS Arg2, u.CompanyID AS Arg3, p.PatientID
+FROM (VALUES ('AllPatients'), ('Mine'), ('OpenPatients'), ('SearchAll'), ('Archived'), ('CrossAssociatedPatients')) st
+    JOIN Users u JOIN ExternalAuthorization ea ON ea.AuthorizedCompanyID = u.CompanyID
+    JOIN Person pe ON pe.OfficeID = ea.OfficeID JOIN Patient p ON p.PatientID = pe.PersonID
+WHERE st.column1 <> 'Mine' OR EXISTS (SELECT 1 FROM UserPatients up WHERE up.UserID = u.UserID AND up.PatientID = p.PatientID);

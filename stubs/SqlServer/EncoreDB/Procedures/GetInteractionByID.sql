@@ -1,2 +1,3 @@
 -- Stand-in for the stored procedure GetInteractionByID (SQLite SQL; conventions in ../../README.md).
-SELECT InteractionGUID, PatientID FROM Interaction WHERE InteractionID = @InteractionID;
+SELECT InteractionID, InteractionGUID, PatientID, CompanyID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy
+FROM Interaction WHERE InteractionID = @InteractionID;
