@@ -182,7 +182,7 @@ namespace Encore.DAL.SQLServer.Tests
             Guid guid = Guid.NewGuid();
             StandIn.Sql("INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime) VALUES (@p0, 1, 20, 1, @p1)", guid, DateTime.Parse(day));
             int id = Convert.ToInt32(StandIn.Sql("SELECT InteractionID FROM Interaction WHERE InteractionGUID = @p0", guid));
-            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, PatientID, UnitModel, UnitSerial, FirstSessionTime, LastSessionTime) VALUES (@p0, 1, 20, @p1, @p2, @p3, @p4)",
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, UnitModel, UnitSerial, FirstSessionTime, LastSessionTime) VALUES (@p0, 1, @p1, @p2, @p3, @p4)",
                 id, model, serial, DateTime.Parse(day), DateTime.Parse(day).AddHours(8));
             return id;
         }

@@ -256,8 +256,6 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void InteractionStubsOfDownloads()
         {
-            // The stubs' T-SQL reads PatientID unqualified, so it runs on a Download table without a PatientID of its own.
-            StandIn.Sql("ALTER TABLE Download DROP COLUMN PatientID");
             int download = Interaction(20, 1, "2026-02-01");
             Interaction(20, 1, "2026-02-02");
             StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, UnitSerial) VALUES (@p0, 1, 'SN1')", download);
@@ -420,7 +418,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             int id = Interaction(20, 1, "2026-02-01");
             StandIn.Sql("INSERT INTO DownloadSources (DownloadSourceID, Description) VALUES (2, 'Internet')");
-            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, PatientID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 20, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
             StandIn.Sql("EncoreWarehouse", "INSERT INTO TherapyDataRepository (CompanyID, InteractionID, Version, SerializedType, TherapyData, CompressionTypeID, Compressed) VALUES (1, @p0, 3, 20, @p1, @p2, @p3)",
                 id, compressed || compression != Compression.CompressionTypes.Raw ? Compression.Compression.Compress(data, Compression.CompressionTypes.GZip) : data, (int)compression, compressed);
             return id;

@@ -291,7 +291,6 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new PTDDataAccess().GetInteractionById(id).Key, received.InteractionGuid);
             Assert.Equal(new PatientGuidLookup().GetPatientGUIDByID(Seed.OtherPatientID), received.PatientGuid);
             Assert.Equal(Seed.OtherPatientID, new PTDDataAccess().GetInteractionById(id).Value);
-            Assert.Equal(Seed.OtherPatientID, Convert.ToInt32(StandIn.Sql("SELECT PatientID FROM Download WHERE InteractionID = @p0", id)));
         }
 
         [Fact]

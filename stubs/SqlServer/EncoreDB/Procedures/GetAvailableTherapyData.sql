@@ -4,5 +4,5 @@ SELECT d.InteractionID, i.InteractionTime AS InteractionDate, d.DownloadSourceID
 FROM Download d
 JOIN Interaction i ON i.InteractionID = d.InteractionID
 LEFT JOIN DeviceModel m ON m.UnitModel = d.UnitModel
-WHERE d.PatientID = @PatientID AND i.Deleted = 0
+WHERE i.PatientID = @PatientID AND i.Deleted = 0
 ORDER BY i.InteractionTime DESC, d.InteractionID DESC;

@@ -4,5 +4,5 @@
 SELECT m.DeviceID, d.UnitModel, d.UnitSerial, d.DeviceFirmwareVersion FROM Download d
 JOIN Interaction i ON i.InteractionID = d.InteractionID AND i.Deleted = 0
 LEFT JOIN DeviceModel m ON m.UnitModel = d.UnitModel
-WHERE d.PatientID = @PatientID AND COALESCE(d.LastSessionTime, d.FirstSessionTime) >= @StartTime AND d.FirstSessionTime <= @EndTime
+WHERE i.PatientID = @PatientID AND COALESCE(d.LastSessionTime, d.FirstSessionTime) >= @StartTime AND d.FirstSessionTime <= @EndTime
 ORDER BY COALESCE(d.LastSessionTime, d.FirstSessionTime), d.InteractionID;

@@ -11,7 +11,7 @@ UNION ALL
 SELECT 31, COALESCE(CompressionTypeID, 5), TherapyDayStorageData, DayStorageDate
 FROM TherapyDayStorage
 WHERE PatientID = @PatientID AND (Suspect = 0 OR @ReturnSuspect = 1) AND date(DayStorageDate) BETWEEN date(@StartTime) AND date(@EndTime);
-SELECT InteractionID, FirstSessionTime, LastSessionTime
-FROM Download
-WHERE PatientID = @PatientID AND date(FirstSessionTime) <= date(@EndTime, '+1 day') AND date(LastSessionTime) >= date(@StartTime)
-ORDER BY FirstSessionTime;
+SELECT d.InteractionID, d.FirstSessionTime, d.LastSessionTime
+FROM Download d JOIN Interaction i ON i.InteractionID = d.InteractionID
+WHERE i.PatientID = @PatientID AND date(d.FirstSessionTime) <= date(@EndTime, '+1 day') AND date(d.LastSessionTime) >= date(@StartTime)
+ORDER BY d.FirstSessionTime;

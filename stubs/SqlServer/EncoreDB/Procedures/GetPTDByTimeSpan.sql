@@ -5,6 +5,6 @@ SELECT d.InteractionID, d.DownloadSourceID, d.UnitSerial, d.UnitModel, d.DeviceF
 FROM Download d
 JOIN Interaction i ON i.InteractionID = d.InteractionID
 JOIN EncoreWarehouse.TherapyDataRepository r ON r.InteractionID = d.InteractionID AND r.CompanyID = i.CompanyID
-WHERE i.Deleted = 0 AND d.PatientID = @PatientID
+WHERE i.Deleted = 0 AND i.PatientID = @PatientID
     AND date(d.FirstSessionTime) <= date(@EndTime) AND date(d.LastSessionTime) >= date(@StartTime)
 ORDER BY d.FirstSessionTime, d.InteractionID;

@@ -5,4 +5,4 @@ SELECT s.AutoBiLevelTrialCapable AS "@AutoBiLevelTrialCapable", s.BiLevelTrialCa
 FROM Download d JOIN Interaction i ON i.InteractionID = d.InteractionID AND i.Deleted = 0
 JOIN DeviceModel m ON m.UnitModel = d.UnitModel JOIN Device v ON v.DeviceID = m.DeviceID AND v.DeviceCode = @DeviceCode
 JOIN DeviceStatus s ON s.SerialNumber = d.UnitSerial
-WHERE d.PatientID = @PatientID ORDER BY d.LastSessionTime DESC LIMIT 1;
+WHERE i.PatientID = @PatientID ORDER BY d.LastSessionTime DESC LIMIT 1;

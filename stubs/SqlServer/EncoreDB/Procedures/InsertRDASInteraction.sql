@@ -3,8 +3,8 @@ INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeI
 VALUES (COALESCE(@InteractionGUID, lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6)))), (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID), @PatientID, @InteractionTypeID,
     COALESCE(@InteractionTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy);
 SELECT last_insert_rowid() AS "@InteractionID";
-INSERT INTO Download (InteractionID, CompanyID, PatientID, DownloadSourceID, FormatID, UnitSerial, UnitModel, DeviceFirmwareVersion, EncoreID,
+INSERT INTO Download (InteractionID, CompanyID, DownloadSourceID, FormatID, UnitSerial, UnitModel, DeviceFirmwareVersion, EncoreID,
     FirstSessionTime, LastSessionTime, MaxAppSessionID, LastUnitModeID, DateCreated)
-SELECT InteractionID, CompanyID, PatientID, @DownloadSourceID, @FormatID, @UnitSerial, @UnitModel, @DeviceFirmwareVersion, @EncoreID,
+SELECT InteractionID, CompanyID, @DownloadSourceID, @FormatID, @UnitSerial, @UnitModel, @DeviceFirmwareVersion, @EncoreID,
     @FirstSessionTime, @LastSessionTime, @MaxAppSessionID, @LastUnitModeID, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')
 FROM Interaction WHERE InteractionID = @InteractionID;

@@ -4,4 +4,3 @@ SELECT CASE WHEN NOT EXISTS (SELECT 1 FROM Interaction WHERE InteractionID = @In
 UPDATE Interaction SET PatientID = @ToPatientID, CompanyID = COALESCE((SELECT CompanyID FROM Patient WHERE PatientID = @ToPatientID), CompanyID),
     LastUpdateTime = strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')
 WHERE InteractionID = @InteractionID;
-UPDATE Download SET PatientID = @ToPatientID WHERE InteractionID = @InteractionID;
