@@ -480,6 +480,25 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void ChannelSetListRowIsExportedAsTheSessionsChannels()
+        {
+            int id = Interaction(20, 1, "2026-02-01");
+            var flow = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel { ChannelInfo = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannelInfo(), Samples = new[] { 1.5f } };
+            var leak = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.CompressedChannel { ChannelInfo = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannelInfo(), Data = new byte[] { 4, 2 } };
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.ImEncoreVersioned first = null, second = null;
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.EncoreTypeSerializer.Serialize(7, flow, ref first);
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.EncoreTypeSerializer.Serialize(7, leak, ref second);
+            byte[] channelList = first.SerializedData.Take(4).Concat(BitConverter.GetBytes(2)).Concat(first.SerializedData.Skip(4)).Concat(second.SerializedData.Skip(4)).ToArray();
+            StandIn.Sql("EncoreWarehouse", "INSERT INTO WaveForms (CompanyID, InteractionID, AppSessionID, PeriodicChannelTypeID, WaveFormData, Version, SerializedType, CompressionTypeID) VALUES (1, @p0, 7, 1, @p1, 1, 23, 3)",
+                id, Compression.Compression.Compress(channelList, Compression.CompressionTypes.GZip));
+
+            List<Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.Channel> session = Export().GetWaveFormData(20, 2, 2)[id][7];
+
+            Assert.Equal(new[] { 1.5f }, ((Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)session[0]).Samples);
+            Assert.Equal(new byte[] { 4, 2 }, ((Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.CompressedChannel)session[1]).Data);
+        }
+
+        [Fact]
         public void EquipmentContainersAndAccessoryMappings()
         {
             StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description, ExternalID) VALUES (1, NEWID(), 1, 3, 'Filter', 'EQ-1')");

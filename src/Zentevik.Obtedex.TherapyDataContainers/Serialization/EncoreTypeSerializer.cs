@@ -126,11 +126,13 @@ namespace Zentevik.Obtedex.TherapyDataContainers.Serialization
         }
 
         /// <summary>
-        /// Reads a PatientTherapyDeviceDataPeriod blob: the session id, a count and that many channels.
+        /// Reads a blob holding all of a session's channels, PatientTherapyDeviceDataPeriod or ChannelSetList (one list row
+        /// a session): the session id, a count and that many channels.
         /// </summary>
         public static EncoreSerializationStatus DeSerializeChannels(ImEncoreVersioned serialized, ref List<Channel> channels)
         {
-            if (serialized == null || serialized.VersionedType != StoredTherapyDataTypes.PatientTherapyDeviceDataPeriod)
+            if (serialized == null || (serialized.VersionedType != StoredTherapyDataTypes.PatientTherapyDeviceDataPeriod
+                && serialized.VersionedType != StoredTherapyDataTypes.ChannelSetList))
             {
                 return EncoreSerializationStatus.NotSupported;
             }
