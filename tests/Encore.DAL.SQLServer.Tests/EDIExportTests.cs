@@ -256,8 +256,6 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void InteractionStubsOfDownloads()
         {
-            // The stubs' T-SQL reads PatientID unqualified, so it runs on a Download table without a PatientID of its own.
-            StandIn.Sql("ALTER TABLE Download DROP COLUMN PatientID");
             int download = Interaction(20, 1, "2026-02-01");
             Interaction(20, 1, "2026-02-02");
             StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, UnitSerial) VALUES (@p0, 1, 'SN1')", download);
@@ -420,7 +418,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             int id = Interaction(20, 1, "2026-02-01");
             StandIn.Sql("INSERT INTO DownloadSources (DownloadSourceID, Description) VALUES (2, 'Internet')");
-            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, PatientID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 20, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
             StandIn.Sql("EncoreWarehouse", "INSERT INTO TherapyDataRepository (CompanyID, InteractionID, Version, SerializedType, TherapyData, CompressionTypeID, Compressed) VALUES (1, @p0, 3, 20, @p1, @p2, @p3)",
                 id, compressed || compression != Compression.CompressionTypes.Raw ? Compression.Compression.Compress(data, Compression.CompressionTypes.GZip) : data, (int)compression, compressed);
             return id;
@@ -479,6 +477,25 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { 1.5f, 2.5f }, read.Samples);
             Assert.Equal(5, read.ChannelInfo.SamplesPerSecond);
             Assert.Equal(new[] { 1.5f, 2.5f }, ((Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)v21[old][3].Single()).Samples);
+        }
+
+        [Fact]
+        public void ChannelSetListRowIsExportedAsTheSessionsChannels()
+        {
+            int id = Interaction(20, 1, "2026-02-01");
+            var flow = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel { ChannelInfo = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannelInfo(), Samples = new[] { 1.5f } };
+            var leak = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.CompressedChannel { ChannelInfo = new Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannelInfo(), Data = new byte[] { 4, 2 } };
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.ImEncoreVersioned first = null, second = null;
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.EncoreTypeSerializer.Serialize(7, flow, ref first);
+            Zentevik.Obtedex.TherapyDataContainers.Serialization.EncoreTypeSerializer.Serialize(7, leak, ref second);
+            byte[] channelList = first.SerializedData.Take(4).Concat(BitConverter.GetBytes(2)).Concat(first.SerializedData.Skip(4)).Concat(second.SerializedData.Skip(4)).ToArray();
+            StandIn.Sql("EncoreWarehouse", "INSERT INTO WaveForms (CompanyID, InteractionID, AppSessionID, PeriodicChannelTypeID, WaveFormData, Version, SerializedType, CompressionTypeID) VALUES (1, @p0, 7, 1, @p1, 1, 23, 3)",
+                id, Compression.Compression.Compress(channelList, Compression.CompressionTypes.GZip));
+
+            List<Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.Channel> session = Export().GetWaveFormData(20, 2, 2)[id][7];
+
+            Assert.Equal(new[] { 1.5f }, ((Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.PeriodicChannel)session[0]).Samples);
+            Assert.Equal(new byte[] { 4, 2 }, ((Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic.CompressedChannel)session[1]).Data);
         }
 
         [Fact]
