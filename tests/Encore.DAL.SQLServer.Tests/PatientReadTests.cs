@@ -20,7 +20,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Physician (PhysicianID, CompanyID, GroupPractice) VALUES (30, 2, 'Sleep Group')");
             StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, PatientID, InteractionTypeID, InteractionTime) VALUES (1, @p0, 20, 1, @p1), (2, @p2, 20, 1, @p3)",
                 Guid.NewGuid(), new DateTime(2026, 1, 5), Guid.NewGuid(), new DateTime(2026, 1, 9));
-            StandIn.Sql("INSERT INTO Download (InteractionID, PatientID, UnitSerial, LastSessionTime) VALUES (1, 20, 'SN-NEW', @p0), (2, 20, 'SN-OLD', @p1)",
+            StandIn.Sql("INSERT INTO Download (InteractionID, UnitSerial, LastSessionTime) VALUES (1, 'SN-NEW', @p0), (2, 'SN-OLD', @p1)",
                 new DateTime(2026, 1, 4), new DateTime(2025, 6, 1));
         }
 

@@ -578,7 +578,7 @@ CREATE VIEW vPatientUsageRow AS
 SELECT v.*, d.LastUnitModeID, d.LastSessionTime AS UsageAsOfDate, NULL AS PressureMin, NULL AS PressureMax, NULL AS Mask,
     (SELECT j.EDIEntityJobStatusID FROM EDIEntityJob j WHERE j.CompanyID = v.CompanyID AND j.EntityIdentifier = v.PersonGUID
         ORDER BY j.LastUpdate DESC, j.EDIEntityJobID DESC LIMIT 1) AS EDIEntityJobStatusID
-FROM vPatientRow v LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = v.PatientID);
+FROM vPatientRow v LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 JOIN Interaction i2 ON i2.InteractionID = d2.InteractionID WHERE i2.PatientID = v.PatientID);
 -- The grid searches' LINQ to SQL sources: the patient detail (one row per patient, its own company's internal view and the
 -- external view other companies see through fnGetSearchPatients), the office and user access lists, and fnGetSearchPatients
 -- itself, a table-valued function read as a view on its arguments Arg1 (search type), Arg2 (user name), Arg3 (user's company):
@@ -597,7 +597,7 @@ SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstNa
 FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
-    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = p.PatientID)
+    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 JOIN Interaction i2 ON i2.InteractionID = d2.InteractionID WHERE i2.PatientID = p.PatientID)
     LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
         AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
     LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
@@ -615,7 +615,7 @@ SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstNa
 FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
-    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 WHERE d2.PatientID = p.PatientID)
+    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 JOIN Interaction i2 ON i2.InteractionID = d2.InteractionID WHERE i2.PatientID = p.PatientID)
     LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
         AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
     LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;

@@ -1,6 +1,6 @@
 -- Stand-in for the stored procedure GetPatientDemographics (SQLite SQL; conventions in ../../README.md).
 SELECT v.PatientID, v.FirstName, v.MiddleName, v.LastName, v.Address1, v.Address2, v.City, v.State, v.PostalCode, v.Country,
-    (SELECT d.UnitSerial FROM Download d WHERE d.PatientID = v.PatientID ORDER BY d.LastSessionTime DESC LIMIT 1) AS DeviceSerialNumber,
+    (SELECT d.UnitSerial FROM Download d JOIN Interaction di ON di.InteractionID = d.InteractionID WHERE di.PatientID = v.PatientID ORDER BY d.LastSessionTime DESC LIMIT 1) AS DeviceSerialNumber,
     v.AlternatePhone, v.Email, v.HomePhone, v.WorkPhone, v.Fax, v.PatientUUID, v.BirthDate, v.GenderID, v.MaritalStatusID, v.StartOfDayHour, v.Comments,
     v.PCPFirstName AS PcpFirstName, v.PCPLastName AS PcpLastName, v.PCPTitle AS PcpTitle, v.PcpID AS "PCPID::int", pci.WorkPhone AS PcpPhone,
     pco.WorkPhone AS PcpOfficePhone, v.SDRFirstName AS SleepDoctorFirstName, v.SDRLastName AS SleepDoctorLastName, v.SDRTitle AS SleepDoctorTitle,

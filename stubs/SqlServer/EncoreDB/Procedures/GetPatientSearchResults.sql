@@ -20,7 +20,7 @@ FROM (SELECT u.*, EXISTS (SELECT 1 FROM Notifications n JOIN NotificationTypes t
     AND (COALESCE(@FilterValue, '') = '' OR CASE @FilterType
         WHEN 'FirstName' THEN v.FirstName LIKE @FilterValue || '%'
         WHEN 'FacilityPatientID' THEN v.PatientUUID LIKE @FilterValue || '%'
-        WHEN 'SerialNumber' THEN EXISTS (SELECT 1 FROM Download d WHERE d.PatientID = v.PatientID AND d.UnitSerial LIKE @FilterValue || '%')
+        WHEN 'SerialNumber' THEN EXISTS (SELECT 1 FROM Download d JOIN Interaction di ON di.InteractionID = d.InteractionID WHERE di.PatientID = v.PatientID AND d.UnitSerial LIKE @FilterValue || '%')
         ELSE v.LastName LIKE @FilterValue || '%' END);
 SELECT v.PatientID, v.PersonGUID AS PersonGuid, v.FirstName, v.MiddleName, v.LastName, v.PatientUUID, v.CompanyName, v.OfficeName,
     v.SDRFirstName AS SdrFirstName, v.SDRLastName AS SdrLastName, v.SDRTitle AS SdrTitle, v.ClinFirstName, v.ClinLastName, v.ClinTitle,
@@ -46,7 +46,7 @@ FROM (SELECT u.*, EXISTS (SELECT 1 FROM Notifications n JOIN NotificationTypes t
     AND (COALESCE(@FilterValue, '') = '' OR CASE @FilterType
         WHEN 'FirstName' THEN v.FirstName LIKE @FilterValue || '%'
         WHEN 'FacilityPatientID' THEN v.PatientUUID LIKE @FilterValue || '%'
-        WHEN 'SerialNumber' THEN EXISTS (SELECT 1 FROM Download d WHERE d.PatientID = v.PatientID AND d.UnitSerial LIKE @FilterValue || '%')
+        WHEN 'SerialNumber' THEN EXISTS (SELECT 1 FROM Download d JOIN Interaction di ON di.InteractionID = d.InteractionID WHERE di.PatientID = v.PatientID AND d.UnitSerial LIKE @FilterValue || '%')
         ELSE v.LastName LIKE @FilterValue || '%' END) AND NOT COALESCE(@RetrieveCountsOnly, 0)
 ORDER BY CASE WHEN @SortOrder LIKE 'desc%' THEN NULL ELSE CASE @OrderBy WHEN 'FirstName' THEN v.FirstName WHEN 'LastName' THEN v.LastName WHEN 'FacilityPatientID' THEN v.PatientUUID
         WHEN 'SetupDate' THEN v.SetupDate WHEN 'PatientID' THEN v.PatientID ELSE v.LastName || ', ' || v.FirstName END END,

@@ -1,2 +1,2 @@
 -- Stand-in for the stored procedure GetSerialNumberByPatient (SQLite SQL; conventions in ../../README.md).
-SELECT (SELECT UnitSerial FROM Download WHERE PatientID = @PatientID ORDER BY LastSessionTime DESC, InteractionID DESC LIMIT 1) AS "@SerialNumber";
+SELECT (SELECT d.UnitSerial FROM Download d JOIN Interaction i ON i.InteractionID = d.InteractionID WHERE i.PatientID = @PatientID ORDER BY d.LastSessionTime DESC, d.InteractionID DESC LIMIT 1) AS "@SerialNumber";
