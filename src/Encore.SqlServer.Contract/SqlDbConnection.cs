@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -6,14 +7,16 @@ namespace Encore.SqlServer.Contract
 {
     /// <summary>
     /// ISqlDbConnection over System.Data.SqlClient. Outside a transaction each command opens its own
-    /// connection (readers keep theirs until closed or Disconnect); commands run while a transaction
-    /// is open join it on its connection.
+    /// connection (readers keep theirs until closed or Disconnect). A transaction belongs to the thread
+    /// and the database: every command run on that thread against that database while it is open joins
+    /// it on its connection, from whichever data-access object it comes.
     /// </summary>
     public class SqlDbConnection : ISqlDbConnection
     {
+        [ThreadStatic]
+        private static Dictionary<string, OpenTransaction> _openTransactions;
+
         private readonly List<IDataReader> _openReaders = new List<IDataReader>();
-        private SqlConnection _transactionConnection;
-        private SqlTransaction _transaction;
         private int _transactionDepth;
 
         public SqlDbConnection(string connectionString)
@@ -64,7 +67,7 @@ namespace Encore.SqlServer.Contract
             SqlCommand sqlCommand = Prepare(command);
             try
             {
-                IDataReader reader = sqlCommand.ExecuteReader(_transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+                IDataReader reader = sqlCommand.ExecuteReader(sqlCommand.Transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
                 _openReaders.Add(reader);
                 return reader;
             }
@@ -91,30 +94,41 @@ namespace Encore.SqlServer.Contract
 
         public void BeginTransaction()
         {
-            if (_transactionDepth++ == 0)
+            OpenTransaction open = Current;
+            if (open == null)
             {
-                _transactionConnection = new SqlConnection(ConnectionString);
-                _transactionConnection.Open();
-                _transaction = _transactionConnection.BeginTransaction();
+                SqlConnection connection = new SqlConnection(ConnectionString);
+                connection.Open();
+                open = new OpenTransaction { Connection = connection, Transaction = connection.BeginTransaction() };
+                (_openTransactions ?? (_openTransactions = new Dictionary<string, OpenTransaction>()))[ConnectionString] = open;
             }
+
+            open.Depth++;
+            _transactionDepth++;
         }
 
         public void CommitTransaction()
         {
-            if (_transaction != null && --_transactionDepth == 0)
+            OpenTransaction open = Current;
+            if (open != null && _transactionDepth > 0)
             {
-                _transaction.Commit();
-                EndTransaction();
+                _transactionDepth--;
+                if (--open.Depth == 0)
+                {
+                    open.Transaction.Commit();
+                    EndTransaction(open);
+                }
             }
         }
 
         public void RollbackTransaction()
         {
-            if (_transaction != null)
+            OpenTransaction open = Current;
+            if (open != null && _transactionDepth > 0)
             {
                 CloseReaders();
-                _transaction.Rollback();
-                EndTransaction();
+                open.Transaction.Rollback();
+                EndTransaction(open);
             }
         }
 
@@ -138,12 +152,25 @@ namespace Encore.SqlServer.Contract
             _openReaders.Clear();
         }
 
-        private void EndTransaction()
+        private OpenTransaction Current
         {
-            _transaction.Dispose();
-            _transactionConnection.Dispose();
-            _transaction = null;
-            _transactionConnection = null;
+            get
+            {
+                OpenTransaction open = null;
+                if (_openTransactions != null)
+                {
+                    _openTransactions.TryGetValue(ConnectionString, out open);
+                }
+
+                return open;
+            }
+        }
+
+        private void EndTransaction(OpenTransaction open)
+        {
+            open.Transaction.Dispose();
+            open.Connection.Dispose();
+            _openTransactions.Remove(ConnectionString);
             _transactionDepth = 0;
         }
 
@@ -166,10 +193,11 @@ namespace Encore.SqlServer.Contract
         private SqlCommand Prepare(ISqlCommandWrapper command)
         {
             SqlCommand sqlCommand = ((SqlCommandWrapper)command).Command;
-            if (_transaction != null)
+            OpenTransaction open = Current;
+            if (open != null)
             {
-                sqlCommand.Connection = _transactionConnection;
-                sqlCommand.Transaction = _transaction;
+                sqlCommand.Connection = open.Connection;
+                sqlCommand.Transaction = open.Transaction;
             }
             else
             {
@@ -183,10 +211,19 @@ namespace Encore.SqlServer.Contract
 
         private void Release(SqlCommand sqlCommand)
         {
-            if (sqlCommand.Connection != _transactionConnection)
+            if (sqlCommand.Transaction == null)
             {
                 sqlCommand.Connection.Dispose();
             }
+        }
+
+        private sealed class OpenTransaction
+        {
+            public SqlConnection Connection;
+
+            public SqlTransaction Transaction;
+
+            public int Depth;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Encore.DAL.Publisher;
 using Encore.DAL.Publisher.Events;
 using Encore.DataContainers;
@@ -100,11 +101,13 @@ namespace Encore.DAL.SQLServer.Tests
             company.Offices.Add(office);
             RIAdminDataAccess admin = new RIAdminDataAccess { Username = "ri" };
             admin.GetUniqueSoldToShipTo(company, "R", "R");
+            UserPersonProfile nurse = new UserPersonProfile("rnurse", new Person("Ann", "Lee")) { Password = "Secret1" };
+            nurse.WhoAmI.Add(EncorePersonRole.Factory(EncoreRoleType.Clinician, nurse.WhoAmI));
             int companyID;
             FrameworkEventPublisher.Subscribe(Record);
             try
             {
-                admin.CreateReferralAccount(company, new List<UserPersonProfile>(), "radmin", "Pw1", 1033, out companyID);
+                admin.CreateReferralAccount(company, new List<UserPersonProfile> { nurse }, "radmin", "Pw1", 1033, out companyID);
             }
             finally
             {
@@ -118,6 +121,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal("Referral Office", read.WhoAmI.PersonsOffice.Name);
             Assert.Equal(companyID, read.WhoAmI.PersonsOffice.ParentCompany.Id);
             Assert.Equal("admin", read.WhoAmI.LastName);
+            Assert.Equal(new[] { EncoreRoleType.Clinician }, new UserDataAccess().GetUserRoles("rnurse").ToArray());
             Assert.Equal("555-0111", StandIn.Sql("SELECT WorkPhone FROM ContactInformation c JOIN Office o ON o.ContactInformationID = c.ContactInformationID WHERE o.CompanyID = @p0", companyID));
             Assert.Single(_events);
         }
