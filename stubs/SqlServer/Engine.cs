@@ -22,6 +22,8 @@ namespace SqlServerStandIn
         readonly Dictionary<string, List<(string Name, string Type)>> tableTypes = new Dictionary<string, List<(string, string)>>(StringComparer.OrdinalIgnoreCase);
         // "table.column" of IDENTITY columns made INTEGER PRIMARY KEY -> declared SQL Server type
         readonly Dictionary<string, string> identityTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        // view columns declared as CAST(expr AS numeric type) AS name: SQLite keeps no type for them, so results get it by name
+        readonly Dictionary<string, string> viewCastTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         // "table(col1,col2)" -> name of a CREATE UNIQUE INDEX
         readonly Dictionary<string, string> uniqueIndexes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         Session txOwner;
@@ -42,7 +44,7 @@ namespace SqlServerStandIn
             {
                 Rewrites.RegisterFunctions();
                 db?.Dispose();
-                tableTypes.Clear(); identityTypes.Clear(); uniqueIndexes.Clear();
+                tableTypes.Clear(); identityTypes.Clear(); uniqueIndexes.Clear(); viewCastTypes.Clear();
                 if (txOwner != null) txOwner.TxDescriptor = 0;
                 txOwner = null;
                 System.Threading.Monitor.PulseAll(gate);
@@ -93,6 +95,9 @@ namespace SqlServerStandIn
                     else if (schema != null)
                         stmt = Regex.Replace(stmt, @"^(\s*CREATE\s+(?:TEMP\w*\s+)?(?:VIEW|TRIGGER)\s+(?:IF\s+NOT\s+EXISTS\s+)?)([\w\[\]""]+)(?=\s)", m => m.Groups[1].Value + Qualify(m.Groups[2].Value, schema), RX);
                 }
+                if (Regex.IsMatch(stmt, @"^\s*CREATE\s+VIEW\b", RX))
+                    foreach (Match c in Regex.Matches(stmt, @"\bCAST\s*\((?:[^()]|\((?<d>)|\)(?<-d>))*?(?(d)(?!))\s+AS\s+(\w+)\s*\)\s+AS\s+\[?(\w+)\]?", RX))
+                        if (!Regex.IsMatch(c.Groups[1].Value, @"CHAR|TEXT", RX)) viewCastTypes[c.Groups[2].Value] = c.Groups[1].Value;
                 try { Exec(stmt); }
                 catch (Exception e) { throw new InvalidDataException(path + ": " + e.Message + "\n" + stmt, e); }
             }
@@ -541,6 +546,8 @@ namespace SqlServerStandIn
                     int n = r.FieldCount;
                     var names = new string[n]; var decl = new string[n];
                     for (int i = 0; i < n; i++) { names[i] = r.GetName(i); decl[i] = r.GetDataTypeName(i); }
+                    for (int i = 0; i < n; i++)
+                        if (string.IsNullOrEmpty(decl[i]) && viewCastTypes.TryGetValue(names[i], out var cast)) decl[i] = cast;
                     if (decl.Any(d => string.Equals(d, "INTEGER", StringComparison.OrdinalIgnoreCase)) && identityTypes.Count > 0)
                     {
                         var schema = r.GetSchemaTable();

@@ -47,7 +47,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void InternalSearchFiltersSortsAndPages()
         {
             int results;
-            var columns = new List<string> { "PatientFirstName", "PatientLastName", "City", "FacilityPatientID" };
+            var columns = new List<string> { "PatientFirstName", "PatientLastName", "City", "FacilityPatientID", "HasModem" };
 
             List<PatientSearchResults> page = _access.SearchInternalPatients(PatientSearchType.SearchAll, Nurse(PatientAccessFilter.Open, OfficeTypes.DMEOFFICE), 1, 2,
                 View("PatientLastName DESC", "City == \"Erie\""), 1, true, out results, columns);
@@ -56,6 +56,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { "Brown", "Adams" }, page.Select(p => p.PatientLastName));
             Assert.Equal("Erie", page[0].City);
             Assert.Equal("P-20", page[0].FacilityPatientID);
+            Assert.False(page[0].HasModem);
             Assert.Equal(Seed.PatientID, page[0].PatientID);
             Assert.Equal(Seed.PatientGuid.ToString(), page[0].PatientGUID, StringComparer.OrdinalIgnoreCase);
         }

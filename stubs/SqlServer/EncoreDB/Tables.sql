@@ -558,7 +558,7 @@ CREATE TABLE ReminderTemplate (ReminderTemplateID INT IDENTITY(1,1) PRIMARY KEY,
 CREATE VIEW vPatientRow AS
 SELECT p.PatientID, p.CompanyID, pe.PersonGUID, pe.FirstName, pe.MiddleName, pe.LastName, pe.Title AS PatientTitle, pe.Suffix, pe.Registered,
     pe.BirthDate, pe.GenderID, pe.MaritalStatusID, pe.OfficeID, o.OfficeName, c.CompanyName, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode,
-    ci.Country, ci.Email, ci.HomePhone, ci.WorkPhone, ci.AlternatePhone, ci.Fax, p.PatientUUID, p.Photo, p.Photo IS NOT NULL AS HasPhoto,
+    ci.Country, ci.Email, ci.HomePhone, ci.WorkPhone, ci.AlternatePhone, ci.Fax, p.PatientUUID, p.Photo, CAST(p.Photo IS NOT NULL AS BIT) AS HasPhoto,
     p.DateCreated, p.SetupDate, p.Active, p.ClinicianID, p.SleepDrID, p.PcpID, p.SleepLabID, p.BestTimeToContact, p.GovernmentID,
     p.PatientPreferredContactMethodID, p.StartOfDayHour, p.LowSaturationThreshold, p.PCMLink, p.NoAutomatedCalls, p.Comments,
     p.FirstNamePronunciation, p.LastNamePronunciation, p.PrimaryInsuranceProviderID AS InsuranceProviderID1, ip1.Name AS InsuranceProviderName,
@@ -591,7 +591,7 @@ SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstNa
     NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
     ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
     d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
-    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, pm.PatientID IS NOT NULL AS HasModem, p.Photo IS NOT NULL AS HasPhoto,
+    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, CAST(pm.PatientID IS NOT NULL AS BIT) AS HasModem, CAST(p.Photo IS NOT NULL AS BIT) AS HasPhoto,
     NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
     NULL AS CMSComplianceDate, NULL AS CMSCompliance
 FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
@@ -609,7 +609,7 @@ SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstNa
     NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
     ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
     d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
-    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, pm.PatientID IS NOT NULL AS HasModem, p.Photo IS NOT NULL AS HasPhoto,
+    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, CAST(pm.PatientID IS NOT NULL AS BIT) AS HasModem, CAST(p.Photo IS NOT NULL AS BIT) AS HasPhoto,
     NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
     NULL AS CMSComplianceDate, NULL AS CMSCompliance
 FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
