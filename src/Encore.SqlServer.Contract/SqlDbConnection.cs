@@ -9,7 +9,8 @@ namespace Encore.SqlServer.Contract
     /// ISqlDbConnection over System.Data.SqlClient. Outside a transaction each command opens its own
     /// connection (readers keep theirs until closed or Disconnect). A transaction belongs to the thread
     /// and the database: every command run on that thread against that database while it is open joins
-    /// it on its connection, from whichever data-access object it comes.
+    /// it on its connection, from whichever data-access object it comes, unless a reader still holds that
+    /// connection; then the command runs on a connection of its own.
     /// </summary>
     public class SqlDbConnection : ISqlDbConnection
     {
@@ -69,6 +70,10 @@ namespace Encore.SqlServer.Contract
             {
                 IDataReader reader = sqlCommand.ExecuteReader(sqlCommand.Transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
                 _openReaders.Add(reader);
+                if (sqlCommand.Transaction != null)
+                {
+                    Current.Readers.Add(reader);
+                }
                 return reader;
             }
             catch
@@ -194,7 +199,7 @@ namespace Encore.SqlServer.Contract
         {
             SqlCommand sqlCommand = ((SqlCommandWrapper)command).Command;
             OpenTransaction open = Current;
-            if (open != null)
+            if (open != null && !open.Readers.Exists(reader => !reader.IsClosed))
             {
                 sqlCommand.Connection = open.Connection;
                 sqlCommand.Transaction = open.Transaction;
@@ -224,6 +229,8 @@ namespace Encore.SqlServer.Contract
             public SqlTransaction Transaction;
 
             public int Depth;
+
+            public readonly List<IDataReader> Readers = new List<IDataReader>();
         }
     }
 }

@@ -117,6 +117,19 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void DownloadInTheListingCarriesItsComplianceStateFromTheTherapyData()
+        {
+            StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, PatientID, InteractionTypeID, InteractionTime) VALUES (5, @p0, 20, @p1, @p2)",
+                Guid.NewGuid(), (int)InteractionTypes.PatientDataDownload, new DateTime(2026, 4, 1));
+            StandIn.Sql("INSERT INTO Download (InteractionID, ComplianceCompleted, FirstSessionTime) VALUES (5, 1, @p0)", new DateTime(2026, 3, 1));
+
+            TherapyDownloadData download = _access.GetInteractionReportsByPatient(Seed.PatientID).OfType<TherapyDownloadData>().Single();
+
+            Assert.True(download.ComplianceDataComplete);
+            Assert.Equal(new DateTime(2026, 3, 1), download.FirstSessionTime);
+        }
+
+        [Fact]
         public void InteractionOfUnknownTypeFailsTheListing()
         {
             StandIn.Sql("INSERT INTO Interaction (InteractionGUID, PatientID, InteractionTypeID) VALUES (@p0, 20, 99)", Guid.NewGuid());
