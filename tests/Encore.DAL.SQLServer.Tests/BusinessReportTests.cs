@@ -129,8 +129,8 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void UserReportAndClinicianList()
         {
-            StandIn.Sql("INSERT INTO Role VALUES (2, 'Clinician')");
-            StandIn.Sql("INSERT INTO PersonRole VALUES (10, 2)");
+            StandIn.Sql("INSERT INTO Role VALUES (1, 'Clinician')");
+            StandIn.Sql("INSERT INTO PersonRole VALUES (10, 1)");
             StandIn.Sql("INSERT INTO UserPatients VALUES (10, 20), (10, 21)");
             StandIn.Sql("INSERT INTO LoginHistory (UserID, Username, LoginDate) VALUES (10, 'nurse', @p0)", Today.AddHours(8));
 

@@ -31,7 +31,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME')", Guid.NewGuid());
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, Address1, City, HomePhone, Email) VALUES (1, 1, '1 Main St', 'Ottawa', '555-0120', 'pat@acme.test'), (2, 1, NULL, 'Hull', '555-0121', NULL), (3, 1, '9 Lab Rd', 'Ottawa', NULL, NULL)");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, TimeZoneID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 1, 3, 1, 4, @p0, 'Main Office', '2025-01-01', 'OFF-1'), (2, 1, 3, 2, 4, @p1, 'Sleep Lab', '2025-01-01', 'LAB-2')", Guid.NewGuid(), Guid.NewGuid());
-            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Administrator'), (2, 'Clinician'), (3, 'Physician'), (4, 'ClinicalAssistant'), (5, 'OfficeAdministrator')");
+            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (2, 'Administrator'), (3, 'Physician'), (5, 'OfficeAdministrator'), (6, 'CompanyAdministrator'), (8, 'ClinicalAssistant')");
             StandIn.Sql("INSERT INTO Gender (GenderID, Description) VALUES (0, 'None'), (1, 'Male'), (2, 'Female')");
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, Title) VALUES (10, @p0, 1, 1, 'Nina', 'Nurse', 'RN')", ClinicianGuid);
             StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID, ExternalID) VALUES (10, 'nurse', 1, 'U-10')");
@@ -542,7 +542,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(ClinicianGuid, mapping.ClinicianGUID);
             Assert.Equal("U-10", mapping.ExternalID);
             Assert.Equal("nurse", all.UserName);
-            Assert.Equal(new[] { 1, 5 }, all.UserRoles.Select(r => (int)r));
+            Assert.Equal(new[] { EncoreRoleType.Clinician, EncoreRoleType.OfficeAdministrator }, all.UserRoles.ToArray());
             Assert.Equal("U-10", all.ExternalID);
             Assert.Equal("", listed.ExternalID);
             Assert.Equal(2, listed.UserRoles.Count);
@@ -562,7 +562,7 @@ namespace Encore.DAL.SQLServer.Tests
 
             Assert.Equal("Assist", mapping.LastName);
             Assert.Equal("assist", all.UserName);
-            Assert.Single(all.UserRoles);
+            Assert.Equal(EncoreRoleType.ClinicalAssistant, all.UserRoles.Single());
             Assert.Equal("Cal", listed.FirstName);
         }
 
@@ -581,7 +581,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal("U-14", mappings.Single().ExternalID);
             Assert.Equal("clerk", all.Single().UserName);
             Assert.Equal("nurse", listed.Single().UserName);
-            Assert.Equal(new[] { 1, 5 }, listed.Single().UserRoles.Select(r => (int)r));
+            Assert.Equal(new[] { EncoreRoleType.Clinician, EncoreRoleType.OfficeAdministrator }, listed.Single().UserRoles.ToArray());
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, Title) VALUES (10, NEWID(), 7, 1, 'Pat', 'One', NULL), (11, NEWID(), 7, 2, 'Pat', 'Two', NULL), (20, NEWID(), 7, 1, 'Cli', 'Nician', 'RT'), (21, NEWID(), 7, 2, 'Assi', 'Stant', NULL), (30, NEWID(), 7, NULL, 'Doc', 'Tor', 'MD')");
             StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, PatientUUID) VALUES (10, 7, 'P-10'), (11, 7, 'P-11')");
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName, ExternalID) VALUES (20, 7, 'clin', 'X-CLIN'), (21, 7, 'assist', NULL)");
-            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (20, 2), (21, 4)");
+            StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (20, 1), (21, 8)");
             StandIn.Sql("INSERT INTO Physician (PhysicianID, CompanyID, ExternalID) VALUES (30, 7, 'X-DOC')");
             StandIn.Sql("INSERT INTO Equipment (EquipmentGUID, CompanyID, EquipmentTypeID, Description, ExternalID) VALUES (NEWID(), 7, 4, 'Mask', 'X-EQ')");
             StandIn.Sql("INSERT INTO InsuranceProvider (InsuranceProviderGUID, CompanyID, Name, PlanName) VALUES (NEWID(), 7, 'Care Ins', 'Gold')");

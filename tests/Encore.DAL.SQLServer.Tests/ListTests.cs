@@ -39,8 +39,8 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO ContactReason (CompanyID, Description) VALUES (1, 'Follow-up')");
             StandIn.Sql("INSERT INTO Gender VALUES (1, 'Female'), (2, 'Male')");
             StandIn.Sql("INSERT INTO MaritalStatus VALUES (1, 'Single')");
-            StandIn.Sql("INSERT INTO Role VALUES (2, 'Clinician')");
-            StandIn.Sql("INSERT INTO PersonRole VALUES (10, 2)");
+            StandIn.Sql("INSERT INTO Role VALUES (1, 'Clinician')");
+            StandIn.Sql("INSERT INTO PersonRole VALUES (10, 1)");
             StandIn.Sql("INSERT INTO UserPatients VALUES (10, 20)");
             ListDataAccess lists = Lists();
 
@@ -60,7 +60,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             Seed.People();
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, FirstName, LastName) VALUES (11, @p0, 1, NULL, 'Solo')", Guid.NewGuid());
-            StandIn.Sql("INSERT INTO PersonRole VALUES (11, 2)");
+            StandIn.Sql("INSERT INTO PersonRole VALUES (11, 1)");
 
             Assert.Equal("Solo", Lists().GetClinicians().Single().DataValue);
         }

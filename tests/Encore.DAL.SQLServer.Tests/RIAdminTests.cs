@@ -19,7 +19,7 @@ namespace Encore.DAL.SQLServer.Tests
 
         public RIAdminTests()
         {
-            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (2, 'Clinician'), (6, 'CompanyAdministrator')");
+            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (6, 'CompanyAdministrator')");
         }
 
         private void Record(object frameworkEvent)

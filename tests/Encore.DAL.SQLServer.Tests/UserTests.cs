@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Encore.DAL.SQLServer.EDIBulkExport;
 using Encore.DataContainers;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Security;
@@ -27,7 +28,7 @@ namespace Encore.DAL.SQLServer.Tests
         /// </summary>
         internal static void Seed()
         {
-            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Administrator'), (2, 'Clinician'), (3, 'Physician'), (4, 'ClinicalAssistant'), (5, 'OfficeAdministrator'), (6, 'CompanyAdministrator')");
+            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (2, 'Administrator'), (3, 'Physician'), (5, 'OfficeAdministrator'), (6, 'CompanyAdministrator'), (8, 'ClinicalAssistant')");
             CompanyId = Convert.ToInt32(StandIn.Sql("INSERT INTO Company (CompanyGUID, CompanyName, CompanyTypeID, ShipToCompanyID, CountryID) VALUES (NEWID(), 'Acme Care', 1, 'SHIP1', 2); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
             OfficeId = AddOffice("Main Office", 2, "Canada");
             OtherOfficeId = AddOffice("North Office", 2, "Canada");
@@ -284,6 +285,18 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { "A", "B" }, Users().GetPatientGroupsByCompany(CompanyId).Select(g => g.Name));
             Assert.False(Users().GetPatientGroupsByCompany(CompanyId)[1].IsActive);
             Assert.Equal(new[] { b, a }, Users().GetPatientGroupsAssignedToUser(CompanyId, id).Select(g => g.ID));
+        }
+
+        [Fact]
+        public void CreatedClinicianIsInTheEDIExportsClinicianLists()
+        {
+            UserPersonProfile nurse = NewProfile("nurse", EncoreRoleType.Clinician);
+            StandIn.Sql("INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy) VALUES (NEWID(), @p0, 20, 1, GETDATE(), GETDATE(), @p1)",
+                CompanyId, nurse.WhoAmI.Id);
+            EDIExportDataAccess export = new EDIExportDataAccess { Username = "admin", CompanyID = CompanyId };
+
+            Assert.Equal("nurse", export.GetClinicianMappingList(new List<int> { 20 }, CompanyId, 2, 4).Single().LastName);
+            Assert.Equal("nurse", export.GetClinicianForCompany(CompanyId));
         }
 
         [Fact]

@@ -4,6 +4,6 @@ WITH RECURSIVE g(rest, guid) AS (SELECT @XMLData, NULL UNION ALL
     FROM g WHERE instr(rest, '<Office>') > 0)
 SELECT p.PersonGUID, p.FirstName, p.LastName, p.MiddleName, p.Title, o.OfficeGUID AS OfficeGuid, u.Deleted, u.ExternalID
 FROM Users u JOIN Person p ON p.PersonID = u.UserID LEFT JOIN Office o ON o.OfficeID = p.OfficeID
-WHERE u.CompanyID = @CompanyId AND EXISTS (SELECT 1 FROM PersonRole r WHERE r.PersonID = p.PersonID AND r.RoleID = 2)
+WHERE u.CompanyID = @CompanyId AND EXISTS (SELECT 1 FROM PersonRole r WHERE r.PersonID = p.PersonID AND r.RoleID = 1)
     AND LOWER(o.OfficeGUID) IN (SELECT LOWER(TRIM(guid)) FROM g WHERE guid IS NOT NULL)
 ORDER BY p.LastName, p.FirstName;

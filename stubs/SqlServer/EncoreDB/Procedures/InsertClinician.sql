@@ -7,4 +7,4 @@ INSERT INTO Person (PersonGUID, CompanyID, ContactInformationID, FirstName, Last
 VALUES (CASE WHEN @PersonGUID IS NULL OR @PersonGUID = '00000000-0000-0000-0000-000000000000' THEN NEWID() ELSE @PersonGUID END, @CompanyID, last_insert_rowid(),
     @FirstName, @LastName, @Title, strftime('%Y-%m-%d %H:%M:%f','now','localtime'), COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f','now','localtime')), 0);
 SELECT last_insert_rowid() AS "@ClinicianID";
-INSERT INTO PersonRole (PersonID, RoleID) VALUES (@ClinicianID, 2);
+INSERT INTO PersonRole (PersonID, RoleID) VALUES (@ClinicianID, 1);
