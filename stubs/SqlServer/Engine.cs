@@ -203,6 +203,15 @@ namespace SqlServerStandIn
         string CatalogFolder(Session s) =>
             s.Catalog.Equals("EncoreWarehouse", StringComparison.OrdinalIgnoreCase) ? "EncoreWarehouse" : "EncoreDB";
 
+        /// <summary>The procedure's file in the session's catalog (the name in any case); error 2812 when there is none.</summary>
+        string ProcedureFile(Session s, string name)
+        {
+            var dir = Path.Combine(root, CatalogFolder(s), "Procedures");
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase)) : null;
+            if (file == null) throw new SqlServerError(2812, "Could not find stored procedure '" + name + "'.");
+            return file;
+        }
+
         public void RunBatch(Session s, string text, TdsWriter w)
         {
             var ctx = new Ctx { S = s, W = w };
@@ -229,10 +238,7 @@ namespace SqlServerStandIn
             if (bare.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) { Run(ctx, () => { }, ps); return; }
             Run(ctx, () =>
             {
-                var dir = Path.Combine(root, CatalogFolder(s), "Procedures");
-                var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(bare, StringComparison.OrdinalIgnoreCase)) : null;
-                if (file == null) throw new SqlServerError(2812, "Could not find stored procedure '" + bare + "'.");
-                string procText = File.ReadAllText(file);
+                string procText = File.ReadAllText(ProcedureFile(s, bare));
                 CreateTvps(ctx, ps, procText);
                 ExecAll(ctx, Rewrites.SplitStatements(Rewrites.StripComments(procText)), false);
             }, ps);
@@ -429,10 +435,8 @@ namespace SqlServerStandIn
             if (!m.Success) return st;
             var args = Rewrites.SplitTopLevel(m.Groups[3].Value, ',').Select(a => a.Trim()).ToList();
             if (args.All(a => Regex.IsMatch(a, @"^@\w+\s*=", RX))) return st;
-            var dir = Path.Combine(root, CatalogFolder(ctx.S), "Procedures");
-            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(LastPart(m.Groups[2].Value), StringComparison.OrdinalIgnoreCase)) : null;
-            var decl = file == null ? null : Regex.Match(File.ReadAllText(file), @"^--\s*Parameters:\s*(.*)$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
-            if (decl == null || !decl.Success) return st;
+            var decl = Regex.Match(File.ReadAllText(ProcedureFile(ctx.S, LastPart(m.Groups[2].Value))), @"^--\s*Parameters:\s*(.*)$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+            if (!decl.Success) return st;
             var names = Regex.Matches(decl.Groups[1].Value, @"@\w+").Cast<Match>().Select(x => x.Value).ToList();
             for (int k = 0; k < args.Count && k < names.Count; k++)
                 if (!Regex.IsMatch(args[k], @"^@\w+\s*=", RX)) args[k] = names[k] + " = " + args[k];
@@ -448,10 +452,7 @@ namespace SqlServerStandIn
         {
             var m = Regex.Match(st, @"^EXEC(?:UTE)?\s+(?:(@\w+)\s*=\s*)?((?:\[?\w+\]?\.)*\[?\w+\]?)\s*(.*)$", RX | RegexOptions.Singleline);
             if (!m.Success || m.Groups[2].Value.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) return false;
-            string bare = LastPart(m.Groups[2].Value);
-            var dir = Path.Combine(root, CatalogFolder(ctx.S), "Procedures");
-            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.sql").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(bare, StringComparison.OrdinalIgnoreCase)) : null;
-            if (file == null) throw new SqlServerError(2812, "Could not find stored procedure '" + bare + "'.");
+            string file = ProcedureFile(ctx.S, LastPart(m.Groups[2].Value));
             var inner = new Ctx { S = ctx.S, W = ctx.W, InProc = true, NoCount = ctx.NoCount };
             var outputs = new List<KeyValuePair<string, string>>();
             foreach (var arg in Rewrites.SplitTopLevel(m.Groups[3].Value, ',').Select(a => a.Trim()).Where(a => a.Length > 0))
