@@ -353,6 +353,7 @@ namespace SqlServerStandIn
                 }
                 if (tsql && Regex.IsMatch(st, @"^(BEGIN|END)$", RX)) continue;
                 if ((m = Regex.Match(st, @"^SET\s+NOCOUNT\s+(ON|OFF)\b", RX)).Success) { ctx.NoCount = m.Groups[1].Value.ToUpperInvariant() == "ON"; continue; }
+                if (!tsql && ExecProcedure(ctx, st)) continue;     // a procedure file may run another one: EXEC Proc @P = @P, ...
                 if (tsql)
                 {
                     if ((m = Regex.Match(st, @"^SET\s+(@\w+)\s*([-+*/]?)=\s*(.+)$", RX)).Success)

@@ -1,13 +1,3 @@
--- Stand-in for the stored procedure GetRemindersByPatientFromCache (SQLite SQL; conventions in ../../README.md).
-SELECT (COUNT(*) + @ResultsPerPage - 1) / @ResultsPerPage AS "@PageCount" FROM Reminder r
-WHERE r.PatientID = @PatientID AND r.Deleted = 0 AND CASE @Show WHEN 'Completed' THEN r.Completed = 1 WHEN 'All' THEN 1 ELSE r.Completed = 0 END;
-SELECT r.ReminderID, r.ReminderGUID, r.ReminderText, r.DueDate, r.Completed, r.CompletedDate, r.LastUpdateTime, r.CreationDate, r.Deleted,
-    v.PatientID, v.PersonGUID, v.FirstName, v.MiddleName, v.LastName, v.PatientUUID, v.HomePhone, v.SDRFirstName AS SdrFirstName,
-    v.SDRLastName AS SdrLastName, v.SDRTitle AS SdrTitle, v.ClinFirstName, v.ClinLastName, v.ClinTitle, v.SleepLabName,
-    COALESCE((SELECT a.AccessLevelID FROM PatientAccessLevel a WHERE a.UserID = (SELECT UserID FROM Users WHERE UserName = @Username) AND a.PatientID = v.PatientID),
-        CASE WHEN v.CompanyID = (SELECT CompanyID FROM Users WHERE UserName = @Username) THEN 2 ELSE 0 END) AS "AccessLevelID::int"
-FROM Reminder r JOIN vPatientRow v ON v.PatientID = r.PatientID WHERE r.PatientID = @PatientID AND r.Deleted = 0 AND CASE @Show WHEN 'Completed' THEN r.Completed = 1 WHEN 'All' THEN 1 ELSE r.Completed = 0 END
-ORDER BY CASE WHEN @SortOrder LIKE 'desc%' THEN NULL ELSE CASE @OrderBy WHEN 'Patient' THEN v.LastName || ', ' || v.FirstName WHEN 'Created' THEN r.CreationDate WHEN 'Text' THEN r.ReminderText
-        ELSE r.DueDate END END, CASE WHEN @SortOrder LIKE 'desc%' THEN CASE @OrderBy WHEN 'Patient' THEN v.LastName || ', ' || v.FirstName WHEN 'Created' THEN r.CreationDate WHEN 'Text' THEN r.ReminderText
-        ELSE r.DueDate END END DESC, r.ReminderID
-LIMIT @ResultsPerPage OFFSET (@Page - 1) * @ResultsPerPage;
+-- Stand-in for the stored procedure GetRemindersByPatientFromCache (SQLite SQL; conventions in ../../README.md): the cache holds the same data.
+EXEC GetRemindersByPatient @Username = @Username, @PatientID = @PatientID, @Show = @Show, @Page = @Page, @ResultsPerPage = @ResultsPerPage,
+    @OrderBy = @OrderBy, @SortOrder = @SortOrder, @PageCount = @PageCount OUTPUT;
