@@ -601,24 +601,7 @@ FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.C
     LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
         AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
     LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
-CREATE VIEW vPatientDetailExternal AS
-SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstName, pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName,
-    p.SetupDate, p.Active, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, ci.HomePhone, ci.AlternatePhone, ci.WorkPhone,
-    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, NULL AS HumidifierID,
-    p.PatientUUID AS PatientReference, p.SleepLabID, p.SleepDrID AS SleepDrId, p.ClinicianID, p.SecondaryInsuranceProviderID AS InsuranceProviderID2,
-    NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
-    ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
-    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
-    bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, CAST(pm.PatientID IS NOT NULL AS BIT) AS HasModem, CAST(p.Photo IS NOT NULL AS BIT) AS HasPhoto,
-    NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
-    NULL AS CMSComplianceDate, NULL AS CMSCompliance
-FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
-    LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
-    LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
-    LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 JOIN Interaction i2 ON i2.InteractionID = d2.InteractionID WHERE i2.PatientID = p.PatientID)
-    LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
-        AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
-    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
+CREATE VIEW vPatientDetailExternal AS SELECT * FROM vPatientDetailInternal;
 CREATE VIEW vInternalOfficePatients AS
 SELECT p.CompanyID, pe.OfficeID, p.PatientID FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID WHERE pe.OfficeID IS NOT NULL;
 CREATE VIEW vInternalUserPatients AS
