@@ -129,14 +129,7 @@ namespace Encore.Utilities
         /// </summary>
         public static DataTable GetTableFromIDS(this IList<int> ids, string tableName, string columnName)
         {
-            DataTable table = new DataTable(tableName);
-            table.Columns.Add(columnName, typeof(int));
-            foreach (int id in ids)
-            {
-                table.Rows.Add(id);
-            }
-
-            return table;
+            return GetTable(ids, tableName, columnName);
         }
 
         /// <summary>
@@ -144,9 +137,14 @@ namespace Encore.Utilities
         /// </summary>
         public static DataTable GetTableFromStringsIDS(IList<string> ids, string tableName, string columnName)
         {
+            return GetTable(ids, tableName, columnName);
+        }
+
+        private static DataTable GetTable<T>(IList<T> ids, string tableName, string columnName)
+        {
             DataTable table = new DataTable(tableName);
-            table.Columns.Add(columnName, typeof(string));
-            foreach (string id in ids)
+            table.Columns.Add(columnName, typeof(T));
+            foreach (T id in ids)
             {
                 table.Rows.Add(id);
             }
@@ -166,20 +164,6 @@ namespace Encore.Utilities
             }
 
             return int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
-        }
-
-        /// <summary>
-        /// &lt;Root&gt;&lt;elementName&gt;guid&lt;/elementName&gt;...&lt;/Root&gt;, for an Xml parameter.
-        /// </summary>
-        public static void GetXMLString(string elementName, List<Guid> ids, ref string xml)
-        {
-            StringBuilder builder = new StringBuilder("<Root>");
-            foreach (Guid id in ids)
-            {
-                builder.Append('<').Append(elementName).Append('>').Append(id.ToString()).Append("</").Append(elementName).Append('>');
-            }
-
-            xml = builder.Append("</Root>").ToString();
         }
 
         private static bool IsNull(object value)
@@ -268,15 +252,15 @@ namespace Encore.Utilities
         }
 
         /// <summary>
-        /// Writes the ids as an XML document, one element named elementName per id:
-        /// &lt;Root&gt;&lt;EDIEntityJobID&gt;1&lt;/EDIEntityJobID&gt;...&lt;/Root&gt;.
+        /// Writes the ids (numbers or guids) as an XML document for an Xml parameter, one element named
+        /// elementName per id: &lt;Root&gt;&lt;EDIEntityJobID&gt;1&lt;/EDIEntityJobID&gt;...&lt;/Root&gt;.
         /// </summary>
-        public static void GetXMLString(string elementName, List<int> ids, ref string xml)
+        public static void GetXMLString<T>(string elementName, List<T> ids, ref string xml)
         {
             StringBuilder builder = new StringBuilder("<Root>");
-            foreach (int id in ids)
+            foreach (T id in ids)
             {
-                builder.Append('<').Append(elementName).Append('>').Append(id.ToString(CultureInfo.InvariantCulture)).Append("</").Append(elementName).Append('>');
+                builder.Append('<').Append(elementName).Append('>').Append(Convert.ToString(id, CultureInfo.InvariantCulture)).Append("</").Append(elementName).Append('>');
             }
 
             xml = builder.Append("</Root>").ToString();
