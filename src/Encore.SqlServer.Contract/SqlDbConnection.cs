@@ -39,28 +39,12 @@ namespace Encore.SqlServer.Contract
 
         public int ExecuteNonQuery(ISqlCommandWrapper command)
         {
-            SqlCommand sqlCommand = Prepare(command);
-            try
-            {
-                return sqlCommand.ExecuteNonQuery();
-            }
-            finally
-            {
-                Release(sqlCommand);
-            }
+            return Execute(command, sqlCommand => sqlCommand.ExecuteNonQuery());
         }
 
         public object ExecuteScalar(ISqlCommandWrapper command)
         {
-            SqlCommand sqlCommand = Prepare(command);
-            try
-            {
-                return sqlCommand.ExecuteScalar();
-            }
-            finally
-            {
-                Release(sqlCommand);
-            }
+            return Execute(command, sqlCommand => sqlCommand.ExecuteScalar());
         }
 
         public IDataReader GetDataReader(ISqlCommandWrapper command)
@@ -179,15 +163,26 @@ namespace Encore.SqlServer.Contract
             _transactionDepth = 0;
         }
 
-        private void Fill(ISqlCommandWrapper command, System.Action<SqlDataAdapter> fill)
+        private int Fill(ISqlCommandWrapper command, Func<SqlDataAdapter, int> fill)
+        {
+            return Execute(command, sqlCommand =>
+            {
+                using (SqlDataAdapter adapter = new SqlDataAdapter(sqlCommand))
+                {
+                    return fill(adapter);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs the command on its connection (the thread's transaction's, or one of its own that is closed after).
+        /// </summary>
+        private T Execute<T>(ISqlCommandWrapper command, Func<SqlCommand, T> run)
         {
             SqlCommand sqlCommand = Prepare(command);
             try
             {
-                using (SqlDataAdapter adapter = new SqlDataAdapter(sqlCommand))
-                {
-                    fill(adapter);
-                }
+                return run(sqlCommand);
             }
             finally
             {
