@@ -855,8 +855,6 @@ namespace Encore.DAL.SQLServer.Prescription
                             {
                                 settingDataType = "BOOL";
                                 // A bool is sent as "BOOL" with the value 0 or 1 in the int field.
-                                // AddDataToSettingTable has no "BOOL" case, so that row's value
-                                // columns stay DBNull.
                                 settingValueInt = (bool)setting.CurrentValue ? 1 : 0;
                             }
                             else if (setting.ValueType == typeof(decimal))
@@ -958,8 +956,8 @@ namespace Encore.DAL.SQLServer.Prescription
         }
 
         /// <summary>
-        /// Only INT, STRING and FLOAT fill a value column. Any other type, including BOOL, leaves
-        /// every value column DBNull and keeps only the type name.
+        /// Only INT, BOOL, STRING and FLOAT fill a value column. Any other type leaves every value
+        /// column DBNull and keeps only the type name.
         /// </summary>
         private void AddDataToSettingTable(string unitMode, string modeAttribute, short rank, string settingCode, int? settingValueInt, string settingValueString, decimal? settingValueDecimal, string settingDataType, DataTable settingTable)
         {
@@ -977,6 +975,7 @@ namespace Encore.DAL.SQLServer.Prescription
             switch (settingDataType)
             {
                 case "INT":
+                case "BOOL":
                     settingRow["SettingValueInt"] = settingValueInt;
                     break;
                 case "STRING":

@@ -75,7 +75,7 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void BoolSettingIsStoredWithoutItsValue()
+        public void BoolSettingIsStoredWithItsValue()
         {
             DeviceRxDataAccess rxData = new DeviceRxDataAccess();
             DeviceRxData rx = NewRx();
@@ -84,7 +84,7 @@ namespace Encore.DAL.SQLServer.Tests
             DeviceRxSetting humidifier = rxData.LoadByPrescriptionID(rx.ID).DeviceRxSettings[0]["Humidifier"];
 
             Assert.Equal(typeof(bool), humidifier.ValueType);
-            Assert.Equal(false, humidifier.CurrentValue);
+            Assert.Equal(true, humidifier.CurrentValue);
         }
 
         [Fact]
