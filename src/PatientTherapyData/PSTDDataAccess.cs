@@ -324,9 +324,8 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
             {
                 // The current interaction is added to the suspect downloads only when that list
                 // already has entries, and only once, so no duplicate ID is sent. This changes the
-                // caller's list. If SuspectDownloads is null while days or sessions are given,
-                // this line throws, and the catch below turns that into false.
-                if (interactionID != null && suspectData.SuspectDownloads.Count > 0)
+                // caller's list. A null list counts as empty.
+                if (interactionID != null && suspectData.SuspectDownloads?.Count > 0)
                 {
                     if (!suspectData.SuspectDownloads.Contains(interactionID.Value))
                         suspectData.SuspectDownloads.Add(interactionID.Value);
@@ -339,15 +338,15 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
 
                     // Each suspect set goes to the procedure as a table-valued parameter. The
                     // DataTable column names must match the SQL table type.
-                    var downloadTable = Utility.GetTableFromIDS(suspectData.SuspectDownloads, "udtGenIDs", "ID");
+                    var downloadTable = Utility.GetTableFromIDS(suspectData.SuspectDownloads ?? new List<int>(), "udtGenIDs", "ID");
                     command.AddInParameter("@SuspectDownloads", "dbo.GenIDs", downloadTable);
 
                     // Days and sessions that the PSTD already marks as suspect are left out, so
                     // only newly flagged items are sent.
-                    var daysTable = GetTable_udtGetDates(suspectData.SuspectDays, ((PatientSummarizedTherapyDataV4)pstd).SummarizedDays);
+                    var daysTable = GetTable_udtGetDates(suspectData.SuspectDays ?? new List<DateTime>(), ((PatientSummarizedTherapyDataV4)pstd).SummarizedDays);
                     command.AddInParameter("@SuspectDays", "dbo.udtGenDates", daysTable);
 
-                    var sessionTable = GetTable_udtSessionDates(suspectData.SuspectSessions, ((PatientSummarizedTherapyDataV4)pstd).SummarizedSessions);
+                    var sessionTable = GetTable_udtSessionDates(suspectData.SuspectSessions ?? new List<SessionInfo>(), ((PatientSummarizedTherapyDataV4)pstd).SummarizedSessions);
                     command.AddInParameter("@SuspectSessions", "dbo.udtSessionDates", sessionTable);
 
                     DBEncore.ExecuteNonQuery(command);

@@ -143,7 +143,7 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void NullSuspectListBesideOthersFailsWithoutWriting()
+        public void NullSuspectListBesideOthersCountsAsEmpty()
         {
             int download = TherapyDownloads.Save(TherapyDownloads.Download());
             PSTDDataAccess dal = new PSTDDataAccess();
@@ -152,8 +152,9 @@ namespace Encore.DAL.SQLServer.Tests
 
             bool updated = dal.UpdateSuspectData(download, Seed.PatientID, 1, new SuspectTherapyData { SuspectDownloads = new List<int> { download }, SuspectDays = new List<DateTime> { Day1 } }, pstd);
 
-            Assert.False(updated);
-            Assert.False((bool)StandIn.Sql("SELECT Suspect FROM Download WHERE InteractionID = @p0", download));
+            Assert.True(updated);
+            Assert.True((bool)StandIn.Sql("SELECT Suspect FROM Download WHERE InteractionID = @p0", download));
+            Assert.True((bool)StandIn.Sql("SELECT Suspect FROM TherapyDayAggregate WHERE DayStorageDate = @p0", Day1));
         }
 
         [Fact]
