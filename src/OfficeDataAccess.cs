@@ -2043,11 +2043,12 @@ namespace Encore.DAL.SQLServer
                         if (!string.IsNullOrEmpty(sortExpressions))
                             officeTbl = officeTbl.OrderBy(sortExpressions);
 
-                        // The where clause fixes both company and office id, so at most the rows
-                        // for this single office come back.
+                        // The where clause leaves out the given office itself and keeps the
+                        // company's other offices of the same type and registration flag.
                         var query = from office in officeTbl
                                     join ci in contactInformationTbl on office.ContactInformationID equals ci.ContactInformationID
-                                    where ci.CompanyID == companyId && office.OfficeID == officeID
+                                    where ci.CompanyID == companyId && office.CompanyID == companyId && office.OfficeID != officeID
+                                          && office.OfficeTypeID == (int)officeType && office.Registered == registered
                                     select new OfficeSearchResult
                                     {
                                         OfficeID = office.OfficeID,

@@ -198,7 +198,7 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void SameTypeSearchRunsThroughLinqToSqlWithGridSortAndFilter()
+        public void SameTypeSearchFindsTheOtherOfficesOfThatTypeWithGridSortAndFilter()
         {
             int alpha = AddOfficeWithUser("Alpha", city: "Boston");
             AddOfficeWithUser("Beta", city: "Boston");
@@ -211,13 +211,13 @@ namespace Encore.DAL.SQLServer.Tests
             List<OfficeSearchResult> ofSameType = new OfficeDataAccessEP { Username = "admin7", CompanyID = 7 }
                 .GetOfficeSearchResultsOfSameType(alpha, 7, true, OfficeTypes.Clinic, 0, 10, view, out others);
             int self;
-            List<OfficeSearchResult> itself = Offices().GetOfficeSearchResultsOfSameType(alpha, 7, true, OfficeTypes.Clinic, 0, 10, view, out self);
+            List<OfficeSearchResult> viaBase = Offices().GetOfficeSearchResultsOfSameType(alpha, 7, true, OfficeTypes.Clinic, 0, 10, view, out self);
 
             Assert.Equal(1, others);
             Assert.Equal("Beta", ofSameType.Single().OfficeName);
             Assert.Equal("Boston", ofSameType.Single().City);
             Assert.Equal(1, self);
-            Assert.Equal(alpha, itself.Single().OfficeID);
+            Assert.Equal("Beta", viaBase.Single().OfficeName);
             Assert.Null(Offices().GetOfficeSearchResultsOfSameType(0, 7, true, OfficeTypes.Clinic, 0, 10, view, out self));
         }
 
