@@ -523,6 +523,7 @@ namespace Encore.DAL.SQLServer
                         {
                             CustomQuestion question = new CustomQuestion();                            
 
+                            question.ID = Utility.GetSafeInt(dr["QuestionID"]);
                             question.Number = Utility.GetSafeInt(dr["QuestionOrderID"]);
                             question.Required = Utility.GetSafeBoolean(dr["IsRequired"]);
                             question.Text = Utility.GetSafeString(dr["QuestionText"]);
@@ -570,6 +571,7 @@ namespace Encore.DAL.SQLServer
                         foreach (DataRow dr in dt.Rows)
                         {
                             CustomQuestion question = new CustomQuestion();
+                            question.ID = Utility.GetSafeInt(dr["QuestionID"]);
                             question.Number = Utility.GetSafeInt(dr["QuestionOrderID"]);
                             question.Required = Utility.GetSafeBoolean(dr["IsRequired"]);
                             // Response is read as well, so the result has whatever response column

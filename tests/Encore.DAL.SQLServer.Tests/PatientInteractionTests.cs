@@ -141,14 +141,13 @@ namespace Encore.DAL.SQLServer.Tests
         public void CustomQuestionnaireResponsesAreSavedAndReadBack()
         {
             StandIn.Sql("INSERT INTO QuestionnaireTemplate (QuestionnaireTemplateID, CompanyID, TemplateName, TemplateVersion, IsActive, DateCreated) VALUES (7, 1, 'Intake', 2, 1, @p0)", DateTime.Now);
-            StandIn.Sql("INSERT INTO QuestionnaireQuestion (QuestionID, QuestionnaireTemplateID, QuestionOrderID, QuestionText, IsRequired, QuestionTypeID) VALUES (70, 7, 1, 'Snore?', 1, 1), (71, 7, 2, 'Naps?', 0, 1)");
+            StandIn.Sql("INSERT INTO QuestionnaireQuestion (QuestionID, QuestionnaireTemplateID, QuestionOrderID, QuestionText, IsRequired, QuestionTypeID) VALUES (70, 7, 1, 'Snore?', 1, 1), (71, 7, 2, 'Naps?', 0, 1), (72, 7, 3, 'Tired?', 0, 1)");
             string name;
             int version;
             List<CustomQuestion> questions = _access.GetQuestionnaireQuestionsAndTemplateInfo(7, out name, out version);
-            questions[0].ID = 70;
             questions[0].Response = "yes";
-            questions[1].ID = 71;
             questions[1].Response = "no";
+            questions[2].Response = "often";
 
             CustomQuestionnaireSaveStatus status = _access.SaveQuestionnaireResponses(7, Seed.PatientID, questions, new DateTime(2026, 3, 1));
             CustomQuestionnaireInteractionData listed = _access.GetCustomQuestionnaires(Seed.PatientID).Single();
@@ -161,7 +160,8 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(CustomQuestionnaireSaveStatus.Success, status);
             Assert.Equal("Intake", listed.QuestionnaireTitle);
             Assert.Equal(new DateTime(2026, 3, 1), listed.InteractionTime);
-            Assert.Equal(new[] { "yes", "no" }, answers.Select(a => a.Response));
+            Assert.Equal(new[] { "yes", "no", "often" }, answers.Select(a => a.Response));
+            Assert.Equal(new[] { 70, 71, 72 }, answers.Select(a => a.ID));
             Assert.Equal("Intake", info.QuestionnaireTitle);
             Assert.Equal("Nurse", info.InteractionCreatedByLastName);
         }

@@ -7,5 +7,6 @@ INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeI
 SELECT NEWID(), (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID), @PatientID, 26, COALESCE(@AnswerDate, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'),
     (SELECT UserID FROM Users WHERE UserName = @UserName)
 WHERE @ErrorFlag = 0;
+SELECT last_insert_rowid() AS "@InteractionID";
 INSERT INTO QuestionnaireAnswer (InteractionID, QuestionID, Answer)
-SELECT last_insert_rowid(), QuestionID, Response FROM "@tblResponses" WHERE @ErrorFlag = 0;
+SELECT @InteractionID, QuestionID, Response FROM "@tblResponses" WHERE @ErrorFlag = 0;
