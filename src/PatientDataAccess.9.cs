@@ -56,7 +56,7 @@ namespace Encore.DAL.SQLServer
 
 				using (EncoreDBDataContext _dataContext = new EncoreDBDataContext(DBCache.ConnectionString))
 				{
-					var activeParam = new { active = searchType != PatientSearchType.SearchAll };
+					var activeParam = new { active = searchType != PatientSearchType.Archived };
 
 					_dataContext.ObjectTrackingEnabled = false;
 					_dataContext.ExecuteCommand("SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED");

@@ -99,23 +99,28 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void ExternalSearchReadsThePatientsOfOfficesThatAuthorizedTheCompany()
+        public void ExternalSearchReadsTheActiveOrArchivedPatientsOfOfficesThatAuthorizedTheCompany()
         {
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (5, @p0, 'Partner Lab')", Guid.NewGuid());
             StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID) VALUES (50, 'partner', 5)");
-            StandIn.Sql("INSERT INTO ExternalAuthorization (OfficeID, AuthorizedCompanyID, AccessLevelID) VALUES (3, 5, 1)");
+            StandIn.Sql("INSERT INTO ExternalAuthorization (OfficeID, AuthorizedCompanyID, AccessLevelID) VALUES (3, 5, 1), (4, 5, 1)");
             Person partner = new Person("Pia", "Partner") { Id = 50 };
             partner.PersonsOffice.ParentCompany.Id = 5;
             partner.PersonsOffice.Type = OfficeTypes.SleepLab;
             int results;
 
-            List<PatientSearchResults> page = new PatientDataAccess { Username = "partner", CompanyID = 5, CultureCode = "1" }.SearchExternalPatients(
+            var access = new PatientDataAccess { Username = "partner", CompanyID = 5, CultureCode = "1" };
+
+            List<PatientSearchResults> page = access.SearchExternalPatients(
                 PatientSearchType.AllPatients, new UserPersonProfile("partner", partner), 1, 1, View("PatientLastName ASC", "City == \"Erie\""), 1, true, out results,
                 new List<string> { "PatientLastName", "CompanyName" });
+            List<PatientSearchResults> archived = access.SearchExternalPatients(PatientSearchType.Archived, new UserPersonProfile("partner", partner), 0, 10,
+                View("PatientLastName ASC", null), 1, false, out int none, new List<string> { "PatientLastName" });
 
             Assert.Equal(4, results);
             Assert.Equal("Brown", page.Single().PatientLastName);
             Assert.Equal("Acme DME", page.Single().CompanyName);
+            Assert.Equal("Evans", archived.Single().PatientLastName);
         }
     }
 }
