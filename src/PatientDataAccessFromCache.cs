@@ -55,7 +55,7 @@ namespace Encore.DAL.SQLServer {
     					if (retrieveCountsOnly)
 						    DBEncore.ExecuteNonQuery(command); else {
     						using (var dr = DBEncore.GetDataReader(command)) {
-    						    PopulatePatientListForReassign(dr, patientList);
+    						    PopulatePatientUsageList(dr, patientList);
     						}
     					}
 

@@ -56,13 +56,15 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void PatientListFromTheCacheReadsTheCacheProcedure()
+        public void PatientListFromTheCacheReadsTheSearchColumns()
         {
             int pageCount, recordCount;
             IList<PatientUsage> list = new PatientDataAccessFromCache { Username = "nurse", CompanyID = 1 }
                 .GetPatientList(PatientSearchType.Archived, FilterType.None, "", 1, 10, "LastName", "Ascending", false, out pageCount, out recordCount);
 
             Assert.Equal("Clark", list.Single().LastName);
+            Assert.Equal("Acme DME", list.Single().CompanyName);
+            Assert.Equal("Nurse", list.Single().ClinicianLastName);
             Assert.Equal(1, recordCount);
         }
 
