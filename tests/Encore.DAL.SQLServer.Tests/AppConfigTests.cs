@@ -71,9 +71,10 @@ namespace Encore.DAL.SQLServer.Tests
         public void OnlyNewOrChangedSettingsAreSavedAndOnlyHomeCareProviderSettingsAnnounced()
         {
             AppConfigDataAccess config = AppConfig();
-            SettingDefinition other = EntitySettingDefinitions.GetDefinitionById(900);
+            SettingDefinition other = new StringSettingDefinition { Id = 900 };
             config.SaveEntitySettings(new EntitySettings { new EntitySetting(true, "x", 1, other, EntityHierarchyLevel.Company) });
             Assert.Empty(_published);
+            Assert.Throws<DataAccessException>(() => config.GetEntitySettings(new[] { other }, EntityHierarchyLevel.Company, 1, false));
 
             config.SaveEntitySettings(new EntitySettings { new EntitySetting(true, "Acme", 1, EntitySettingDefinitions.PCMHelpEmail, EntityHierarchyLevel.Company) });
             EntitySettings loaded = config.GetEntitySettings(new[] { EntitySettingDefinitions.PCMHelpEmail }, EntityHierarchyLevel.Company, 1, false);

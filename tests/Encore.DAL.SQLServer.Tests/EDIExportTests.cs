@@ -83,7 +83,7 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void PatientDemographicsComeWithMappedGenderAndSettingsFrom24On()
         {
-            StandIn.Sql("INSERT INTO EntitySettingValue (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID, Value) VALUES (5, 20, 7, 'on')");
+            StandIn.Sql("INSERT INTO EntitySettingValue (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID, Value) VALUES (5, 20, 2, 'on')");
 
             IDictionary<int, PatientDT> v23 = Export().GetPatients(new List<int> { 20 }, 2, 3);
             IDictionary<int, PatientDT> v24 = Export().GetPatients(1, 2, 4);
@@ -96,7 +96,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Null(pat.PatientSettings);
             Assert.Equal(new[] { 20, 21 }, v24.Keys.OrderBy(k => k));
             Assert.Equal("on", v24[20].PatientSettings.Single().SettingValue);
-            Assert.Equal(7, v24[20].PatientSettings.Single().SettingDefinitionId);
+            Assert.Equal(2, v24[20].PatientSettings.Single().SettingDefinitionId);
         }
 
         /// <summary>Answers of a questionnaire interaction (QuestionNum 1..n).</summary>

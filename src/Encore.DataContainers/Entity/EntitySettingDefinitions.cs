@@ -29,13 +29,7 @@ namespace Encore.DataContainers.Entity
         {
             lock (definitions)
             {
-                SettingDefinition definition;
-                if (!definitions.TryGetValue(id, out definition))
-                {
-                    definition = new SettingDefinition { Id = id };
-                    definitions.Add(id, definition);
-                }
-                return definition;
+                return definitions[id];
             }
         }
 
