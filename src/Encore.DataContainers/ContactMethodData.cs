@@ -12,7 +12,20 @@ namespace Encore.DataContainers
 
         public ContactMethodTypes Type { get; set; }
 
-        public string Value { get; set; }
+        string value;
+
+        public string Value
+        {
+            get { return value; }
+            set
+            {
+                if (!Equals(this.value, value))
+                {
+                    this.value = value;
+                    IsDirty = true;
+                }
+            }
+        }
 
         /// <summary>
         /// Whether the value has not been stored yet.

@@ -85,12 +85,13 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void UpdatedPatientKeepsLoadedContactMethodsAndAnnouncesAnOfficeMove()
+        public void UpdatedPatientKeepsLoadedContactMethodsAndAnnouncesAnOfficeMoveAndEmailChange()
         {
             int id = _access.InsertPatient(NewPatient("Ann", "Lee"));
             Patient loaded = _access.GetPatientDetail(id, "nurse");
             loaded.AssociatedPerson.LastName = "Long";
             loaded.DmeOffice.Id = 4;
+            loaded.AssociatedPerson.ContactMethods.Get(ContactMethodTypes.Email).Value = "ann.long@example.com";
             var events = new List<object>();
             Action<object> handler = events.Add;
             FrameworkEventPublisher.Subscribe(handler);
@@ -107,10 +108,10 @@ namespace Encore.DAL.SQLServer.Tests
 
             Assert.Equal("Long", read.AssociatedPerson.LastName);
             Assert.Equal("South", read.DmeOffice.Name);
-            Assert.Equal("ann@example.com", read.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Email));
+            Assert.Equal("ann.long@example.com", read.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Email));
             Assert.Equal("555-0199", read.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Alternate));
             Assert.Equal(loaded.GUID, events.OfType<PatientOfficeChangedEvent>().Single().PatientGuid);
-            Assert.Empty(events.OfType<PatientEmailChangedEvent>());
+            Assert.Equal(loaded.GUID, events.OfType<PatientEmailChangedEvent>().Single().PatientGuid);
         }
 
         [Fact]
