@@ -610,6 +610,8 @@ namespace SqlServerStandIn
                 if (t == null) t = TypeInfo.FromSqlName(decl[i]);
                 var values = rows.Select(r => r[i]).Where(v => v != null).ToList();
                 if (t == null) t = Infer(values);
+                if (t.Tds == 0x62) // a value stored without a base type (not made by SQL_VARIANT) goes as the type it has
+                    foreach (var r in rows) if (r[i] != null && !(r[i] is byte[])) r[i] = TdsWriter.Variant(Infer(new List<object> { r[i] }), r[i]);
                 if (t.Tds == 0x26 && t.MaxLen == 4 && values.Any(v => v is long l && (l > int.MaxValue || l < int.MinValue))) t = TypeInfo.Int(8);
                 if (t.Tds == 0xE7 && t.MaxLen != 0xFFFF)
                 {

@@ -493,7 +493,7 @@ namespace SqlServerStandIn
         {
             if (registered) return;
             registered = true;
-            foreach (var t in new[] { typeof(NewIdFunction), typeof(ServerPropertyFunction), typeof(DateAddFunction), typeof(DateDiffFunction), typeof(DatePartFunction), typeof(ObjectNameFunction) })
+            foreach (var t in new[] { typeof(NewIdFunction), typeof(ServerPropertyFunction), typeof(DateAddFunction), typeof(DateDiffFunction), typeof(DatePartFunction), typeof(ObjectNameFunction), typeof(SqlVariantFunction) })
                 SqliteFunction.RegisterFunction(t);
         }
 
@@ -611,4 +611,11 @@ namespace SqlServerStandIn
 
     [SqliteFunction(Name = "OBJECT_NAME", Arguments = 1, FuncType = FunctionType.Scalar)]
     internal sealed class ObjectNameFunction : SqliteFunction { public override object Invoke(object[] a) => a[0] is string ? a[0] : null; }
+
+    /// <summary>SQL_VARIANT(value, 'type'): the value as a sql_variant of that base type (a blob the engine sends as it is).</summary>
+    [SqliteFunction(Name = "SQL_VARIANT", Arguments = 2, FuncType = FunctionType.Scalar)]
+    internal sealed class SqlVariantFunction : SqliteFunction
+    {
+        public override object Invoke(object[] a) => a[0] == null || a[0] is DBNull ? null : TdsWriter.Variant(TypeInfo.FromSqlName(Convert.ToString(a[1])), a[0]);
+    }
 }

@@ -60,6 +60,7 @@ namespace SqlServerStandIn
                 case "VARBINARY": case "BINARY": return VarBinary(a == "" ? 8000 : size);
                 case "IMAGE": return VarBinary(-1);
                 case "TIMESTAMP": case "ROWVERSION": return VarBinary(8);
+                case "SQL_VARIANT": return new TypeInfo { Tds = 0x62, MaxLen = 8016 };
                 default: return null;
             }
         }
@@ -328,6 +329,7 @@ namespace SqlServerStandIn
                 case 0xA5: case 0xAD: UShort(t.MaxLen); break;
                 case 0xA7: case 0xAF: case 0xE7: case 0xEF: UShort(t.MaxLen); Bytes(t.Collation); break;
                 case 0xF1: Byte(0); break;
+                case 0x62: Int(t.MaxLen); break;
                 default: throw new NotSupportedException("writing TDS type 0x" + t.Tds.ToString("X2"));
             }
         }
@@ -428,8 +430,31 @@ namespace SqlServerStandIn
                         if (t.Tds == 0xE7 || t.Tds == 0xEF) len &= ~1;
                         UShort(len); Ms.Write(data, 0, len); return;
                     }
+                case 0x62:
+                    if (v == null) { Int(0); return; }
+                    Int(((byte[])v).Length); Bytes((byte[])v); return;
                 default: throw new NotSupportedException("value of TDS type 0x" + t.Tds.ToString("X2"));
             }
+        }
+
+        /// <summary>A value as a sql_variant of base type t (as DecodeVariant reads it): base type, property bytes, then the value.</summary>
+        public static byte[] Variant(TypeInfo t, object v)
+        {
+            var o = new TdsWriter();
+            switch (t.Tds)
+            {
+                case 0x26: o.Byte(t.MaxLen == 1 ? 0x30 : t.MaxLen == 2 ? 0x34 : t.MaxLen == 4 ? 0x38 : 0x7F); o.Byte(0); break;
+                case 0x68: o.Byte(0x32); o.Byte(0); break;
+                case 0x6D: o.Byte(t.MaxLen == 4 ? 0x3B : 0x3E); o.Byte(0); break;
+                case 0x6F: o.Byte(0x3D); o.Byte(0); break;
+                case 0x24: o.Byte(0x24); o.Byte(0); break;
+                case 0xE7: o.Byte(0xE7); o.Byte(7); o.Bytes(t.Collation); o.UShort(t.MaxLen); break;
+                default: throw new NotSupportedException("sql_variant of TDS type 0x" + t.Tds.ToString("X2"));
+            }
+            var value = new TdsWriter(); value.Value(t, v);
+            int skip = t.Tds == 0xE7 ? 2 : 1; // the value's length prefix
+            o.Ms.Write(value.Ms.ToArray(), skip, (int)value.Ms.Length - skip);
+            return o.Ms.ToArray();
         }
 
         static decimal Pow10(int n) { decimal r = 1; for (int i = 0; i < n; i++) r *= 10; return r; }

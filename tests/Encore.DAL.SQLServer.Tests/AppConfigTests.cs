@@ -76,15 +76,16 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Empty(_published);
             Assert.Throws<DataAccessException>(() => config.GetEntitySettings(new[] { other }, EntityHierarchyLevel.Company, 1, false));
 
-            config.SaveEntitySettings(new EntitySettings { new EntitySetting(true, "Acme", 1, EntitySettingDefinitions.PCMHelpEmail, EntityHierarchyLevel.Company) });
-            EntitySettings loaded = config.GetEntitySettings(new[] { EntitySettingDefinitions.PCMHelpEmail }, EntityHierarchyLevel.Company, 1, false);
+            config.SaveEntitySettings(new EntitySettings { new EntitySetting(true, true, 1, EntitySettingDefinitions.PCMAllowPhoneHelp, EntityHierarchyLevel.Company) });
+            EntitySettings loaded = config.GetEntitySettings(new[] { EntitySettingDefinitions.PCMAllowPhoneHelp }, EntityHierarchyLevel.Company, 1, false);
+            loaded[0].Value = true;
             config.SaveEntitySettings(loaded);
             Assert.Single(_published);
 
-            loaded[0].Value = "help@acme.test";
+            loaded[0].Value = false;
             config.SaveEntitySettings(loaded);
             Assert.Equal(2, _published.Count);
-            Assert.Equal("help@acme.test", config.GetEntitySettings(new[] { EntitySettingDefinitions.PCMHelpEmail }, EntityHierarchyLevel.Company, 1, false)[0].Value);
+            Assert.Equal(false, config.GetEntitySettings(new[] { EntitySettingDefinitions.PCMAllowPhoneHelp }, EntityHierarchyLevel.Company, 1, false)[0].Value);
         }
 
         [Fact]

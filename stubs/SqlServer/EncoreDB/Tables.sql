@@ -467,7 +467,7 @@ ALTER TABLE Company ADD COLUMN CompanyName2 NVARCHAR(100) COLLATE NOCASE NULL;
 CREATE TABLE CompanyBackupSettings (CompanyID INT PRIMARY KEY, BackupReoccurance INT NOT NULL, BackupTime DATETIME NULL, BackupWeekday INT NOT NULL,
     EnableScheduleBackup BIT NOT NULL DEFAULT 0);
 CREATE TABLE EntitySettingValue (EntityHierarchyLevelID TINYINT NOT NULL, EntityID INT NOT NULL, EntitySettingDefinitionID INT NOT NULL,
-    Value NVARCHAR(4000) NULL, PRIMARY KEY (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID));
+    Value SQL_VARIANT NULL, PRIMARY KEY (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID));
 CREATE TYPE dbo.udtEntitySettingValuesNonVariant AS TABLE (EntityHierarchyLevelID TINYINT, EntityID INT, EntitySettingDefinitionID SMALLINT,
     IntValue INT, SmallIntValue SMALLINT, TinyIntValue TINYINT, BitValue BIT, StringValue NVARCHAR(4000), DateTimeValue DATETIME);
 ALTER TABLE PatientContactType ADD COLUMN ContactTypeGUID UNIQUEIDENTIFIER NULL;
