@@ -4,8 +4,8 @@ namespace Encore.DataContainers
     {
         NullOption = 0,
         Office = 1,
-        HomeCare = 2,
-        SleepLab = 3,
+        SleepLab = 2,
+        HomeCare = 3,
         Clinic = 4,
         GroupPractice = 5,
         DMEOFFICE = 6,

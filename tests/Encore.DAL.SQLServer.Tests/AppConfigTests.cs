@@ -25,7 +25,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME')", CompanyGuid);
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID) VALUES (1, 1)");
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (5, 1, 1, 2, @p0, 'Home Care', @p1)",
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (5, 1, 1, 3, @p0, 'Home Care', @p1)",
                 OfficeGuid, DateTime.Now);
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName) VALUES (10, 1, 'admin')");
             _handler = e => _published.Add(e);

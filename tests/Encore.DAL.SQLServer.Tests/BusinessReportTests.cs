@@ -20,7 +20,7 @@ namespace Encore.DAL.SQLServer.Tests
             Seed.People();
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID) VALUES (7, 1)");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES "
-                + "(7, 1, 7, 1, @p0, 'North', @p1), (8, 1, 7, 3, @p2, 'Night Lab', @p1)", Guid.NewGuid(), Today, Guid.NewGuid());
+                + "(7, 1, 7, 1, @p0, 'North', @p1), (8, 1, 7, 2, @p2, 'Night Lab', @p1)", Guid.NewGuid(), Today, Guid.NewGuid());
             StandIn.Sql("UPDATE Person SET OfficeID = 7 WHERE PersonID IN (10, 20, 21)");
             StandIn.Sql("INSERT INTO InsuranceProvider (InsuranceProviderID, InsuranceProviderGUID, CompanyID, Name, PlanName, MaskReplacementMonths, MaskReplacementRate) "
                 + "VALUES (1, @p0, 1, 'Medicare', 'Part B', 3, '1 per 3 months')", Guid.NewGuid());

@@ -21,7 +21,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CompanyTypeID, SoldToCompanyID, ShipToCompanyID, CsrID, CountryID, ContactInformationID, SetupComplete, ResupplyEnabled) VALUES (7, NEWID(), 'Acme Care', 1, 'S7', 'H7', 'csr1', 1, 40, 1, 1)");
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CompanyTypeID, CountryID) VALUES (8, NEWID(), 'Beta Labs', 2, 3)");
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName) VALUES (80, 8, 'beta.admin')");
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (81, 8, 40, 3, NEWID(), 'Lab', '2026-01-01')");
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (81, 8, 40, 2, NEWID(), 'Lab', '2026-01-01')");
             StandIn.Sql("INSERT INTO Country (NumericCode, Description, SAPCode, InstanceID, DateTimeFormat) VALUES (1, 'United States ', 'US ', 1, 0), (3, 'United Kingdom', 'GB', 2, NULL)");
         }
 

@@ -18,8 +18,8 @@ namespace Encore.DAL.SQLServer.Tests
 
         public EntityTests()
         {
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 7, 0, 2, @p0, 'Main', '2026-01-01', 'X-MAIN')", (object)MainGuid.ToString().ToUpper());
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime, Deleted) VALUES (2, 7, 0, 3, @p0, 'Lab', '2026-01-01', 1)", (object)LabGuid.ToString());
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 7, 0, 3, @p0, 'Main', '2026-01-01', 'X-MAIN')", (object)MainGuid.ToString().ToUpper());
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime, Deleted) VALUES (2, 7, 0, 2, @p0, 'Lab', '2026-01-01', 1)", (object)LabGuid.ToString());
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, Title) VALUES (10, NEWID(), 7, 1, 'Pat', 'One', NULL), (11, NEWID(), 7, 2, 'Pat', 'Two', NULL), (20, NEWID(), 7, 1, 'Cli', 'Nician', 'RT'), (21, NEWID(), 7, 2, 'Assi', 'Stant', NULL), (30, NEWID(), 7, NULL, 'Doc', 'Tor', 'MD')");
             StandIn.Sql("INSERT INTO Patient (PatientID, CompanyID, PatientUUID) VALUES (10, 7, 'P-10'), (11, 7, 'P-11')");
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName, ExternalID) VALUES (20, 7, 'clin', 'X-CLIN'), (21, 7, 'assist', NULL)");

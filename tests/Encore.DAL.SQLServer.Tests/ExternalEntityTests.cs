@@ -20,7 +20,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CompanyTypeID, ContactInformationID, SetupComplete) VALUES (7, NEWID(), 'Home Care Co', 1, 1, 1)");
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CompanyTypeID, ContactInformationID, SetupComplete) VALUES (8, @p0, 'Salem Sleep', 2, 2, 1)", (object)PartnerGuid.ToString());
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CompanyTypeID, ContactInformationID) VALUES (9, NEWID(), 'Bend Clinic', 3, 3)");
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (70, 7, 1, 2, NEWID(), 'Home Office', '2026-01-01'), (80, 8, 2, 3, NEWID(), 'Salem Lab', '2026-01-01'), (90, 9, 3, 3, NEWID(), 'Bend Lab', '2026-01-01')");
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (70, 7, 1, 3, NEWID(), 'Home Office', '2026-01-01'), (80, 8, 2, 2, NEWID(), 'Salem Lab', '2026-01-01'), (90, 9, 3, 2, NEWID(), 'Bend Lab', '2026-01-01')");
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName) VALUES (71, 7, 'hc.admin')");
         }
 

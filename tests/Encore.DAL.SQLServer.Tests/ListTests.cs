@@ -22,7 +22,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, Address1, City, State, PostalCode, Country, WorkPhone, Fax) VALUES "
                 + "(3, 2, '1 Own St', 'Salem', 'OR', '97301', 'USA', '555-0301', '555-0302'), (4, 2, '9 Clinic Rd', 'Bend', 'OR', '97701', NULL, '555-0401', '555-0402')");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime, Registered) VALUES "
-                + "(5, 2, 4, 5, @p0, 'Bend Clinic', @p1, 1), (6, 1, 4, 3, @p2, 'Night Lab', @p1, 1)", Guid.NewGuid(), DateTime.Now, Guid.NewGuid());
+                + "(5, 2, 4, 5, @p0, 'Bend Clinic', @p1, 1), (6, 1, 4, 2, @p2, 'Night Lab', @p1, 1)", Guid.NewGuid(), DateTime.Now, Guid.NewGuid());
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, ContactInformationID, FirstName, LastName, Title, Registered) VALUES "
                 + "(31, @p0, 2, 5, 3, 'Reg', 'Istered', 'MD', 1), (32, @p1, 2, NULL, 3, 'Un', 'Listed', NULL, 0)", Guid.NewGuid(), Guid.NewGuid());
             StandIn.Sql("INSERT INTO Physician (PhysicianID, CompanyID, SpecialtyID, UPIN, GroupPractice, ExternalID) VALUES (31, 2, 1, 'U31', NULL, 'X31'), (32, 2, 1, 'U32', 'Own Practice', NULL)");

@@ -22,7 +22,7 @@ namespace Encore.DAL.SQLServer.Tests
             Seed.People();
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID) VALUES (5, 1)");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) " +
-                "VALUES (3, 1, 5, 6, @p0, 'North', @p1), (4, 1, 5, 6, @p2, 'South', @p1), (5, 2, 5, 3, @p3, 'Lab One', @p1)",
+                "VALUES (3, 1, 5, 6, @p0, 'North', @p1), (4, 1, 5, 6, @p2, 'South', @p1), (5, 2, 5, 2, @p3, 'Lab One', @p1)",
                 Guid.NewGuid(), DateTime.Now, Guid.NewGuid(), Guid.NewGuid());
             StandIn.Sql("UPDATE Person SET OfficeID = 3 WHERE PersonID IN (10, 20)");
         }

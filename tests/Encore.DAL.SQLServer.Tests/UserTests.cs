@@ -30,9 +30,9 @@ namespace Encore.DAL.SQLServer.Tests
         {
             StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (2, 'Administrator'), (3, 'Physician'), (5, 'OfficeAdministrator'), (6, 'CompanyAdministrator'), (8, 'ClinicalAssistant')");
             CompanyId = Convert.ToInt32(StandIn.Sql("INSERT INTO Company (CompanyGUID, CompanyName, CompanyTypeID, ShipToCompanyID, CountryID) VALUES (NEWID(), 'Acme Care', 1, 'SHIP1', 2); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
-            OfficeId = AddOffice("Main Office", 2, "Canada");
-            OtherOfficeId = AddOffice("North Office", 2, "Canada");
-            AddOffice("Sleep Lab", 3, "Canada");
+            OfficeId = AddOffice("Main Office", 3, "Canada");
+            OtherOfficeId = AddOffice("North Office", 3, "Canada");
+            AddOffice("Sleep Lab", 2, "Canada");
             StandIn.Sql("INSERT INTO Person (PersonGUID, CompanyID, OfficeID, FirstName, LastName) VALUES (NEWID(), @p0, @p1, 'Ada', 'Admin'); INSERT INTO Users (UserID, CompanyID, UserName) VALUES (SCOPE_IDENTITY(), @p0, 'admin')", CompanyId, OfficeId);
         }
 
@@ -254,7 +254,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void UsersMoveOnlyBetweenOfficesOfTheSameType()
         {
             int id = NewProfile("nurse").WhoAmI.Id;
-            int sleepLab = Convert.ToInt32(StandIn.Sql("SELECT OfficeID FROM Office WHERE OfficeTypeID = 3"));
+            int sleepLab = Convert.ToInt32(StandIn.Sql("SELECT OfficeID FROM Office WHERE OfficeTypeID = 2"));
 
             Assert.True(Users().UpdateUsersOffice(OtherOfficeId, new List<int> { id }));
             Assert.Equal(OtherOfficeId, Users().GetProfile("nurse").WhoAmI.PersonsOffice.Id);

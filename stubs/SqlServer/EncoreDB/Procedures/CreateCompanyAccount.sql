@@ -6,7 +6,7 @@ SELECT NEWID(), @CompanyName, 1, @SoldToCompanyID, @ShipToCompanyID, @CsrID, @SA
 SELECT CASE WHEN @Success = 1 THEN last_insert_rowid() ELSE 0 END AS "@CompanyID";
 INSERT INTO ContactInformation (CompanyID) SELECT @CompanyID WHERE @Success = 1;
 INSERT INTO Office (CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime)
-SELECT @CompanyID, last_insert_rowid(), 2, NEWID(), @CompanyName, strftime('%Y-%m-%d %H:%M:%f','now','localtime') WHERE @Success = 1;
+SELECT @CompanyID, last_insert_rowid(), 3, NEWID(), @CompanyName, strftime('%Y-%m-%d %H:%M:%f','now','localtime') WHERE @Success = 1;
 SELECT CASE WHEN @Success = 1 THEN last_insert_rowid() ELSE 0 END AS "@OfficeID";
 INSERT INTO ContactInformation (CompanyID) SELECT @CompanyID WHERE @Success = 1;
 INSERT INTO Person (PersonGUID, CompanyID, OfficeID, ContactInformationID, DateCreated, DateUpdated)
