@@ -610,17 +610,19 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void SleepLabMappingsAndContainers()
         {
-            StandIn.Sql("INSERT INTO CompanySleepLabs (CompanyID, SleepLabID, ExternalID) VALUES (1, 2, 'SL-2')");
+            var lab = new Encore.DataContainers.BusinessUnits.Office(Encore.DataContainers.OfficeTypes.SleepLab) { Name = "Night Lab", ExternalId = "LAB-9" };
+            int id = new AppConfigDataAccess { Username = "nurse", CompanyID = 1 }.AddSleepLab(lab);
+            StandIn.Sql("UPDATE Patient SET SleepLabID = @p0 WHERE PatientID = 20", id);
 
             FacilityMapping v22 = Export().GetSleepLabMappingList(new List<int> { 20 }, 1, 2, 2).Single();
             FacilityMapping v23 = Export().GetSleepLabMappingList(new List<int> { 20 }, 1, 2, 3).Single();
             var all = Export().GetAllSleepLabDataContainers(1, 2, 4).Single();
-            var listed = Export().GetSleepLabDataContainers(new List<int> { 2 }, 1, 2, 1).Single();
+            var listed = Export().GetSleepLabDataContainers(new List<int> { id }, 1, 2, 1).Single();
 
-            Assert.Equal("Sleep Lab", v22.Name);
-            Assert.Equal("SL-2", v23.ExternalID);
-            Assert.Equal("LAB-2", all.CompanySleepLabExternalID);
-            Assert.Equal("Sleep Lab", listed.SleepLabName);
+            Assert.Equal("Night Lab", v22.Name);
+            Assert.Equal("LAB-9", v23.ExternalID);
+            Assert.Equal("LAB-9", all.CompanySleepLabExternalID);
+            Assert.Equal("Night Lab", listed.SleepLabName);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ INSERT INTO Office (CompanyID, ContactInformationID, OfficeTypeID, TimeZoneID, O
 VALUES (@CompanyID, last_insert_rowid(), @OfficeTypeID, COALESCE(@TimeZoneID, 0), NEWID(), @OfficeName, @ContactName, @Logo,
     COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f','now','localtime')), COALESCE(@Registered, 0), COALESCE(@DSTObserved, 0), @ExternalID, @BillTo);
 SELECT OfficeID AS "@OfficeID", OfficeGUID AS "@OfficeGUID" FROM Office WHERE OfficeID = last_insert_rowid();
+INSERT INTO CompanySleepLabs (CompanyID, SleepLabID, ExternalID) SELECT @CompanyID, @OfficeID, @ExternalID WHERE @OfficeTypeID = 2;
 INSERT OR IGNORE INTO OfficeCustomFields (OfficeID, CompanyID) SELECT @OfficeID, @CompanyID WHERE EXISTS (SELECT 1 FROM "@Values");
 CREATE TEMP TABLE "#Values" AS SELECT d.ValueColumn AS ValueColumn, v.Value AS Value FROM "@Values" v
     JOIN FieldDefinition d ON d.CompanyID = @CompanyID AND d.FieldNameSpaceID = 2 AND UPPER(d.[Key]) = UPPER(v.[Key]);
