@@ -36,6 +36,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void CompanyAccountIsCreatedOnceAndAnnounced()
         {
             int companyID;
+            StandIn.Sql("INSERT OR REPLACE INTO Country (NumericCode, Description, SAPCode, InstanceID) VALUES (1, 'United States', 'US', 1)");
             FrameworkEventPublisher.Subscribe(Record);
             try
             {
@@ -49,6 +50,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(GuidOf("SELECT CAST(CompanyGUID AS NVARCHAR(36)) FROM Company WHERE CompanyID = @p0", companyID), _events[0].CompanyGuid);
             Assert.Equal(GuidOf("SELECT CAST(OfficeGUID AS NVARCHAR(36)) FROM Office WHERE CompanyID = @p0", companyID), _events[0].OfficeGuid);
             Assert.Equal(UserTests.Sha1("Pw1"), new UserDataAccess().GetPasswordHash("boss"));
+            Assert.Equal(Country.UnitedStates, new ProductSupport.CompanyDataAccess().GetCompany(companyID).ShippedToCountry);
             Assert.False(new RIAdminDataAccess().CreateCompanyAccount("SOLD1", "SHIP1", "Acme", "csr", "US", "boss2", "Pw1", out companyID));
             Assert.True(new RIAdminDataAccess().CreateCompanyAdminAccount("SOLD1", "SHIP1", "csr", "boss2", "Pw2"));
             Assert.False(new RIAdminDataAccess().CreateCompanyAdminAccount("NONE", "NONE", "csr", "boss3", "Pw2"));
