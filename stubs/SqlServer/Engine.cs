@@ -477,6 +477,7 @@ namespace SqlServerStandIn
             {
                 object v;
                 if (name.StartsWith("@__")) v = SystemVariable(ctx, name.Substring(3));
+                else if (name.EndsWith("__sent", StringComparison.OrdinalIgnoreCase)) v = ctx.Vars.ContainsKey(name.Substring(0, name.Length - 6)) ? 1L : 0L;
                 else ctx.Vars.TryGetValue(name, out v);
                 cmd.Parameters.Add(new SqliteParameter(name, ToDb(v)));
             }

@@ -120,10 +120,12 @@ namespace Encore.DAL.SQLServer.Tests
             AppConfigDataAccess config = AppConfig();
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (3, NEWID(), 'Other')");
 
+            config.SetCompanyName("Acme", "Second");
             config.SetCompanyName("Acme Homecare", "");
 
             Assert.Equal(1, config.GetCompanyIdByName("Acme Homecare"));
             Assert.Equal("Acme Homecare", config.GetCompanyName());
+            Assert.Equal(DBNull.Value, StandIn.Sql("SELECT CompanyName2 FROM Company WHERE CompanyID = 1"));
             Assert.Equal(CompanyGuid, config.GetCompanyGuidById(1));
             Assert.Equal(Guid.Empty, config.GetCompanyGuidById(99));
             Assert.Equal(3, config.GetLastCompanyId());

@@ -60,6 +60,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void CompanyIsUpdatedDeactivatedAndActivated()
         {
             CompanyDataAccess companies = new CompanyDataAccess { Username = "support" };
+            StandIn.Sql("UPDATE Company SET CompanyName2 = 'East' WHERE CompanyID = 7");
             Company acme = companies.GetCompany(7);
             acme.Name = "Acme Home Care";
             acme.ShippedToCountry = Country.UnitedKingdom;
@@ -73,6 +74,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(Country.UnitedKingdom, deactivated.ShippedToCountry);
             Assert.True(deactivated.IsDeleted);
             Assert.False(companies.GetCompany(7).IsDeleted);
+            Assert.Equal("East", StandIn.Sql("SELECT CompanyName2 FROM Company WHERE CompanyID = 7"));
         }
 
         [Fact]
