@@ -25,7 +25,7 @@ namespace Encore.DAL.SQLServer.Tests
         {
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME')", CompanyGuid);
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID) VALUES (1, 1)");
-            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (5, 1, 1, 2, @p0, 'Home Care', @p1)",
+            StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (5, 1, 1, 3, @p0, 'Home Care', @p1)",
                 OfficeGuid, DateTime.Now);
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName) VALUES (10, 1, 'admin')");
             _handler = e => _published.Add(e);
@@ -122,10 +122,12 @@ namespace Encore.DAL.SQLServer.Tests
             AppConfigDataAccess config = AppConfig();
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (3, NEWID(), 'Other')");
 
+            config.SetCompanyName("Acme", "Second");
             config.SetCompanyName("Acme Homecare", "");
 
             Assert.Equal(1, config.GetCompanyIdByName("Acme Homecare"));
             Assert.Equal("Acme Homecare", config.GetCompanyName());
+            Assert.Equal(DBNull.Value, StandIn.Sql("SELECT CompanyName2 FROM Company WHERE CompanyID = 1"));
             Assert.Equal(CompanyGuid, config.GetCompanyGuidById(1));
             Assert.Equal(Guid.Empty, config.GetCompanyGuidById(99));
             Assert.Equal(3, config.GetLastCompanyId());
