@@ -198,7 +198,6 @@ namespace Encore.DAL.SQLServer.Tests
         public void UnregisteredPhysiciansAreAddedReadUpdatedFoundAndRemoved()
         {
             AppConfigDataAccess config = AppConfig();
-            StandIn.Sql("INSERT INTO Specialty (SpecialtyID, Description) VALUES (4, 'Pulmonology')");
             var physician = new Physician(new Person("Greg", "House")) { HospitalAffiliation = "PPTH", UniquePhysicianId = "U1",
                 PhysicianSpecialtyID = (PhysicianSpecialty)config.GetPhysicianSpecialtyIdByDesc("Pulmonology") };
             physician.GroupPractice.Name = "Diagnostics";
@@ -213,7 +212,7 @@ namespace Encore.DAL.SQLServer.Tests
             var byGuid = new Physician(new Person { GUID = physician.AssociatedPerson.GUID });
             config.GetPhysicianByGuid(1, byGuid);
 
-            Assert.Equal(new object[] { "Greg", "House MD", "Princeton", "Diagnostics", "PPTH", "U2", (PhysicianSpecialty)4, "Pulmonology", 1, false },
+            Assert.Equal(new object[] { "Greg", "House MD", "Princeton", "Diagnostics", "PPTH", "U2", PhysicianSpecialty.Pulmonology, "Pulmonology", 1, false },
                 new object[] { read.AssociatedPerson.FirstName, read.AssociatedPerson.LastName, read.AssociatedPerson.Address.City, read.GroupPractice.Name,
                     read.HospitalAffiliation, read.UniquePhysicianId, read.PhysicianSpecialtyID, read.PhysicianSpecialityDesc, read.GroupPractice.ParentCompany.Id,
                     read.AssociatedPerson.IsRegistered });

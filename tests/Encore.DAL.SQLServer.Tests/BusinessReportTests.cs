@@ -27,9 +27,8 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("UPDATE Patient SET PrimaryInsuranceProviderID = 1, SleepLabID = 8, GovernmentID = 'G-20' WHERE PatientID = 20");
             StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description) VALUES (1, @p0, 1, 1, 'Nasal Mask'), (2, @p1, 1, 2, 'Heated Humidifier')",
                 Guid.NewGuid(), Guid.NewGuid());
-            StandIn.Sql("INSERT INTO InteractionType VALUES (1, 'Download'), (50, 'Device Rx'), (51, 'Mask Rx'), (52, 'Humidifier Rx')");
             StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime) VALUES "
-                + "(100, @p0, 1, 20, 50, @p3), (101, @p1, 1, 20, 51, @p4), (102, @p2, 1, 20, 52, @p3), (103, @p5, 1, 20, 1, @p6)",
+                + "(100, @p0, 1, 20, 4, @p3), (101, @p1, 1, 20, 10, @p4), (102, @p2, 1, 20, 9, @p3), (103, @p5, 1, 20, 1, @p6)",
                 Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Today.AddDays(-100), Today.AddDays(-80), Guid.NewGuid(), Today.AddDays(-1));
             StandIn.Sql("INSERT INTO Prescription (InteractionID, PatientID, DeviceID, DeviceModel, UnitModeID, EquipmentID, SerialNumber, StartDate, Comment) VALUES "
                 + "(100, 20, 2, 'AutoSet', 2, NULL, 'SN-1', @p0, 'first device'), (101, 20, NULL, NULL, NULL, 1, NULL, @p1, NULL), (102, 20, NULL, NULL, NULL, 2, NULL, @p0, NULL)",
@@ -95,15 +94,15 @@ namespace Encore.DAL.SQLServer.Tests
         {
             EncoreIdentity identity = new EncoreIdentity("nurse") { CompanyId = 1 };
 
-            FullDispensingDetails[] rows = Reports().GetDispensingReportList("1.0", Today.AddDays(-120), Today, new List<int> { 7 }, new List<int> { 50, 51 }, true, identity).ToArray();
+            FullDispensingDetails[] rows = Reports().GetDispensingReportList("1.0", Today.AddDays(-120), Today, new List<int> { 7 }, new List<int> { 4, 10 }, true, identity).ToArray();
 
-            Assert.Equal(new[] { "Device Rx", "Mask Rx" }, rows.Select(r => r.RxType));
+            Assert.Equal(new[] { "Prescription", "MaskPrescription" }, rows.Select(r => r.RxType));
             Assert.Equal(new[] { "SN-1", "Auto CPAP", "first device", "M-20", "Night Lab" }, new[] { rows[0].SerialNumber, rows[0].TherapyMode, rows[0].MastComment, rows[0].EncoreID, rows[0].SleepLab });
             Assert.Equal(DeviceType.UndefinedDevice, rows[0].TherapyDeviceType);
             Assert.Equal("UndefinedDevice", rows[0].TherapyDevice);
             Assert.True(rows[0].PatientonModem);
             Assert.Equal("Nasal Mask", rows[1].Mask);
-            Assert.Empty(Reports().GetDispensingReportList("1.0", Today.AddDays(-120), Today, new List<int> { 8 }, new List<int> { 50, 51 }, true, identity));
+            Assert.Empty(Reports().GetDispensingReportList("1.0", Today.AddDays(-120), Today, new List<int> { 8 }, new List<int> { 4, 10 }, true, identity));
         }
 
         [Fact]
@@ -129,7 +128,6 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void UserReportAndClinicianList()
         {
-            StandIn.Sql("INSERT INTO Role VALUES (1, 'Clinician')");
             StandIn.Sql("INSERT INTO PersonRole VALUES (10, 1)");
             StandIn.Sql("INSERT INTO UserPatients VALUES (10, 20), (10, 21)");
             StandIn.Sql("INSERT INTO LoginHistory (UserID, Username, LoginDate) VALUES (10, 'nurse', @p0)", Today.AddHours(8));

@@ -20,8 +20,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("UPDATE Company SET CountryID = 44 WHERE CompanyID = 1");
             StandIn.Sql("INSERT INTO Device (DeviceID, Description, SortOrder, DeviceCode, DeviceCategory, DualPrescriptionSupported, DeviceMediaClassID) VALUES " +
                 "(5, 'Zeta Auto', 2, 'ZA', 'CPAP', 1, 3), (6, 'Alpha Fixed', 1, 'AF', 'CPAP', 0, NULL)");
-            StandIn.Sql("INSERT INTO UnitMode (UnitModeID, Mode, Attribute, Description) VALUES (1, 'CPAP', NULL, 'CPAP'), (2, 'CPAP', 'Auto', 'Auto CPAP')");
-            StandIn.Sql("INSERT INTO DeviceMode (DeviceCode, Mode, Attribute) VALUES ('ZA', 'CPAP', 'Auto'), ('AF', 'CPAP', NULL)");
+            StandIn.Sql("INSERT INTO DeviceMode (DeviceCode, Mode, Attribute) VALUES ('ZA', 'AutoCPAP', NULL), ('ZA', 'CPAP', NULL), ('AF', 'CPAP', NULL)");
             StandIn.Sql("INSERT INTO DeviceModel (DeviceID, UnitModel) VALUES (5, 'ZA-500'), (6, 'AF-100')");
             StandIn.Sql("INSERT INTO DeviceSupportType (DeviceSupportTypeID, Description) VALUES (1, 'USB'), (2, 'Cellular'), (4, 'SD')");
             StandIn.Sql("INSERT INTO DeviceSupport (DeviceID, DeviceSupportType) VALUES (5, 'Cellular'), (5, 'SD')");
@@ -127,9 +126,9 @@ namespace Encore.DAL.SQLServer.Tests
         {
             DeviceDataAccess devices = Devices();
 
-            Assert.Equal(new[] { "CPAP", "Auto CPAP" }, devices.GetUnitModes().Select(m => m.DataValue));
-            Assert.Equal(new[] { 2 }, devices.GetTherapyModesByDevice((DeviceType)5).Select(m => m.DataID));
-            Assert.Equal(new[] { 6 }, devices.GetDevices(1).Select(d => d.DataID));
+            Assert.Equal(new[] { "Unknown", "CPAP", "AutoCPAP", "BiLevel", "AutoBiLevel" }, devices.GetUnitModes().Select(m => m.DataValue));
+            Assert.Equal(new[] { 1, 2 }, devices.GetTherapyModesByDevice((DeviceType)5).Select(m => m.DataID));
+            Assert.Equal(new[] { 6, 5 }, devices.GetDevices(1).Select(d => d.DataID));
             Assert.Equal(new[] { "Cellular", "SD" }, devices.GetDeviceSupportTypesByDeviceID(5).Select(t => t.DataValue));
             Assert.Equal(new[] { 2, 4 }, devices.GetDeviceSupportTypesByDeviceCode("ZA").Select(t => t.DataID));
             Assert.Equal("Zeta Auto", devices.GetDeviceDescriptionByUnitModel("ZA-500"));
@@ -173,7 +172,7 @@ namespace Encore.DAL.SQLServer.Tests
             var settings = Devices().GetDeviceSettingsByPrescriptionID(rx.ID);
 
             Assert.Equal(10, Convert.ToInt32(settings.Single(s => s.DefinitionID == 4).Value));
-            Assert.Equal(new object[] { "CPAP", "CPAP" }, settings.Where(s => s.DefinitionID == 1).Select(s => s.Value));
+            Assert.Equal(new object[] { "AutoCPAP", "CPAP" }, settings.Where(s => s.DefinitionID == 1).Select(s => s.Value));
             Assert.Empty(Devices().GetDeviceSettingsByPrescriptionID(0));
         }
 

@@ -31,8 +31,6 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (1, @p0, 'Acme DME')", Guid.NewGuid());
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, Address1, City, HomePhone, Email) VALUES (1, 1, '1 Main St', 'Ottawa', '555-0120', 'pat@acme.test'), (2, 1, NULL, 'Hull', '555-0121', NULL), (3, 1, '9 Lab Rd', 'Ottawa', NULL, NULL)");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, TimeZoneID, OfficeGUID, OfficeName, LastUpdateTime, ExternalID) VALUES (1, 1, 3, 1, 4, @p0, 'Main Office', '2025-01-01', 'OFF-1'), (2, 1, 3, 2, 4, @p1, 'Sleep Lab', '2025-01-01', 'LAB-2')", Guid.NewGuid(), Guid.NewGuid());
-            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (2, 'Administrator'), (3, 'Physician'), (5, 'OfficeAdministrator'), (6, 'CompanyAdministrator'), (8, 'ClinicalAssistant')");
-            StandIn.Sql("INSERT INTO Gender (GenderID, Description) VALUES (0, 'None'), (1, 'Male'), (2, 'Female')");
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, OfficeID, FirstName, LastName, Title) VALUES (10, @p0, 1, 1, 'Nina', 'Nurse', 'RN')", ClinicianGuid);
             StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID, ExternalID) VALUES (10, 'nurse', 1, 'U-10')");
             StandIn.Sql("INSERT INTO PersonRole (PersonID, RoleID) VALUES (10, 1), (10, 5)");
@@ -84,6 +82,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void PatientDemographicsComeWithMappedGenderAndSettingsFrom24On()
         {
             StandIn.Sql("INSERT INTO EntitySettingValue (EntityHierarchyLevelID, EntityID, EntitySettingDefinitionID, Value) VALUES (5, 20, 7, 'on')");
+            int added = new PatientDataAccess { Username = "nurse", CompanyID = 1 }.InsertPatient(new Encore.DataContainers.People.Patient(new Encore.DataContainers.People.Person("Ann", "Lee")) { DmeOffice = { Id = 1 } });
 
             IDictionary<int, PatientDT> v23 = Export().GetPatients(new List<int> { 20 }, 2, 3);
             IDictionary<int, PatientDT> v24 = Export().GetPatients(1, 2, 4);
@@ -94,7 +93,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(Encore.EDI.DataContainers.MaritalStatus.Married, pat.PatientMaritalStatus);
             Assert.Equal(88, pat.LowSaturationThreshold);
             Assert.Null(pat.PatientSettings);
-            Assert.Equal(new[] { 20, 21 }, v24.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { 20, 21, added }, v24.Keys.OrderBy(k => k));
             Assert.Equal("on", v24[20].PatientSettings.Single().SettingValue);
             Assert.Equal(7, v24[20].PatientSettings.Single().SettingDefinitionId);
         }
@@ -289,7 +288,6 @@ namespace Encore.DAL.SQLServer.Tests
             Guid reminder = Guid.NewGuid();
             StandIn.Sql("INSERT INTO Reminder (ReminderID, ReminderGUID, PatientID, CompanyID, CreationDate, DueDate, ReminderText, Duration, Increment, CreateById) VALUES (1, @p0, 20, 1, '2026-01-01', '2026-02-01', 'Call back', 2, 1, 10)", reminder);
             int id = Interaction(20, 5, "2026-02-01");
-            StandIn.Sql("INSERT INTO InteractionTypes (InteractionTypeID, Description) VALUES (5, 'Patient contact')");
             StandIn.Sql("INSERT INTO InteractionReminders (InteractionID, ReminderID) VALUES (@p0, 1)", id);
 
             ReminderDT company = Export().GetReminders(1)[20].Single();
@@ -327,7 +325,6 @@ namespace Encore.DAL.SQLServer.Tests
             int id = Interaction(20, 6, "2026-01-10");
             StandIn.Sql("INSERT INTO Devices (DeviceID, DeviceCode) VALUES (3, 'DEV-3')");
             StandIn.Sql("INSERT INTO CircuitTypes (CircuitTypeID, Description) VALUES (1, 'Single limb')");
-            StandIn.Sql("INSERT INTO UnitMode (UnitModeID, Mode, Attribute, Description) VALUES (2, 'CPAP', 'Fixed', 'CPAP')");
             StandIn.Sql("INSERT INTO PrescriptionSettingsDefinition (PrescriptionSettingsDefinitionID, SettingCode, DataType) VALUES (4, 'EPAP_LO', 'Float'), (7, 'RAMP', 'Integer'), (8, 'MODE', 'String')");
             StandIn.Sql("INSERT INTO " + table + " (PrescriptionID, InteractionID, CompanyID, DeviceID, PrescribedBy, Comments, SerialNumber, UnitModelNumber, CheckSum, UnitModeID"
                 + (table == "Prescriptions" ? ", CircuitTypeID, PrescriptionStateID, PrescriptionTypeID" : "") + ") VALUES (1, @p0, 1, 3, 10, 'nightly', 'SN-1', 'M-1', 99, 2" + (table == "Prescriptions" ? ", 1, 2, 1" : "") + ")", id);
@@ -339,7 +336,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void ThirdGenerationDevicePrescriptionsWithSettingsAndHistories()
         {
             DevicePrescription();
-            StandIn.Sql("INSERT INTO PrescriptionSettings (PrescriptionSettingsID, PrescriptionID, UnitModeID, Rank) VALUES (5, 1, 2, 1)");
+            StandIn.Sql("INSERT INTO PrescriptionSettings (PrescriptionSettingsID, PrescriptionID, UnitModeID, Rank) VALUES (5, 1, 1, 1)");
             StandIn.Sql("INSERT INTO PrescriptionSettingsDecimal (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 1, 4, 6.5)");
             StandIn.Sql("INSERT INTO PrescriptionSettingsInt (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 1, 7, 15)");
             StandIn.Sql("INSERT INTO PrescriptionSettingsString (PrescriptionSettingsID, PrescriptionID, PrescriptionSettingsDefinitionID, Value) VALUES (5, 1, 8, 'auto')");
@@ -417,7 +414,6 @@ namespace Encore.DAL.SQLServer.Tests
         internal static int TherapyDownload(byte[] data, Compression.CompressionTypes compression, bool compressed)
         {
             int id = Interaction(20, 1, "2026-02-01");
-            StandIn.Sql("INSERT INTO DownloadSources (DownloadSourceID, Description) VALUES (2, 'Internet')");
             StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, DownloadSourceID, UnitSerial, UnitModel, DeviceFirmwareVersion, DateCreated) VALUES (@p0, 1, 2, 'SN-9', 'M-9', '1.2', '2026-02-01')", id);
             StandIn.Sql("EncoreWarehouse", "INSERT INTO TherapyDataRepository (CompanyID, InteractionID, Version, SerializedType, TherapyData, CompressionTypeID, Compressed) VALUES (1, @p0, 3, 20, @p1, @p2, @p3)",
                 id, compressed || compression != Compression.CompressionTypes.Raw ? Compression.Compression.Compress(data, Compression.CompressionTypes.GZip) : data, (int)compression, compressed);
@@ -590,7 +586,6 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, City, WorkPhone) VALUES (4, 1, 'Kanata', '555-0199')");
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, ContactInformationID, FirstName, LastName, Title) VALUES (30, NEWID(), 1, 4, 'Dan', 'Doctor', 'MD')");
             StandIn.Sql("INSERT INTO Physician (PhysicianID, CompanyID, SpecialtyID, UPIN, HospitalAffiliation) VALUES (30, 1, 1, 'UP-30', 'General')");
-            StandIn.Sql("INSERT INTO PhysicianSpecialty (SpecialtyID, Description) VALUES (1, 'Sleep medicine')");
             StandIn.Sql("INSERT INTO CompanyPhysicians (CompanyID, PersonID, ExternalID) VALUES (1, 30, 'PH-30')");
             StandIn.Sql("UPDATE Patient SET SleepDrID = 30 WHERE PatientID = 20");
 
@@ -601,7 +596,7 @@ namespace Encore.DAL.SQLServer.Tests
 
             Assert.Equal("UP-30", v22.Upin);
             Assert.Equal("PH-30", v23.ExternalID);
-            Assert.Equal("Sleep medicine", all.Specialty);
+            Assert.Equal("Sleep Medicine", all.Specialty);
             Assert.Equal("Kanata", all.City);
             Assert.Equal("PH-30", all.CompanyPhysicianExternalID);
             Assert.Equal("Doctor", listed.LastName);

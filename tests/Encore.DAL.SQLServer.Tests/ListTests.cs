@@ -18,7 +18,6 @@ namespace Encore.DAL.SQLServer.Tests
         private static void Physicians()
         {
             Seed.People();
-            StandIn.Sql("INSERT INTO Specialty VALUES (1, 'Sleep Medicine')");
             StandIn.Sql("INSERT INTO ContactInformation (ContactInformationID, CompanyID, Address1, City, State, PostalCode, Country, WorkPhone, Fax) VALUES "
                 + "(3, 2, '1 Own St', 'Salem', 'OR', '97301', 'USA', '555-0301', '555-0302'), (4, 2, '9 Clinic Rd', 'Bend', 'OR', '97701', NULL, '555-0401', '555-0402')");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime, Registered) VALUES "
@@ -37,9 +36,6 @@ namespace Encore.DAL.SQLServer.Tests
                 Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
             StandIn.Sql("INSERT INTO PatientContactType (CompanyID, Description) VALUES (1, 'Phone')");
             StandIn.Sql("INSERT INTO ContactReason (CompanyID, Description) VALUES (1, 'Follow-up')");
-            StandIn.Sql("INSERT INTO Gender VALUES (1, 'Female'), (2, 'Male')");
-            StandIn.Sql("INSERT INTO MaritalStatus VALUES (1, 'Single')");
-            StandIn.Sql("INSERT INTO Role VALUES (1, 'Clinician')");
             StandIn.Sql("INSERT INTO PersonRole VALUES (10, 1)");
             StandIn.Sql("INSERT INTO UserPatients VALUES (10, 20)");
             ListDataAccess lists = Lists();
@@ -47,8 +43,8 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { "Acme-Gold", "Basic" }, lists.GetInsuranceProviders().Select(i => i.DataValue));
             Assert.Equal("Phone", lists.GetContactTypeList().Single().DataValue);
             Assert.Equal("Follow-up", lists.GetContactReasonList().Single().DataValue);
-            Assert.Equal(new[] { "Female", "Male" }, lists.GetGenderList().Select(i => i.DataValue));
-            Assert.Equal("Single", lists.GetMaritalStatusList().Single().DataValue);
+            Assert.Equal(new[] { "None", "Male", "Female" }, lists.GetGenderList().Select(i => i.DataValue));
+            Assert.Equal("Single", lists.GetMaritalStatusList()[1].DataValue);
             GenericListItem clinician = lists.GetClinicians().Single();
             Assert.Equal(new object[] { 10, "Nurse, Nina" }, new object[] { clinician.DataID, clinician.DataValue });
             GenericListItem patient = lists.GetPatientsByUser(10).Single();

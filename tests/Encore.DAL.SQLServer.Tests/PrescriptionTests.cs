@@ -26,7 +26,7 @@ namespace Encore.DAL.SQLServer.Tests
             DeviceRxData rx = new DeviceRxData { PatientID = Seed.PatientID, Device = "ZA", CircuitType = "Single", CheckSum = 77, ModelNumber = "ZA-500",
                 InteractionTime = new DateTime(2025, 12, 2), PrescriptionType = PrescriptionTypes.Device, IsValid = true, RxState = (PrescriptionState)2 };
             rx.Equipment.SerialNumber = "ZS-1";
-            rx.DeviceRxSettings.Add(Settings("CPAP", "Auto", Setting("Pressure", 9.5m), Setting("Ramp", 10), Setting("Humidifier", true)));
+            rx.DeviceRxSettings.Add(Settings("AutoCPAP", string.Empty, Setting("Pressure", 9.5m), Setting("Ramp", 10), Setting("Humidifier", true)));
             rx.DeviceRxSettings.Add(Settings("CPAP", string.Empty, Setting("Pressure", 7m)));
             return rx;
         }
@@ -64,7 +64,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal("ZS-1", loaded.Equipment.SerialNumber);
             Assert.Equal(77, loaded.CheckSum);
             Assert.Equal(2, loaded.DeviceRxSettings.Count);
-            Assert.Equal("Auto", loaded.DeviceRxSettings[0]["ModeAttribute"].CurrentValue);
+            Assert.Equal("AutoCPAP", loaded.DeviceRxSettings[0]["Mode"].CurrentValue);
             Assert.Equal(9.5m, loaded.DeviceRxSettings[0]["Pressure"].CurrentValue);
             Assert.Equal(10, loaded.DeviceRxSettings[0]["Ramp"].CurrentValue);
             Assert.Equal(7m, loaded.DeviceRxSettings[1]["Pressure"].CurrentValue);
@@ -111,14 +111,14 @@ namespace Encore.DAL.SQLServer.Tests
             rxData.UpdatedModemInfo(1, "ENC-9", 88, rx.InteractionID);
             rxData.InsertPrescriptionHistory(rx.ID, PrescriptionTypes.Device, "nurse");
 
-            Assert.Equal(new[] { "ZS-1", "CPAP", "Auto" }, new[] { serial, mode, attribute });
+            Assert.Equal(new[] { "ZS-1", "AutoCPAP", "" }, new[] { serial, mode, attribute });
             Assert.Equal(2, byDate.DeviceRxSettings.Count);
             Assert.Empty(rxData.LoadDevicePrescriptionSettingsByDate(new DateTime(2025, 12, 1), Seed.PatientID).DeviceRxSettings);
             Assert.Equal(88, rxData.LoadByPrescriptionID(rx.ID).CheckSum);
             Assert.True(rxData.DoesDeviceExist("ZA"));
             Assert.False(rxData.DoesDeviceExist("NOPE"));
             Assert.Equal(6, rxData.GetDeviceDBID("AF"));
-            Assert.Equal(2, rxData.GetTherapyModeDBID("CPAP", "Auto"));
+            Assert.Equal(2, rxData.GetTherapyModeDBID("AutoCPAP", null));
             Assert.Equal(rx.ID, rxData.GetLatestPrescriptionID(Seed.PatientID, 1));
             Assert.Equal(Seed.PatientID, rxData.GetLastAssignedPatientByDeviceSerial("ZS-1"));
             Assert.Equal(-1, rxData.GetLastAssignedPatientByDeviceSerial(""));
@@ -251,10 +251,10 @@ namespace Encore.DAL.SQLServer.Tests
             support.GetDeviceEnabledInformation("AF", out deviceId, out deleted, out enabled);
 
             Assert.Equal(new[] { MCTransportTypes.Cellular, MCTransportTypes.CFCard }, support.GetValidMediaForDevice("ZA"));
-            Assert.Equal(new[] { "CPAP" }, support.GetTherapyModes("CPAP"));
+            Assert.Equal(new[] { "AutoCPAP", "CPAP" }, support.GetTherapyModes("CPAP"));
             Assert.Equal(new[] { "AF", "ZA" }, support.GetSupportedDevice("CPAP", "CPAP", false, true));
             Assert.Equal("ZA", support.GetDeviceFromDBID(5));
-            Assert.Equal(new[] { "CPAP", "Auto" }, new[] { mode, attribute });
+            Assert.Equal(new[] { "AutoCPAP", "" }, new[] { mode, attribute });
             Assert.Equal("AF", support.GetDeviceCodeFromUnitModelNumber("AF-100"));
             Assert.Equal((DeviceMediaClass)3, support.GetDeviceMediaClassByDeviceID(5));
             Assert.Equal(DeviceMediaClass.NotAssigned, support.GetDeviceMediaClassByDeviceID(6));

@@ -17,11 +17,6 @@ namespace Encore.DAL.SQLServer.Tests
     {
         private readonly List<OfficeCreatedEvent> _events = new List<OfficeCreatedEvent>();
 
-        public RIAdminTests()
-        {
-            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (6, 'CompanyAdministrator')");
-        }
-
         private void Record(object frameworkEvent)
         {
             _events.Add((OfficeCreatedEvent)frameworkEvent);

@@ -24,11 +24,10 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         /// <summary>
-        /// A company with two home-care offices and one sleep lab, and the roles.
+        /// A company with two home-care offices and one sleep lab.
         /// </summary>
         internal static void Seed()
         {
-            StandIn.Sql("INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (2, 'Administrator'), (3, 'Physician'), (5, 'OfficeAdministrator'), (6, 'CompanyAdministrator'), (8, 'ClinicalAssistant')");
             CompanyId = Convert.ToInt32(StandIn.Sql("INSERT INTO Company (CompanyGUID, CompanyName, CompanyTypeID, ShipToCompanyID, CountryID) VALUES (NEWID(), 'Acme Care', 1, 'SHIP1', 2); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
             OfficeId = AddOffice("Main Office", 2, "Canada");
             OtherOfficeId = AddOffice("North Office", 2, "Canada");

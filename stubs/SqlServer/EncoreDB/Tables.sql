@@ -1,6 +1,7 @@
 -- Tables of the EncoreDB catalog for the SQL Server stand-in (used only for tests and the example).
 -- SQLite DDL with SQL Server type names; text columns get COLLATE NOCASE, INT IDENTITY primary keys
 -- become INTEGER PRIMARY KEY AUTOINCREMENT. CREATE TYPE ... AS TABLE declares table-valued parameter types.
+-- Lookup tables that the code's queries join hold their reference rows: the ids the project's enums name.
 
 CREATE TYPE dbo.GenIDs AS TABLE (ID INT);
 CREATE TYPE dbo.GenSmallIDs AS TABLE (ID SMALLINT);
@@ -71,6 +72,9 @@ CREATE TABLE Users (UserID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, UserNam
     Locked BIT NOT NULL DEFAULT 0, Deleted BIT NOT NULL DEFAULT 0, PatientAccessFilter INT NOT NULL DEFAULT 0, ExternalID NVARCHAR(50) NULL,
     PasswordExpirationDays INT NOT NULL DEFAULT 0, LastPasswordChange DATETIME NULL);
 CREATE TABLE Role (RoleID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
+-- Reference rows: the role ids DAToEncoreUserRoleMappingUtility gives the EncoreRoleType members
+INSERT INTO Role (RoleID, Description) VALUES (1, 'Clinician'), (2, 'Administrator'), (3, 'Physician'), (5, 'OfficeAdministrator'),
+    (6, 'CompanyAdministrator'), (8, 'ClinicalAssistant');
 CREATE TABLE PersonRole (PersonID INT NOT NULL, RoleID TINYINT NOT NULL, PRIMARY KEY (PersonID, RoleID));
 CREATE TABLE Physician (PhysicianID INT PRIMARY KEY, CompanyID SMALLINT NOT NULL, SpecialtyID INT NOT NULL DEFAULT 0, UPIN NVARCHAR(25) NULL,
     HospitalAffiliation NVARCHAR(100) NULL, GroupPractice NVARCHAR(100) NULL, ExternalID NVARCHAR(50) NULL);
@@ -329,6 +333,8 @@ CREATE TABLE Modem (ModemSerialNumber NVARCHAR(50) PRIMARY KEY, EncoreID NVARCHA
 CREATE TABLE RegisteredPhysicianMapping (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
 CREATE TABLE RegisteredSleepLabMapping (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
 CREATE TABLE FieldNameSpace (FieldNameSpaceID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+-- Reference rows: the UserFieldDefinitionEntity members
+INSERT INTO FieldNameSpace (FieldNameSpaceID, Description) VALUES (1, 'Patient'), (2, 'Office'), (3, 'Physician'), (4, 'Clinician'), (5, 'Sleeplab'), (6, 'Insurance');
 CREATE TABLE FieldDataType (FieldDataTypeID TINYINT PRIMARY KEY, Description NVARCHAR(10) NOT NULL);
 CREATE TABLE FieldDefinition (FieldDefinitionID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, FieldNameSpaceID SMALLINT NOT NULL,
     Label NVARCHAR(50) NOT NULL, ValueColumn TINYINT NOT NULL, [Key] UNIQUEIDENTIFIER NOT NULL, DefaultValue NVARCHAR(4000) NULL, MaximumLength INT NULL,
@@ -345,8 +351,14 @@ CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10
 -- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.CMSNotificationCreatedDate/
 -- CMSNotificationDeletedDate.
 CREATE TABLE Specialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+-- Reference rows: the PhysicianSpecialty members (their Description texts)
+INSERT INTO Specialty (SpecialtyID, Description) VALUES (0, 'Not specified'), (1, 'Sleep Medicine'), (2, 'Pulmonology'), (3, 'Neurology'), (4, 'Cardiology'),
+    (5, 'Otolaryngology'), (6, 'Internal Medicine'), (7, 'Family Practice'), (99, 'Other');
 CREATE TABLE Gender (GenderID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+-- Reference rows: the Gender and MaritalStatus members
+INSERT INTO Gender (GenderID, Description) VALUES (0, 'None'), (1, 'Male'), (2, 'Female');
 CREATE TABLE MaritalStatus (MaritalStatusID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+INSERT INTO MaritalStatus (MaritalStatusID, Description) VALUES (0, 'None'), (1, 'Single'), (2, 'Married'), (3, 'Divorced'), (4, 'Widowed'), (5, 'Unknown');
 CREATE TABLE PatientContactType (PatientContactTypeID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE ContactReason (ContactReasonID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL);
 CREATE TABLE ListItem (ListItemID INT IDENTITY(1,1) PRIMARY KEY, CompanyID SMALLINT NOT NULL, ListTypeID INT NOT NULL, Description NVARCHAR(100) NULL,
@@ -355,6 +367,13 @@ CREATE TABLE ReminderGroup (ReminderGroupID INT IDENTITY(1,1) PRIMARY KEY, Compa
     ApplyToNewPatients BIT NOT NULL DEFAULT 0);
 -- Prescriptions are interactions (InteractionTypeID names the kind); a device prescription carries DeviceID/UnitModeID, an equipment one EquipmentID.
 CREATE TABLE InteractionType (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+-- Reference rows: the InteractionTypes members
+INSERT INTO InteractionType (InteractionTypeID, Description) VALUES (1, 'PTD'), (2, 'PatientDataDownload'), (3, 'FOSQ'), (4, 'Prescription'), (5, 'Contact'),
+    (6, 'TechData'), (7, 'ResyncData'), (8, 'EdiData'), (9, 'HumidifierPrescription'), (10, 'MaskPrescription'), (11, 'AccessoryPrescription'),
+    (12, 'PhoneInCompliance'), (13, 'ComplianceVICType'), (14, 'ComplianceVIC90Type'), (15, 'PatientActive'), (16, 'PatientInactive'), (17, 'TherapyUploadData'),
+    (18, 'PerformanceCheck'), (19, 'PerformanceCheckDownload'), (20, 'UserScanSleepTherapyData'), (21, 'BarcodeScannerData'), (22, 'MyDeviceData'),
+    (23, 'MyTherapyData'), (24, 'WirelessData'), (25, 'HL7Order'), (26, 'CustomQuestionnaire'), (27, 'DeviceMessage'), (28, 'DeviceMessageCleared'), (40, 'ESS'),
+    (41, 'FUF'), (42, 'ShortFOSQ');
 CREATE TABLE Prescription (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, PatientID INT NOT NULL, DeviceID SMALLINT NULL,
     DeviceModel NVARCHAR(50) NULL, UnitModeID INT NULL, EquipmentID INT NULL, SerialNumber NVARCHAR(50) NULL, StartDate DATETIME NULL, EndDate DATETIME NULL,
     Comment NVARCHAR(500) NULL, IsCurrent BIT NOT NULL DEFAULT 1);
@@ -369,6 +388,8 @@ CREATE TYPE dbo.udtEntitySetting AS TABLE (EntityID INT);
 CREATE TABLE GridColumnSettings (GridColumnSettingsID INT IDENTITY(1,1) PRIMARY KEY, ColumnSettings NVARCHAR(MAX) NOT NULL);
 CREATE TABLE GridSettings (GridSettingsID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL UNIQUE, Settings NVARCHAR(MAX) NOT NULL);
 CREATE TABLE NLMSupportedGrid (GridID INT PRIMARY KEY, GridName NVARCHAR(50) NOT NULL);
+-- Reference rows: the NLMSupportedGrids members
+INSERT INTO NLMSupportedGrid (GridID, GridName) VALUES (1, 'PatientSearch'), (2, 'MyDay'), (3, 'CrossPatient');
 CREATE TABLE GridView (ViewID INT IDENTITY(1,1) PRIMARY KEY, ViewName NVARCHAR(100) NOT NULL, ViewOwner INT NULL, CompanyID INT NOT NULL,
     ViewData NVARCHAR(MAX) NOT NULL, ViewType INT NOT NULL, GridSettingsID INT NOT NULL, ViewIdentity UNIQUEIDENTIFIER NOT NULL);
 CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOwner INT, CompanyID INT, ViewData XML, ViewType INT, GridSettingsID INT,
@@ -379,6 +400,9 @@ CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL
 -- support types, company and country availability of devices; device and equipment prescriptions with their settings per rank
 -- and history; modems and their queued requests; diagnostics, device status, trials, performance checks, invalid downloads
 CREATE TABLE UnitMode (UnitModeID INT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, Description NVARCHAR(100) NOT NULL);
+-- Reference rows: the UnitModes members, each its own mode
+INSERT INTO UnitMode (UnitModeID, Mode, Description) VALUES (0, 'Unknown', 'Unknown'), (1, 'CPAP', 'CPAP'), (2, 'AutoCPAP', 'AutoCPAP'), (3, 'BiLevel', 'BiLevel'),
+    (4, 'AutoBiLevel', 'AutoBiLevel');
 CREATE TABLE DeviceSupportType (DeviceSupportTypeID INT PRIMARY KEY, Description NVARCHAR(50) NOT NULL UNIQUE);
 CREATE TABLE DeviceCountry (DeviceID INT NOT NULL, CountryID SMALLINT NOT NULL, PRIMARY KEY (DeviceID, CountryID));
 CREATE TABLE CompanyDevice (CompanyID INT NOT NULL, DeviceID INT NOT NULL, Enabled BIT NOT NULL DEFAULT 1, PRIMARY KEY (CompanyID, DeviceID));
@@ -502,13 +526,17 @@ ALTER TABLE Patient ADD COLUMN InsuranceProviderID2 INT NULL;
 ALTER TABLE Patient ADD COLUMN LowSaturationThreshold TINYINT NULL;
 ALTER TABLE Reminder ADD COLUMN Duration INT NULL;
 CREATE TABLE InteractionTypes (InteractionTypeID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+INSERT INTO InteractionTypes SELECT * FROM InteractionType; -- the InteractionTypes members, as above
 CREATE TABLE InsurancePolicy (PatientID INT NOT NULL, InsurancePolicyTypeID TINYINT NOT NULL, InsuranceNum NVARCHAR(50) NULL, GroupNum NVARCHAR(50) NULL,
     PolicyHolderName NVARCHAR(100) NULL, PolicyRelationship NVARCHAR(50) NULL, PRIMARY KEY (PatientID, InsurancePolicyTypeID));
 CREATE TABLE CompanyPhysicians (CompanyID SMALLINT NOT NULL, PersonID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PersonID));
 CREATE TABLE CompanySleepLabs (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, ExternalID NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
 CREATE TABLE PhysicianSpecialty (SpecialtyID INT PRIMARY KEY, Description NVARCHAR(100) NOT NULL);
+INSERT INTO PhysicianSpecialty SELECT * FROM Specialty; -- the PhysicianSpecialty members, as above
 CREATE TABLE InteractionReminders (InteractionID INT NOT NULL, ReminderID INT NOT NULL, PRIMARY KEY (InteractionID, ReminderID));
 CREATE TABLE DownloadSources (DownloadSourceID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
+-- Reference rows: the DalTransportTypes members
+INSERT INTO DownloadSources (DownloadSourceID, Description) VALUES (0, 'Unknown'), (1, 'USB'), (2, 'Modem'), (3, 'Network'), (4, 'ManualImport'), (5, 'Hosting');
 CREATE TABLE Devices (DeviceID SMALLINT PRIMARY KEY, DeviceCode NVARCHAR(50) NOT NULL, Description NVARCHAR(100) NULL);
 CREATE TABLE CircuitTypes (CircuitTypeID TINYINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
 CREATE TABLE Prescriptions_Old (PrescriptionID INT IDENTITY(1,1) PRIMARY KEY, InteractionID INT NOT NULL, CompanyID INT NULL, DeviceID SMALLINT NULL,
