@@ -148,6 +148,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { id, second }, new[] { found, config.GetContactTypeByDescription("Neighbour") });
             Assert.Equal(0, config.GetContactTypeByDescription("Care giver"));
             Assert.Equal("Care giver", config.GetContactType(id).Description);
+            Assert.Equal("Neighbour", new ListDataAccess { Username = "admin", CompanyID = 1 }.GetContactTypeList().Single().DataValue);
         }
 
         [Fact]
@@ -168,6 +169,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { id, other }, new[] { found, config.GetContactReasonByDescription("Billing") });
             Assert.Equal(reason.ContactReasonGuid, guid);
             Assert.Equal(0, config.GetContactReasonByDescription("Mask fit"));
+            Assert.Equal("Billing", new ListDataAccess { Username = "admin", CompanyID = 1 }.GetContactReasonList().Single().DataValue);
         }
 
         [Fact]
