@@ -119,9 +119,9 @@ namespace Encore.DAL.SQLServer.Tests
         [Fact]
         public void DownloadInTheListingCarriesItsComplianceStateFromTheTherapyData()
         {
-            StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, PatientID, InteractionTypeID, InteractionTime) VALUES (5, @p0, 20, @p1, @p2)",
+            StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime) VALUES (5, @p0, 1, 20, @p1, @p2)",
                 Guid.NewGuid(), (int)InteractionTypes.PatientDataDownload, new DateTime(2026, 4, 1));
-            StandIn.Sql("INSERT INTO Download (InteractionID, ComplianceCompleted, FirstSessionTime) VALUES (5, 1, @p0)", new DateTime(2026, 3, 1));
+            StandIn.Sql("INSERT INTO Download (InteractionID, CompanyID, ComplianceCompleted, FirstSessionTime) VALUES (5, 1, 1, @p0)", new DateTime(2026, 3, 1));
 
             TherapyDownloadData download = _access.GetInteractionReportsByPatient(Seed.PatientID).OfType<TherapyDownloadData>().Single();
 
