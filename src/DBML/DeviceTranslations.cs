@@ -22,8 +22,8 @@ namespace Encore.DAL.SQLServer.DBML
         [Column(DbType = "SmallInt NOT NULL", IsPrimaryKey = true)]
         public short DeviceID { get; set; }
 
-        [Column(DbType = "NVarChar(10) NOT NULL", CanBeNull = false, IsPrimaryKey = true)]
-        public string Culture { get; set; }
+        [Column(DbType = "SmallInt NOT NULL", IsPrimaryKey = true)]
+        public short Culture { get; set; }
 
         [Column(DbType = "NVarChar(100)")]
         public string DeviceDescription { get; set; }

@@ -27,7 +27,10 @@ namespace Encore.SqlServer.Contract
         /// </summary>
         public int UserID { get; set; }
 
-        public string CultureCode { get; set; }
+        /// <summary>
+        /// The caller's culture as a Windows LCID (1033 for en-US), the Culture of the translation tables.
+        /// </summary>
+        public short CultureCode { get; set; }
 
         /// <summary>
         /// Which patients the caller's user sees; the reports choose their search type by it.

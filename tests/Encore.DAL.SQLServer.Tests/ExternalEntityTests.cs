@@ -26,7 +26,7 @@ namespace Encore.DAL.SQLServer.Tests
 
         private static ExternalEntityDataAccess External()
         {
-            return new ExternalEntityDataAccess { Username = "hc.admin", CultureCode = "1033" };
+            return new ExternalEntityDataAccess { Username = "hc.admin", CultureCode = 1033 };
         }
 
         [Fact]

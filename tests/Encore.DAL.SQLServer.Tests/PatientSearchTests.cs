@@ -12,7 +12,7 @@ namespace Encore.DAL.SQLServer.Tests
 {
     public class PatientSearchTests : DatabaseTest
     {
-        private readonly PatientDataAccess _access = new PatientDataAccess { Username = "nurse", CompanyID = 1, CultureCode = "1" };
+        private readonly PatientDataAccess _access = new PatientDataAccess { Username = "nurse", CompanyID = 1, CultureCode = 1033 };
 
         public PatientSearchTests()
         {
@@ -109,7 +109,7 @@ namespace Encore.DAL.SQLServer.Tests
             partner.PersonsOffice.Type = OfficeTypes.SleepLab;
             int results;
 
-            List<PatientSearchResults> page = new PatientDataAccess { Username = "partner", CompanyID = 5, CultureCode = "1" }.SearchExternalPatients(
+            List<PatientSearchResults> page = new PatientDataAccess { Username = "partner", CompanyID = 5, CultureCode = 1033 }.SearchExternalPatients(
                 PatientSearchType.AllPatients, new UserPersonProfile("partner", partner), 1, 1, View("PatientLastName ASC", "City == \"Erie\""), 1, true, out results,
                 new List<string> { "PatientLastName", "CompanyName" });
 

@@ -338,7 +338,7 @@ CREATE TABLE OfficeCustomFields (OfficeID INT NOT NULL, CompanyID SMALLINT NOT N
     Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (OfficeID, CompanyID));
 CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT NULL, Field1 NVARCHAR(75) NULL, Field2 NVARCHAR(75) NULL,
     Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
-CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture NVARCHAR(10) NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
+CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture SMALLINT NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
 
 -- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
 -- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
