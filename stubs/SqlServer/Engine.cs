@@ -96,7 +96,7 @@ namespace SqlServerStandIn
                         stmt = Regex.Replace(stmt, @"^(\s*CREATE\s+(?:TEMP\w*\s+)?(?:VIEW|TRIGGER)\s+(?:IF\s+NOT\s+EXISTS\s+)?)([\w\[\]""]+)(?=\s)", m => m.Groups[1].Value + Qualify(m.Groups[2].Value, schema), RX);
                 }
                 if (Regex.IsMatch(stmt, @"^\s*CREATE\s+VIEW\b", RX))
-                    foreach (Match c in Regex.Matches(stmt, @"\bCAST\s*\((?:[^()]|\((?<d>)|\)(?<-d>))*?(?(d)(?!))\s+AS\s+(\w+)\s*\)\s+AS\s+\[?(\w+)\]?", RX))
+                    foreach (Match c in Regex.Matches(stmt, @"\bCAST\s*\((?:[^()]|\((?<d>)|\)(?<-d>))*?(?(d)(?!))\s+AS\s+(\w+(?:\s*\([\d\s,]+\))?)\s*\)\s+AS\s+\[?(\w+)\]?", RX))
                         if (!Regex.IsMatch(c.Groups[1].Value, @"CHAR|TEXT", RX)) viewCastTypes[c.Groups[2].Value] = c.Groups[1].Value;
                 try { Exec(stmt); }
                 catch (Exception e) { throw new InvalidDataException(path + ": " + e.Message + "\n" + stmt, e); }

@@ -36,6 +36,17 @@ namespace Encore.DAL.SQLServer.Tests
             return new UserPersonProfile("nurse", nurse) { PatientAccessFilter = filter };
         }
 
+        private static UserPersonProfile Partner()
+        {
+            StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (5, @p0, 'Partner Lab')", Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID) VALUES (50, 'partner', 5)");
+            StandIn.Sql("INSERT INTO ExternalAuthorization (OfficeID, AuthorizedCompanyID, AccessLevelID) VALUES (3, 5, 1)");
+            Person partner = new Person("Pia", "Partner") { Id = 50 };
+            partner.PersonsOffice.ParentCompany.Id = 5;
+            partner.PersonsOffice.Type = OfficeTypes.SleepLab;
+            return new UserPersonProfile("partner", partner);
+        }
+
         private static GridView View(string sort, string filter)
         {
             GridView view = new GridView { FilterExpression = filter };
@@ -99,18 +110,46 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void GridSearchesShowThePatientsCareTeamTherapyAndNamesInTheCallersCulture()
+        {
+            StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, FirstName, LastName, Title) VALUES (40, @p0, 1, 'Paula', 'Primary', 'MD')", Guid.NewGuid());
+            StandIn.Sql("UPDATE Person SET GenderID = 2 WHERE PersonID = 20; UPDATE Patient SET PcpID = 40, SleepLabID = 4 WHERE PatientID = 20");
+            StandIn.Sql("INSERT INTO GenderTranslations VALUES (2, 1033, 'Female'), (2, 1036, 'Femme'); INSERT INTO UnitModeTranslations VALUES (2, 1033, 'Auto CPAP'), (2, 1036, 'CPAP auto')");
+            StandIn.Sql("INSERT INTO Device (DeviceID, Description, DeviceCode, DeviceCategory) VALUES (7, 'REMstar', 'RS', 'CPAP'); INSERT INTO DeviceTranslations VALUES (7, 1033, 'REMstar Auto'), (7, 1036, 'REMstar auto')");
+            StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description) VALUES (8, @p0, 1, 1, 'Nasal pillows')", Guid.NewGuid());
+            StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, PatientID, InteractionTypeID, InteractionTime) VALUES (60, @p0, 20, 4, @p2), (61, @p1, 20, 10, @p2)",
+                Guid.NewGuid(), Guid.NewGuid(), new DateTime(2026, 1, 2));
+            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, PrescriptionTypeID, DeviceID, UnitModeID, EquipmentID) VALUES (60, 1, 7, 2, NULL), (61, 3, NULL, NULL, 8)");
+            StandIn.Sql("INSERT INTO PatientSummarizedData (PatientID, PressureMin, PressureMax, UsagePercentage, UsageDays, CMSCompliancePercentage, Best30EndDate) " +
+                "VALUES (20, 4.5, 12, 87, 26, 75, @p0)", new DateTime(2026, 1, 31));
+            StandIn.Sql("INSERT INTO Modem (ModemSerialNumber, EncoreID, CompanyID, PatientID) VALUES ('M-20', 'E-20', 1, 20)");
+            Func<List<string>> columns = () => new List<string> { "Gender", "DeviceMode", "Device", "Mask", "PressureMin", "PressureMax", "UsagePercentage", "UsageDays",
+                "Clinician", "SleepPhysician", "PCP", "SleepLab", "EncoreID", "CMSCompliance", "CMSComplianceDate" };
+            int results;
+
+            var internalPage = _access.SearchInternalPatients(PatientSearchType.SearchAll, Nurse(PatientAccessFilter.Open, OfficeTypes.DMEOFFICE), 0, 10,
+                View("Mask ASC", "PressureMax > 10 && Gender == \"Female\""), 1033, true, out results, columns());
+            var externalPage = new PatientDataAccess { Username = "partner", CompanyID = 5, CultureCode = 1033 }.SearchExternalPatients(PatientSearchType.AllPatients,
+                Partner(), 0, 10, View("DeviceMode DESC", "UsageDays >= 20"), 1033, true, out results,
+                columns().Concat(new[] { "PatientUDF1" }).ToList());
+
+            foreach (PatientSearchResults p in new[] { internalPage.Single(), externalPage.Single() })
+            {
+                Assert.Equal(new object[] { Seed.PatientID, "Female", "Auto CPAP", "REMstar Auto", "Nasal pillows", 4.5m, 12m, (byte)87, (byte)26 },
+                    new object[] { p.PatientID, p.Gender, p.DeviceMode, p.Device, p.Mask, p.PressureMin, p.PressureMax, p.UsagePercentage, p.UsageDays });
+                Assert.Equal(new[] { "Nurse", "Doctor", "Primary", "South", "E-20", "Achieved" },
+                    new[] { p.ClinicianLastName, p.SleepPhysicianLastName, p.PCPLastName, p.SleepLab, p.EncoreID, p.CMSCompliance });
+                Assert.Equal(new DateTime(2026, 1, 31), p.CMSComplianceDate);
+            }
+        }
+
+        [Fact]
         public void ExternalSearchReadsThePatientsOfOfficesThatAuthorizedTheCompany()
         {
-            StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName) VALUES (5, @p0, 'Partner Lab')", Guid.NewGuid());
-            StandIn.Sql("INSERT INTO Users (UserID, UserName, CompanyID) VALUES (50, 'partner', 5)");
-            StandIn.Sql("INSERT INTO ExternalAuthorization (OfficeID, AuthorizedCompanyID, AccessLevelID) VALUES (3, 5, 1)");
-            Person partner = new Person("Pia", "Partner") { Id = 50 };
-            partner.PersonsOffice.ParentCompany.Id = 5;
-            partner.PersonsOffice.Type = OfficeTypes.SleepLab;
             int results;
 
             List<PatientSearchResults> page = new PatientDataAccess { Username = "partner", CompanyID = 5, CultureCode = 1033 }.SearchExternalPatients(
-                PatientSearchType.AllPatients, new UserPersonProfile("partner", partner), 1, 1, View("PatientLastName ASC", "City == \"Erie\""), 1, true, out results,
+                PatientSearchType.AllPatients, Partner(), 1, 1, View("PatientLastName ASC", "City == \"Erie\""), 1, true, out results,
                 new List<string> { "PatientLastName", "CompanyName" });
 
             Assert.Equal(4, results);

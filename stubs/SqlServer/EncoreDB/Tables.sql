@@ -325,7 +325,9 @@ CREATE TABLE OfficeSystemSettings (OfficeID INT PRIMARY KEY);
 CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
 ALTER TABLE InsuranceProvider ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
 CREATE TABLE Modem (ModemSerialNumber NVARCHAR(50) PRIMARY KEY, EncoreID NVARCHAR(50) NULL, DeviceSerialNumber NVARCHAR(50) NULL, ICCID NVARCHAR(50) NULL,
-    CompanyID SMALLINT NULL, PatientID INT NULL);
+    CompanyID SMALLINT NULL, PatientID INT NULL, ModemMaterialNumber NVARCHAR(25) NULL, ServiceStartDate DATETIME NULL, ExpirationDate DATETIME NULL,
+    ServiceDurationInDays SMALLINT NULL, ScheduleResetCount SMALLINT NOT NULL DEFAULT 0, ModemStatusID TINYINT NULL, SystemStatusID TINYINT NULL,
+    Lifecycle SMALLINT NOT NULL DEFAULT 0, DateCreated DATETIME NULL, Activated BIT NOT NULL DEFAULT 0, LastCall DATETIME NULL, LastClearLogsFailed BIT NULL);
 CREATE TABLE RegisteredPhysicianMapping (CompanyID SMALLINT NOT NULL, PhysicianID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, PhysicianID));
 CREATE TABLE RegisteredSleepLabMapping (CompanyID SMALLINT NOT NULL, SleepLabID INT NOT NULL, CreatedBy NVARCHAR(50) NULL, PRIMARY KEY (CompanyID, SleepLabID));
 CREATE TABLE FieldNameSpace (FieldNameSpaceID SMALLINT PRIMARY KEY, Description NVARCHAR(50) NOT NULL);
@@ -582,25 +584,40 @@ FROM vPatientRow v LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.Inte
 -- The grid searches' LINQ to SQL sources: the patient detail (one row per patient, its own company's internal view and the
 -- external view other companies see through fnGetSearchPatients), the office and user access lists, and fnGetSearchPatients
 -- itself, a table-valued function read as a view on its arguments Arg1 (search type), Arg2 (user name), Arg3 (user's company):
--- the patients whose office authorized that company, only those assigned to the user for 'Mine'.
+-- the patients whose office authorized that company, only those assigned to the user for 'Mine'. The detail takes the device
+-- and its mode from the latest device prescription, mask and humidifier from the latest of their equipment prescriptions,
+-- pressures, usage, quick score and CMS compliance (its date: the best 30 days' end) from the patient's summarized data; the
+-- views and tables after it are the ones its associations reach: clinician, physicians and sleep lab by the patient's ids,
+-- per-culture names (Culture an LCID), the company modems, and the companies an office authorized (vExternalCompanyPatients).
 CREATE VIEW vPatientDetailInternal AS
 SELECT p.CompanyID, p.PatientID, c.CompanyTypeID, pe.FirstName AS PatientFirstName, pe.MiddleName AS PatientMiddleName, pe.LastName AS PatientLastName,
     p.SetupDate, p.Active, ci.Address1, ci.Address2, ci.City, ci.State, ci.PostalCode, ci.Country, ci.HomePhone, ci.AlternatePhone, ci.WorkPhone,
-    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, NULL AS HumidifierID,
+    ci.Email AS EMail, p.BestTimeToContact, pe.BirthDate, pe.GenderID, pe.OfficeID, pe.MaritalStatusID, hum.EquipmentID AS HumidifierID,
     p.PatientUUID AS PatientReference, p.SleepLabID, p.SleepDrID AS SleepDrId, p.ClinicianID, p.SecondaryInsuranceProviderID AS InsuranceProviderID2,
-    NULL AS DeviceMode, NULL AS PressureMin, NULL AS Device, NULL AS PressureMax, NULL AS Mask, p.PcpID AS PCPID,
+    um.Description AS DeviceMode, CAST(s.PressureMin AS DECIMAL(5,1)) AS PressureMin, dv.Description AS Device,
+    CAST(s.PressureMax AS DECIMAL(5,1)) AS PressureMax, mask.Description AS Mask, p.PcpID AS PCPID,
     ip1.Name AS PrimaryInsuranceProviderName, ip1.PlanName AS PrimaryInsurancePlanName, c.CompanyName, j.EDIEntityJobStatusID,
-    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, NULL AS UsagePercentage, NULL AS UsageDays,
+    d.LastSessionTime AS UsageAsOfDate, c.CompanyGUID, pe.PersonGUID, p.PatientUUID, s.UsagePercentage, s.UsageDays,
     bt.Candidate AS BiLevelTrialCandidate, d.UnitSerial AS DeviceSerialNumber, CAST(pm.PatientID IS NOT NULL AS BIT) AS HasModem, CAST(p.Photo IS NOT NULL AS BIT) AS HasPhoto,
-    NULL AS QuickScore, d.LastUnitModeID AS UnitModeID, NULL AS ExternalCompanyID, NULL AS ExternalPatientID, p.PCMLink, NULL AS DeviceID,
-    NULL AS CMSComplianceDate, NULL AS CMSCompliance
+    s.QuickScore, CAST(rx.UnitModeID AS SMALLINT) AS UnitModeID, p.CompanyID AS NullableCompanyID, p.PatientID AS NullablePatientID, p.PCMLink,
+    rx.DeviceID, cms.Best30EndDate AS CMSComplianceDate, CASE WHEN cms.PatientID IS NOT NULL THEN 'Achieved' WHEN s.CMSCompliancePercentage IS NOT NULL
+    THEN 'Not achieved' END AS CMSCompliance
 FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN Company c ON c.CompanyID = p.CompanyID
     LEFT JOIN ContactInformation ci ON ci.ContactInformationID = pe.ContactInformationID
     LEFT JOIN InsuranceProvider ip1 ON ip1.InsuranceProviderID = p.PrimaryInsuranceProviderID
     LEFT JOIN Download d ON d.InteractionID = (SELECT MAX(d2.InteractionID) FROM Download d2 JOIN Interaction i2 ON i2.InteractionID = d2.InteractionID WHERE i2.PatientID = p.PatientID)
     LEFT JOIN EDIEntityJob j ON j.EDIEntityJobID = (SELECT j2.EDIEntityJobID FROM EDIEntityJob j2 WHERE j2.CompanyID = p.CompanyID
         AND j2.EntityIdentifier = pe.PersonGUID ORDER BY j2.LastUpdate DESC, j2.EDIEntityJobID DESC LIMIT 1)
-    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID;
+    LEFT JOIN PatientBiLevelTrial bt ON bt.PatientID = p.PatientID LEFT JOIN PatientModem pm ON pm.PatientID = p.PatientID
+    LEFT JOIN Prescriptions rx ON rx.PrescriptionID = (SELECT x.PrescriptionId FROM vDevicePrescription x WHERE x.PatientID = p.PatientID
+        ORDER BY x.InteractionTime DESC, x.PrescriptionId DESC LIMIT 1)
+    LEFT JOIN Device dv ON dv.DeviceID = rx.DeviceID LEFT JOIN UnitMode um ON um.UnitModeID = rx.UnitModeID
+    LEFT JOIN vEquipmentPrescription mask ON mask.PrescriptionID = (SELECT x.PrescriptionID FROM vEquipmentPrescription x WHERE x.PatientID = p.PatientID
+        AND x.EquipmentTypeID = 1 ORDER BY x.InteractionTime DESC, x.PrescriptionID DESC LIMIT 1)
+    LEFT JOIN vEquipmentPrescription hum ON hum.PrescriptionID = (SELECT x.PrescriptionID FROM vEquipmentPrescription x WHERE x.PatientID = p.PatientID
+        AND x.EquipmentTypeID = 2 ORDER BY x.InteractionTime DESC, x.PrescriptionID DESC LIMIT 1)
+    LEFT JOIN PatientSummarizedData s ON s.PatientID = p.PatientID
+    LEFT JOIN PatientSummarizedData cms ON cms.PatientID = p.PatientID AND (cms.CMSComplianceAchieved = 1 OR cms.CMSCompliancePercentage >= 70);
 CREATE VIEW vPatientDetailExternal AS SELECT * FROM vPatientDetailInternal;
 CREATE VIEW vInternalOfficePatients AS
 SELECT p.CompanyID, pe.OfficeID, p.PatientID FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID WHERE pe.OfficeID IS NOT NULL;
@@ -612,3 +629,20 @@ FROM (VALUES ('AllPatients'), ('Mine'), ('OpenPatients'), ('SearchAll'), ('Archi
     JOIN Users u JOIN ExternalAuthorization ea ON ea.AuthorizedCompanyID = u.CompanyID
     JOIN Person pe ON pe.OfficeID = ea.OfficeID JOIN Patient p ON p.PatientID = pe.PersonID
 WHERE st.column1 <> 'Mine' OR EXISTS (SELECT 1 FROM UserPatients up WHERE up.UserID = u.UserID AND up.PatientID = p.PatientID);
+CREATE VIEW vPatientClinician AS
+SELECT p.CompanyID, p.PatientID, pe.LastName, pe.FirstName, pe.MiddleName FROM Patient p JOIN Person pe ON pe.PersonID = p.ClinicianID;
+CREATE VIEW vPatientSleepPhysician AS
+SELECT p.CompanyID, p.PatientID, pe.LastName, pe.FirstName, pe.MiddleName, pe.Title FROM Patient p JOIN Person pe ON pe.PersonID = p.SleepDrID;
+CREATE VIEW vPatientPcpPhysician AS
+SELECT p.CompanyID, p.PatientID, pe.LastName, pe.FirstName, pe.MiddleName, pe.Title FROM Patient p JOIN Person pe ON pe.PersonID = p.PcpID;
+CREATE VIEW vPatientSleepLab AS SELECT p.CompanyID, p.PatientID, o.OfficeName FROM Patient p JOIN Office o ON o.OfficeID = p.SleepLabID;
+CREATE TABLE GenderTranslations (GenderID TINYINT NOT NULL, Culture SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL, PRIMARY KEY (GenderID, Culture));
+CREATE VIEW vGenderTranslations AS SELECT GenderID, Culture, Description FROM GenderTranslations;
+CREATE TABLE UnitModeTranslations (UnitModeID SMALLINT NOT NULL, Culture SMALLINT NOT NULL, DescriptionTranslated NVARCHAR(100) NULL,
+    PRIMARY KEY (UnitModeID, Culture));
+CREATE VIEW CompanyModems AS
+SELECT ModemSerialNumber, CompanyID, ModemMaterialNumber, DeviceSerialNumber, EncoreID, PatientID, NextCall, ServiceStartDate, ExpirationDate,
+    ServiceDurationInDays, ScheduleResetCount, ModemStatusID, SystemStatusID, Lifecycle, DateCreated, Activated, LastCall, LastClearLogsFailed FROM Modem;
+CREATE VIEW vExternalCompanyPatients AS
+SELECT p.CompanyID, ea.AuthorizedCompanyID AS ExternalCompanyID, p.PatientID, p.PatientID AS ExternalPatientID
+FROM Patient p JOIN Person pe ON pe.PersonID = p.PatientID JOIN ExternalAuthorization ea ON ea.OfficeID = pe.OfficeID;
