@@ -148,6 +148,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { id, second }, new[] { found, config.GetContactTypeByDescription("Neighbour") });
             Assert.Equal(0, config.GetContactTypeByDescription("Care giver"));
             Assert.Equal("Care giver", config.GetContactType(id).Description);
+            Assert.Equal("Neighbour", new ListDataAccess { Username = "admin", CompanyID = 1 }.GetContactTypeList().Single().DataValue);
         }
 
         [Fact]
@@ -168,6 +169,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { id, other }, new[] { found, config.GetContactReasonByDescription("Billing") });
             Assert.Equal(reason.ContactReasonGuid, guid);
             Assert.Equal(0, config.GetContactReasonByDescription("Mask fit"));
+            Assert.Equal("Billing", new ListDataAccess { Username = "admin", CompanyID = 1 }.GetContactReasonList().Single().DataValue);
         }
 
         [Fact]
@@ -198,7 +200,6 @@ namespace Encore.DAL.SQLServer.Tests
         public void UnregisteredPhysiciansAreAddedReadUpdatedFoundAndRemoved()
         {
             AppConfigDataAccess config = AppConfig();
-            StandIn.Sql("INSERT INTO Specialty (SpecialtyID, Description) VALUES (4, 'Pulmonology')");
             var physician = new Physician(new Person("Greg", "House")) { HospitalAffiliation = "PPTH", UniquePhysicianId = "U1",
                 PhysicianSpecialtyID = (PhysicianSpecialty)config.GetPhysicianSpecialtyIdByDesc("Pulmonology") };
             physician.GroupPractice.Name = "Diagnostics";
@@ -213,7 +214,7 @@ namespace Encore.DAL.SQLServer.Tests
             var byGuid = new Physician(new Person { GUID = physician.AssociatedPerson.GUID });
             config.GetPhysicianByGuid(1, byGuid);
 
-            Assert.Equal(new object[] { "Greg", "House MD", "Princeton", "Diagnostics", "PPTH", "U2", (PhysicianSpecialty)4, "Pulmonology", 1, false },
+            Assert.Equal(new object[] { "Greg", "House MD", "Princeton", "Diagnostics", "PPTH", "U2", PhysicianSpecialty.Pulmonology, "Pulmonology", 1, false },
                 new object[] { read.AssociatedPerson.FirstName, read.AssociatedPerson.LastName, read.AssociatedPerson.Address.City, read.GroupPractice.Name,
                     read.HospitalAffiliation, read.UniquePhysicianId, read.PhysicianSpecialtyID, read.PhysicianSpecialityDesc, read.GroupPractice.ParentCompany.Id,
                     read.AssociatedPerson.IsRegistered });
