@@ -27,10 +27,7 @@ namespace Encore.DataContainers.Entity
 
         public static SettingDefinition GetDefinitionById(int id)
         {
-            lock (definitions)
-            {
-                return definitions[id];
-            }
+            return definitions[id];
         }
 
         static T Register<T>(T definition) where T : SettingDefinition
