@@ -31,7 +31,7 @@ namespace Encore.DAL.SQLServer.Tests
         public void CompanyAccountIsCreatedOnceAndAnnounced()
         {
             int companyID;
-            StandIn.Sql("INSERT OR REPLACE INTO Country (NumericCode, Description, SAPCode, InstanceID) VALUES (1, 'United States', 'US', 1)");
+            StandIn.Sql("INSERT INTO Country (NumericCode, Description, SAPCode, InstanceID) VALUES (1, 'United States', 'US', 1)");
             FrameworkEventPublisher.Subscribe(Record);
             try
             {
