@@ -1,6 +1,6 @@
 -- Stand-in for the stored procedure InsertComplianceVIC (SQLite SQL; conventions in ../../README.md).
 INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy)
-VALUES (lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6))), (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID), @PatientID, @InteractionTypeID,
+VALUES (NEWID(), (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID), @PatientID, @InteractionTypeID,
     COALESCE(@InteractionTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'), @CreatedBy);
 SELECT InteractionID AS "@InteractionID", InteractionGUID AS "@InteractionGUIDout" FROM Interaction WHERE InteractionID = last_insert_rowid();
 INSERT INTO ComplianceVIC (InteractionID, CompanyID, DaysMoreThan4Hours, Checkcode, ProvidedBy, RecordedBy, StartDateFromDevice)

@@ -1,7 +1,7 @@
 -- Stand-in for the stored procedure InsertComplianceVIC90 (SQLite SQL; conventions in ../../README.md).
 -- A VIC90 interaction has InteractionTypeID 14.
 INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy)
-VALUES (lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6))), (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID), @PatientID, 14,
+VALUES (NEWID(), (SELECT CompanyID FROM Patient WHERE PatientID = @PatientID), @PatientID, 14,
     COALESCE(@InteractionTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy);
 SELECT InteractionID AS "@InteractionID", InteractionGUID AS "@InteractionGUIDout" FROM Interaction WHERE InteractionID = last_insert_rowid();
 INSERT INTO ComplianceVIC90 (InteractionID, CompanyID, VIC90Code, ProvidedBy, RecordedBy, CompliantDays, DaysWithUsage, StartDate, EndDate,

@@ -5,7 +5,7 @@
 SELECT (SELECT CompanyID FROM Users WHERE UserName = @Username) AS "@CompanyID";
 SELECT CASE WHEN (SELECT DeviceID FROM Device WHERE DeviceCode = @DeviceCode) IS NULL THEN 'Unknown device code ' || @DeviceCode END AS "@ERROR";
 INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy)
-VALUES (COALESCE(lower(@InteractionGUID), lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6)))), @CompanyID, @PatientID, 4, COALESCE(@IssuedOn, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy);
+VALUES (COALESCE(lower(@InteractionGUID), NEWID()), @CompanyID, @PatientID, 4, COALESCE(@IssuedOn, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy);
 SELECT last_insert_rowid() AS "@InteractionID";
 INSERT INTO Prescriptions (InteractionID, CompanyID, PrescriptionTypeID, DeviceID, UnitModeID, SerialNumber, Comments, PrescribedBy, CheckSum,
     UnitModelNumber, CircuitTypeID, PrescriptionStateID, Valid, DownloadInteractionID)

@@ -1,5 +1,5 @@
 -- Stand-in for the stored procedure InsertEquipment (SQLite SQL; conventions in ../../README.md).
 -- Without @CompanyID the item goes to the user's company.
 INSERT INTO Equipment (EquipmentGUID, CompanyID, EquipmentTypeID, Description, Deleted, ExternalID, SortOrder)
-VALUES (COALESCE(lower(@EquipmentGUID), lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6)))), COALESCE(@CompanyID, (SELECT CompanyID FROM Users WHERE UserName = @Username)), @EquipmentTypeID, @Description, COALESCE(@Deleted, 0), @ExternalID, @SortOrder);
+VALUES (COALESCE(lower(@EquipmentGUID), NEWID()), COALESCE(@CompanyID, (SELECT CompanyID FROM Users WHERE UserName = @Username)), @EquipmentTypeID, @Description, COALESCE(@Deleted, 0), @ExternalID, @SortOrder);
 SELECT EquipmentID AS "@EquipmentID", EquipmentGUID AS "@EquipmentGUIDout" FROM Equipment WHERE EquipmentID = last_insert_rowid();

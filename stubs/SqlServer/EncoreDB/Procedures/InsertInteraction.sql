@@ -4,7 +4,7 @@ UPDATE Interaction SET InteractionTime = COALESCE(@InteractionTime, InteractionT
     CreatedBy = COALESCE(@CreatedBy, CreatedBy)
 WHERE InteractionID = @ExistingID;
 INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy)
-SELECT COALESCE(@InteractionGUID, lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6)))), (SELECT CompanyID FROM Users WHERE UserName = @Username), @PatientID, @InteractionTypeID,
+SELECT COALESCE(@InteractionGUID, NEWID()), (SELECT CompanyID FROM Users WHERE UserName = @Username), @PatientID, @InteractionTypeID,
     COALESCE(@InteractionTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy
 WHERE @ExistingID IS NULL;
 SELECT InteractionID AS "@InteractionID", InteractionGUID AS "@InteractionGUIDout" FROM Interaction

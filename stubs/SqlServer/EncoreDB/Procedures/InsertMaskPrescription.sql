@@ -3,10 +3,10 @@
 -- after issue), and the prescription.
 SELECT (SELECT CompanyID FROM Users WHERE UserName = @Username) AS "@CompanyID", COALESCE(@IssuedOn, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')) AS "@IssuedOn";
 INSERT INTO Interaction (InteractionGUID, CompanyID, PatientID, InteractionTypeID, InteractionTime, LastUpdateTime, CreatedBy)
-VALUES (COALESCE(lower(@InteractionGUID), lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6)))), @CompanyID, @PatientID, 10, @IssuedOn, COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy);
+VALUES (COALESCE(lower(@InteractionGUID), NEWID()), @CompanyID, @PatientID, 10, @IssuedOn, COALESCE(@LastUpdateTime, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')), @CreatedBy);
 SELECT last_insert_rowid() AS "@InteractionID";
 INSERT INTO Reminder (ReminderGUID, PatientID, CompanyID, CreationDate, DueDate, ReminderText, LastUpdateTime, Increment, DurationType, CreateById)
-SELECT lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-4' || substr(hex(randomblob(2)), 2) || '-' || substr('89ab', 1 + abs(random()) % 4, 1) || substr(hex(randomblob(2)), 2) || '-' || hex(randomblob(6))), @PatientID, @CompanyID, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'),
+SELECT NEWID(), @PatientID, @CompanyID, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'),
     strftime('%Y-%m-%d %H:%M:%f', @IssuedOn, '+' || (@ReplacementIncrement * CASE @ReplacementDuration WHEN 2 THEN 7 ELSE 1 END) || CASE @ReplacementDuration WHEN 3 THEN ' months' ELSE ' days' END),
     @ReminderText, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'), @ReplacementIncrement, @ReplacementDuration, @CreatedBy
 WHERE @ReplacementIncrement IS NOT NULL;
