@@ -22,7 +22,7 @@ namespace Encore.DAL.SQLServer.Tests
             StandIn.Sql("INSERT INTO Company (CompanyID, CompanyGUID, CompanyName, CompanyTypeID, CountryID) VALUES (8, NEWID(), 'Beta Labs', 2, 3)");
             StandIn.Sql("INSERT INTO Users (UserID, CompanyID, UserName) VALUES (80, 8, 'beta.admin')");
             StandIn.Sql("INSERT INTO Office (OfficeID, CompanyID, ContactInformationID, OfficeTypeID, OfficeGUID, OfficeName, LastUpdateTime) VALUES (81, 8, 40, 2, NEWID(), 'Lab', '2026-01-01')");
-            StandIn.Sql("INSERT INTO Country (NumericCode, Description, SAPCode, InstanceID, DateTimeFormat) VALUES (1, 'United States ', 'US ', 1, 0), (3, 'United Kingdom', 'GB', 2, NULL)");
+            StandIn.Sql("UPDATE Country SET Description = 'United States ', SAPCode = 'US ', DateTimeFormat = 0 WHERE NumericCode = 1");
         }
 
         [Fact]
@@ -96,9 +96,9 @@ namespace Encore.DAL.SQLServer.Tests
 
             IList<CountryData> countries = companies.GetInstanceCountries();
 
-            Assert.Equal(new[] { "United Kingdom", "United States" }, countries.Select(c => c.Description));
-            Assert.Equal("US", countries[1].SAPCountryCode);
-            Assert.Equal(EncoreInstance.Europe, countries[0].EncoreInstance);
+            Assert.Equal(new[] { "Australia", "Canada", "France", "Germany", "Japan", "United Kingdom", "United States" }, countries.Select(c => c.Description));
+            Assert.Equal("US", countries[6].SAPCountryCode);
+            Assert.Equal(EncoreInstance.Europe, countries[5].EncoreInstance);
             Assert.Equal(DateTimeFormat.MM_dd_yyyy, companies.GetCountryDateTimeFormatByCompanyID(7));
             Assert.Equal(DateTimeFormat.dd_MM_yyyy, companies.GetCountryDateTimeFormatByCompanyID(8));
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Encore.DataContainers;
 using Encore.DataContainers.People;
+using Encore.DataContainers.Prescription;
 using Encore.DataContainers.Security;
 using Encore.DataContainers.Settings;
 using Encore.Exception;
@@ -114,12 +115,13 @@ namespace Encore.DAL.SQLServer.Tests
         {
             StandIn.Sql("INSERT INTO Person (PersonID, PersonGUID, CompanyID, FirstName, LastName, Title) VALUES (40, @p0, 1, 'Paula', 'Primary', 'MD')", Guid.NewGuid());
             StandIn.Sql("UPDATE Person SET GenderID = 2 WHERE PersonID = 20; UPDATE Patient SET PcpID = 40, SleepLabID = 4 WHERE PatientID = 20");
-            StandIn.Sql("INSERT INTO GenderTranslations VALUES (2, 1033, 'Female'), (2, 1036, 'Femme'); INSERT INTO UnitModeTranslations VALUES (2, 1033, 'Auto CPAP'), (2, 1036, 'CPAP auto')");
-            StandIn.Sql("INSERT INTO Device (DeviceID, Description, DeviceCode, DeviceCategory) VALUES (7, 'REMstar', 'RS', 'CPAP'); INSERT INTO DeviceTranslations VALUES (7, 1033, 'REMstar Auto'), (7, 1036, 'REMstar auto')");
+            StandIn.Sql("INSERT INTO GenderTranslations VALUES (2, 1036, 'Femme'); INSERT INTO UnitModeTranslations VALUES (2, 1036, 'CPAP auto')");
+            int device = new DeviceDefinitionDataAccess().InsertDevice("admin", null, "REMstar Auto", null, "RS", "", (DeviceCategory)0, false);
+            StandIn.Sql("INSERT INTO DeviceTranslations VALUES (@p0, 1036, 'REMstar auto')", device);
             StandIn.Sql("INSERT INTO Equipment (EquipmentID, EquipmentGUID, CompanyID, EquipmentTypeID, Description) VALUES (8, @p0, 1, 1, 'Nasal pillows')", Guid.NewGuid());
             StandIn.Sql("INSERT INTO Interaction (InteractionID, InteractionGUID, PatientID, InteractionTypeID, InteractionTime) VALUES (60, @p0, 20, 4, @p2), (61, @p1, 20, 10, @p2)",
                 Guid.NewGuid(), Guid.NewGuid(), new DateTime(2026, 1, 2));
-            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, PrescriptionTypeID, DeviceID, UnitModeID, EquipmentID) VALUES (60, 1, 7, 2, NULL), (61, 3, NULL, NULL, 8)");
+            StandIn.Sql("INSERT INTO Prescriptions (InteractionID, PrescriptionTypeID, DeviceID, UnitModeID, EquipmentID) VALUES (60, 1, @p0, 2, NULL), (61, 3, NULL, NULL, 8)", device);
             StandIn.Sql("INSERT INTO PatientSummarizedData (PatientID, PressureMin, PressureMax, UsagePercentage, UsageDays, CMSCompliancePercentage, Best30EndDate) " +
                 "VALUES (20, 4.5, 12, 87, 26, 75, @p0)", new DateTime(2026, 1, 31));
             StandIn.Sql("INSERT INTO Modem (ModemSerialNumber, EncoreID, CompanyID, PatientID) VALUES ('M-20', 'E-20', 1, 20)");
@@ -135,7 +137,7 @@ namespace Encore.DAL.SQLServer.Tests
 
             foreach (PatientSearchResults p in new[] { internalPage.Single(), externalPage.Single() })
             {
-                Assert.Equal(new object[] { Seed.PatientID, "Female", "Auto CPAP", "REMstar Auto", "Nasal pillows", 4.5m, 12m, (byte)87, (byte)26 },
+                Assert.Equal(new object[] { Seed.PatientID, "Female", "AutoCPAP", "REMstar Auto", "Nasal pillows", 4.5m, 12m, (byte)87, (byte)26 },
                     new object[] { p.PatientID, p.Gender, p.DeviceMode, p.Device, p.Mask, p.PressureMin, p.PressureMax, p.UsagePercentage, p.UsageDays });
                 Assert.Equal(new[] { "Nurse", "Doctor", "Primary", "South", "E-20", "Achieved" },
                     new[] { p.ClinicianLastName, p.SleepPhysicianLastName, p.PCPLastName, p.SleepLab, p.EncoreID, p.CMSCompliance });

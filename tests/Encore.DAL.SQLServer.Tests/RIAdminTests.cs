@@ -31,7 +31,6 @@ namespace Encore.DAL.SQLServer.Tests
         public void CompanyAccountIsCreatedOnceAndAnnounced()
         {
             int companyID;
-            StandIn.Sql("INSERT INTO Country (NumericCode, Description, SAPCode, InstanceID) VALUES (1, 'United States', 'US', 1)");
             FrameworkEventPublisher.Subscribe(Record);
             try
             {

@@ -325,6 +325,8 @@ ALTER TABLE Company ADD COLUMN SleepMapperEnabled BIT NOT NULL DEFAULT 0;
 CREATE TABLE TimeZone (TimeZoneID SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, Modifier FLOAT NOT NULL);
 CREATE TABLE Country (NumericCode SMALLINT PRIMARY KEY, Description NVARCHAR(100) NOT NULL, SAPCode NVARCHAR(10) NULL, InstanceID INT NOT NULL,
     DateTimeFormat TINYINT NULL);
+INSERT INTO Country (NumericCode, Description, SAPCode, InstanceID) VALUES (1, 'United States', 'US', 1), (2, 'Canada', 'CA', 1),
+    (3, 'United Kingdom', 'GB', 2), (4, 'Germany', 'DE', 2), (5, 'France', 'FR', 2), (6, 'Australia', 'AU', 3), (7, 'Japan', 'JP', 3);
 CREATE TABLE OfficeSystemSettings (OfficeID INT PRIMARY KEY);
 CREATE TABLE PatientBiLevelTrial (PatientID INT PRIMARY KEY, Candidate BIT NOT NULL DEFAULT 0, Active BIT NOT NULL DEFAULT 0, ExpirationDate DATETIME NULL);
 ALTER TABLE InsuranceProvider ADD COLUMN ExternalID NVARCHAR(50) COLLATE NOCASE NULL;
@@ -666,8 +668,10 @@ SELECT p.CompanyID, p.PatientID, pe.LastName, pe.FirstName, pe.MiddleName, pe.Ti
 CREATE VIEW vPatientSleepLab AS SELECT p.CompanyID, p.PatientID, o.OfficeName FROM Patient p JOIN Office o ON o.OfficeID = p.SleepLabID;
 CREATE TABLE GenderTranslations (GenderID TINYINT NOT NULL, Culture SMALLINT NOT NULL, Description NVARCHAR(100) NOT NULL, PRIMARY KEY (GenderID, Culture));
 CREATE VIEW vGenderTranslations AS SELECT GenderID, Culture, Description FROM GenderTranslations;
+INSERT INTO GenderTranslations (GenderID, Culture, Description) SELECT GenderID, 1033, Description FROM Gender;
 CREATE TABLE UnitModeTranslations (UnitModeID SMALLINT NOT NULL, Culture SMALLINT NOT NULL, DescriptionTranslated NVARCHAR(100) NULL,
     PRIMARY KEY (UnitModeID, Culture));
+INSERT INTO UnitModeTranslations (UnitModeID, Culture, DescriptionTranslated) SELECT UnitModeID, 1033, Description FROM UnitMode;
 CREATE VIEW CompanyModems AS
 SELECT ModemSerialNumber, CompanyID, ModemMaterialNumber, DeviceSerialNumber, EncoreID, PatientID, NextCall, ServiceStartDate, ExpirationDate,
     ServiceDurationInDays, ScheduleResetCount, ModemStatusID, SystemStatusID, Lifecycle, DateCreated, Activated, LastCall, LastClearLogsFailed FROM Modem;
