@@ -1039,9 +1039,9 @@ namespace Encore.DAL.SQLServer.BulkImport
                 using (ISqlCommandWrapper cmd = DBEncore.CreateCommand("GetEDIMappingJobSet"))
                 {
                     cmd.AddInParameter("@Username", SqlDbType.NVarChar, Username);
-                    // The query is scoped by this instance's CompanyID. The returned set's
-                    // CompanyID is taken from the companyId argument instead.
-                    cmd.AddInParameter("@CompanyID", SqlDbType.Int, CompanyID);
+                    // The query is scoped by the companyId argument, which also fills the
+                    // returned set's CompanyID.
+                    cmd.AddInParameter("@CompanyID", SqlDbType.Int, companyId);
                     using (DataTable dt = DBEncore.GetDataTable(cmd))
                     {
                         // Only the first row is read. ediJobSet stays null when the company has no

@@ -112,6 +112,8 @@ namespace Encore.DAL.SQLServer.Tests
             EDIJobSet read = import.GetJobSetInfo(setId, "M2");
             EDIJobSet mapping;
             import.GetEDIMappingJobSet(5, out mapping);
+            EDIJobSet otherCompany;
+            import.GetEDIMappingJobSet(6, out otherCompany);
             List<int> beforeDone = import.GetJobSetsThatNeedMarkedAsCompleted();
             import.SetEDIJobStatus(jobId, EDIJobStatus.ImportComplete);
 
@@ -121,6 +123,7 @@ namespace Encore.DAL.SQLServer.Tests
                 new object[] { read.CompanyID, read.Username, read.DataSourceName, read.EDIVersion, read.EDIEntityJobCount, read.UserNotified, read.DataSourceType });
             Assert.Null(import.GetJobSetInfo(setId, "M1"));
             Assert.Equal(setId, mapping.Id);
+            Assert.Null(otherCompany);
             Assert.Empty(beforeDone);
             Assert.Equal(new[] { setId }, import.GetJobSetsThatNeedMarkedAsCompleted());
             Assert.Equal(EDIDataSourceType.QueueBased, import.GetEDIJobSetDataSourceTypeByEntityJobID(jobId));
