@@ -568,14 +568,17 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                     }
 
                     // This runs inside the try, so a failure while building is wrapped in the same
-                    // DataAccessException as a failure in the query. This branch has no finally,
-                    // so DBEncore.Disconnect is not called here, unlike in the newer-schema
-                    // branch.
+                    // DataAccessException as a failure in the query. The finally below calls
+                    // DBEncore.Disconnect once building has finished.
                     BuildDevicePrescriptions21(ref patientDevicePrescriptionListMap, companyID);
                 }
                 catch (System.Exception exception)
                 {
                     throw new DataAccessException("Unable to retireve base prescription information for all patients in company :" + companyID, exception);
+                }
+                finally
+                {
+                    DBEncore.Disconnect();
                 }
                 
             }
