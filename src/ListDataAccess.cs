@@ -398,10 +398,10 @@ namespace Encore.DAL.SQLServer
                             person.Address.State = Utility.GetSafeString(dr["State"]);
                             person.Address.PostalCode = Utility.GetSafeString(dr["PostalCode"]);
                             person.Address.Country = Utility.GetSafeString(dr["Country"]);
-                            // The WorkPhone column is stored as a Mobile contact method here,
-                            // whereas GetAllPhysiciansForCompanyList stores the same kind of
-                            // column as Work.
-                            person.ContactMethods.Add(new ContactMethodData(ContactMethodTypes.Mobile, Utility.GetSafeString(dr["WorkPhone"])));
+                            // The WorkPhone column is stored as a Work contact method here, as
+                            // GetAllPhysiciansForCompanyList also does for the same kind of
+                            // column.
+                            person.ContactMethods.Add(new ContactMethodData(ContactMethodTypes.Work, Utility.GetSafeString(dr["WorkPhone"])));
                             person.ContactMethods.Add(new ContactMethodData(ContactMethodTypes.Fax, Utility.GetSafeString(dr["Fax"])));
 
                             Physician physician = new Physician(person);

@@ -76,7 +76,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { "Salem", "Own Practice", "" }, new[] { unregistered.AssociatedPerson.Address.City, unregistered.GroupPractice.Name, unregistered.GroupPractice.Address.City });
             Assert.Equal(PhysicianSpecialty.SleepMedicine, registered.PhysicianSpecialtyID);
             Assert.Equal(new object[] { 6, "Night Lab", "Acme DME", true }, new object[] { lab.Id, lab.Name, lab.ParentCompany.Name, lab.ToBeRegistered });
-            Assert.Equal("555-0301", complete.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Mobile));
+            Assert.Equal("555-0301", complete.AssociatedPerson.ContactMethods.GetValue(ContactMethodTypes.Work));
             Assert.True(complete.IsRegistered);
             Assert.Equal(new[] { "Night Lab" }, lists.GetSleepLabs().Select(l => l.DataValue));
         }
