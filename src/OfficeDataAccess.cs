@@ -656,9 +656,8 @@ namespace Encore.DAL.SQLServer
                         {
                             officeSearchResult = new OfficeSearchResult();
                             
-                            // Every result is tagged as Clinic whatever its actual type, since the
-                            // row's type column is not read.
-                            officeSearchResult.OfficeType = OfficeTypes.Clinic;
+                            // Each result is tagged with the type read from the row's type column.
+                            officeSearchResult.OfficeType = (OfficeTypes)Utility.GetSafeInt(dr["OfficeTypeID"]);
                             officeSearchResult.OfficeName = Utility.GetSafeString(dr["OfficeName"]);
                             officeSearchResult.OfficeID = Utility.GetSafeInt(dr["OfficeID"]);
                             officeSearchResult.IsRegistered = Utility.GetSafeBoolean(dr["Registered"]);
@@ -1509,13 +1508,12 @@ namespace Encore.DAL.SQLServer
                         foreach (DataRow dr in dt.Rows)
                         {
                             // The zone is built with offset 0, and the offset is then set from
-                            // Modifier, which is read as an integer here but as a double in
-                            // PopulateOffice.
+                            // Modifier, which is read as a double here as in PopulateOffice.
                             EncoreTimeZone tz =
                                     new EncoreTimeZone((Utility.GetSafeInt(dr["TimeZoneID"])),0);
                 
                             tz.TimeZoneDescription = Utility.GetSafeString(dr["Description"]);
-                            tz.TimeZoneOffset = Utility.GetSafeInt(dr["Modifier"]);
+                            tz.TimeZoneOffset = Utility.GetSafeDouble(dr["Modifier"]);
                             
                             // Negative ids are excluded from the list. The user and patient time
                             // zone lookups build zones with id -1, so those can never match an
