@@ -1395,9 +1395,9 @@ namespace Encore.DAL.SQLServer
                             // set from Modifier below.
                             EncoreTimeZone timeZone = new EncoreTimeZone(Utility.GetSafeInt(dr["TimeZoneID"]), 0.0);
                             timeZone.TimeZoneDescription = Utility.GetSafeString(dr["Description"]);
-                            // Modifier is read as an integer and then widened to a double. The
-                            // offset passed to the constructor above is replaced here.
-                            timeZone.TimeZoneOffset = (double)Utility.GetSafeInt(dr["Modifier"]);
+                            // Modifier is read as a double and replaces the offset passed to the
+                            // constructor above.
+                            timeZone.TimeZoneOffset = Utility.GetSafeDouble(dr["Modifier"]);
 
                             // Only rows with an id of 0 or more are returned. A negative id marks
                             // a row that is not offered as a selectable time zone.
