@@ -672,6 +672,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
         // row is written.
         if (ptd.ChannelSets != null && (ptd.ChannelSets.Count > 0))
         {
+          ptd.DownloadInteractionID = existingInteractionId;
           PatientTherapyDeviceData ptdWithoutChannels;
           if (!SaveWaveFormFromPTD(ptd, out ptdWithoutChannels))
             return false;
@@ -827,9 +828,9 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                                                   GetSafeInt();
                                 chList = new List<Channel>();
 
-                                // If the compression type is Unknown, only a log entry is written.
-                                // serData.SerializedData then keeps the previous row's bytes, or
-                                // null on the first row, and is still deserialized below.
+                                // If the compression type is Unknown, a log entry is written and
+                                // the row is skipped, so no earlier row's bytes are deserialized
+                                // again.
                                 if (ct != CompressionTypes.Unknown)
                                 {
                                     serData.SerializedData =
@@ -846,6 +847,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                                       "Invalid compression type",
                                       MethodBase.GetCurrentMethod()
                                                 .DeclaringType);
+                                    continue;
                                 }
 
                                 serData.Version = reader["Version"].GetSafeInt();
@@ -1014,6 +1016,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                         "Invalid compression type",
                         MethodBase.GetCurrentMethod()
                                   .DeclaringType);
+                      continue;
                     }
 
                     serData.Version = reader["Version"].GetSafeInt();
@@ -1184,6 +1187,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                       "Invalid compression type",
                       MethodBase.GetCurrentMethod()
                                 .DeclaringType);
+                    continue;
                   }
 
                   serData.Version = reader["Version"].GetSafeInt();
@@ -1379,6 +1383,7 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
                                       "Invalid compression type",
                                       MethodBase.GetCurrentMethod()
                                                 .DeclaringType);
+                                    continue;
                                 }
 
                                 serData.Version = reader["Version"].GetSafeInt();

@@ -97,6 +97,18 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
+        public void WaveformsSavedUnderAnExistingInteractionAreReadFromIt()
+        {
+            int id = TherapyDownloads.Save(TherapyDownloads.Download());
+            IDictionary<uint, List<Channel>> waveforms;
+
+            Assert.True(new PTDDataAccess().Save(id, TherapyDownloads.Download(TherapyDownloads.Channel(PeriodicChannelTypes.Flow, 2f))));
+            Assert.True(new PTDDataAccess().GetAllWaveformChannels(id, new List<uint> { 3000000001 }, out waveforms));
+
+            Assert.Equal(new[] { 2f }, ((PeriodicChannel)waveforms[3000000001].Single()).Samples);
+        }
+
+        [Fact]
         public void InteractionIsLookedUpByIdAsItsGuidAndPatient()
         {
             Guid guid = Guid.NewGuid();
