@@ -130,17 +130,13 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
         /// <param name="dbMinorVersion">dbMinorVersion</param>
         public IDictionary<int, IList<PatientContactDT>> GetPatientContacts(int companyID, int dbMajorVersion, int dbMinorVersion)
         {
-            const int _v22 = 2;
-            const int _v23 = 2;
-
             IDictionary<int, IList<PatientContactDT>> patientsDictionary = new Dictionary<int, IList<PatientContactDT>>();
             try
             {
-                // Versions 2.1 and 2.2 use the query without external IDs and GUIDs. _v22 and _v23
-                // both equal 2, so with major 2 this branch takes minor 1 or 2. Minor 3 and above,
-                // and any major above 2, fall to the next branch. Any other version, such as major
-                // 1 or 2.0, throws.
-                if (dbMajorVersion == _v22 && (dbMinorVersion == 1 || dbMinorVersion == _v23))
+                // Versions 2.1 and 2.2 use the query without external IDs and GUIDs. Minor 3 and
+                // above, and any major above 2, fall to the next branch. Any other version, such as
+                // major 1 or 2.0, throws.
+                if (dbMajorVersion == 2 && (dbMinorVersion == 1 || dbMinorVersion == 2))
                 {
                     {
                         //Use default columns
@@ -200,7 +196,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                         }
                     }
                 }
-                else if (dbMajorVersion > _v22 || (dbMajorVersion == _v22 && dbMinorVersion >= 3))
+                else if (dbMajorVersion > 2 || (dbMajorVersion == 2 && dbMinorVersion >= 3))
                 {
                     {
                         var sqlSelectQuestion = @"SELECT  DISTINCT PatientID,
@@ -287,16 +283,13 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
         /// <param name="dbMinorVersion">dbMinorVersion</param>
         public IDictionary<int, IList<PatientContactDT>> GetPatientContacts(IList<int> patientIDS, int dbMajorVersion, int dbMinorVersion)
         {
-            const int _v22 = 2;
-            const int _v23 = 2;
-
             IDictionary<int, IList<PatientContactDT>> patientsDictionary = new Dictionary<int, IList<PatientContactDT>>();
             try
             {
                 // This uses the same version split as the company-wide overload: 2.1 and 2.2 get
                 // the basic columns, 2.3 and above get the extended ones, and every other version
                 // throws.
-                if (dbMajorVersion == _v22 && (dbMinorVersion == 1 || dbMinorVersion == _v23))
+                if (dbMajorVersion == 2 && (dbMinorVersion == 1 || dbMinorVersion == 2))
                 {
                     {
                         //Use default columns
@@ -357,7 +350,7 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                         }
                     }
                 }
-                else if (dbMajorVersion > _v22 || (dbMajorVersion == _v22 && dbMinorVersion >= 3))
+                else if (dbMajorVersion > 2 || (dbMajorVersion == 2 && dbMinorVersion >= 3))
                 {
                     {
                         var sqlSelectQuestion = @"SELECT  DISTINCT PatientID,
