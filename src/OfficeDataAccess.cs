@@ -1768,10 +1768,10 @@ namespace Encore.DAL.SQLServer
                     // ExecuteScalar is called only so that the procedure runs; its return value is
                     // ignored and the answer comes from the output flag.
                     DBEncore.ExecuteScalar(cmd);
-                    bool ExistsFlag = Utility.GetSafeBoolean(cmd.GetParameterValue("@ExistsFlag"));
+                    bool exists = Utility.GetSafeBoolean(cmd.GetParameterValue("@ExistsFlag"));
                     // The procedure reports whether the id already exists, so uniqueness is its
                     // negation.
-                    isUnique = !ExistsFlag;
+                    isUnique = !exists;
                 }
             }
             catch (System.Exception ex)

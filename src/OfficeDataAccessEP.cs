@@ -1563,7 +1563,7 @@ namespace Encore.DAL.SQLServer
         public bool IsOfficeExternalIDUnique(string externalID, OfficeTypes officeType, int companyID)
         {
             // This default of false is only returned if the try block never assigns a value.
-            bool isExternalId = false;
+            bool isUnique = false;
             try
             {
                 using (ISqlCommandWrapper cmd = DBEncore.CreateCommand("IsExistingExternalIDByOfficeType"))
@@ -1577,15 +1577,15 @@ namespace Encore.DAL.SQLServer
                     DBEncore.ExecuteScalar(cmd);
                     // The procedure reports whether the external id already exists. The method
                     // returns the opposite, so true means the id is free to use.
-                    bool isExternalIdExists = Utility.GetSafeBoolean(cmd.GetParameterValue("@ExistsFlag"));
-                    isExternalId = !isExternalIdExists;
+                    bool exists = Utility.GetSafeBoolean(cmd.GetParameterValue("@ExistsFlag"));
+                    isUnique = !exists;
                 }
             }
             catch (Exception ex)
             {
                 throw new DataAccessException("Unable to retrieve external id is unique or not. Company ID is : " + companyID + " External ID is : " + externalID + " Office Type is : " + officeType, ex);
             }
-            return isExternalId;
+            return isUnique;
         }
 
         /// <summary>

@@ -1986,7 +1986,7 @@ namespace Encore.DAL.SQLServer
         /// <returns>True if the external id does not yet exist for the company id</returns>
         public bool IsUserExternalIDUnique( string externalID, int companyId )
         {
-            bool existStatus = false;
+            bool isUnique = false;
             try
             {
                 using ( ISqlCommandWrapper sqlCommand = DBEncore.CreateCommand( "IsUserExternalIDExists" ) )
@@ -1996,15 +1996,15 @@ namespace Encore.DAL.SQLServer
                     sqlCommand.AddOutParameter( "@ExistsFlag", SqlDbType.Bit );
                     DBEncore.ExecuteScalar( sqlCommand );
 
-                    bool result = Utility.GetSafeBoolean( sqlCommand.GetParameterValue( "@ExistsFlag" ) );
-                    existStatus = !result;
+                    bool exists = Utility.GetSafeBoolean( sqlCommand.GetParameterValue( "@ExistsFlag" ) );
+                    isUnique = !exists;
                 }
             }
             catch (System.Exception ex)
             {
                 throw new DataAccessException( "Unable to retrieve external id is unique or not. Company ID is : " + companyId + " External ID is : " + externalID, ex );
             }
-            return existStatus;
+            return isUnique;
         }
 
         public void GetUserMappingByExternalID( string externalID, int companyID,
