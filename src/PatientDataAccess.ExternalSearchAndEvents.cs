@@ -63,7 +63,7 @@ namespace Encore.DAL.SQLServer
 					var pat = _dataContext.vPatientDetail_ExternalOnlies.AsQueryable();
 					var pc = _dataContext.PatientCustomFields.AsQueryable();
 
-					var cal = pat
+					var patients = pat
 						.Join(_dataContext.fnGetSearchPatients(searchType.ToString(), username, Convert.ToInt16(parentCompanyID)), 
 								ps => (int?)ps.PatientID, 
 								acl => acl.PatientID, 
@@ -72,37 +72,37 @@ namespace Encore.DAL.SQLServer
 						.Select(s => s.patientSearchCache);
 
 					string[] columns = visibleColumns.ToArray<string>();
-					IQueryable qw = null;
+					IQueryable selection = null;
 
 					if (ItemInList(columns, "PatientCustomFieldExternal"))
-						cal = cal.Where(" vExternalCompanyPatient.ExternalCompanyID = (" + parentCompanyID.ToString() + ")");
+						patients = patients.Where(" vExternalCompanyPatient.ExternalCompanyID = (" + parentCompanyID.ToString() + ")");
 
 					if (ItemInList(columns, "Gender"))
-						cal = cal.Where(" vGenderTranslation.Culture.Equals(" + CultureCode.ToString() + ")");
+						patients = patients.Where(" vGenderTranslation.Culture.Equals(" + CultureCode.ToString() + ")");
 
 					if (ItemInList(columns, "UnitMode"))
-						cal = cal.Where(" UnitModeTranslations.Culture.Equals(" + CultureCode.ToString() + ")");
+						patients = patients.Where(" UnitModeTranslations.Culture.Equals(" + CultureCode.ToString() + ")");
 
 					if (ItemInList(columns, "Device"))
-						cal = cal.Where(" DeviceTranslations.Culture.Equals(" + CultureCode.ToString() + ")");			
+						patients = patients.Where(" DeviceTranslations.Culture.Equals(" + CultureCode.ToString() + ")");			
 						
 					if (!string.IsNullOrEmpty(filter))
-						cal = cal.Where(filter);
+						patients = patients.Where(filter);
 					if (!string.IsNullOrEmpty(OrderFields))
-						cal = cal.OrderBy(OrderFields);
+						patients = patients.OrderBy(OrderFields);
 
-				    var sc = "new(" + String.Join(",", visibleColumns.ToArray()) + ")";
-					qw = cal.Select(sc);
+				    var selector = "new(" + String.Join(",", visibleColumns.ToArray()) + ")";
+					selection = patients.Select(selector);
 					
 
 					if (calculatePageCount)
 					{
-						results = qw.Count();
+						results = selection.Count();
 					}
 					
-					qw = qw.Skip(page*pageSize).Take(pageSize);
+					selection = selection.Skip(page*pageSize).Take(pageSize);
 					
-					return QueryUtilities.SetPatientSearchResults(qw,
+					return QueryUtilities.SetPatientSearchResults(selection,
 														GetFieldMappings(thisUser.WhoAmI.PersonsOffice.Type),
 														visibleColumns.ToList());
 				}

@@ -78,11 +78,11 @@ namespace Encore.DAL.SQLServer {
             try {
                 // The IDs become a one-column "ID" table whose shape must match the dbo.GenIDs
                 // table type declared on the procedure.
-                DataTable dtVisitorGUIDs = patientGroupIDs.GetTableFromIDS("udtGenIDs", "ID");
+                DataTable patientGroupIdTable = patientGroupIDs.GetTableFromIDS("udtGenIDs", "ID");
                 using (var command = DBEncore.CreateCommand("dbo.AssignPatientToGroups")) {
                     command.AddInParameter("@CompanyID", SqlDbType.Int, companyID);
                     command.AddInParameter("@PatientID", SqlDbType.Int, patientID);
-                    command.AddInParameter("@GenIDs", "dbo.GenIDs", dtVisitorGUIDs);
+                    command.AddInParameter("@GenIDs", "dbo.GenIDs", patientGroupIdTable);
                     DBEncore.ExecuteNonQuery(command);
                     isSuccess = true;
                 }

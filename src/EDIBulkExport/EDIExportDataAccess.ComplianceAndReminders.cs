@@ -146,8 +146,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                 // The first row for a patient creates that patient's list, and
                                 // later rows append to it. The keys are exactly the patients that
                                 // have at least one row.
-                                bool exits = interactions.TryGetValue(patientId, out patientInteractions);
-                                if (exits)
+                                bool found = interactions.TryGetValue(patientId, out patientInteractions);
+                                if (found)
                                 {
                                     interactions[patientId].Add(interaction);                                    
                                 }
@@ -224,8 +224,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             int patientId = Utility.GetSafeInt(reader["PatientID"]);
                             interaction = PopulateComplianceVIC(reader);
                             IList<ComplianceVICDT> patientInteractions;
-                            bool exits = interactions.TryGetValue(patientId, out patientInteractions);
-                            if (exits)
+                            bool found = interactions.TryGetValue(patientId, out patientInteractions);
+                            if (found)
                             {
                                 interactions[patientId].Add(interaction);
                             }
@@ -303,8 +303,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             int patientId = Utility.GetSafeInt(reader["PatientID"]);
                             interaction = PopulateComplianceVIC(reader);
                             IList<ComplianceVICDT> patientInteractions;
-                            bool exits = interactions.TryGetValue(patientId, out patientInteractions);
-                            if (exits)
+                            bool found = interactions.TryGetValue(patientId, out patientInteractions);
+                            if (found)
                             {
                                 interactions[patientId].Add(interaction);
                             }
@@ -389,8 +389,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                 int patientId = Utility.GetSafeInt(reader["PatientID"]);
                                 interaction = PopulateComplianceVIC90(reader);
                                 IList<ComplianceVIC90DT> patientInteractions;
-                                bool exits = interactions.TryGetValue(patientId, out patientInteractions);
-                                if (exits)
+                                bool found = interactions.TryGetValue(patientId, out patientInteractions);
+                                if (found)
                                 {
                                     interactions[patientId].Add(interaction);
                                 }
@@ -475,8 +475,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                 int patientId = Utility.GetSafeInt(reader["PatientID"]);
                                 interaction = PopulateComplianceVIC90(reader);
                                 IList<ComplianceVIC90DT> patientInteractions;
-                                bool exits = interactions.TryGetValue(patientId, out patientInteractions);
-                                if (exits)
+                                bool found = interactions.TryGetValue(patientId, out patientInteractions);
+                                if (found)
                                 {
                                     interactions[patientId].Add(interaction);
                                 }
@@ -549,8 +549,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             int patientId = Utility.GetSafeInt(reader["PatientID"]);
                             reminder = PopulateReminder(reader);
                             IList<ReminderDT> patientReminders;
-                            bool exits = reminders.TryGetValue(patientId, out patientReminders);
-                            if (exits)
+                            bool found = reminders.TryGetValue(patientId, out patientReminders);
+                            if (found)
                             {
                                 reminders[patientId].Add(reminder);
                             }
@@ -625,8 +625,8 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             int patientId = Utility.GetSafeInt(reader["PatientID"]);
                             reminder = PopulateReminder(reader);
                             IList<ReminderDT> patientReminders;
-                            bool exits = reminders.TryGetValue(patientId, out patientReminders);
-                            if (exits)
+                            bool found = reminders.TryGetValue(patientId, out patientReminders);
+                            if (found)
                             {
                                 reminders[patientId].Add(reminder);
                             }

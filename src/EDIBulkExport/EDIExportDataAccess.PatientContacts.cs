@@ -77,18 +77,18 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                     {
                         foreach (DataRow dr in ds.Tables[0].Rows)
                         {
-                            var ipt = new ShortFOSQDT();
+                            var shortFosq = new ShortFOSQDT();
                             var patientID = Utility.GetSafeInt(dr["PatientID"]);
-                            ipt.InteractionType2 = (InteractionTypes)Utility.GetSafeInt(dr["InteractionTypeID"]);
-                            ipt.InteractionTime = Utility.GetSafeDateTime(dr["InteractionTime"]);
-                            ipt.LastUpdate = Utility.GetSafeDateTime(dr["LastUpdateTime"]);
-                            ipt.CreatedBy = Utility.GetSafeGuid(dr["CreatedByPersonGuid"]);
-                            ipt.EntityId = Utility.GetSafeString(dr["InteractionGUID"]);
+                            shortFosq.InteractionType2 = (InteractionTypes)Utility.GetSafeInt(dr["InteractionTypeID"]);
+                            shortFosq.InteractionTime = Utility.GetSafeDateTime(dr["InteractionTime"]);
+                            shortFosq.LastUpdate = Utility.GetSafeDateTime(dr["LastUpdateTime"]);
+                            shortFosq.CreatedBy = Utility.GetSafeGuid(dr["CreatedByPersonGuid"]);
+                            shortFosq.EntityId = Utility.GetSafeString(dr["InteractionGUID"]);
 
                             // The questions are read from the pivoted Q1 to Q10 columns of this
                             // row, so the aliases in the SELECT must stay in step with
                             // PopulateFosq10Questions.
-                            ipt.Questions = PopulateFosq10Questions(dr);
+                            shortFosq.Questions = PopulateFosq10Questions(dr);
 
                             IList<ShortFOSQDT> fosqInteractions = null;
                             // Rows are grouped by patient. Because of the ORDER BY, each patient's
@@ -98,12 +98,12 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
 
                             if (isExistPatientListedInDictionary)
                             {
-                                interactionsDictionary[patientID].Add(ipt);
+                                interactionsDictionary[patientID].Add(shortFosq);
                             }
                             else
                             {
                                 fosqInteractions = new List<ShortFOSQDT>();
-                                fosqInteractions.Add(ipt);
+                                fosqInteractions.Add(shortFosq);
                                 interactionsDictionary.Add(new KeyValuePair<int, IList<ShortFOSQDT>>(patientID, fosqInteractions));
                             }
                         }
@@ -171,24 +171,24 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             {
                                 while (dr.Read())
                                 {
-                                    var ctct = new PatientContactDT();
+                                    var contact = new PatientContactDT();
                                     var patientID = Utility.GetSafeInt(dr["PatientID"]);
                                     // The row is fully mapped by PopulatePatientContact. The new
                                     // PatientContactDT created just above is replaced and never
                                     // used.
-                                    ctct = PopulatePatientContact(dr);
+                                    contact = PopulatePatientContact(dr);
 
                                     IList<PatientContactDT> patientContacts = null;
                                     var isExistPatientListedInDictionary = patientsDictionary.TryGetValue(patientID, out patientContacts);
 
                                     if (isExistPatientListedInDictionary)
                                     {
-                                        patientsDictionary[patientID].Add(ctct);
+                                        patientsDictionary[patientID].Add(contact);
                                     }
                                     else
                                     {
                                         patientContacts = new List<PatientContactDT>();
-                                        patientContacts.Add(ctct);
+                                        patientContacts.Add(contact);
                                         patientsDictionary.Add(new KeyValuePair<int, IList<PatientContactDT>>(patientID, patientContacts));
                                     }
                                 }
@@ -232,21 +232,21 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             {
                                 while (dr.Read())
                                 {
-                                    var ptct = new PatientContactDT();
+                                    var contact = new PatientContactDT();
                                     var patientID = Utility.GetSafeInt(dr["PatientID"]);
-                                    ptct = PopulatePatientContact2(dr);
+                                    contact = PopulatePatientContact2(dr);
 
                                     IList<PatientContactDT> patientContacts = null;
                                     var isExistPatientListedInDictionary = patientsDictionary.TryGetValue(patientID, out patientContacts);
 
                                     if (isExistPatientListedInDictionary)
                                     {
-                                        patientsDictionary[patientID].Add(ptct);
+                                        patientsDictionary[patientID].Add(contact);
                                     }
                                     else
                                     {
                                         patientContacts = new List<PatientContactDT>();
-                                        patientContacts.Add(ptct);
+                                        patientContacts.Add(contact);
                                         patientsDictionary.Add(new KeyValuePair<int, IList<PatientContactDT>>(patientID, patientContacts));
                                     }
                                 }
@@ -328,21 +328,21 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             {
                                 while (dr.Read())
                                 {
-                                    var ctct = new PatientContactDT();
+                                    var contact = new PatientContactDT();
                                     var patientID = Utility.GetSafeInt(dr["PatientID"]);
-                                    ctct = PopulatePatientContact(dr);
+                                    contact = PopulatePatientContact(dr);
 
                                     IList<PatientContactDT> patientContacts = null;
                                     var isExistPatientListedInDictionary = patientsDictionary.TryGetValue(patientID, out patientContacts);
 
                                     if (isExistPatientListedInDictionary)
                                     {
-                                        patientsDictionary[patientID].Add(ctct);
+                                        patientsDictionary[patientID].Add(contact);
                                     }
                                     else
                                     {
                                         patientContacts = new List<PatientContactDT>();
-                                        patientContacts.Add(ctct);
+                                        patientContacts.Add(contact);
                                         patientsDictionary.Add(new KeyValuePair<int, IList<PatientContactDT>>(patientID, patientContacts));
                                     }
                                 }
@@ -390,21 +390,21 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                             {
                                 while (dr.Read())
                                 {
-                                    var ptct = new PatientContactDT();
+                                    var contact = new PatientContactDT();
                                     var patientID = Utility.GetSafeInt(dr["PatientID"]);
-                                    ptct = PopulatePatientContact2(dr);
+                                    contact = PopulatePatientContact2(dr);
 
                                     IList<PatientContactDT> patientContacts = null;
                                     var isExistPatientListedInDictionary = patientsDictionary.TryGetValue(patientID, out patientContacts);
 
                                     if (isExistPatientListedInDictionary)
                                     {
-                                        patientsDictionary[patientID].Add(ptct);
+                                        patientsDictionary[patientID].Add(contact);
                                     }
                                     else
                                     {
                                         patientContacts = new List<PatientContactDT>();
-                                        patientContacts.Add(ptct);
+                                        patientContacts.Add(contact);
                                         patientsDictionary.Add(new KeyValuePair<int, IList<PatientContactDT>>(patientID, patientContacts));
                                     }
                                 }
@@ -531,11 +531,11 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                     {
                         while (dr.Read())
                         {
-                            var pinc = new PhoneInComplianceDT();
+                            var phoneInCompliance = new PhoneInComplianceDT();
                             var patientID = Utility.GetSafeInt(dr["PatientID"]);
                             // The object created just above is replaced by the mapped record from
                             // PopulatePhoneInCompliance.
-                            pinc = PopulatePhoneInCompliance(dr);
+                            phoneInCompliance = PopulatePhoneInCompliance(dr);
 
                             IList<PhoneInComplianceDT> patientPhoneInCompliances = null;
                             // Records are grouped per patient in InteractionGUID order, because
@@ -544,12 +544,12 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
 
                             if (isExistPatientListedInDictionary)
                             {
-                                phoneInComplianceDictionary[patientID].Add(pinc);
+                                phoneInComplianceDictionary[patientID].Add(phoneInCompliance);
                             }
                             else
                             {
                                 patientPhoneInCompliances = new List<PhoneInComplianceDT>();
-                                patientPhoneInCompliances.Add(pinc);
+                                patientPhoneInCompliances.Add(phoneInCompliance);
                                 phoneInComplianceDictionary.Add(new KeyValuePair<int, IList<PhoneInComplianceDT>>(patientID, patientPhoneInCompliances));
                             }
                         }

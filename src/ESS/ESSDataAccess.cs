@@ -197,31 +197,31 @@ namespace Encore.DAL.SQLServer.ESS
         {
             try
             {
-                using (ISqlCommandWrapper dspw = DBEncore.CreateCommand("InsertInteraction"))
+                using (ISqlCommandWrapper command = DBEncore.CreateCommand("InsertInteraction"))
                 {
-                    dspw.AddInParameter("@Username", SqlDbType.NVarChar, userName);
-                    dspw.AddInParameter("@InteractionTypeID", SqlDbType.SmallInt, (int)ess.InteractionType);
-                    dspw.AddInParameter("@PatientID", SqlDbType.Int, ess.PatientID);
+                    command.AddInParameter("@Username", SqlDbType.NVarChar, userName);
+                    command.AddInParameter("@InteractionTypeID", SqlDbType.SmallInt, (int)ess.InteractionType);
+                    command.AddInParameter("@PatientID", SqlDbType.Int, ess.PatientID);
 
                     // A CreatedByPersonID of zero or less is sent as NULL rather than as an ID.
                     if (ess.CreatedByPersonID > 0)
                     {
-                        dspw.AddInParameter("@CreatedBy", SqlDbType.Int, ess.CreatedByPersonID);
+                        command.AddInParameter("@CreatedBy", SqlDbType.Int, ess.CreatedByPersonID);
                     }
                     else
                     {
-                        dspw.AddInParameter("@CreatedBy", SqlDbType.Int, DBNull.Value);
+                        command.AddInParameter("@CreatedBy", SqlDbType.Int, DBNull.Value);
                     }
 
                     // An empty Guid is sent as NULL. A non-empty Guid identifies an existing
                     // interaction for the procedure to update, as the summary describes.
                     if (ess.InteractionGUID == Guid.Empty)
                     {
-                        dspw.AddInParameter("@InteractionGUID", SqlDbType.UniqueIdentifier, DBNull.Value);
+                        command.AddInParameter("@InteractionGUID", SqlDbType.UniqueIdentifier, DBNull.Value);
                     }
                     else
                     {
-                        dspw.AddInParameter("@InteractionGUID", SqlDbType.UniqueIdentifier, ess.InteractionGUID);
+                        command.AddInParameter("@InteractionGUID", SqlDbType.UniqueIdentifier, ess.InteractionGUID);
                     }
 
                     // Values outside the SQL Server datetime range are sent as NULL so the
@@ -229,32 +229,32 @@ namespace Encore.DAL.SQLServer.ESS
                     // than the type's lower limit of 1753.
                     if (Utility.IsSqlDateTime(ess.InteractionTime))
                     {
-                        dspw.AddInParameter("@InteractionTime", SqlDbType.DateTime, ess.InteractionTime);
+                        command.AddInParameter("@InteractionTime", SqlDbType.DateTime, ess.InteractionTime);
                     }
                     else
                     {
-                        dspw.AddInParameter("@InteractionTime", SqlDbType.DateTime, DBNull.Value);
+                        command.AddInParameter("@InteractionTime", SqlDbType.DateTime, DBNull.Value);
                     }
 
                     if (Utility.IsSqlDateTime(ess.LastUpdateTime))
                     {
-                        dspw.AddInParameter("@LastUpdateTime", SqlDbType.DateTime, ess.LastUpdateTime);
+                        command.AddInParameter("@LastUpdateTime", SqlDbType.DateTime, ess.LastUpdateTime);
                     }
                     else
                     {
-                        dspw.AddInParameter("@LastUpdateTime", SqlDbType.DateTime, DBNull.Value);
+                        command.AddInParameter("@LastUpdateTime", SqlDbType.DateTime, DBNull.Value);
                     }
                    
                     // The sizes are the byte widths of int (4) and uniqueidentifier (16).
-                    dspw.AddOutParameter("@InteractionID", SqlDbType.Int, 4);
-                    dspw.AddOutParameter("@InteractionGUIDout", SqlDbType.UniqueIdentifier, 16);
+                    command.AddOutParameter("@InteractionID", SqlDbType.Int, 4);
+                    command.AddOutParameter("@InteractionGUIDout", SqlDbType.UniqueIdentifier, 16);
                   
                     //Update interaction table
-                    DBEncore.ExecuteNonQuery(dspw);
+                    DBEncore.ExecuteNonQuery(command);
 
                     //Update ESS
-                    ess.InteractionID = Utility.GetSafeInt(dspw.GetParameterValue("InteractionID"));
-                    ess.InteractionGUID = Utility.GetSafeGuid(dspw.GetParameterValue("@InteractionGUIDout"));
+                    ess.InteractionID = Utility.GetSafeInt(command.GetParameterValue("InteractionID"));
+                    ess.InteractionGUID = Utility.GetSafeGuid(command.GetParameterValue("@InteractionGUIDout"));
                 }
             }
             catch (System.Exception ex)
@@ -277,17 +277,17 @@ namespace Encore.DAL.SQLServer.ESS
                 {
                     // Each question gets its own command and its own call, so all eight rows run
                     // inside the transaction that Save opened.
-                    using (ISqlCommandWrapper dspw = DBEncore.CreateCommand("InsertQuestionnaireTest"))
+                    using (ISqlCommandWrapper command = DBEncore.CreateCommand("InsertQuestionnaireTest"))
                     {
-                        dspw.AddInParameter("@Username", SqlDbType.NVarChar, userName);
-                        dspw.AddInParameter("@PatientID", SqlDbType.Int, ess.PatientID);
-                        dspw.AddInParameter("@InteractionID", SqlDbType.Int, ess.InteractionID);
+                        command.AddInParameter("@Username", SqlDbType.NVarChar, userName);
+                        command.AddInParameter("@PatientID", SqlDbType.Int, ess.PatientID);
+                        command.AddInParameter("@InteractionID", SqlDbType.Int, ess.InteractionID);
                         // QuestionNumber and Answer go out as TinyInt, so their values must fit in
                         // the range 0 to 255.
-                        dspw.AddInParameter("@QuestionNum", SqlDbType.TinyInt, question.QuestionNumber);
-                        dspw.AddInParameter("@Answer", SqlDbType.TinyInt, question.Answer);
+                        command.AddInParameter("@QuestionNum", SqlDbType.TinyInt, question.QuestionNumber);
+                        command.AddInParameter("@Answer", SqlDbType.TinyInt, question.Answer);
 
-                        DBEncore.ExecuteNonQuery(dspw);
+                        DBEncore.ExecuteNonQuery(command);
                     }
                 }
             }
@@ -307,16 +307,16 @@ namespace Encore.DAL.SQLServer.ESS
         {
             try
             {
-                using (ISqlCommandWrapper dspw = DBEncore.CreateCommand("InsertQuestionnaireSummary"))
+                using (ISqlCommandWrapper command = DBEncore.CreateCommand("InsertQuestionnaireSummary"))
                 {
-                    dspw.AddInParameter("@Username", SqlDbType.NVarChar, userName);
-                    dspw.AddInParameter("@PatientID", SqlDbType.Int, ess.PatientID);
-                    dspw.AddInParameter("@InteractionID", SqlDbType.Int, ess.InteractionID);
+                    command.AddInParameter("@Username", SqlDbType.NVarChar, userName);
+                    command.AddInParameter("@PatientID", SqlDbType.Int, ess.PatientID);
+                    command.AddInParameter("@InteractionID", SqlDbType.Int, ess.InteractionID);
                     // The score is stored exactly as held on the container and is not recomputed
                     // here from the answers.
-                    dspw.AddInParameter("@Score", SqlDbType.Int, ess.Score);
+                    command.AddInParameter("@Score", SqlDbType.Int, ess.Score);
 
-                    DBEncore.ExecuteNonQuery(dspw);
+                    DBEncore.ExecuteNonQuery(command);
                 }
             }
             catch (System.Exception ex)

@@ -30,7 +30,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
         {
             // An empty container is returned when no row exists, never null. Callers must test the
             // fields, such as InteractionID being 0, to detect a miss.
-            PhoneInComplianceInteractionData mod = new PhoneInComplianceInteractionData();
+            PhoneInComplianceInteractionData phoneInCompliance = new PhoneInComplianceInteractionData();
             try
             {
                 using (ISqlCommandWrapper command = this.DBEncore.CreateCommand("GetPhoneInComplianceByInteractionID"))
@@ -42,7 +42,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
                         {
                             // Only the first row is used if the procedure returns several.
                             PopulatePhoneInCompliance(dataTable.Rows[0], 
-                                mod);
+                                phoneInCompliance);
                         }
                     }
                 }
@@ -53,7 +53,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
                     "Could not retrieve PhoneIn Compliance by Interaction ID.", e);
             }
 
-            return mod;
+            return phoneInCompliance;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
         /// <returns></returns>
         public PhoneInComplianceInteractionData LoadByPatientID(int patientID)
         {
-            PhoneInComplianceInteractionData mod = new PhoneInComplianceInteractionData();
+            PhoneInComplianceInteractionData phoneInCompliance = new PhoneInComplianceInteractionData();
             try
             {
                 using (ISqlCommandWrapper command = this.DBEncore.CreateCommand("GetPhoneInComplianceByPatientID"))
@@ -73,7 +73,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
                     {
                         if (dataTable.Rows.Count > 0)
                         {
-                            PopulatePhoneInCompliance(dataTable.Rows[0], mod);
+                            PopulatePhoneInCompliance(dataTable.Rows[0], phoneInCompliance);
                         }
                     }
                 }
@@ -84,7 +84,7 @@ namespace Encore.DAL.SQLServer.PhoneInCompliance
                     "Could not retrieve PhoneIn Compliance by Patient Id.", e);
             }
 
-            return mod;
+            return phoneInCompliance;
         }
 
         /// <summary>
