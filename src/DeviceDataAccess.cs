@@ -108,8 +108,8 @@ namespace Encore.DAL.SQLServer
                 using (var command = DBEncore.CreateCommand("GetEquipmentByType"))
                 {
                     command.AddInParameter("@Username", SqlDbType.NVarChar, Username);
-                    // The mask list uses the EquipmentType.Mask member. The humidifier and
-                    // accessory lists pass the literal type IDs 2 and 3 to the same procedure.
+                    // The mask, humidifier and accessory lists each pass their EquipmentType member
+                    // to the same procedure.
                     command.AddInParameter("@EquipmentTypeID", SqlDbType.Int, EquipmentType.Mask);
                     command.AddInParameter("@PatientID", SqlDbType.Int, patientId);
                     using (var dr = DBEncore.GetDataReader(command))
@@ -146,7 +146,7 @@ namespace Encore.DAL.SQLServer
                 {
                     command.AddInParameter("@Username", SqlDbType.NVarChar, Username);
                     // Type ID 2 selects humidifiers in GetEquipmentByType.
-                    command.AddInParameter("@EquipmentTypeID", SqlDbType.Int, 2);
+                    command.AddInParameter("@EquipmentTypeID", SqlDbType.Int, EquipmentType.Humidifier);
                     command.AddInParameter("@PatientID", SqlDbType.Int, patientID);
                     using (var dr = DBEncore.GetDataReader(command))
                     {
@@ -348,7 +348,7 @@ namespace Encore.DAL.SQLServer
                 {
                     command.AddInParameter("@Username", SqlDbType.NVarChar, Username);
                     // Type ID 3 selects other accessories in GetEquipmentByType.
-                    command.AddInParameter("@EquipmentTypeID", SqlDbType.Int, 3);
+                    command.AddInParameter("@EquipmentTypeID", SqlDbType.Int, EquipmentType.Accessory);
                     command.AddInParameter("@PatientID", SqlDbType.Int, patientId);
                     using (var dr = DBEncore.GetDataReader(command))
                     {

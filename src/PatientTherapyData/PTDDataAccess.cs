@@ -686,10 +686,10 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
 					cmd.AddInParameter("@InteractionID", SqlDbType.Int, existingInteractionId);
 
 					// Therapy data compression is configured separately from waveform compression,
-					// again with a default of 2. The chosen type is saved in @CompressionTypeID so
+					// again with a default of DeflateCompressed. The chosen type is saved in @CompressionTypeID so
 					// loads can decompress each row the way it was written.
 					ct = (CompressionTypes)Encore.Utilities.Config.GetInt(
-					  "TherapyDataCompressionType", 2);
+					  "TherapyDataCompressionType", (int)CompressionTypes.DeflateCompressed);
 					// Only the BMV10 type is serialized from the ptd container. Every other type
 					// stores rawTherapyData as it is, with Version 0, so raw uploads must pass
 					// that array; in that case ptd contributes only its channels.
@@ -1556,11 +1556,11 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
 
                         CompressionTypes ct;
 
-                        // The compression type comes from configuration, with a default of 2, and
+                        // The compression type comes from configuration, with a default of DeflateCompressed, and
                         // is stored with each row. Readers decompress using the stored
                         // CompressionTypeID, so changing the setting does not affect rows already
                         // saved.
-                        ct = (CompressionTypes)Encore.Utilities.Config.GetInt("WaveformDataCompressionType", 2);
+                        ct = (CompressionTypes)Encore.Utilities.Config.GetInt("WaveformDataCompressionType", (int)CompressionTypes.DeflateCompressed);
 
                         foreach (var channelSet in channelSets)
                         {

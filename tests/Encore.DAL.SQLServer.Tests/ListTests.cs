@@ -46,9 +46,9 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal(new[] { "None", "Male", "Female" }, lists.GetGenderList().Select(i => i.DataValue));
             Assert.Equal("Single", lists.GetMaritalStatusList()[1].DataValue);
             GenericListItem clinician = lists.GetClinicians().Single();
-            Assert.Equal(new object[] { 10, "Nurse, Nina" }, new object[] { clinician.DataID, clinician.DataValue });
-            GenericListItem patient = lists.GetPatientsByUser(10).Single();
-            Assert.Equal(new object[] { 20, "Brown, Pat\t(P-20)" }, new object[] { patient.DataID, patient.DataValue });
+            Assert.Equal(new object[] { Seed.NurseID, "Nurse, Nina" }, new object[] { clinician.DataID, clinician.DataValue });
+            GenericListItem patient = lists.GetPatientsByUser(Seed.NurseID).Single();
+            Assert.Equal(new object[] { Seed.PatientID, "Brown, Pat\t(P-20)" }, new object[] { patient.DataID, patient.DataValue });
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace Encore.DAL.SQLServer.Tests
             Assert.Equal("call", reminder.ReminderText);
             Assert.Equal(new DateTime(2026, 1, 8), reminder.DueDate);
             Assert.Equal(2, reminder.Increment);
-            Assert.Equal((DurationTypes)2, reminder.DurationType);
+            Assert.Equal(DurationTypes.Weeks, reminder.DurationType);
             Assert.Equal(Seed.NurseID, reminder.CreatedById);
             Assert.False(reminder.Completed);
         }

@@ -34,7 +34,7 @@ namespace Encore.DAL.SQLServer.Tests
 
             Assert.True(notification.ID > 0);
             Assert.True(notification.DateCreated > DateTime.Now.AddMinutes(-5));
-            Assert.Equal((AccessLevelTypes)2, read.AccessLevel);
+            Assert.Equal(AccessLevelTypes.Clinical, read.AccessLevel);
             Assert.Equal(notification.ID, read.Item.ID);
             Assert.Equal(NotificationType.Compliance, read.Item.Type);
             Assert.Equal(NotificationCategory.Patient, read.Item.Category);

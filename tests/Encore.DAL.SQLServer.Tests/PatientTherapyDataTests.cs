@@ -153,7 +153,7 @@ namespace Encore.DAL.SQLServer.Tests
             PatientTherapyDataDataAccess dal = Dal();
             ComplianceVICInteractionData vic = new ComplianceVICInteractionData
             {
-                PatientID = Seed.PatientID, InteractionType = (InteractionTypes)13, InteractionTime = Day1, DaysMoreThan4Hours = 22, Checkcode = "A1B2",
+                PatientID = Seed.PatientID, InteractionType = InteractionTypes.ComplianceVICType, InteractionTime = Day1, DaysMoreThan4Hours = 22, Checkcode = "A1B2",
                 ProvidedBy = "patient", RecordedBy = "nurse", StartDateFromDevice = Day1.AddDays(-30), CreatedByPersonID = Seed.NurseID
             };
 
