@@ -260,7 +260,7 @@ CREATE TABLE EDIPatientCreationJob (EDIPatientCreationJobID INT IDENTITY(1,1) PR
 CREATE TABLE ImportComplianceInteractionStatus (CompanyID INT NOT NULL, EntityID NVARCHAR(256) NOT NULL, ComplianceComplete BIT NOT NULL DEFAULT 0,
     CreatedBy NVARCHAR(256) NULL, PRIMARY KEY (CompanyID, EntityID));
 
--- Therapy data, summaries and recalculation (issue 7). Downloads are interactions (type 1) with a Download row; their blobs,
+-- Therapy data, summaries and recalculation. Downloads are interactions (type 1) with a Download row; their blobs,
 -- waveforms and the therapy data repository are in EncoreWarehouse. Days and sessions are summarized per patient.
 CREATE TYPE dbo.udtGenBigIDs AS TABLE (ID BIGINT);
 CREATE TYPE dbo.udtGenDates AS TABLE (GenDate DATETIME);
@@ -350,7 +350,7 @@ CREATE TABLE PatientCustomFields (PatientID INT NOT NULL, CompanyID SMALLINT NOT
     Field3 NVARCHAR(75) NULL, Field4 NVARCHAR(75) NULL, Field5 NVARCHAR(75) NULL, PRIMARY KEY (PatientID, CompanyID));
 CREATE TABLE DeviceTranslations (DeviceID SMALLINT NOT NULL, Culture SMALLINT NOT NULL, DeviceDescription NVARCHAR(100) NULL, PRIMARY KEY (DeviceID, Culture));
 
--- Lists, grid settings, business reports, PCM logos, therapy reports (issue 5). Columns added to earlier tables: Company.CompanyPCMLogo,
+-- Lists, grid settings, business reports, PCM logos, therapy reports. Columns added to earlier tables: Company.CompanyPCMLogo,
 -- Office.PCMLogo, Physician.ExternalID, Patient.SecondaryInsuranceProviderID/PcpID/SleepLabID/GovernmentID/BestTimeToContact,
 -- InsuranceProvider.MaskReplacementMonths/MaskReplacementRate, PatientSummarizedData.CMSNotificationCreatedDate/
 -- CMSNotificationDeletedDate.
@@ -400,7 +400,7 @@ CREATE TYPE dbo.udtGridView AS TABLE (ViewID INT, ViewName NVARCHAR(100), ViewOw
     ViewIdentity UNIQUEIDENTIFIER);
 CREATE TABLE CompanyGridViewDefault (CompanyID INT NOT NULL, GridID INT NOT NULL, ViewID INT NOT NULL, PRIMARY KEY (CompanyID, GridID));
 
--- Devices, equipment and prescriptions (issue 8): a company's equipment list, unit modes and which devices run them, device
+-- Devices, equipment and prescriptions: a company's equipment list, unit modes and which devices run them, device
 -- support types, company and country availability of devices; device and equipment prescriptions with their settings per rank
 -- and history; modems and their queued requests; diagnostics, device status, trials, performance checks, invalid downloads
 CREATE TABLE UnitMode (UnitModeID INT PRIMARY KEY, Mode NVARCHAR(50) NOT NULL, Attribute NVARCHAR(50) NULL, Description NVARCHAR(100) NOT NULL);
@@ -561,7 +561,7 @@ SELECT p.PersonID, p.PersonID AS ClinicianID, p.PersonGUID, p.CompanyID, p.First
 FROM Person p JOIN PersonRole pr ON pr.PersonID = p.PersonID AND pr.RoleID = 1 LEFT JOIN Office o ON o.OfficeID = p.OfficeID
     LEFT JOIN Users u ON u.UserID = p.PersonID;
 
--- Patients and reminders (issue 6): the patient's own columns, second insurance policy, contacts, group membership, reminder
+-- Patients and reminders: the patient's own columns, second insurance policy, contacts, group membership, reminder
 -- templates; vPatientRow joins a patient with the person, contact information, office, physicians, clinician, sleep lab and
 -- insurance for the patient reads, vPatientUsageRow adds the latest download and EDI job for the patient lists.
 CREATE TYPE dbo.udtQuestionResponses AS TABLE (QuestionID INT, Response NVARCHAR(MAX));

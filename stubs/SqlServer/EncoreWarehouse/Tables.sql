@@ -10,7 +10,7 @@ CREATE TYPE dbo.GenGUIDs AS TABLE (ID UNIQUEIDENTIFIER);
 CREATE TABLE BasicAuditUsageLog (BasicAuditUsageLogID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(256) NULL, FunctionID SMALLINT NOT NULL,
     CompanyID INT NULL, OfficeID INT NULL, UserID INT NULL, PatientID INT NULL, Notes NVARCHAR(MAX) NULL, DateCreated DATETIME NOT NULL);
 
--- Therapy data (issue 7): each download's serialized, compressed data and its waveform channels per session
+-- Therapy data: each download's serialized, compressed data and its waveform channels per session
 CREATE TABLE TherapyDataRepository (CompanyID INT NOT NULL, InteractionID INT NOT NULL, Version INT NOT NULL, SerializedType TINYINT NOT NULL,
     TherapyData VARBINARY(MAX) NULL, CompressionTypeID TINYINT NOT NULL, PRIMARY KEY (CompanyID, InteractionID));
 CREATE TABLE WaveForms (CompanyID INT NOT NULL, InteractionID INT NOT NULL, AppSessionID BIGINT NOT NULL, PeriodicChannelTypeID TINYINT NOT NULL,
