@@ -773,10 +773,9 @@ namespace Encore.DAL.SQLServer
               DataRow row = table.Rows[0];
 
               PopulatePatientDetail(row, patient);
-              Patient flatPatient = (Patient)patient;
               // The access level is read from the same row as the patient detail. Any
               // AccessLevelID integer is cast without a range check.
-              patientAccessLevelCarrier = new AccessLevelCarrier<Patient>(flatPatient,
+              patientAccessLevelCarrier = new AccessLevelCarrier<Patient>(patient,
                   (AccessLevelTypes)Utility.GetSafeInt(row["AccessLevelID"]));
             }
           }

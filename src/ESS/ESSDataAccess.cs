@@ -140,28 +140,26 @@ namespace Encore.DAL.SQLServer.ESS
             // values.
             if (data != null && dr != null)
             {
-                ESSData ess = (ESSData)data;
+                data.InteractionID = Utility.GetSafeInt(dr["InteractionID"]);
+                data.InteractionGUID = Utility.GetSafeGuid(dr["InteractionGUID"]);
+                data.PatientID = Utility.GetSafeInt(dr["PatientID"]);
+                data.InteractionTime = Utility.GetSafeDateTime(dr["InteractionTime"]);
+                data.LastUpdateTime = Utility.GetSafeDateTime(dr["LastUpdateTime"]);
+                data.CreatedByPersonID = Utility.GetSafeInt(dr["CreatedBy"]);
 
-                ess.InteractionID = Utility.GetSafeInt(dr["InteractionID"]);
-                ess.InteractionGUID = Utility.GetSafeGuid(dr["InteractionGUID"]);
-                ess.PatientID = Utility.GetSafeInt(dr["PatientID"]);
-                ess.InteractionTime = Utility.GetSafeDateTime(dr["InteractionTime"]);
-                ess.LastUpdateTime = Utility.GetSafeDateTime(dr["LastUpdateTime"]);
-                ess.CreatedByPersonID = Utility.GetSafeInt(dr["CreatedBy"]);
+                data.Score = Utility.GetSafeInt(dr["ESSScore"]);
 
-                ess.Score = Utility.GetSafeInt(dr["ESSScore"]);
-
-                ess.QuestionnaireType = QuestionnaireTypes.ESS;
+                data.QuestionnaireType = QuestionnaireTypes.ESS;
                 // The list is cleared and rebuilt so the container always holds questions 1 to 8,
                 // even when fewer answers are stored.
-                ess.Questions.Clear();
+                data.Questions.Clear();
 
                 //Load pre-defined questions 
                 for (int i = 1; i <= 8; i++)
                 {
                     Question question = new Question();
                     question.QuestionNumber = i;
-                    ess.Questions.Add(question);
+                    data.Questions.Add(question);
                 }
 
                 // An answer row replaces the placeholder with the same number only when
@@ -172,15 +170,15 @@ namespace Encore.DAL.SQLServer.ESS
                     question.QuestionNumber = Utility.GetSafeInt(dr["QuestionNum"]);
                     question.Answer = Utility.GetSafeInt(dr["Answer"]);
 
-                    if (ess.RemoveQuestionNumber(question.QuestionNumber))
+                    if (data.RemoveQuestionNumber(question.QuestionNumber))
                     {
-                        ess.Questions.Add(question);
+                        data.Questions.Add(question);
                     }
                 }
 
                 // The container is marked as loaded from the database after all the fields and
                 // answers are set.
-                ess.MarkOld();
+                data.MarkOld();
             }
         }
 

@@ -190,7 +190,6 @@ namespace SqlServerStandIn
 
         void Login(byte[] msg, TdsWriter w)
         {
-            var r = new TdsReader(msg);
             int requested = BitConverter.ToInt32(msg, 8);
             string Field(int at) { int o = BitConverter.ToUInt16(msg, at), n = BitConverter.ToUInt16(msg, at + 2); return Encoding.Unicode.GetString(msg, o, n * 2); }
             string db = Field(68);
