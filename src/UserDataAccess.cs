@@ -35,7 +35,7 @@ namespace Encore.DAL.SQLServer
     {
         #region Converters
 
-        private static Converter<int, string> ConvertIntIdoString = new Converter<int, string>( (int x) => { return x.ToString(); } );
+        private static Converter<int, string> ConvertIntIdToString = new Converter<int, string>( (int x) => { return x.ToString(); } );
         private static Converter<int, string> ConvertIntToString = new Converter<int, string>( (int x) => { return x.ToString(); } );
 
         #endregion Converters
@@ -2060,7 +2060,7 @@ namespace Encore.DAL.SQLServer
                 catch (System.Exception ex)
                 {
                     retVal = false;
-                    List<string> users = userIDs.ConvertAll<string>( ConvertIntIdoString );
+                    List<string> users = userIDs.ConvertAll<string>( ConvertIntIdToString );
 
                     Log.LogError( "An error encountered while executing UpdateUsersOffice. The office ID is : " + newOfficeID + "User ID's are : " + String.Join( ",", users.ToArray() ), ex, MethodBase.GetCurrentMethod().DeclaringType );
                 }
