@@ -686,8 +686,8 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
 					cmd.AddInParameter("@InteractionID", SqlDbType.Int, existingInteractionId);
 
 					// Therapy data compression is configured separately from waveform compression,
-					// again with a default of DeflateCompressed. The chosen type is saved in @CompressionTypeID so
-					// loads can decompress each row the way it was written.
+					// again with a default of DeflateCompressed. The chosen type is saved in
+					// @CompressionTypeID so loads can decompress each row the way it was written.
 					ct = (CompressionTypes)Encore.Utilities.Config.GetInt(
 					  "TherapyDataCompressionType", (int)CompressionTypes.DeflateCompressed);
 					// Only the BMV10 type is serialized from the ptd container. Every other type
@@ -1556,10 +1556,10 @@ namespace Encore.DAL.SQLServer.PatientTherapyData
 
                         CompressionTypes ct;
 
-                        // The compression type comes from configuration, with a default of DeflateCompressed, and
-                        // is stored with each row. Readers decompress using the stored
-                        // CompressionTypeID, so changing the setting does not affect rows already
-                        // saved.
+                        // The compression type comes from configuration, with a default of
+                        // DeflateCompressed, and is stored with each row. Readers decompress using the
+                        // stored CompressionTypeID, so changing the setting does not affect rows
+                        // already saved.
                         ct = (CompressionTypes)Encore.Utilities.Config.GetInt("WaveformDataCompressionType", (int)CompressionTypes.DeflateCompressed);
 
                         foreach (var channelSet in channelSets)
