@@ -218,8 +218,10 @@ namespace Encore.DAL.SQLServer
 
 			if (visibleColumns.Remove("PatientFullName"))// PatientFullName doesnt exist in the data source. Add the first and last names instead.
 			{
-				visibleColumns.Add("PatientLastName");
-				visibleColumns.Add("PatientFirstName");
+				if (!visibleColumns.Contains("PatientLastName"))
+					visibleColumns.Add("PatientLastName");
+				if (!visibleColumns.Contains("PatientFirstName"))
+					visibleColumns.Add("PatientFirstName");
 			}
 			
 			if (visibleColumns.Remove("FacilityPatientID")) //Replace FacilityPatientID with PatientUUID

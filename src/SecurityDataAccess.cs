@@ -571,8 +571,8 @@ namespace Encore.DAL.SQLServer
                 }
                 using (ISqlCommandWrapper cmd = DBEncore.CreateCommand("ChangePasswordByName"))
                 {
-                    cmd.AddInParameter("@Username", SqlDbType.NVarChar, currentUsername);
-                    cmd.AddInParameter("@name", SqlDbType.NVarChar, username);
+                    cmd.AddInParameter("@Username", SqlDbType.NVarChar, this.Username);
+                    cmd.AddInParameter("@name", SqlDbType.NVarChar, currentUsername);
                     cmd.AddInParameter("@password", SqlDbType.Binary, passwordInBytes);
 
                     DBEncore.ExecuteNonQuery(cmd);

@@ -426,15 +426,14 @@ namespace Encore.DAL.SQLServer.EDIBulkExport
                                 DownloadDT download = new DownloadDT();
                                 Compression.CompressionTypes compressionType =
                                     (Compression.CompressionTypes)Utility.GetSafeInt(dataReader["CompressionTypeID"]);
-                                // Rows stored as Raw are rejected rather than passed through. From
-                                // version 2.2 on, every therapy row must carry a real compression
-                                // type, and a single Raw row ends the whole patient's export
-                                // through the catch below.
-                                if (compressionType != Compression.CompressionTypes.Raw)
+                                // Rows stored as Invalid are rejected, as in the waveform
+                                // populators, and a single Invalid row ends the whole patient's
+                                // export through the catch below.
+                                if (compressionType != Compression.CompressionTypes.Invalid)
                                 {
-                                    // The stored type is passed through unchanged, so any non-Raw
-                                    // value must be one that Decompress accepts. Other values fail
-                                    // inside Decompress and abort the patient.
+                                    // The stored type is passed through unchanged, so it must be
+                                    // one that Decompress accepts (Raw is copied as it is). Other
+                                    // values fail inside Decompress and abort the patient.
                                     download.TherapyData = Compression.Compression.Decompress((byte[])dataReader["TherapyData"], compressionType);
                                 }
                                 else

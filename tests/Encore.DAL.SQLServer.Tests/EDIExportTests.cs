@@ -439,11 +439,13 @@ namespace Encore.DAL.SQLServer.Tests
         }
 
         [Fact]
-        public void RawTherapyDataIsRejectedFrom22On()
+        public void RawTherapyDataIsPassedThroughAndInvalidRejected()
         {
             TherapyDownload(new byte[] { 9 }, Compression.CompressionTypes.Raw, false);
 
             Assert.Equal(new byte[] { 9 }, Export().GetPatientTherapyData(20, 2, 1).Downloads.Single().TherapyData);
+            Assert.Equal(new byte[] { 9 }, Export().GetPatientTherapyData(20, 2, 3).Downloads.Single().TherapyData);
+            TherapyDownload(new byte[] { 9 }, Compression.CompressionTypes.Invalid, true);
             Assert.Throws<DataAccessException>(() => Export().GetPatientTherapyData(20, 2, 3));
         }
 

@@ -79,7 +79,7 @@ namespace Encore.DAL.SQLServer.Tests
             int results;
 
             List<PatientSearchResults> archived = _access.SearchInternalPatients(PatientSearchType.Archived, Nurse(PatientAccessFilter.Open, OfficeTypes.DMEOFFICE), 0, 10,
-                View("PatientFullName ASC", null), 1, false, out results, new List<string> { "PatientLastName" });
+                View("PatientFullName ASC", null), 1, false, out results, new List<string> { "PatientFullName", "PatientLastName" });
 
             Assert.Equal("Evans", archived.Single().PatientLastName);
             Assert.Equal(0, results);

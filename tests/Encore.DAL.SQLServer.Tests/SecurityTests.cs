@@ -86,6 +86,8 @@ namespace Encore.DAL.SQLServer.Tests
 
             Assert.Equal(UserTests.Sha1("Fresh9"), UserTests.Users().GetPasswordHash("nurse"));
             Assert.True(Security().GetLastPasswordChangeDate("nurse") > DateTime.Now.AddMinutes(-5));
+            new SecurityDataAccess { Username = "nurse" }.ChangePassword("", "Own7");
+            Assert.Equal(UserTests.Sha1("Own7"), UserTests.Users().GetPasswordHash("nurse"));
             Security().ExpirePassword("nurse");
             Assert.True(Security().GetLastPasswordChangeDate("nurse") < new DateTime(2000, 1, 1));
         }
